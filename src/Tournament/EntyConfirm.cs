@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace Tournament
+{
+	public class EntyConfirm : TournamentPopup
+	{
+		[SerializeField]
+		private UILabel message;
+
+		/// <summary>
+		/// An empty message keeps the label's existing text. base.Show is passed tdata, not the
+		/// data argument.
+		/// </summary>
+		public override void Show(TournamentData data, UIPopup.Callback callback)
+		{
+			if(!string.IsNullOrEmpty(data.confirmMessage))
+			{
+				message.text = data.confirmMessage;
+			}
+
+			base.Show(tdata, callback);
+		}
+
+		public void OnPressYes()
+		{
+			Close("yes");
+		}
+	}
+}
