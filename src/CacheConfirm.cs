@@ -14,6 +14,7 @@ public class CacheConfirm : MonoBehaviour
 	public enum STATUS
 	{
 		NONE,
+		STANDBY = NONE,
 		YES,
 		NO
 	}

@@ -84,7 +84,7 @@ public class DataManager : MonoSingleton<DataManager>
 			PlayerPrefs.SetString("password_"+m_WasabiiID, this._password);
 		}
 	}
-	public string wasabiiID
+	public string zalvanorID
 	{
 		get
 		{
@@ -95,7 +95,7 @@ public class DataManager : MonoSingleton<DataManager>
 			m_WasabiiID = value;
 		}
 	}
-	public string wasabiiKey
+	public string zalvanorKey
 	{
 		get
 		{
@@ -105,6 +105,13 @@ public class DataManager : MonoSingleton<DataManager>
 		{
 			m_WasabiiKey = value;
 		}
+	}
+	// Receiver of the platform sign-in's answer: "<id>,<key>".
+	public void OnZalvanorLogin(string message)
+	{
+		string[] values = message.Split(',');
+		zalvanorID = values[0];
+		zalvanorKey = values.Length > 1 ? values[1] : string.Empty;
 	}
 	public string bindtype {
 		get {

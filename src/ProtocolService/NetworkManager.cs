@@ -45,6 +45,9 @@ public enum ProtocolResultCode{
 	Busy,                   // サーバ混雑中です
 	Cancel,					// 成功したが処理を打ち切ってほしい.
 	Confirm,				// 確認が必要
+	AssetTimeout,			// アセットのタイムアウト
+	FailedLoadAssetBundle,	// アセットバンドルの読み込みに失敗
+	NotFoundMasterData,		// マスターデータがない
 }
 
 public static class ProtocolResultCodeExt

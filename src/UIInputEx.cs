@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's text field. Everything its users need (value, characterLimit, onChange, onSubmit) is
+/// NGUI's UIInput.
+/// </summary>
+public class UIInputEx : UIInput {
+}

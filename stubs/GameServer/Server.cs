@@ -1,0 +1,164 @@
+// Stand-in for the game's server and its asset host: not the real server. An HttpListener on
+// 127.0.0.1 (a free port), msgpack in and out. A request to <domain><url> is answered with the
+// params in data/<url>.json plus header {status: "0"}, or an empty param map where no file
+// exists. "{server}" in a data file stands for this listener's address. The asset host serves
+// assets/<bundle> as a JSON map of the files in data/assets/<bundle>/ (asset name -> text), an
+// empty map for a bundle it lacks, and assets/filelist.json listing the bundles it has.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+
+namespace GameServer
+{
+	public class Server : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly string dataDir;
+		readonly Thread thread;
+
+		/// <summary>This listener's address, with a trailing slash: the game's domain.</summary>
+		public string Url { get; }
+		/// <summary>Where the asset host's bundles are: the version check's "asset".</summary>
+		public string AssetUrl { get { return Url + "assets/"; } }
+		/// <summary>Replies set by a test, by URL, used in place of the data file.</summary>
+		public readonly Dictionary<string, Dictionary<string, object>> Replies = new Dictionary<string, Dictionary<string, object>>();
+		/// <summary>Each protocol request: URL (without the session) and its params.</summary>
+		public readonly List<(string url, Dictionary<string, object> param)> Requests = new List<(string, Dictionary<string, object>)>();
+		/// <summary>Told of each protocol request: URL and the status answered.</summary>
+		public event Action<string, string> Answered;
+
+		public Server(string dataDir = null)
+		{
+			this.dataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
+			int port = FreePort();
+			Url = "http://127.0.0.1:" + port + "/";
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
+			thread.Start();
+		}
+
+		static int FreePort()
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		void Serve()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext ctx;
+				try { ctx = listener.GetContext(); }
+				catch (Exception) { return; }
+				try { Handle(ctx); }
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("GameServer: " + e);
+					ctx.Response.StatusCode = 500;
+				}
+				finally { ctx.Response.Close(); }
+			}
+		}
+
+		void Handle(HttpListenerContext ctx)
+		{
+			string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
+			byte[] body;
+			if (path.StartsWith("assets/")) body = Asset(path.Substring("assets/".Length));
+			else if (path.StartsWith("img/")) body = BlankPng;
+			else body = Protocol(path, ctx.Request);
+			if (body == null) { ctx.Response.StatusCode = 404; return; }
+			ctx.Response.OutputStream.Write(body, 0, body.Length);
+		}
+
+		byte[] Protocol(string url, HttpListenerRequest request)
+		{
+			var input = new MemoryStream();
+			request.InputStream.CopyTo(input);
+			var param = input.Length == 0 ? new Dictionary<string, object>()
+				: (Dictionary<string, object>)new MsgPack.ObjectPacker().Unpack(typeof(Dictionary<string, object>), input.ToArray());
+			Dictionary<string, object> reply;
+			lock (Requests)
+			{
+				Requests.Add((url, param));
+				reply = Replies.TryGetValue(url, out var set) ? set : null;
+			}
+			reply = reply ?? ReadData(Path.Combine(dataDir, url.TrimEnd('/') + ".json")) ?? new Dictionary<string, object>();
+			if (!(reply.TryGetValue("header", out var h) && h is Dictionary<string, object> header))
+				reply["header"] = header = new Dictionary<string, object>();
+			if (!header.ContainsKey("status")) header["status"] = "0";
+			Answered?.Invoke(url, header["status"].ToString());
+			return new MsgPack.ObjectPacker().Pack(reply);
+		}
+
+		Dictionary<string, object> ReadData(string file)
+		{
+			if (!File.Exists(file)) return null;
+			var text = File.ReadAllText(file).Replace("{server}", Url);
+			return (Dictionary<string, object>)FromJson(JsonDocument.Parse(text).RootElement);
+		}
+
+		/// <summary>A JSON value as the game reads replies: maps, object[] arrays, int/long/double, string, bool.</summary>
+		public static object FromJson(JsonElement e)
+		{
+			switch (e.ValueKind)
+			{
+				case JsonValueKind.Object: return e.EnumerateObject().ToDictionary(p => p.Name, p => FromJson(p.Value));
+				case JsonValueKind.Array: return e.EnumerateArray().Select(FromJson).ToArray();
+				case JsonValueKind.String: return e.GetString();
+				case JsonValueKind.True: return true;
+				case JsonValueKind.False: return false;
+				case JsonValueKind.Number:
+					if (e.TryGetInt32(out int i)) return i;
+					if (e.TryGetInt64(out long l)) return l;
+					return e.GetDouble();
+				default: return null;
+			}
+		}
+
+		byte[] Asset(string name)
+		{
+			string root = Path.Combine(dataDir, "assets");
+			if (name == "filelist.json") return Encoding.UTF8.GetBytes(FileList(root));
+			string dir = Path.Combine(root, name);
+			var files = new Dictionary<string, string>();
+			if (Directory.Exists(dir))
+				foreach (var f in Directory.GetFiles(dir)) files[Path.GetFileName(f)] = File.ReadAllText(f);
+			return Encoding.UTF8.GetBytes(JsonSerializer.Serialize(files));
+		}
+
+		/// <summary>The bundles of data/assets (folders holding files), each at version "1".</summary>
+		static string FileList(string root)
+		{
+			var files = new Dictionary<string, object>();
+			if (Directory.Exists(root))
+				foreach (var dir in Directory.GetDirectories(root, "*", SearchOption.AllDirectories))
+				{
+					var own = Directory.GetFiles(dir);
+					if (own.Length == 0) continue;
+					string name = Path.GetRelativePath(root, dir).Replace('\\', '/');
+					files[name] = new Dictionary<string, object> { { "version", "1" }, { "size", own.Sum(f => new FileInfo(f).Length) } };
+				}
+			return JsonSerializer.Serialize(new Dictionary<string, object> { { "version", "1" }, { "files", files }, { "atlas", new string[0] }, { "preload", new string[0] } });
+		}
+
+		/// <summary>A 1x1 transparent PNG: the image host's answer to any image.</summary>
+		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+		public void Dispose()
+		{
+			listener.Stop();
+			listener.Close();
+		}
+	}
+}

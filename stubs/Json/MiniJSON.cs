@@ -1,0 +1,17 @@
+// Stand-in for MiniJSON (outside code): Json.Deserialize/Serialize via System.Text.Json.
+using System.Collections.Generic;
+using JsonStandIn;
+
+namespace MiniJSON
+{
+	public static class Json
+	{
+		/// <summary>Dictionary&lt;string, object&gt;, List&lt;object&gt;, long (integers), double, string, bool or null;
+		/// null for malformed text.</summary>
+		public static object Deserialize(string json)
+		{
+			return JsonText.Parse(json, () => new Dictionary<string, object>(), () => new List<object>(), JsonText.LongOrDouble);
+		}
+		public static string Serialize(object obj) { return JsonText.Write(obj); }
+	}
+}

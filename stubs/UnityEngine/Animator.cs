@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.Animator (Unity engine): keeps its parameters and the state last
+// played; there is no controller, so nothing moves on its own.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+		public float speed { get; set; } = 1f;
+		/// <summary>The state last given to Play, its layer and normalized time (stand-in only).</summary>
+		internal string playedState;
+		internal int playedLayer;
+		internal float playedTime;
+
+		T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) { return Get<bool>(name); }
+		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public int GetInteger(string name) { return Get<int>(name); }
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public float GetFloat(string name) { return Get<float>(name); }
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(name); }
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			playedState = stateName; playedLayer = layer; playedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+		}
+	}
+}

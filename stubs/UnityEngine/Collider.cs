@@ -1,0 +1,15 @@
+// Stand-in for Unity's colliders (Collider, BoxCollider; Unity engine): plain values, no physics.
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 center { get; set; } = Vector3.zero;
+	}
+}

@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (Unity engine). The default
+// platform is a sign-in service that is not here: its user never signs in and reports fail. An SDK
+// stand-in (e.g. GooglePlayGames) can set Social.Active to its own ISocialPlatform.
+using System;
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface IUserProfile
+	{
+		string userName { get; }
+		string id { get; }
+	}
+
+	public interface ILocalUser : IUserProfile
+	{
+		void Authenticate(Action<bool> callback);
+		bool authenticated { get; }
+	}
+
+	public interface ISocialPlatform
+	{
+		ILocalUser localUser { get; }
+		void Authenticate(ILocalUser user, Action<bool> callback);
+		void ReportProgress(string achievementID, double progress, Action<bool> callback);
+		void ShowAchievementsUI();
+	}
+
+	/// <summary>The platform Social starts with: signing in fails, reports fail.</summary>
+	internal sealed class LocalPlatform : ISocialPlatform
+	{
+		sealed class User : ILocalUser
+		{
+			public string userName { get { return ""; } }
+			public string id { get { return "0"; } }
+			public bool authenticated { get { return false; } }
+			public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
+		}
+		readonly User user = new User();
+		public ILocalUser localUser { get { return user; } }
+		public void Authenticate(ILocalUser u, Action<bool> callback) { if (callback != null) callback(false); }
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
+		public void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
+	}
+}
+
+namespace UnityEngine
+{
+	using UnityEngine.SocialPlatforms;
+
+	public static class Social
+	{
+		static ISocialPlatform active;
+		public static ISocialPlatform Active { get { return active ?? (active = new LocalPlatform()); } set { active = value; } }
+		public static ILocalUser localUser { get { return Active.localUser; } }
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
+		public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
+	}
+}
