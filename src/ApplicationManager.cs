@@ -21,7 +21,38 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 		instance.sentConversionData = false;
 	}
 
+	/// <summary>The "not enough gems, go to the shop?" popup that screens open.</summary>
+	public GotoShopConfirmPopup gotoShopPopup;
+
 	private bool sentConversionData;
+
+	/// <summary>
+	/// Called each time My Page opens; the install tracker hears of the login once a session
+	/// ("ac_login", the one event of AppsFlyerEvent's map that nothing else sends).
+	/// </summary>
+	public void SendAppsFlyerConvesionData()
+	{
+		if (sentConversionData) return;
+		sentConversionData = true;
+		AppsFlyerEvent.SendGeneralEvent("ac_login");
+	}
+
+	/// <summary>
+	/// On a phone the ad service hands the device's advertising ID on; there is no ad service
+	/// here, so there is nothing to send.
+	/// </summary>
+	public void SendAdvertisementID()
+	{
+	}
+
+	/// <summary>
+	/// My Page calls this once after a start from the title ("QP値の更新"); the reply of any
+	/// request that carries "player" already refreshes the QP in OnRecieveResponse, and the first
+	/// commit names no request of its own for it, so nothing more is sent.
+	/// </summary>
+	public void RequestRefreshToken()
+	{
+	}
 
 	/// <summary>A reply carrying "player" updates the player's data and the header.</summary>
 	public void OnRecieveResponse(ProtocolService.ProtocolServiceBase service)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Spine;
 using Spine.Unity;
 using System.Reflection;
-using Rest;
 
 
 public class BattleCharacter : MonoBehaviour
@@ -309,7 +308,7 @@ public class BattleCharacter : MonoBehaviour
 	public bool PlayDead()
 	{
 		//入門は死亡音は鳴らない　SE無しのままになる。
-		if (battle.battleType != BattleAnimation.TYPE.TUTORIAL)
+		if (battle.battleType != Battle.BATTLETYPE.TUTORIAL)
 		{
 			if (this.Data.type == BattleData.CHARTYPE.MONSTER)
 			{
@@ -334,8 +333,14 @@ public class BattleCharacter : MonoBehaviour
 		return deadEffect.PlayDead(Data.deadmotion.ToString());
 	}
 
+	// Tints the character only; the effects go back to white.
+	public void SetColor( Color charaCol )
+	{
+		SetColor( charaCol, Color.white );
+	}
+
 	// 色変更
-	public void SetColor( Color charaCol, Color effectCol, float alpha, float t = 0, float d = 0 )
+	public void SetColor( Color charaCol, Color effectCol, float alpha = 1f, float t = 0, float d = 0 )
 	{
 		var skeleton = character.skeletonAnimation.skeleton;
 		if (skeleton != null)
@@ -653,7 +658,7 @@ public class BattleCharacter : MonoBehaviour
 	}
 
 	//キャラの移動
-	public float Move(BattleCharacter ch)
+	public float Move(BattleCharacter ch = null)
 	{
 		var now_pos = charapos.transform.localPosition;
 		float x,y,dur;
@@ -1304,7 +1309,7 @@ public class BattleCharacter : MonoBehaviour
 			var names = System.Enum.GetValues( typeof( CHRANIM ) );
 			foreach( CHRANIM name in names )
 			{
-				if ( Rest.EnumExtention.ToText( name ) == entry.animation.name )
+				if ( EnumExtention.ToText( name ) == entry.animation.name )
 				{
 					return name;
 				}

@@ -4,6 +4,10 @@ public enum BgmId
 	/// Stop sits below None, apart from every playable track number.
 	/// </summary>
 	Stop					= -1,
+	/// <summary>
+	/// Keeps the BGM already playing; not a track number either.
+	/// </summary>
+	Normal					= -2,
 	None					= 0,
 	Opening					= 1,
 	OpeningBattle			= 2,

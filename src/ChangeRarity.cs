@@ -5,6 +5,7 @@ public class ChangeRarity : MonoBehaviour {
 	public enum MODE {
 		CHARACTER = 0,
 		ACCESSORY,
+		CHAR = CHARACTER,	// the base select view's name for CHARACTER
 	}
 	/// <summary>
 	/// Static so it outlives this object and can be read or set from other screens; OnStartScene

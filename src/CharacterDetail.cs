@@ -452,7 +452,7 @@ public class CharacterDetail : MonoBehaviour
 	{
 	}
 
-	internal void OnSkillDetailEvent(CharacterDetailSkillInfo.EVENT ev, int skid, object obj)
+	internal void OnSkillDetailEvent(CharacterDetailSkillInfo.EVENT ev, int skid, object obj = null)
 	{
 		switch (ev) {
 		case CharacterDetailSkillInfo.EVENT.OPEN:

@@ -95,7 +95,7 @@ public class CharacterProfile : MonoBehaviour
 	[SerializeField]
 	private GameObject gpgsAchievementBtn;
 
-	private List<Party> parties = new List<Party>();
+	private List<CharacterProfileData.Party> parties = new List<CharacterProfileData.Party>();
 
 	private Char favoriteChara;
 
@@ -105,7 +105,7 @@ public class CharacterProfile : MonoBehaviour
 
 	private int mainpid;
 
-	private Guild guildInfo;
+	private CharacterProfileData.Guild guildInfo;
 
 	private User userInfo;
 
@@ -145,7 +145,7 @@ public class CharacterProfile : MonoBehaviour
 		// assets have loaded.
 		defaultService.isLoading = false;
 		ProtocolManager.Request(defaultService);
-		MonoSingleton<SceneManager>.instance.ShowLoading(visible: true, Loading.TYPE.CONNECT);
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 	}
 
 	public void OnReceiveProfile(ProtocolService.ProtocolServiceBase service)
@@ -160,7 +160,7 @@ public class CharacterProfile : MonoBehaviour
 			object[] obj = value as object[];
 			foreach (object item in obj)
 			{
-				Party party = new Party(item as IDictionary<string, object>);
+				CharacterProfileData.Party party = new CharacterProfileData.Party(item as IDictionary<string, object>);
 				foreach (Char @char in party.chars)
 				{
 					iconAsset.AddLoadMasterId(@char.mid);
@@ -282,7 +282,7 @@ public class CharacterProfile : MonoBehaviour
 		}
 		if (param.TryGetValue("guildinfo", out value))
 		{
-			guildInfo = new Guild(value as IDictionary<string, object>);
+			guildInfo = new CharacterProfileData.Guild(value as IDictionary<string, object>);
 		}
 		// guildInfo must be set by a "guildinfo" entry in this or an earlier response; without one
 		// this switch throws.
@@ -366,7 +366,7 @@ public class CharacterProfile : MonoBehaviour
 			{
 				num = 0;
 			}
-			Party party = parties[num];
+			CharacterProfileData.Party party = parties[num];
 			for (int i = 0; i < characters.Count; i++)
 			{
 				CharacterIconBase characterIconBase = characters[i];
@@ -452,7 +452,7 @@ public class CharacterProfile : MonoBehaviour
 			defaultService.request.param.Add("cid", text);
 			defaultService.isLoading = false;
 			ProtocolManager.Request(defaultService);
-			MonoSingleton<SceneManager>.instance.ShowLoading(visible: true, Loading.TYPE.CONNECT);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 		}
 	}
 
@@ -615,7 +615,7 @@ public class CharacterProfile : MonoBehaviour
 			favIcon.Init(favoriteChara, iconAsset);
 		}
 		Char @char = null;
-		foreach (Party party in parties)
+		foreach (CharacterProfileData.Party party in parties)
 		{
 			foreach (Char char2 in party.chars)
 			{

@@ -60,7 +60,7 @@ public class CharacterSelect : PopupParentInterface
 		defaultService.onRecieveResponse += OnReceiveCharList;
 		defaultService.isLoading = false;
 		ProtocolManager.Request(defaultService);
-		MonoSingleton<SceneManager>.instance.ShowLoading(visible: true, Loading.TYPE.CONNECT);
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 	}
 
 	public void OnReceiveCharList(ProtocolService.ProtocolServiceBase service)

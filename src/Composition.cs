@@ -6,8 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Commons;
 using CompositionData;
-using CharaInfoData;
-using CharaInfoData.Component;
 
 /// <summary>
 /// Controller for the fusion screen. Every move to a new screen goes through server request,
@@ -36,6 +34,7 @@ public class Composition : MonoBehaviour
 	{
 		CHARACTER, // キャラ合成モード
 		ACCESSORY, // 装備合成モード
+		SKILL_BOOK = CHARACTER, // the base select screen's name for CHARACTER
 	}
 
 	/// <summary>
@@ -63,6 +62,7 @@ public class Composition : MonoBehaviour
 	{
 		GRAN,
 		COIN,
+		MONSTER_COIN, // read by CompositionBaseSkillItem; nothing sets it
 	}
 
 	/// <summary>
@@ -72,6 +72,7 @@ public class Composition : MonoBehaviour
 	{
 		CHAR,
 		BOOK,
+		CHARACTER = CHAR, // the material select screen's name for CHAR
 	}
 
 	/// <summary>
@@ -1316,7 +1317,7 @@ public class Composition : MonoBehaviour
 			{
 				foreach (var skill in chara.pskills)
 				{
-					if (skill != null && pskillAry.IndexOf(skill.id) >= 0)
+					if (skill != null && pskillAry.IndexOf((int)skill.id) >= 0)
 					{
 						chara.pskillEvoFlag = true;
 						break;
@@ -1328,7 +1329,7 @@ public class Composition : MonoBehaviour
 			{
 				foreach (var skill in chara.skills)
 				{
-					if (skill != null && skillAry.IndexOf(skill.id) >= 0)
+					if (skill != null && skillAry.IndexOf((int)skill.id) >= 0)
 					{
 						chara.skillEvoFlag = true;
 						break;
@@ -1349,14 +1350,14 @@ public class Composition : MonoBehaviour
 
 			if (book.type == BOOKTYPE.ABILITY)
 			{
-				if (pskillAry.IndexOf(book.skill.id) >= 0)
+				if (pskillAry.IndexOf((int)book.skill.id) >= 0)
 				{
 					book.pskillEvoFlag = true;
 				}
 			}
 			else if (book.type == BOOKTYPE.ACTION)
 			{
-				if (skillAry.IndexOf(book.skill.id) >= 0)
+				if (skillAry.IndexOf((int)book.skill.id) >= 0)
 				{
 					book.skillEvoFlag = true;
 				}

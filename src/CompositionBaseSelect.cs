@@ -317,7 +317,7 @@ public class CompositionBaseSelect : CompositionContents
 	public void OnClickSkill( CompositionCharItemFrame frame, MasterData.Skill skill )
 	{
 		SkillDetail.BootParam param = new SkillDetail.BootParam();
-		param.skillId = skill.id;
+		param.skillId = (int)skill.id;
 		MonoSingleton<SceneManager>.instance.AddScene( SceneId.SkillDetail, param );
 	}
 
@@ -480,12 +480,12 @@ public class CompositionBaseSelect : CompositionContents
 		} else {
 			// その他の場合は師団除く
 			float size = 0;
-			// Only PLAYER-type characters are listed; characters missing from master data still
+			// Only NORMAL-type (player) characters are listed; characters missing from master data still
 			// pass.
 			foreach( CompositionData.Char chara in compData.materials ) {
 				// 師団のキャラは除外する
 				MasterData.Character m = MonoSingleton<DataManager>.instance.GetCharacter( chara.mid );
-				if( m != null && m.type != CharacterType.PLAYER ) {
+				if( m != null && m.type != MasterData.Character.TYPE.NORMAL ) {
 					continue;
 				}
 

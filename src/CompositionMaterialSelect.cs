@@ -233,7 +233,7 @@ public class CompositionMaterialSelect : CompositionContents
       }
       this.baseCharaItem.gameObject.SetActive(false);
       this.baseAccsItem.gameObject.SetActive(true);
-      this.baseAccsItem.Init(this.compData.baseAccsData, this.accsAsset, (SortMenu.Result) null);
+      this.baseAccsItem.Init(this.compData.baseAccsData, this.accsAsset, null);
       MasterData.Equipment equipment = MonoSingleton<DataManager>.instance.GetEquipment(this.compData.baseAccsData.mid);
       this.baseName.text = equipment == null ? string.Empty : equipment.name;
       this.filter1.gameObject.SetActive(true);
@@ -275,7 +275,7 @@ public class CompositionMaterialSelect : CompositionContents
       }
       this.baseCharaItem.gameObject.SetActive(true);
       this.baseAccsItem.gameObject.SetActive(false);
-      this.baseCharaItem.Init(this.compData.baseCharaData, this.charaAsset, (SortMenu.Result) null);
+      this.baseCharaItem.Init(this.compData.baseCharaData, this.charaAsset, null);
       MasterData.Character character = MonoSingleton<DataManager>.instance.GetCharacter(this.compData.baseCharaData.mid);
       this.baseName.text = character == null ? string.Empty : character.name;
       this.filter1.gameObject.SetActive(true);
@@ -556,7 +556,7 @@ public class CompositionMaterialSelect : CompositionContents
             data.flock = 0;
             data.select = 0;
             data.disable = false;
-            component.Init(data, this.accsAsset, (SortMenu.Result) null);
+            component.Init(data, this.accsAsset, null);
           }
         }
       }
@@ -589,7 +589,7 @@ public class CompositionMaterialSelect : CompositionContents
             data.flock = 0;
             data.select = 0;
             data.disable = false;
-            component.Init(data, this.charaAsset, (SortMenu.Result) null);
+            component.Init(data, this.charaAsset, null);
           }
         }
       }
@@ -1033,7 +1033,7 @@ public class CompositionMaterialSelect : CompositionContents
       if (this.onSelected != null)
         this.onSelected();
       if (flag)
-        MonoSingleton<SceneManager>.instance.AddScene(SceneId.Tips, (SceneBase.BootParam) new Tips.BootParam(Tips.CONTENT.NOAWAKE_ALERT, (Tips.DescData) null, false));
+        MonoSingleton<SceneManager>.instance.AddScene(SceneId.Tips, new Tips.BootParam(Tips.CONTENT.NOAWAKE_ALERT, (Tips.DescData) null, false));
     }
     this.OnUpdateMultiSelected();
   }
@@ -1076,7 +1076,7 @@ public class CompositionMaterialSelect : CompositionContents
       bootParam.parent = this;
       bootParam.mid = component1.data.mid;
       bootParam.cid = component1.data.cid;
-      MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, (SceneBase.BootParam) bootParam);
+      MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
     }
     else
     {
@@ -1089,7 +1089,7 @@ public class CompositionMaterialSelect : CompositionContents
         bootParam.parent = this;
         bootParam.mid = component2.data.mid;
         bootParam.cid = component2.data.cid;
-        MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, (SceneBase.BootParam) bootParam);
+        MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
       }
       else
       {
@@ -1101,14 +1101,14 @@ public class CompositionMaterialSelect : CompositionContents
           AcceDetail.BootParam bootParam = new AcceDetail.BootParam();
           bootParam.parent = this;
           bootParam.eid = accessoryIcon.data.eid;
-          MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, (SceneBase.BootParam) bootParam);
+          MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, bootParam);
         }
         else
         {
           CompositionBook compositionBook;
           if (!((UnityEngine.Object) (compositionBook = item.GetComponent<CompositionBook>()) != (UnityEngine.Object) null))
             return;
-          MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, (SceneBase.BootParam) new SkillBookDetail.Param(compositionBook.data.skillid, this, false, false));
+          MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, new SkillBookDetail.Param(compositionBook.data.skillid, this, false, false));
         }
       }
     }
@@ -1116,9 +1116,9 @@ public class CompositionMaterialSelect : CompositionContents
 
   public void OnClickSkill(CompositionCharItemFrame frame, MasterData.Skill skill)
   {
-    MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, (SceneBase.BootParam) new SkillDetail.BootParam()
+    MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, new SkillDetail.BootParam()
     {
-      skillId = skill.id
+      skillId = (int)skill.id
     });
   }
 
@@ -1140,7 +1140,7 @@ public class CompositionMaterialSelect : CompositionContents
       bootParam.parent = this;
       bootParam.mid = component1.data.mid;
       bootParam.cid = component1.data.cid;
-      MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, (SceneBase.BootParam) bootParam);
+      MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
     }
     else
     {
@@ -1149,7 +1149,7 @@ public class CompositionMaterialSelect : CompositionContents
       AcceDetail.BootParam bootParam = new AcceDetail.BootParam();
       bootParam.parent = this;
       bootParam.eid = accessoryIconBase.data.eid;
-      MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, (SceneBase.BootParam) bootParam);
+      MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, bootParam);
     }
   }
 
@@ -1213,7 +1213,7 @@ public class CompositionMaterialSelect : CompositionContents
             current.UpdateState();
             // The state is recomputed before disable, because lock status feeds into the icon
             // state.
-            current.disable = current.status != IconStateType.NORMAL || current.flock > 0;
+            current.disable = current.status != AccessoryIconBase.STATUS.NONE || current.flock > 0;
             // A lock change always deselects the item. ResetNumber at the end then closes the gap
             // in the order numbers.
             current.select = 0;
@@ -1260,7 +1260,7 @@ public class CompositionMaterialSelect : CompositionContents
           {
             current.flock = lockState ? 1 : 0;
             current.UpdateState();
-            current.disable = current.status != IconStateType.NORMAL || current.flock > 0;
+            current.disable = current.status != CharacterIconBase.STATUS.NONE || current.flock > 0;
             current.select = 0;
             break;
           }
@@ -1594,7 +1594,7 @@ public class CompositionMaterialSelect : CompositionContents
           else
           {
             current.UpdateState();
-            current.disable = current.status != IconStateType.NORMAL || current.flock > 0;
+            current.disable = current.status != AccessoryIconBase.STATUS.NONE || current.flock > 0;
             current.sortDispParam = current.getSecondName(this.sortStatus.sortType);
             this.itemData.Add((object) current);
           }
@@ -1647,7 +1647,7 @@ public class CompositionMaterialSelect : CompositionContents
               if (this.useSkillFilter && !current.skillEvoFlag)
                 continue;
             }
-            current.disable = current.status != IconStateType.NORMAL || current.flock > 0;
+            current.disable = current.status != CharacterIconBase.STATUS.NONE || current.flock > 0;
             current.sortDispParam = current.getSecondName(this.sortStatus.sortType);
             this.itemData.Add((object) current);
           }
@@ -1690,7 +1690,7 @@ public class CompositionMaterialSelect : CompositionContents
                 continue;
             }
             current.UpdateState();
-            current.disable = current.status != IconStateType.NORMAL || current.flock > 0;
+            current.disable = current.status != CharacterIconBase.STATUS.NONE || current.flock > 0;
             current.sortDispParam = current.getSecondName(this.sortStatus.sortType);
             if (this.viewType == CompositionMaterialSelect.VIEWTYPE.LIST)
             {
@@ -2021,7 +2021,7 @@ public class CompositionMaterialSelect : CompositionContents
     SortMenu.BootParam bootParam = new SortMenu.BootParam();
     bootParam.onSelected = new SortMenu.OnSelectedCallback(this.OnSelectedSort);
     bootParam.initStatus = this.sortStatus;
-    MonoSingleton<SceneManager>.instance.AddScene(SceneId.SortMenu, (SceneBase.BootParam) bootParam);
+    MonoSingleton<SceneManager>.instance.AddScene(SceneId.SortMenu, bootParam);
   }
 
   public void OnSelectedSort(SortMenu.Result result)

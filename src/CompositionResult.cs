@@ -46,7 +46,7 @@ public class CompositionResult : CompositionContents
 		if (!MonoSingleton<ProtocolManager>.instance.isTutorial)
 		{
 			GPGSAchievement.CountPlus(GPGSAchievement.AchieveType.CARD_LV_MAX);
-			if (this.awakeMode == Composition.AWAKE.OFF && this.cmpMode == Composition.TYPE.ENHANCE)
+			if (this.awakeMode == Composition.AWAKE.OFF && this.cmpMode == Composition.MODE.CHARACTER)
 			{
 				GPGSAchievement.CountPlus(GPGSAchievement.AchieveType.COMPOSITE_CARD_3_TIMES);
 			}
@@ -375,7 +375,7 @@ public class CompositionResult : CompositionContents
 			select int.Parse(o.ToString()))
 			{
 				MasterData.Skill skill = MonoSingleton<DataManager>.instance.GetSkill(id);
-				if (skill.type == MasterData.Skill.TYPE.SKILL)
+				if (skill.type == (int)MasterData.Skill.TYPE.SKILL)
 				{
 					base.exeData.skill_books.Add(new CompositionData.SkillBookInfo(skill));
 				}

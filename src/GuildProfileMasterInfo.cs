@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PlayerData;
 using LMF;
 
 public class GuildProfileMasterInfo : MonoBehaviour {

@@ -45,6 +45,12 @@ public class HelpButton : MonoBehaviour {
 		LINKFIELD_RULE = 31,
 		TREASUREDRAW = 32,
 
+		// Names the composition and event quest screens use for the pages above.
+		COMPOSITION = COMP_STRONG,
+		COMPOSITION_AWAKE = COMP_AWAKE,
+		Event = QUEST_EVENT,
+		Elemental = QUEST_SPECIAL,
+
 		/// <summary>
 		/// Opens an external page instead of a help page; not a help page number.
 		/// </summary>

@@ -117,7 +117,7 @@ public class ItemListDetailPopup : MonoBehaviour
 		{
 			int num = 1;
 			int qpt = MonoSingleton<DataManager>.instance.playerData.qpt;
-			this.itemIcon.Init(loaders.itemAsset, (!item.is_coin) ? BonusData.ITEMCATEGORY.ITEM : BonusData.ITEMCATEGORY.COIN, 0, item.mid);
+			this.itemIcon.Init(loaders.itemAsset, (!item.is_coin) ? BonusData.ITEMCATEGORY.ITEM : BonusData.ITEMCATEGORY.COIN, 0, (int)item.mid);
 			this.label1.text = Localization.Format("ITEM_RECOVER_QUESTPT_FORMAT", new object[]
 			{
 				item.name,

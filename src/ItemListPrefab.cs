@@ -22,7 +22,7 @@ public class ItemListPrefab : MonoBehaviour
 		this._name.text = data.name;
 		this._num.text = data.num.ToString();
 		this._desc.text = data.info;
-		this.itemIcon.Init(loaders.itemAsset, (!this._data.is_coin) ? BonusData.ITEMCATEGORY.ITEM : BonusData.ITEMCATEGORY.COIN, 0, data.mid);
+		this.itemIcon.Init(loaders.itemAsset, (!this._data.is_coin) ? BonusData.ITEMCATEGORY.ITEM : BonusData.ITEMCATEGORY.COIN, 0, (int)data.mid);
 	}
 
 	public bool EqualMid(long mid)

@@ -375,7 +375,7 @@ public class LoginBonus : MonoBehaviour
 		// everything before OnLoadAsset.
 		loaders.loader.Add("quest/result/first_bonus");
 		EventDelegate.Add(loader.onLoad, OnLoadAsset);
-		loader.Load(isBatch: true);
+		loader.Load(true);
 	}
 
 	public void OnLoadAsset()
@@ -531,7 +531,7 @@ public class LoginBonus : MonoBehaviour
 		{
 			miko.StopVoice();
 		}
-		MonoSingleton<SceneManager>.instance.ShowLoading(isOverlap: true, Loading.TYPE.CONNECT);
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 		if (bootParam != null)
 		{
 			// Remaining entries are shown by swapping in a fresh login bonus scene with the first

@@ -144,7 +144,7 @@ public class PartyPn : MonoBehaviour
 		// Assets for every party are registered first. The single Load call then reads them
 		// together, and OnLoadAsset runs once they are ready.
 		partySelector.AddAssets(loader, psData, selectPid - 1);
-		loader.Load(isRequiredLoad: true);	// 指定されたローダーでのアセット読込を開始
+		loader.Load(true);	// 指定されたローダーでのアセット読込を開始
 	}
 
 	public void OnLoadAsset()

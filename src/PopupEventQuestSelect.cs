@@ -156,7 +156,7 @@ public class PopupEventQuestSelect : QuestPopup
         item.Init(data, () => { gameObject.SetActive(false); } ,() => { gameObject.SetActive(true); });
         // Closed quests cannot be selected; they show unlock terms only when there are any, and
         // otherwise stay inert.
-        if (data.status != QuestData.QUESTSTATUS.CLOSE )
+        if (data.status != QuestData.Quest.STATUS.LOCK )
         {
             item.onClick = this.OnSelectQuest;
             item.GetComponent<Commons.LongTap>().enabled = true;

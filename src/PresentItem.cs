@@ -8,7 +8,7 @@ public class PresentItem : MonoBehaviour
 {
     public enum MODE
     {
-        PRESENT,
+        RECEIVE,
         HISTORY,
     }
 

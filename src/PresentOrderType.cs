@@ -5,7 +5,7 @@ public class PresentOrderType : MonoBehaviour
     public enum ORDER
     {
         DESC,
-        ACC,
+        ASCENDING,
     }
     /// <summary>
     /// Set in the inspector to say which order this toggle stands for.

@@ -82,7 +82,7 @@ public class QuestMenu : MonoBehaviour
         areaTitle.text = parent.playData.areaName;
 
         // クエストの種類によるバナー表示の切り替え
-        if (playData.qType == QuestData.QuestType.Normal)
+        if (playData.qType == QuestData.QUESTTYPE.NORMAL)
         {
             noBanner.SetActive(true);
             banner.gameObject.SetActive(false);

@@ -125,7 +125,7 @@ public class QuestResultUserView : MonoBehaviour
 		isFinishedRankup = false;
 		if (clearData.party != null)
 		{
-			for (int i = 0; i < clearData.party.chars.Length; i++)
+			for (int i = 0; i < clearData.party.chars.Count; i++)
 			{
 				QuestData.Char @char = clearData.party.chars[i];
 				if (@char.mid != 0L)

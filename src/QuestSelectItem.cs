@@ -87,7 +87,7 @@ public class QuestSelectItem : MonoBehaviour
 			// Either the custom consume text or the quest point cost is shown, never both.
 			consumeQpt.SetActive(!consumeFormat.gameObject.activeSelf);
 			bonusPrefab.Init(data.campaignData);
-			if (data.status == QuestData.Quest.STATUS.INACTIVE)
+			if (data.status == QuestData.Quest.STATUS.LOCK)
 			{
 				// Locked quests show only the lock mask, with no detail button.
 				SetLockStatus();

@@ -523,6 +523,11 @@ public class SceneManager : MonoSingleton<SceneManager> {
 		if (param == null) {
 			param = new object ();
 		}
+		// A scene that manages its own activation is shown now, so its objects receive the start.
+		if (scene.isAutoActivationManage) {
+			scene.gameObject.SetActive (true);
+			scene.enabled = true;
+		}
 		scene.BroadcastMessage ("OnStartScene", param, SendMessageOptions.DontRequireReceiver);
 		yield return null;
 	}

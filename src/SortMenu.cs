@@ -37,6 +37,7 @@ public class SortMenu : MonoBehaviour
 		GUILD = 5,
 		BOOK = 6,
 		ALCHEMY = 7,
+		SKILLBOOK = ABILITY,	// アビリティ図鑑
 	}
 
 	/// <summary>
@@ -79,6 +80,16 @@ public class SortMenu : MonoBehaviour
 		[LocalizeText("CMN_NAME")]
 		NAME	= 9,			// キャラ名
 
+		// 前回のソートに戻す（なし扱い）. They carry NONE's label, since ToText may look the
+		// value up under any of its names.
+		[LocalizeText("CMN_EMPTY")]
+		INITIALIZE	= NONE,
+		[LocalizeText("CMN_EMPTY")]
+		ALLCLEAR	= NONE,
+		[LocalizeText("CMN_EMPTY")]
+		CANCEL		= NONE,
+		[LocalizeText("CMN_EMPTY")]
+		BASIC		= NONE,
 	}
 
 	/// <summary>
@@ -91,6 +102,24 @@ public class SortMenu : MonoBehaviour
 
 		[LocalizeText("MYPG_DESC_ORDER")]
 		DESC = 1,			// 降順
+	}
+
+	/// <summary>
+	/// Other names the lists give to ORDER_TYPE's ascending value.
+	/// </summary>
+	public static class ORDER
+	{
+		public const ORDER_TYPE ASC = ORDER_TYPE.ASC;
+		public const ORDER_TYPE ASCEND = ORDER_TYPE.ASC;
+	}
+
+	/// <summary>
+	/// The same, as the character lists spell it (UP: ascending).
+	/// </summary>
+	public static class ORDERTYPE
+	{
+		public const ORDER_TYPE ASC = ORDER_TYPE.ASC;
+		public const ORDER_TYPE UP = ORDER_TYPE.ASC;
 	}
 
 	/// <summary>
@@ -187,6 +216,7 @@ public class SortMenu : MonoBehaviour
 		NONE = 0,			// 未選択
 		SKILL = 1<<0,			// スキル
 		ABILITY = 1<<1,			// アビリティ
+		ALL = NONE,				// 未選択は全表示
 	}
 	/// <summary>
 	/// ソートタイプ
@@ -204,6 +234,8 @@ public class SortMenu : MonoBehaviour
 		[LocalizeText("CMN_POSSESSION_NUM", 1)]
 		[LocalizeText("CMN_POSSESSION_NUM", 0)]
 		NUM = 10,			// 所持数
+		[LocalizeText("CMN_EMPTY")]
+		ALLCLEAR = NONE,	// 初期化 (NONE's label: ToText may look the value up under either name)
 	}
 	/// <summary>
 	/// ソートタイプ

@@ -182,7 +182,7 @@ public class TwEvent : MonoBehaviour {
 		ProtocolManager.RawRequest( request );
 
 		// ローディングを表示
-		MonoSingleton< SceneManager >.instance.ShowLoading( _isModal: true, _type: Loading.TYPE.CONNECT );
+		MonoSingleton< SceneManager >.instance.ShowLoading( true, Loading.TYPE.CONNECT );
 	}
 
 	// Update is called once per frame
@@ -223,7 +223,7 @@ public class TwEvent : MonoBehaviour {
 		doEventPageRequest( 0 );
 
 		m_UIRoot.SetActive( true );
-		MonoSingleton< SceneManager >.instance.HideLoading( _delay: 0.0f, _isModal: false );
+		MonoSingleton< SceneManager >.instance.HideLoading( 0.0f, false );
 	}
 
 	// Jsonを用意（イベント）
@@ -846,7 +846,7 @@ public class TwEvent : MonoBehaviour {
 			// A result of zero is treated as failure and only hides loading, so the popup and row
 			// keep their state.
 			if( !results ) {
-				MonoSingleton<SceneManager>.instance.HideLoading( _delay: 0.0f, _isModal: false );
+				MonoSingleton<SceneManager>.instance.HideLoading( 0.0f, false );
 				return;
 			}
 
@@ -865,7 +865,7 @@ public class TwEvent : MonoBehaviour {
 			TwEventDailyStamina dailyPanel			= a_Obj.GetComponent<TwEventDailyStamina>();
 			dailyPanel.setRewardState(				TwEventDailyStamina.DailyStaminaState.GOT	);
 
-			MonoSingleton<SceneManager>.instance.HideLoading( _delay: 0.0f, _isModal: false );
+			MonoSingleton<SceneManager>.instance.HideLoading( 0.0f, false );
 		};
 		request.request.param.Add( "event_id", m_CurrEventID );
 		request.request.param.Add( "record_id", a_Record );
@@ -874,7 +874,7 @@ public class TwEvent : MonoBehaviour {
 		ProtocolManager.RawRequest( request );
 
 		// ローディングを表示
-		MonoSingleton<SceneManager>.instance.ShowLoading( _isModal: true, _type: Loading.TYPE.CONNECT );
+		MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT );
 	}
 
 	// Event3:期間中ショップ購入領域にスイッチさせる
@@ -895,7 +895,7 @@ public class TwEvent : MonoBehaviour {
 			// Zero means the claim failed; loading is hidden and nothing local changes, so the
 			// button stays as it was.
 			if( results == 0 ) {
-				MonoSingleton<SceneManager>.instance.HideLoading( _delay: 0.0f, _isModal: false );
+				MonoSingleton<SceneManager>.instance.HideLoading( 0.0f, false );
 				return;
 			}
 
@@ -917,7 +917,7 @@ public class TwEvent : MonoBehaviour {
 			}
 
 			// 受け取り完了
-			MonoSingleton<SceneManager>.instance.HideLoading( _delay: 0.0f, _isModal: false );
+			MonoSingleton<SceneManager>.instance.HideLoading( 0.0f, false );
 		};
 		request.request.param.Add( "event_id", m_CurrEventID );
 		request.request.param.Add( "record", a_Record );
@@ -925,7 +925,7 @@ public class TwEvent : MonoBehaviour {
 		ProtocolManager.RawRequest( request );
 
 		// ローディングを表示
-		MonoSingleton<SceneManager>.instance.ShowLoading( _isModal: true, _type: Loading.TYPE.CONNECT );
+		MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT );
 	}
 
 	private void pageEventPurchaseTicket( int a_TicketID ) {
@@ -1022,7 +1022,7 @@ public class TwEvent : MonoBehaviour {
 		request.isLoading						= false;
 		ProtocolManager.Request( request );
 
-		MonoSingleton<SceneManager>.instance.ShowLoading( _isModal: true, _type: Loading.TYPE.CONNECT );
+		MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT );
 	}
 
 	/// <summary>
@@ -1058,7 +1058,7 @@ public class TwEvent : MonoBehaviour {
 			}
 		}
 
-		MonoSingleton<SceneManager>.instance.HideLoading( _delay: 0.0f, _isModal: false );
+		MonoSingleton<SceneManager>.instance.HideLoading( 0.0f, false );
 	}
 	#endregion
 }

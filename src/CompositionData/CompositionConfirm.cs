@@ -1,7 +1,6 @@
 namespace CompositionData {
     using System.Collections.Generic;
     using System;
-    using CharaThrough;
 
     /// <summary>
     /// Confirmation reply for a character fusion; unit, materials, books, preview and costs.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Boostrap;
-using Product;
 using UnityEngine;
 
 namespace FreeBattle

@@ -54,7 +54,7 @@ namespace LinkField
                 // it.
                 if (this.topData.nextBattleTimeOnDevice < DateTime.UtcNow)
                 {
-                    this.topData.SettingNextBattleTime();
+                    this.topData.SettingNextBattleTime(60, true);
                 }
                 firstView.AddAsset(loader, this.topData);
                 // Clears its own handler when it runs, so each load fires it once. data is still
@@ -112,11 +112,11 @@ namespace LinkField
 
                     if (param.TryGetValue("rcode", out obj))
                     {
-                        // rcode 1 replaces topData with one holding only the END status code.
+                        // rcode 1 replaces topData with one holding only the FINISHED status code.
                         if (int.Parse(obj.ToString()) == 1)
                         {   //  ñÍà‰ñÎÇÖ
                             Dictionary<string, object> rdata = new Dictionary<string, object>();
-                            rdata.Add("stcode", ((int)TopData.STATUS_CODE.END).ToString());
+                            rdata.Add("stcode", ((int)TopData.STATUS_CODE.FINISHED).ToString());
                             this.topData = new TopData(rdata);
                         }
 

@@ -1,10 +1,8 @@
 using Commons;
-using Spark;
+using static LinkField.Spark;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using UnityEngine;
-using CharacterIconBase = UI.CharacterIconBase;
 
 namespace LinkField
 {

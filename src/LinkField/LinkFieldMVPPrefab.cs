@@ -1,6 +1,5 @@
 using UnityEngine;
 using Commons;
-using UI;
 
 namespace LinkField
 {

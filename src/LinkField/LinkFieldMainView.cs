@@ -326,10 +326,10 @@ namespace LinkField
 
 				data.ReloadStatus(resultParam);
 
-				// Any code other than COMPLETE stops the battle: field update and already-defeated
+				// Any code other than OK stops the battle: field update and already-defeated
 				// codes show an alert that reloads when closed, FINISHED reloads at once, and
 				// other codes only return.
-				if (data.rCode != LinkFieldData.RESPONSE_CODE.COMPLETE)
+				if (data.rCode != LinkFieldData.RESPONSE_CODE.OK)
 				{
 					var tips = string.Empty;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stage;
 using Commons;
 using System.Collections.Generic;
 using ProtocolService;

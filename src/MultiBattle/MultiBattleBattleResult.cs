@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using ProtocolService;
-using Stage;
 using Commons;
 
 namespace MultiBattle

@@ -109,7 +109,7 @@ namespace MultiBattle
 			titleSprite.MakePixelPerfect();
 
 			// Only the room owner may reorder the party or start the battle.
-			if (roomOwner == RCODE.OK)
+			if (roomOwner == OWNERSHIP.OWNER)
 			{
 				changeButton.isEnabled = true;
 				startButton.isEnabled = true;
@@ -182,7 +182,7 @@ namespace MultiBattle
 			{
 				expired = true;
 				timeLabel.text = "0";
-				if (roomOwner == RCODE.OK)
+				if (roomOwner == OWNERSHIP.OWNER)
 				{
 					StartRequest();
 				}
@@ -572,7 +572,7 @@ namespace MultiBattle
 			SceneManager.instance.HideLoading(0, false);
 
 			// The owner goes back to mode select, a guest to the room search.
-			if (roomOwner == RCODE.OK)
+			if (roomOwner == OWNERSHIP.OWNER)
 			{
 				ChangeContent(CONTENT.MODESELECT);
 			}

@@ -67,7 +67,7 @@ namespace MultiBattle
 			psData = new Commons.PartySelector.Data();
 
 			var parties = this.dataparties.parties;
-			var len = parties.Length;
+			var len = parties.Count;
 			for (int i = 0; i < len; ++i)
 			{
 				var partyData = parties[i];
@@ -81,7 +81,7 @@ namespace MultiBattle
 				var psParty = new Commons.PartySelector.Data.Party();
 				PartyEdit.SetPartySelectorPartyData(psParty, partyData);
 				psData.parties.Add(psParty);
-				var charListLen = partyData.chars.Length;
+				var charListLen = partyData.chars.Count;
 				for (int j = 0; j < charListLen; ++j)
 				{
 					var ch = partyData.chars[j];

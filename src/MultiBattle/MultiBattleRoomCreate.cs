@@ -98,7 +98,7 @@ namespace MultiBattle
 
 			// The room status is stored only on success; on failure the panel stays and shows the
 			// server's error.
-			if (info.rcode == RoomInfo.RCODE.OK)
+			if (info.rcode == RCODE.OK)
 			{
 				roomStatus = info.status;
 				SetContent(CONTENT.BATTLEREADY);

@@ -152,7 +152,7 @@ namespace MultiBattle
 
 			// Joining moves to the battle-ready screen only on success; otherwise the server error
 			// is shown.
-			if (info.rcode == RoomInfo.RCODE.OK)
+			if (info.rcode == RCODE.OK)
 			{
 				roomStatus = info.status;
 				SetContent(CONTENT.BATTLEREADY);

@@ -169,7 +169,7 @@ namespace SearchGameData {
       accsMidList = accsMidList.Distinct().ToList();
       skillIdList.AddRange(MonoSingleton<DataManager>.instance.AllSkillList()
                                                               .Where(sk => {
-                                                                       if (System.Array.IndexOf(hideSkillids, sk.id) != -1) return false;
+                                                                       if (System.Array.IndexOf(hideSkillids, (int)sk.id) != -1) return false;
                                                                        if (sk.attr == ElementAttribute.Non) return false;
                                                                        // Accessory skills were already counted as
                                                                        // accessories above, so they are skipped here to
@@ -177,7 +177,7 @@ namespace SearchGameData {
                                                                        if (sk.acceMid != 0) return false;
                                                                        // Level-0 ability entries are left out of the
                                                                        // results.
-                                                                       if (sk.type == MasterData.Skill.Type.ABILITY && sk.level == 0) return false;
+                                                                       if (sk.type == (int)MasterData.Skill.Type.ABILITY && sk.level == 0) return false;
                                                                        var checkName = sk.name.ToLower();
                                                                        var checkInfo = sk.info.ToLower();
                                                                        foreach (var text in texts) {
@@ -185,7 +185,7 @@ namespace SearchGameData {
                                                                        }
                                                                        return true;
                                                                      })
-                                                              .Select(sk => sk.id));
+                                                              .Select(sk => (int)sk.id));
 
       // Shown here but hidden only by the loader's onLoad, after ConvertSetData calls Load.
       MonoSingleton<SceneManager>.instance.ShowLoading(false);
@@ -274,7 +274,7 @@ namespace SearchGameData {
       .Select(ac => (object)ac));
       // This is lazy, so each of the two queries below looks the skills up again.
       var skills = skillIdList.Select(skid => MonoSingleton<DataManager>.instance.GetSkill(skid));
-      showDataList.AddRange(skills.Where(sk => sk.type == MasterData.Skill.Type.LEADER)
+      showDataList.AddRange(skills.Where(sk => sk.type == (int)MasterData.Skill.Type.LEADER)
                                     .Select(sk => {
                                       MasterData.Character ch = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(sk);
                                       if (ch == null) {
@@ -296,7 +296,7 @@ namespace SearchGameData {
 
       // Abilities are merged by group and shown as the level-1 entry of each group; a group with
       // no level-1 entry is dropped.
-      showDataList.AddRange(skills.Where(sk => sk.type == MasterData.Skill.Type.ABILITY)
+      showDataList.AddRange(skills.Where(sk => sk.type == (int)MasterData.Skill.Type.ABILITY)
                                     .Select(ab => ab.group).Distinct()
                                     .Select(group => MonoSingleton<DataManager>.instance.GetGroupSkillList(group).Where(ab=>ab.level==1).ToArray()).Where(array => array != null && array.Length > 0).Select(array => array[0])
                                     .Select(ab => {

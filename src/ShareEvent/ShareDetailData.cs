@@ -19,7 +19,7 @@ namespace ShareEvent
 			object o;
 			if(data.TryGetValue("share_detail", out o)) {
 				// A detail entry has no owning ShareInfo, so null is passed.
-				detail = new ShareEvent.EnemyDetailInfo(o as System.Collections.Generic.IDictionary<string, object>, null, loaders);
+				detail = new EnemyDetailInfo(o as System.Collections.Generic.IDictionary<string, object>, null, loaders);
 			}
 		}
 	}

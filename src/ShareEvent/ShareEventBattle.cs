@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MasterParam;
 
 namespace ShareEvent
 {
@@ -389,7 +388,7 @@ namespace ShareEvent
             // "quest" goes back to where the quest was picked; any other key returns to the guild
             // tab of the event screen.
             if (key == "quest") {
-                if (bootParam.info.qType == EventQuestBootParam.QuestType.MAIN) {
+                if (bootParam.info.qType == QuestData.QUESTTYPE.NORMAL) {
                     var param = new QuestData.QuestAreaBootParam (bootParam.info.chapterId, bootParam.info.areaId, 0);
                     MonoSingleton<SceneManager>.instance.ChangeScene (SceneId.QuestArea, param);
                 } else {

@@ -388,4 +388,46 @@ namespace Shinkou
             }
         }
     }
+    /// <summary>
+    /// The shinkou/ reply as the top screen reads it: the companions, the selected one's mid, the
+    /// number of presents waiting and the opening action.
+    /// </summary>
+    public class ShinkouData
+    {
+        public long mid;
+        public List<MikoInfo> miko_list = new List<MikoInfo>();
+        public int present_num;
+        public ColosseumData.NaviAction openingAction;
+
+        public ShinkouData(IDictionary<string, object> data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            object obj;
+            if (data.TryGetValue("select_mid", out obj))
+            {
+                mid = long.Parse(obj.ToString());
+            }
+            if (data.TryGetValue("miko_list", out obj))
+            {
+                object[] objects = obj as object[];
+                for (int i = 0; i < objects.Length; i++)
+                {
+                    miko_list.Add(new MikoInfo(objects[i] as IDictionary<string, object>));
+                }
+            }
+            if (data.TryGetValue("present_num", out obj))
+            {
+                present_num = int.Parse(obj.ToString());
+            }
+            // Without an opening action the top screen opens without the opening voice.
+            if (data.TryGetValue("openact", out obj) && obj != null)
+            {
+                openingAction = new ColosseumData.NaviAction(obj as IDictionary<string, object>);
+            }
+        }
+    }
 }

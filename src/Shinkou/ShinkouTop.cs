@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Commons;
-using Colosseum;
 
 namespace Shinkou
 {
@@ -340,7 +339,7 @@ public class ShinkouTop : ShinkouPanel
 		switch (status)
 		{
 			case SelectBtn.STATUS.DISABLED:
-				conditionPopup.Show(selectChara.data);
+				conditionPopup.Show(selectChara.data, null);
 				break;
 
 			case SelectBtn.STATUS.SELECTABLE:
@@ -381,7 +380,7 @@ public class ShinkouTop : ShinkouPanel
 	{
 		MonoSingleton<SoundManager>.instance.StopVoice();
 
-		selectPopup.Show();
+		selectPopup.Show(null);
 	}
 
 	private void

@@ -14,7 +14,8 @@ namespace Tournament
 			NONE,
 			LOSE,
 			WIN,
-			EXCELENT
+			EXCELENT,
+			ENTRY
 		}
 
 		[SerializeField]

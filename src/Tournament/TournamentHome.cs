@@ -272,7 +272,7 @@ namespace Tournament
 						
 						// The battle button stays usable only if some finalist is an OLD_DEFENDER,
 						// and otherwise it reads "battle end".
-						if(data.result == Tournament.RESULT.OLD_DEFENDER)
+						if(data.result == RESULTTYPE.OLD_DEFENDER)
 							existEntryOrBattle	= true;
 					}
 					hiddenButton				= !existEntryOrBattle;
@@ -399,7 +399,7 @@ namespace Tournament
 
 		public void OnPressSchedule()
 		{
-			schedulePopup.Show(tdata);
+			schedulePopup.Show(tdata, null);
 		}
 
 		public void OnPressTips()
@@ -409,7 +409,7 @@ namespace Tournament
 
 		public void OnPressReward()
 		{
-			rewardPopup.Show(tdata);
+			rewardPopup.Show(tdata, null);
 		}
 
 		public void OnPressHelp()
@@ -440,12 +440,12 @@ namespace Tournament
 			int areaTotalCount	= tdata.my_status.area.total_count;
 			int areaLocalCount	= tdata.my_status.area.local_count;
 
-			pastRankingPopup.Show(areaTitle, areaId, areaTotalCount, areaLocalCount, tdata);
+			pastRankingPopup.Show(areaTitle, areaId, areaTotalCount, areaLocalCount, tdata, null);
 		}
 
 		public void OnPressPastRanking()
 		{
-			pastTitlePopup.Show(this.tdata);
+			pastTitlePopup.Show(this.tdata, null);
 		}
 
 		public void OnPressCurrentRanking()

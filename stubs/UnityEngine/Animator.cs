@@ -28,5 +28,15 @@ namespace UnityEngine
 		{
 			playedState = stateName; playedLayer = layer; playedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 		}
+
+		/// <summary>There is no controller and so no motion to play: the current state counts as played to its end (normalizedTime 1).</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(1f); }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		readonly float normalizedTimeValue;
+		internal AnimatorStateInfo(float normalizedTime) { normalizedTimeValue = normalizedTime; }
+		public float normalizedTime { get { return normalizedTimeValue; } }
 	}
 }

@@ -1,13 +1,13 @@
 // Stand-in for Unity's device classes (Screen, Input, Touch, TouchPhase, SystemInfo; Unity engine):
-// a plain portrait phone screen of the game's design size, and no fingers on it.
+// a plain landscape phone screen of the game's design size, and no fingers on it.
 using System;
 
 namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get { return 640; } }
-		public static int height { get { return 1136; } }
+		public static int width { get { return 1136; } }
+		public static int height { get { return 640; } }
 		public static float dpi { get { return 326f; } }
 	}
 

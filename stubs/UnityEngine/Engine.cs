@@ -356,7 +356,8 @@ namespace UnityEngine
 		}
 		[ThreadStatic] static HashSet<Type> fillPath;
 		/// <summary>Fills each null serialized GameObject or concrete Component field of <paramref name="c"/>
-		/// with a new blank child carrying it (recursively, skipping a type already on the path).</summary>
+		/// with a new blank child carrying it (recursively, skipping a type already on the path); other
+		/// null serialized fields get what Unity's loading gives them (empty strings, lists and arrays).</summary>
 		public static void Fill(Component c)
 		{
 			bool top = fillPath == null;
@@ -365,6 +366,7 @@ namespace UnityEngine
 			if (!fillPath.Add(type) && !top) { return; }
 			try
 			{
+				Serialization.FillDefaults(c);
 				foreach (var f in Serialization.Fields(type))
 				{
 					var ft = f.FieldType;

@@ -38,6 +38,29 @@ namespace UnityEngine
 			return t.Namespace == "UnityEngine" && t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
+		/// <summary>As Unity loads a scene object: no serialized string, list, array or serializable
+		/// class is left null.</summary>
+		public static void FillDefaults(object obj, int depth = 0)
+		{
+			if (depth > 7) return;
+			foreach (var f in Fields(obj.GetType()))
+			{
+				var t = f.FieldType;
+				if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+				object value;
+				if (t == typeof(string)) value = "";
+				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.IsGenericType) value = Activator.CreateInstance(t);
+				else
+				{
+					value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+						? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+					FillDefaults(value, depth + 1);
+				}
+				f.SetValue(obj, value);
+			}
+		}
+
 		public static void Copy(object from, object to, Dictionary<object, object> map)
 		{
 			foreach (var f in Fields(from.GetType())) f.SetValue(to, CloneValue(f.GetValue(from), map, 0));

@@ -1,0 +1,11 @@
+namespace ColosseumData
+{
+	/// <summary>
+	/// How an opponent is found: picked from a list, or matched at random.
+	/// </summary>
+	public enum ENTRYTYPE
+	{
+		SELECT,
+		RANDOM,
+	}
+}

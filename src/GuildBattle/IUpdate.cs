@@ -1,0 +1,10 @@
+namespace GuildBattle
+{
+	/// <summary>
+	/// A view that can be told its data has changed.
+	/// </summary>
+	public interface IUpdate
+	{
+		void OnUpdateData();
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// The guild menu, opened in place of the home top: it leads to disbanding the guild, and its
+/// return button brings the top back.
+/// </summary>
+public class GuildHomeMenu : MonoBehaviour
+{
+	[SerializeField]
+	private GuildHomeTop guildHomeTop;
+
+	[SerializeField]
+	private GuildHomeBreakup breakup;
+
+	public void ShowAndInit(BonusData.Loaders loaders, GuildData.GuildHomeData homeData)
+	{
+		gameObject.SetActive(true);
+	}
+
+	public void OnClickBreakup()
+	{
+		breakup.Show();
+	}
+
+	public void OnClickReturn()
+	{
+		gameObject.SetActive(false);
+		guildHomeTop.gameObject.SetActive(true);
+	}
+}

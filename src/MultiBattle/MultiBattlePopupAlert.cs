@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace MultiBattle
+{
+	/// <summary>
+	/// Popup showing one message, such as a server's error text; it closes with an empty string.
+	/// </summary>
+	public class MultiBattlePopupAlert : MultiBattlePopupBase
+	{
+		[SerializeField] private UILabel	msgLabel;
+
+		public class Param
+		{
+			public string	msg;
+
+			public Param(string msg)
+			{
+				this.msg	= msg;
+			}
+		}
+
+		//-----------------------------------------------------------------
+		public override void Show(object param, UIPopup.Callback callback)
+		{
+			var bootParam = param as MultiBattlePopupAlert.Param;
+			msgLabel.text = (bootParam != null) ? bootParam.msg : string.Empty;
+
+			Show(callback);
+		}
+
+		public void OnPressClose()
+		{
+			Close(string.Empty);
+		}
+	}
+}

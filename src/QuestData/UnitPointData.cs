@@ -1,0 +1,11 @@
+namespace QuestData
+{
+	/// <summary>
+	/// Event points one character brought in.
+	/// </summary>
+	public class UnitPointData
+	{
+		public CharacterIconBase.Data card;
+		public int value;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Shinkou
+{
+	/// <summary>
+	/// Base of the Shinkou scene's popups.
+	/// </summary>
+	public class ShinkouPopup : UIPopup
+	{
+	}
+}
