@@ -122,6 +122,7 @@ public class AcceBook : PopupParentInterface {
 
 		this.numCount.text = string.Format("{0}/{1}", ownIds.Count, this.listData.acceList.Count);
 
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
 		this.loader.Load();
 	}
 

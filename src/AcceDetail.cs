@@ -123,6 +123,7 @@ public class AcceDetail : MonoBehaviour {
 
 		loader.Add("accs_illust/" + detailData.mid.ToString());
 		accePlate.AddAssets(loader, (int)detailData.mid);
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 

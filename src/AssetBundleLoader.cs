@@ -50,6 +50,8 @@ public class AssetBundleLoader : MonoBehaviour
 
 	private IEnumerator CoLoad(bool unloadWithScene)
 	{
+		// Loading takes at least a frame, as in Unity: onLoad never fires inside Load.
+		yield return null;
 		AssetBundleManager manager = MonoSingleton<AssetBundleManager>.instance;
 		Dictionary<string, WWW> downloads = new Dictionary<string, WWW>();
 		foreach (string name in names.ToArray()) {

@@ -589,6 +589,14 @@ public class BattleCharacter : MonoBehaviour
 		}
 	}
 
+	// The prefab's animation list, in ANIMTYPE order: the character, the effect under it, the one over it.
+	void Awake()
+	{
+		animations.Add(new AnimInfo { anim = character });
+		animations.Add(new AnimInfo { anim = groundEffect });
+		animations.Add(new AnimInfo { anim = upperEffect });
+	}
+
 	//毎回のバトルの初期化
 	public void Clear()
 	{

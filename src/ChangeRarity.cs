@@ -51,6 +51,7 @@ public class ChangeRarity : MonoBehaviour {
 		_godMode = MODE.CHARACTER;
 		loader.Clear();
 		loader.Add( "common_bg/common_bg_1" );
+		EventDelegate.Set( loader.onLoad, OnLoadAsset );
 		loader.Load( true );
 	}
 

@@ -87,6 +87,7 @@ public class ChangeRarityAccsResult : PopupParentInterface
 		this.accsTextureAssetName = assetCharaName;
 		accsAsset.AddLoadMasterId(resultData.accs.mid);
 		loader.Add( assetCharaName );
+		EventDelegate.Set( loader.onLoad, OnLoadAsset );
 		loader.Load( true );
     }
 

@@ -215,6 +215,7 @@ public class ChangeRarityBaseSelect : PopupParentInterface
         this.loader.Clear();
         this.cardList = new ChangeRarityData.CardList(service.responseObject.param, this.charAsset, this.accsAsset);
         this.helpButton.SetActive(this.cardList.enableHelp);
+        EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
         this.loader.Load(true);
     }
 

@@ -96,6 +96,7 @@ public class ChangeRarityResult : PopupParentInterface {
 			// カードに表示されているパーツ
 			this.charAsset.AddLoadMasterId( this.resultData.card.mid );
 			
+			EventDelegate.Set( this.loader.onLoad, OnLoadAsset );
 			this.loader.Load( true );
 		}
 	}

@@ -141,6 +141,7 @@ public class CharacterBook : PopupParentInterface {
 		numCount.text = string.Format("{0}/{1}", dicGetCharacter.Count, listData.charList.Count);
 
 		// アセットのロード開始.
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
 		this.loader.Load(true);
 	}
 

@@ -316,6 +316,7 @@ public class CharacterDetail : MonoBehaviour
 		}
 
 		// ロード
+		EventDelegate.Set (loader.onLoad, OnLoadAsset);
 		loader.Load (true);
 	}
 

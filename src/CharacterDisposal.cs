@@ -293,6 +293,7 @@ public class CharacterDisposal : PopupParentInterface
 	{
 		loader.Clear();
 		listData = new CompositionData.CharList(service.responseObject.param, iconAsset);
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 
@@ -309,6 +310,7 @@ public class CharacterDisposal : PopupParentInterface
 		} else {
 			listData.charList = sell.charList;
 		}
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 

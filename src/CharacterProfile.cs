@@ -321,6 +321,7 @@ public class CharacterProfile : MonoBehaviour
 			friend_status = int.Parse(value.ToString());
 		}
 		changeFriendBtn();
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load();
 	}
 

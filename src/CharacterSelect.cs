@@ -72,6 +72,7 @@ public class CharacterSelect : PopupParentInterface
 		{
 			userMaxCards = int.Parse(value.ToString());
 		}
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load();
 	}
 

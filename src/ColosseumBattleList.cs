@@ -44,13 +44,15 @@ public class ColosseumBattleList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Requests the list for the event (0 for the normal colosseum) and shows it once its icons
-	/// have loaded; onClose runs when the list is closed.
+	/// Shows the list and requests it for the event (0 for the normal colosseum); the rows are
+	/// built once their icons have loaded. onClose runs when the list is closed.
 	/// </summary>
 	public void Show(TYPE type, int evid, bool shinou, EventDelegate.Callback onClose)
 	{
 		this.type = type;
 		this.onClose = onClose;
+		// The list's own loader loads the icons, so the list is shown from the start.
+		gameObject.SetActive(true);
 		ProtocolService.DefaultService request = new ProtocolService.DefaultService();
 		request.url = (type == TYPE.MOVIE) ? "colosseum/movie/" : "colosseum/history/";
 		request.onRecieveResponse += OnReceiveProtocol;
@@ -83,7 +85,6 @@ public class ColosseumBattleList : MonoBehaviour
 	public void OnLoadAsset()
 	{
 		MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
-		gameObject.SetActive(true);
 		titleLabel.text = Localization.Get((type == TYPE.MOVIE) ? "BTL_MOVIE" : "BTL_HISTORY");
 		NGUITools.DestroyChildren(grid.transform);
 		foreach (var data in list)

@@ -290,6 +290,7 @@ public class Composition : MonoBehaviour
 		// キャラ・装備画像アセットファイル
 		this.charAsset = new CharacterIconAsset(loader);
 		this.accsAsset = new AccessoryIconAsset(loader);
+		EventDelegate.Set(this.loader.onLoad, new EventDelegate.Callback(this.OnLoadAsset));
 	}
 
 	/// <summary>

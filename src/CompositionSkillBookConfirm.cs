@@ -63,6 +63,7 @@ public class CompositionSkillBookConfirm : MonoBehaviour {
         }
 
         // Loading is asynchronous; the panel stays hidden until OnLoadAsset runs.
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

@@ -53,6 +53,7 @@ public class FriendAppView : FriendView
         parent.FriendMax = friendList.max;
         parent.ApprovalNum = friendList.appNum;
 
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

@@ -64,7 +64,8 @@ public class FriendApprovalView : FriendView
 		parent.FriendMax = friendList.max;
 		parent.ApprovalNum = friendList.appNum;
 
-		// Rendering waits for the asset bundle load, which presumably calls back OnLoadAsset.
+		// Rendering waits for the asset bundle load, which calls back OnLoadAsset.
+		EventDelegate.Set (loader.onLoad, OnLoadAsset);
 		loader.Load (true);
 	}
 		

@@ -57,6 +57,7 @@ public class FriendListView : FriendView
 		parent.ExpandPrice = friendList.maxPlusNeed;
 		parent.ExpandNum = friendList.maxPlusNum;
 
+		EventDelegate.Set (loader.onLoad, OnLoadAsset);
 		loader.Load (true);
 	}
 
@@ -75,8 +76,7 @@ public class FriendListView : FriendView
 		for (int i = 0; i < len; i++) {
 			GameObject obj = NGUITools.AddChild (container.gameObject, prefabItem);
 			FriendListItem item = obj.GetComponent<FriendListItem> ();
-			// Only message and comeback are wired on the rows; onRemoveRequest is not assigned
-			// here.
+			item.onRemoveRequest = OnRemoveRequest;
 			item.onMessage = OnMessage;
 			item.onCallComeback = OnCallComeback;
 			OnInitializeItem (obj,0, i);

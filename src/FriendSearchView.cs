@@ -138,6 +138,7 @@ public class FriendSearchView : FriendView
 		// The users.Count check throws if the response has no searchresults key, because users
 		// stays null.
 		if (searchList.users.Count > 0) {
+			EventDelegate.Set (loader.onLoad, OnLoadAsset);
 			loader.Load (true);
 		} else {
 			popup.Show(Localization.Get ("FRND_INVALID_ID"));

@@ -77,6 +77,7 @@ public class ItemSelectUserPopup : MonoBehaviour
 				this.iconAsset.AddLoadMasterId(current2.mid);
 			}
 		}
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
 		this.loader.Load(true);
 	}
 

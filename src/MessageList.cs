@@ -58,6 +58,7 @@ public class MessageList : MonoBehaviour
 		{
 			this.contents.Add(current);
 		}
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
 		this.loader.Load(true);
 	}
 

@@ -231,6 +231,7 @@ public class MysteryBag : MonoBehaviour
         }
 
         if (!isAdd) { loader.Add("common_bg/common_bg_14"); }
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

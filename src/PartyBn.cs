@@ -122,6 +122,7 @@ public class PartyBn : MonoBehaviour
         loader.Add("common_bg/common_bg_9");
         // Loads the queued assets; finishing leads to OnLoadAsset, which puts everything on
         // screen.
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

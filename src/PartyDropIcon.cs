@@ -23,7 +23,7 @@ public abstract class PartyDropIcon : MonoBehaviour
 	/// <summary>
 	/// NGUI: a drag ended over this slot.
 	/// </summary>
-	void OnDrop(GameObject go)
+	protected void OnDrop(GameObject go)
 	{
 		PartyDragIcon drag = (go != null) ? go.GetComponent<PartyDragIcon>() : null;
 		if (drag != null && drag == owner && isActive)
@@ -32,7 +32,7 @@ public abstract class PartyDropIcon : MonoBehaviour
 		}
 	}
 
-	void OnClick()
+	protected void OnClick()
 	{
 		if (owner != null && isActive && GetData() != null)
 		{

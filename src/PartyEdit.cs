@@ -165,6 +165,7 @@ public class PartyEdit : PopupParentInterface {
 			editBtnLabel.text = Localization.Get("CMN_DECISION");
 		}
 
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load();
 	}
 

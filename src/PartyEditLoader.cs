@@ -97,6 +97,7 @@ public class PartyEditLoader : UIPopup
 			}
 		}
 		this.partySelector.AddAssets(this.loader, this.psData, 0);
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
 		this.loader.Load(true);
 	}
 

@@ -144,6 +144,7 @@ public class PartyPn : MonoBehaviour
 		// Assets for every party are registered first. The single Load call then reads them
 		// together, and OnLoadAsset runs once they are ready.
 		partySelector.AddAssets(loader, psData, selectPid - 1);
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);	// 指定されたローダーでのアセット読込を開始
 	}
 

@@ -21,6 +21,7 @@ public class QuestBoss : MonoBehaviour
 	void Awake()
     {
 		this.main.gameObject.SetActive(false);
+		EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
 	}
 
 	void OnStartScene(object  param)

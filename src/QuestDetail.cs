@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The quest detail scene, opened over the quest list with a BootParam.
+/// The quest detail scene, opened over the quest list with a BootParam: the detail popup shows the
+/// quest chosen, and closing it gives the list back.
 /// </summary>
 public class QuestDetail : MonoBehaviour
 {
@@ -20,6 +21,34 @@ public class QuestDetail : MonoBehaviour
 			this.onShow = onShow;
 			this.onHide = onHide;
 			this.isInGame = isInGame;
+		}
+	}
+
+	[SerializeField] private AssetBundleLoader loader;
+	[SerializeField] private ImageLoader imageLoader;
+	[SerializeField] private PopupEventQuestDetail popup;
+
+	private BootParam bootParam;
+
+	void OnStartScene(object param)
+	{
+		bootParam = param as BootParam;
+		if (bootParam.onShow != null)
+		{
+			bootParam.onShow();
+		}
+
+		QuestData.DetailData detail = new QuestData.DetailData();
+		detail.questData = bootParam.quest;
+		popup.Show(new QuestData.Loaders(loader), imageLoader, detail);
+	}
+
+	public void OnClickClose()
+	{
+		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.QuestDetail);
+		if (bootParam.onHide != null)
+		{
+			bootParam.onHide();
 		}
 	}
 }

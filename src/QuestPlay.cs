@@ -96,6 +96,7 @@ public class QuestPlay  : MonoBehaviour
 		main.gameObject.SetActive(false);
 		enableMemberChange = false;
 		loaders = new QuestData.Loaders(loader);
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 
 		_backGround.onClick = OnClickBackGround;
 		_backGround.onUpdate = OnUpdate;

@@ -47,7 +47,7 @@ public class QuestPlayEvent : MonoBehaviour
 	public void AdvanceRequest(QuestData.PlayEvent ev)
 	{
 		ProtocolService.DefaultService service = new ProtocolService.DefaultService();
-		service.url = "quest/play/advance/";
+		service.url = "quest/play/next/";
 		if (ev.cids != null)
 		{
 			service.request.param.Add("cids", ev.cids);

@@ -126,6 +126,7 @@ public class SkillBookDetail : MonoBehaviour {
         SetLockState();
 
         // OnLoadAsset runs after this load, and that is where the loading overlay is hidden.
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

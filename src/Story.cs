@@ -197,6 +197,7 @@ public class Story : MonoBehaviour
             }
         }
 
+        EventDelegate.Set(loader.onLoad, OnLoadAsset);
         loader.Load(true);
     }
 

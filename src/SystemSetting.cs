@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Server addresses and the switches the server sends. The domains in use are replaced by Boot and
-/// by the version check, and Restore brings back the first ones given; a domain kept in
-/// PlayerPrefs (a debug setting) wins over both.
+/// by the version check, and Restore brings back the ones Boot gave (those given before the first
+/// Restore); a domain kept in PlayerPrefs (a debug setting) wins over both.
 /// </summary>
 public class SystemSetting : MonoSingleton<SystemSetting>
 {
@@ -18,6 +18,7 @@ public class SystemSetting : MonoSingleton<SystemSetting>
 
 	private string domainValue, imgDomainValue, chatUrlValue;
 	private string originDomain, originImgDomain, originChatUrl;
+	private bool restored;
 
 	public string version { get { return _version; } }
 	public string bundleVersion { get { return _bundleVersion; } }
@@ -28,24 +29,25 @@ public class SystemSetting : MonoSingleton<SystemSetting>
 
 	public void ReplaceDomain(string url)
 	{
-		if (originDomain == null) originDomain = url;
+		if (!restored) originDomain = url;
 		domainValue = url;
 	}
 
 	public void ReplaceImgDomain(string url)
 	{
-		if (originImgDomain == null) originImgDomain = url;
+		if (!restored) originImgDomain = url;
 		imgDomainValue = url;
 	}
 
 	public void ReplaceChatUrl(string url)
 	{
-		if (originChatUrl == null) originChatUrl = url;
+		if (!restored) originChatUrl = url;
 		chatUrlValue = url;
 	}
 
 	public void Restore()
 	{
+		restored = true;
 		domainValue = originDomain;
 		imgDomainValue = originImgDomain;
 		chatUrlValue = originChatUrl;

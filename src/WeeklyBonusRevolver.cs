@@ -105,6 +105,7 @@ public class WeeklyBonusRevolver : MonoBehaviour {
 		}
 		// 音声読み込みのついでにコネクト演出の読み込みに
 		SceneManager.instance.ShowLoading(true, Loading.TYPE.CONNECT);
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 

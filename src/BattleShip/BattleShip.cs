@@ -103,6 +103,7 @@ namespace BattleShip
         {
             var service = new ProtocolService.DefaultService();
             service.url = "battleship/entry/";
+            service.request.param.Add("aid", areaid);
             service.onRecieveResponse += (response) =>
             {
                 topData.Reload(loader, response.responseObject.param);

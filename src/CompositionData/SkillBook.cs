@@ -64,6 +64,14 @@ namespace CompositionData
 		}
 
 		/// <summary>
+		/// A book is sent to the fusion requests by its skill id.
+		/// </summary>
+		public override string ID
+		{
+			get { return skillid.ToString(); }
+		}
+
+		/// <summary>
 		/// Second line of the icon: the skill name when sorted by name, else the owned count.
 		/// </summary>
 		public string getSecondName(SortMenu.TYPE sortType)

@@ -166,6 +166,7 @@ namespace GuildBattle
 			{
 				loader.Add(info.name);
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 
@@ -673,7 +674,7 @@ namespace GuildBattle
 			}
 		}
 
-		public void OnEndBattle()
+		public void OnBattleFinished()
 		{
 			maskPanel.SetActive(true);
 			// The result popup is delayed one frame after the mask is shown, so the mask is in

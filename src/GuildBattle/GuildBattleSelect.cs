@@ -50,10 +50,10 @@ namespace GuildBattle
 			for (int i = 0; i < icons.Count; i++)
 			{
 				PlainCharacterIcon icon = icons[i];
-				icon.DeselectMark();
 				if (i < chara.Count && i < party.Count)
 				{
 					icon.Init(chara[i], null, loader);
+					icon.DeselectMark();
 					icon.SetDisable(party[i].cooltime < 1);
 					icon.onClickCallback = OnClickIcon;
 				}

@@ -445,7 +445,7 @@ namespace LinkField
 			}
 		}
 
-		public void OnFinishBattle()
+		public void OnBattleFinished()
 		{
 			battleConfirmView.Hide();
 			battleResultView.Show();

@@ -313,6 +313,7 @@ namespace LinkField {
 
 		internal void Init (AssetBundleLoader loader) {
 			this.loader = loader;
+			isInited = true;
 
 			mvpMemberView.Init (loader);
 

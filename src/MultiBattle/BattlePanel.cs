@@ -144,6 +144,8 @@ namespace MultiBattle
 			this.onStart = callback;
 			this.playerWin = win;
 
+			EventDelegate.Set(this.playerTween.onFinished, OnMovePlayer);
+			EventDelegate.Set(this.enemyTween.onFinished, OnMoveEnemy);
 			this.playerTween.ResetToBeginning();
 			this.playerTween.PlayForward();
 			
@@ -155,8 +157,8 @@ namespace MultiBattle
 		}
 
 		/// <summary>
-		/// Meant to run when the player's move tween ends; the onStart callback fires before the
-		/// attack begins.
+		/// Runs when the player's move tween ends; the onStart callback fires before the attack
+		/// begins.
 		/// </summary>
 		public void OnMovePlayer()
 		{

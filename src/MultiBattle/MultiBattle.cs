@@ -135,6 +135,7 @@ namespace MultiBattle
 				this.naviChar.AddVoiceAssets(this.loader, pat.Value.actions);
 
             // Completion is expected to call OnLoadAsset, which reads what was queued here.
+            EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
             this.loader.Load(true);
 		}
 		

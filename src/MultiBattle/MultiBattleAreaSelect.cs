@@ -46,6 +46,7 @@ namespace MultiBattle
                 loader.Add("multibattle/banner/" + ad.areaid);
             }
 
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load(true);
 
             return false;

@@ -212,6 +212,7 @@ namespace MultiBattle
             loader.Add("se/" + ENTERSEID.ToString());
 
             // ロード開始
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load();
         }
         public override void OnLoadAsset()

@@ -149,6 +149,7 @@ namespace MultiBattle
 
             SceneManager.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
             // ロード開始
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load();
 
             return false;

@@ -322,6 +322,7 @@ namespace MultiBattle
 				}
 			}
 
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

@@ -9,6 +9,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupAbility : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupAbility()
+		{
+			popupType = POPUPTYPE.ABILITY;
+		}
+
 		[SerializeField] private UIGrid			grid;
 		[SerializeField] private GameObject		itemPrefab;
 

@@ -7,6 +7,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupAlert : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupAlert()
+		{
+			popupType = POPUPTYPE.ALERT;
+		}
+
 		[SerializeField] private UILabel	msgLabel;
 
 		public class Param

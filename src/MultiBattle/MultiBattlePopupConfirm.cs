@@ -8,6 +8,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupConfirm : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupConfirm()
+		{
+			popupType = POPUPTYPE.CONFIRM;
+		}
+
 		[SerializeField] private UILabel	msgLabel;
 		[SerializeField] private UILabel	fromLabel;
 		[SerializeField] private UILabel	toLabel;

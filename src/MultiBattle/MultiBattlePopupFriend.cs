@@ -9,6 +9,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupFriend : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupFriend()
+		{
+			popupType = POPUPTYPE.FRIEND;
+		}
+
 		[SerializeField] private AssetBundleLoader	loader;
 		[SerializeField] private UIScrollView		scrollView;
 		[SerializeField] private GameObject			itemPrefab;
@@ -56,6 +62,7 @@ namespace MultiBattle
 				if (data.favorite.mid != 0)
 					iconAsset.AddLoadMasterId(data.favorite.mid);
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

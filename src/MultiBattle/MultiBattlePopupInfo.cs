@@ -9,6 +9,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupInfo : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupInfo()
+		{
+			popupType = POPUPTYPE.INFO;
+		}
+
 		[SerializeField] private AssetBundleLoader	loader;
 		[SerializeField] private UIGrid				grid;
 		[SerializeField] private GameObject			itemPrefab;
@@ -71,6 +77,7 @@ namespace MultiBattle
 						chAsset.AddLoadMasterId(c.chara.mid);
 				}
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

@@ -9,6 +9,12 @@ namespace MultiBattle
 	/// </summary>
 	public class MultiBattlePopupInvite : MultiBattlePopupBase
 	{
+		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
+		public MultiBattlePopupInvite()
+		{
+			popupType = POPUPTYPE.INVITE;
+		}
+
 		[SerializeField] private AssetBundleLoader	loader;
 		[SerializeField] private UIScrollView		scrollView;
 		[SerializeField] private GameObject			itemPrefab;
@@ -51,6 +57,7 @@ namespace MultiBattle
 				if (data.favorite.mid != 0)
 					iconAsset.AddLoadMasterId(data.favorite.mid);
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

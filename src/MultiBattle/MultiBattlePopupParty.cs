@@ -92,6 +92,7 @@ namespace MultiBattle
 			}
 
 			partySelector.AddAssets(this.loader, this.psData, 0);
+			EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
 			this.loader.Load(true);
 		}
 

@@ -65,6 +65,7 @@ namespace MultiBattle
 
 			loader.Clear();
 			contents = RewardItem.BuildList(loaders, service.responseObject.param);
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

@@ -19,6 +19,7 @@ namespace MultiBattle
 			loader.Clear();
 			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
 			loader.Add("multibattle/banner/" + areaData.areaid.ToString());
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 			return false;
 		}

@@ -75,6 +75,7 @@ namespace MultiBattle
 				if (cnt.favorite.mid != 0)
 					iconAsset.AddLoadMasterId(cnt.favorite.mid);
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 

@@ -32,6 +32,7 @@ namespace MultiBattle
 			this.loader = loader;
 			this.clips = clips;
 			seIndex = 0;
+			EventDelegate.Set(anim.onFinished, OnFinish);
 			// この時点ではアニメーションさせないように
 			anim.speed  = 0.0f;
 			anim.Play();

@@ -41,8 +41,7 @@ namespace ProtectEvent
 
 		public void OnStartScene(object param)
 		{
-			// The finish callback comes in as a bare Action; BootParam is not what is read here.
-			this.onFinishCallback = param as Action;
+			this.onFinishCallback = (param as BootParam).onFinishCallback;
 			this.loaders = new BonusData.Loaders(this.loader);
 
 			ProtocolService.DefaultService service = new ProtocolService.DefaultService();

@@ -333,6 +333,7 @@ namespace Ranking
 				this.iconAsset.AddLoadMasterId(user.favorite.mid);
 			}
 
+			EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
 			this.loader.Load(true);
 		}
 

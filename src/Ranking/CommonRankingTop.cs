@@ -68,6 +68,7 @@ namespace Ranking
 					this.iconAsset.AddLoadMasterId(type.top_ranker.favorite.mid);
 				}
 			}
+			EventDelegate.Set(this.loader.onLoad, OnLoadAsset);
 			this.loader.Load(true);
 		}
 

@@ -100,8 +100,7 @@ namespace Ranking
                 }
             }
 
-            // OnLoadAsset is not registered here, so it must already be hooked to this loader's
-            // completion for the popup to appear.
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load(true);
         }
 

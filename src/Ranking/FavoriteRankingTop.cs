@@ -190,8 +190,7 @@ namespace Ranking
                     loader.Add("cutin_char/" + elem.favorite.mid);
                 }
             }
-            // OnLoadAsset is not registered here, so it must already be hooked to this loader's
-            // completion.
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load(true);
         }
 

@@ -77,6 +77,7 @@ namespace Ranking
 			
 			// Everything must be queued before this call. OnLoadAsset runs after loading, and it
 			// is what shows the popup.
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 		}
 		

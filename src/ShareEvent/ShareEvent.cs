@@ -85,6 +85,7 @@ namespace ShareEvent
             // The background bundle is queued here and read back in OnLoadAsset; the two keys have
             // to stay the same.
             loader.Add ("quest/evbg/1");
+            EventDelegate.Set (loader.onLoad, OnLoadAsset);
             loader.Load (true);
         }
 

@@ -59,6 +59,7 @@ namespace ShareEvent
 				}
 				contents.Add(com);
 			}
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 		}
 		

@@ -44,6 +44,7 @@ namespace ShareEvent
 					rowList = null;
 				}
 			}
+			EventDelegate.Set (loader.onLoad, OnLoadAsset);
 			loader.Load (true);
 			return false;
 		}

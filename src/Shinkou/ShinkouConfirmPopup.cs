@@ -50,6 +50,7 @@ namespace Shinkou
             {
                 iconAsset.AddLoadMasterId(toInfo.mid);
             }
+            EventDelegate.Set(loader.onLoad, OnLoadAsset);
             loader.Load(true);
         }
         /// <summary>

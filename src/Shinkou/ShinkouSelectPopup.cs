@@ -57,6 +57,7 @@ public class ShinkouSelectPopup : ShinkouPopup
 			item.selected = item.mid == data.mid;
 		}
 
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 

@@ -102,6 +102,7 @@ public class ShinkouTop : ShinkouPanel
 		// 初回ガイドを読み込みます
 		tutorialGuide.ParseFirstGuide(loader, service.responseObject.param);
 
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}
 

@@ -203,6 +203,7 @@ namespace Tournament
 				charAsset.AddLoadMasterId(enemyData.leader_data.mid);
 			}
 
+			EventDelegate.Set(loader.onLoad, OnLoadAssets);
 			loader.Load();
 		}
 

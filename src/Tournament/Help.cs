@@ -59,6 +59,7 @@ namespace Tournament
 			loader.Add("tournament/helpbg/1");
 			loader.Add("tournament/helpbg/2");
 			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 		}
 

@@ -92,6 +92,7 @@ namespace Tournament
 			{
 				iconAsset.AddLoadMasterId(ee.favorite.mid);
 			});
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 		}
 

@@ -47,6 +47,7 @@ namespace Tournament
 		{
 			loaders = new BonusData.Loaders(loader);
 			rewardInfo = new RewardInfoData(loaders, service.responseObject.param);
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 		}
 

@@ -456,6 +456,7 @@ namespace Tournament
 
 			loader.Clear();
 			loader.Add("common_bg/common_bg_7");
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load(true);
 
 			return false;

@@ -113,6 +113,7 @@ namespace Tournament
 			if(partyEditBtn.gameObject.activeSelf)
 			    partyEditBtn.isEnabled = 0 < tdata.my_status.partyBtnStatus;
 
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 			return false;
 		}

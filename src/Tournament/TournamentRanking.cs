@@ -59,6 +59,7 @@ namespace Tournament
 			foreach(RankingUserData data in rankingData.user_list)
 				iconAsset.AddLoadMasterId(data.favorite.mid);
 			
+			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();
 		}
 		

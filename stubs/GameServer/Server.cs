@@ -1,7 +1,9 @@
 // Stand-in for the game's server and its asset host: not the real server. An HttpListener on
 // 127.0.0.1 (a free port), msgpack in and out. A request to <domain><url> is answered with the
 // params in data/<url>.json plus header {status: "0"}, or an empty param map where no file
-// exists. "{server}" in a data file stands for this listener's address. The asset host serves
+// exists. "{server}" in a data file stands for this listener's address, "{param.<name>}" for the
+// request's param of that name (a reply that echoes it, e.g. a mode); data/<url>@<name>=<value>.json,
+// where it exists, answers a request whose param <name> is <value>. The asset host serves
 // assets/<bundle> as a JSON map of the files in data/assets/<bundle>/ (asset name -> text), an
 // empty map for a bundle it lacks, and assets/filelist.json listing the bundles it has.
 using System;
@@ -93,7 +95,7 @@ namespace GameServer
 				Requests.Add((url, param));
 				reply = Replies.TryGetValue(url, out var set) ? set : null;
 			}
-			reply = reply ?? ReadData(Path.Combine(dataDir, url.TrimEnd('/') + ".json")) ?? new Dictionary<string, object>();
+			reply = reply ?? ReadData(DataFile(url, param), param) ?? new Dictionary<string, object>();
 			if (!(reply.TryGetValue("header", out var h) && h is Dictionary<string, object> header))
 				reply["header"] = header = new Dictionary<string, object>();
 			if (!header.ContainsKey("status")) header["status"] = "0";
@@ -101,10 +103,24 @@ namespace GameServer
 			return new MsgPack.ObjectPacker().Pack(reply);
 		}
 
-		Dictionary<string, object> ReadData(string file)
+		/// <summary>data/&lt;url&gt;@&lt;name&gt;=&lt;value&gt;.json where a param of the request picks such a variant
+		/// (a reply that differs by mode, e.g. cid "0" for an equipment), else data/&lt;url&gt;.json.</summary>
+		string DataFile(string url, Dictionary<string, object> param)
+		{
+			string file = Path.Combine(dataDir, url.TrimEnd('/'));
+			foreach (var p in param)
+			{
+				string variant = file + "@" + p.Key + "=" + Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture) + ".json";
+				if (File.Exists(variant)) return variant;
+			}
+			return file + ".json";
+		}
+
+		Dictionary<string, object> ReadData(string file, Dictionary<string, object> param)
 		{
 			if (!File.Exists(file)) return null;
 			var text = File.ReadAllText(file).Replace("{server}", Url);
+			foreach (var p in param) text = text.Replace("{param." + p.Key + "}", Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture));
 			return (Dictionary<string, object>)FromJson(JsonDocument.Parse(text).RootElement);
 		}
 

@@ -14,9 +14,20 @@ namespace Player
 {
 	public class GameHost : IDisposable
 	{
-		/// <summary>Scenes whose controller class is not named as the scene.</summary>
+		/// <summary>Scenes whose controller class is not named as the scene (full name, or a name in any namespace).</summary>
 		public static readonly Dictionary<string, string> Controllers = new Dictionary<string, string>
 		{
+			{ "RankingCommon", "Ranking.CommonRanking" },
+			{ "ShopBasic", "ShopBase" },
+			{ "ShopChargePopup", "ShopCharge" },
+			{ "EventQuestSelect", "EventQuestArea" },
+			{ "EventQuest", "EventQuestArea" },
+			{ "QuestPointRecovery", "QuestAreaRecoveryQuestPointPopup" },
+			{ "Serial", "SerialSubscribe" },
+			{ "GuildLinkField", "LinkField.LinkField" },
+			{ "ErrorDialog", "Alert" },
+			{ "PartyBnEdit", "PartyBn" },
+			{ "PartyPnEdit", "PartyPn" },
 		};
 
 		/// <summary>The managers the boot scene holds, each on an object of its own name.</summary>
@@ -79,6 +90,7 @@ namespace Player
 			typeof(SceneRoot).GetField("_sceneId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(root, id);
 			Engine.Fill(root);
 			if (controller != null) Engine.Fill(go.AddComponent(controller));
+			SceneParts.Add(name, go);
 			go.SetActive(true);
 		}
 
@@ -87,9 +99,10 @@ namespace Player
 		{
 			if (!Enum.TryParse(name, out SceneId id)) { Debug.LogError("no scene " + name); return; }
 			string cls = Controllers.TryGetValue(name, out var c) ? c : name;
-			var type = typeof(SceneRoot).Assembly.GetType(cls);
-			if (type == null || !typeof(MonoBehaviour).IsAssignableFrom(type)) Debug.LogWarning("scene " + name + " has no controller in the build");
-			BuildScene(name, id, type != null && typeof(MonoBehaviour).IsAssignableFrom(type) ? type : null);
+			var types = typeof(SceneRoot).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
+			var type = types.FirstOrDefault(t => t.FullName == cls) ?? types.FirstOrDefault(t => t.Name == cls);
+			if (type == null) Debug.LogWarning("scene " + name + " has no controller in the build");
+			BuildScene(name, id, type);
 		}
 
 		/// <summary>Runs one frame and tells of a scene change.</summary>
@@ -122,21 +135,38 @@ namespace Player
 		}
 
 		/// <summary>Calls a method of the first active component of that class, as a button wired to it in the scene would.</summary>
+		/// <summary><paramref name="component"/> may end in [n] for the n-th active one (from 1), as a finger picks a row.</summary>
 		public object Call(string component, string method, params string[] args)
 		{
+			int n = 1, open = component.IndexOf('[');
+			if (open > 0) { n = int.Parse(component.Substring(open + 1).TrimEnd(']')); component = component.Substring(0, open); }
 			var target = UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)).Cast<MonoBehaviour>()
-				.FirstOrDefault(b => b.GetType().Name == component) ?? throw new ArgumentException("no active " + component);
+				.Where(b => b.GetType().Name == component).Skip(n - 1).FirstOrDefault() ?? throw new ArgumentException("no active " + component + " #" + n);
 			var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length) ?? throw new ArgumentException("no " + component + "." + method + " with " + args.Length + " arguments");
 			var values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-			return m.Invoke(target, values);
+			try { return m.Invoke(target, values); }
+			finally
+			{
+				foreach (var go in standIns) UnityEngine.Object.Destroy(go);
+				standIns.Clear();
+			}
+		}
+
+		static readonly List<GameObject> standIns = new List<GameObject>();
+		static GameObject Stand(string name)
+		{
+			var go = Engine.CreatePlaceholder(name, true);
+			standIns.Add(go);
+			return go;
 		}
 
 		static object Convert(string s, Type t)
 		{
 			if (t == typeof(string)) return s;
-			if (t == typeof(GameObject)) return Find(s);
-			if (typeof(Component).IsAssignableFrom(t)) return Find(s)?.GetComponent(t);
+			// A button passing itself: the object of that name, or a blank one standing for the button.
+			if (t == typeof(GameObject)) return Find(s) ?? Stand(s);
+			if (typeof(Component).IsAssignableFrom(t) || t.IsInterface) return (Find(s) ?? Stand(s)).GetComponent(t);
 			if (t.IsEnum) return Enum.Parse(t, s);
 			return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
 		}

@@ -62,10 +62,12 @@ namespace UnityEngine
 			for (float t = 0; t < seconds - 1e-4f; t += frame) Step(frame);
 		}
 
-		/// <summary>Destroys every object and clears the loop, so a new game can boot (tests).</summary>
+		/// <summary>Destroys every object and clears the loop, so a new game can boot (tests). Objects made
+		/// while it runs (a singleton an OnDestroy asks for again) go too.</summary>
 		public static void Reset()
 		{
-			foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
+				foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); sceneLoads.Clear();
 			Time.Reset();
 		}
@@ -355,15 +357,18 @@ namespace UnityEngine
 			return new GameObject(name, inScene) { isPlaceholder = true };
 		}
 		[ThreadStatic] static HashSet<Type> fillPath;
+		[ThreadStatic] static List<Component> fillStack;
 		/// <summary>Fills each null serialized GameObject or concrete Component field of <paramref name="c"/>
-		/// with a new blank child carrying it (recursively, skipping a type already on the path); other
-		/// null serialized fields get what Unity's loading gives them (empty strings, lists and arrays).</summary>
+		/// with a new blank child carrying it (recursively; a field of a type already on the path is a
+		/// reference back to that ancestor, as a scene file holds it); other null serialized fields get
+		/// what Unity's loading gives them (empty strings, lists and arrays).</summary>
 		public static void Fill(Component c)
 		{
 			bool top = fillPath == null;
-			if (top) fillPath = new HashSet<Type>();
+			if (top) { fillPath = new HashSet<Type>(); fillStack = new List<Component>(); }
 			var type = c.GetType();
 			if (!fillPath.Add(type) && !top) { return; }
+			fillStack.Add(c);
 			try
 			{
 				Serialization.FillDefaults(c);
@@ -378,12 +383,46 @@ namespace UnityEngine
 						var child = NewChild(c, f.Name);
 						f.SetValue(c, ft == typeof(Transform) ? child : child.gameObject.AddComponent(ft));
 					}
+					else if (BackReference(c, ft) is Component back) f.SetValue(c, back);
 				}
+				FillNested(c, c, 0);
 			}
 			finally
 			{
 				fillPath.Remove(type);
-				if (top) fillPath = null;
+				fillStack.RemoveAt(fillStack.Count - 1);
+				if (top) { fillPath = null; fillStack = null; }
+			}
+		}
+		/// <summary>The nearest ancestor on the fill path (not <paramref name="c"/> itself) of exactly that type, or null.</summary>
+		static Component BackReference(Component c, Type ft)
+		{
+			for (int i = fillStack.Count - 1; i >= 0; i--)
+				if (fillStack[i] != c && fillStack[i].GetType() == ft) return fillStack[i];
+			return null;
+		}
+		/// <summary>The scene references inside [Serializable] class fields (e.g. a nested group of labels) are filled the same way, as children
+		/// of the component; a field of the component's own type is the component (the group's link to its owner).</summary>
+		static void FillNested(Component c, object obj, int depth)
+		{
+			if (depth > 3) return;
+			foreach (var f in Serialization.Fields(obj.GetType()))
+			{
+				var ft = f.FieldType;
+				var v = f.GetValue(obj);
+				if (depth > 0 && v == null)
+				{
+					if (ft == typeof(GameObject)) f.SetValue(obj, NewChild(c, f.Name).gameObject);
+					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !fillPath.Contains(ft))
+					{
+						var child = NewChild(c, f.Name);
+						f.SetValue(obj, ft == typeof(Transform) ? child : child.gameObject.AddComponent(ft));
+					}
+					else if (ft.IsInstanceOfType(c)) f.SetValue(obj, c);
+					else if (BackReference(c, ft) is Component back) f.SetValue(obj, back);
+				}
+				else if (v != null && !(v is Object) && !(v is string) && !(v is IEnumerable) && !ft.IsValueType)
+					FillNested(c, v, depth + 1);
 			}
 		}
 		static Transform NewChild(Component c, string name)

@@ -77,11 +77,18 @@ namespace UnityEngine
 			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
-		/// <summary>A placeholder grows a concrete component type it lacks.</summary>
+		/// <summary>A placeholder grows a concrete component type it lacks, but not a second script of a
+		/// kind it holds one of (types sharing an interface of the game, e.g. the icon kinds): code that
+		/// asks an icon which kind it is gets null for the kinds it is not.</summary>
 		internal Component Grow(Type type)
 		{
 			if (!isPlaceholder || destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || type == typeof(Transform)) return null;
+			if (components.Any(c => !c.destroyed && SameKind(c.GetType(), type))) return null;
 			return AddComponent(type);
+		}
+		static bool SameKind(Type a, Type b)
+		{
+			return a.GetInterfaces().Intersect(b.GetInterfaces()).Any(i => i.Namespace == null || !(i.Namespace.StartsWith("System") || i.Namespace.StartsWith("UnityEngine")));
 		}
 
 		public Component GetComponent(Type type) { return FindComponent(type) ?? Grow(type); }

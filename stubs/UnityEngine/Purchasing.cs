@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing service, answered unpaid. Initialize
-// succeeds on the next frame with the products configured (available, no price known); every
-// purchase fails on the next frame (OnPurchaseFailed, PurchasingUnavailable). Nothing is ever bought.
+// succeeds on the next frame with the products configured (available, each at a plain store price
+// of 120 JPY); every purchase fails on the next frame (OnPurchaseFailed, PurchasingUnavailable).
+// Nothing is ever bought.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ namespace UnityEngine.Purchasing
 
 	public class Product
 	{
-		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata("", "", "", "", 0m); availableToPurchase = true; }
+		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata("\u00a5120", definition.id, "", "JPY", 120m); availableToPurchase = true; }
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get; private set; }

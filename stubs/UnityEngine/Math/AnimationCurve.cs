@@ -4,9 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	[Serializable]	// a serialized curve field is never null (an empty curve)
 	public class AnimationCurve
 	{
-		readonly List<Keyframe> m_Keys = new List<Keyframe>();
+		[SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();	// serialized, so a copy keeps the keys
 
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

@@ -1,0 +1,87 @@
+// The start (not the game): what the scene files of the friend and message scenes hold that the
+// scene builder cannot tell from the controllers' fields – the friend screen's four tab views with
+// the tabs wired to Friend.OnTabChange and its limit popup behind the expand button, the rows of
+// the message room's chat list, and the name of the profile's guild popup OK button.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+	public static class SocialSceneParts
+	{
+		/// <summary>The friend screen's tabs: the view each one shows; the first starts on.</summary>
+		static readonly (string name, Type view)[] FriendTabs =
+		{
+			("List", typeof(FriendListView)),
+			("App", typeof(FriendAppView)),
+			("Approval", typeof(FriendApprovalView)),
+			("Search", typeof(FriendSearchView)),
+		};
+
+		/// <summary>Rows of a chat list (the scene's row objects, reused as the list scrolls).</summary>
+		const int ChatRowCount = 8;
+
+		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before its start.</summary>
+		public static void Add(string name, GameObject root)
+		{
+			switch (name)
+			{
+				case "Friend": Friend(root.GetComponent<global::Friend>()); break;
+				case "MessageRoom": ChatRows(Get(root.GetComponent<global::MessageRoom>(), "chatPopup")); break;
+				case "CharacterProfile":
+					// The guild popup's OK button, whose name the profile checks when the popup closes.
+					((Component)Get(Get(root.GetComponent<CharacterProfile>(), "guildConfirmPopup"), "btnOk")).gameObject.name = "OkBtn";
+					break;
+			}
+		}
+
+		static void Friend(global::Friend friend)
+		{
+			if (friend == null || friend.transform.Find("ListView") != null) return;
+			for (int i = 0; i < FriendTabs.Length; i++)
+			{
+				var (name, type) = FriendTabs[i];
+				var view = (FriendView)Part(friend, name + "View", type, false, v => ((FriendView)v).parent = friend);
+				var tab = (UIToggle)Part(friend, name + "Tab", typeof(UIToggle), true, t => { ((UIToggle)t).group = 1; ((UIToggle)t).startsActive = i == 0; });
+				var onChange = new EventDelegate(friend, "OnTabChange");
+				onChange.parameters[0].obj = tab;
+				onChange.parameters[1].obj = view;
+				tab.onChange.Add(onChange);
+			}
+			// The expand button (shown on the list and request tabs) opens the limit popup.
+			var popup = (FriendExtentionPopup)Part(friend, "ExtentionPopup", typeof(FriendExtentionPopup), false, p => ((FriendExtentionPopup)p).parent = friend);
+			popup.Bg.SetActive(false);
+			var button = friend.extentionBtn.AddComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(popup, "Show"));
+		}
+
+		/// <summary>The row objects under a chat popup's list (Commons.ChatRoomPopupPrefab).</summary>
+		public static void ChatRows(object chatPopup)
+		{
+			var container = (Component)Get(chatPopup, "container");
+			if (container.transform.childCount > 0) return;
+			for (int i = 0; i < ChatRowCount; i++) Part(container, "Row" + i.ToString("00"), typeof(MessageItem), true, null);
+		}
+
+		/// <summary>A scene object under parent carrying that component: the values given are set first,
+		/// then its other serialized fields are filled as the scene builder fills them.</summary>
+		static Component Part(Component parent, string name, Type type, bool active, Action<Component> set)
+		{
+			// Not a placeholder, so that the component is filled only after the values are set.
+			var go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.SetParent(parent.transform, false);
+			var c = go.AddComponent(type);
+			set?.Invoke(c);
+			Engine.Fill(c);
+			go.SetActive(active);
+			return c;
+		}
+
+		static object Get(object obj, string field)
+		{
+			return obj.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(obj);
+		}
+	}
+}

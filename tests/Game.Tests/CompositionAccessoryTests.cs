@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Enhancing and awakening an accessory (opened from its detail, as the equipment screens do).</summary>
+	public class CompositionAccessoryTests
+	{
+		/// <summary>Materials e202 and e203 for e201; e202 is a Silver Ring as the base, so the player ticks the warning.</summary>
+		static void ChooseMaterials(Host host, params string[] eids)
+		{
+			foreach (var eid in eids) Fusion.Accs(eid);
+			Fusion.Active<CompositionMaterialSelect>().OnClickDone();
+			host.Game.Wait(0.5f);
+		}
+
+		[Fact]
+		public void EnhanceAnAccessory()
+		{
+			using var host = Fusion.Boot();
+			Fusion.OpenForEquipment(host, "e201", Composition.AWAKE.OFF);
+			var select = host.Request("composition/select/");
+			Assert.Equal(new object[] { "0", "e201" }, new[] { select["cid"], select["eid"] });
+			Assert.Equal("Silver Ring", Fusion.Label("Composition/main/CompositionMaterialSelect/baseName"));
+			ChooseMaterials(host, "e202", "e203");
+			// 250 exp + 120 + 90 = 460: level 4 (from 450), 240 short of level 5.
+			Assert.Equal("210", Fusion.Label("Composition/main/CompositionMaterialSelect/getExp"));
+			Assert.Equal("[76D0DB]000000[-]240 EXP", Fusion.Label("Composition/main/CompositionMaterialSelect/nextExp"));
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressUserOK();
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			Fusion.Wait<CompositionAccsConfirm>(host);
+			Assert.Equal("e201", host.Request("composition/equip/confirm/")["eid"]);
+			Assert.Equal("e203,e202", Fusion.Strings(host.Request("composition/equip/confirm/")["materials"]));
+			Assert.Equal("800", Fusion.Label("Composition/main/CompositionAccsConfirm/need_gran"));
+			Assert.Equal("Lv.4", Fusion.Label("Composition/main/CompositionAccsConfirm/nextLv1"));
+			Fusion.Active<CompositionAccsConfirm>().OnClickExec();
+			Fusion.Touch<CompositionAccsAction>(host);
+			Fusion.Wait<CompositionAccsResult>(host);
+			var exec = host.Request("composition/equip/execute/");
+			Assert.Equal(new object[] { "e201", "800", "460", "4" }, new[] { exec["eid"], exec["price"], exec["exp"], exec["next"] });
+			Assert.Equal("Lv4/", Fusion.Label("Composition/main/CompositionAccsResult/lv"));
+			Assert.Equal("112", Fusion.Label("Composition/main/CompositionAccsResult/hp"));
+		}
+
+		[Fact]
+		public void AMaterialLikeTheBaseWaitsForThePlayersTick()
+		{
+			using var host = Fusion.Boot();
+			Fusion.OpenForEquipment(host, "e201", Composition.AWAKE.OFF);
+			ChooseMaterials(host, "e202");
+			Assert.Equal("CMPS_ATTENTION_AWAKE", Fusion.Label("Composition/main/CompositionMaterialSelect/rareConfirmPopup/AttentionLabel"));
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			host.Game.Wait(0.5f);
+			Assert.DoesNotContain("composition/equip/confirm/", host.Urls);
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressUserOK();
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			host.Game.Wait(0.5f);
+			Assert.Contains("composition/equip/confirm/", host.Urls);
+		}
+
+		[Fact]
+		public void TooLittleGranLeavesTheEnhanceButtonOff()
+		{
+			using var host = Fusion.Boot();
+			var confirm = GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data/composition/equip/confirm.json"))
+				.Replace("\"price\": 800", "\"price\": 40000")).RootElement);
+			host.Server.Replies["composition/equip/confirm/"] = (Dictionary<string, object>)confirm;
+			Fusion.OpenForEquipment(host, "e201", Composition.AWAKE.OFF);
+			ChooseMaterials(host, "e203");
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			Fusion.Wait<CompositionAccsConfirm>(host);
+			Assert.Equal("40,000", Fusion.Label("Composition/main/CompositionAccsConfirm/need_gran"));
+			Assert.False(Fusion.Active<CompositionAccsConfirm>().execButton.isEnabled);
+		}
+
+		[Fact]
+		public void AwakenAnAccessory()
+		{
+			using var host = Fusion.Boot();
+			Fusion.OpenForEquipment(host, "e201", Composition.AWAKE.ON);
+			Assert.Equal("e201", host.Request("composition/awake/select/")["eid"]);
+			ChooseMaterials(host, "e202");
+			// Awakening asks no tick for a material like the base.
+			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			Fusion.Wait<CompositionAwakeConfirm>(host);
+			Assert.Equal("e202", Fusion.Strings(host.Request("composition/equip/awake/confirm/")["materials"]));
+			Assert.Equal("Silver Ring", Fusion.Label("Composition/main/CompositionAwakeConfirm/basename"));
+			Assert.Equal("2,000", Fusion.Label("Composition/main/CompositionAwakeConfirm/need_gran"));
+			Fusion.Active<CompositionAwakeConfirm>().OnClickExec();
+			Fusion.Touch<CompositionAwakeAccsAction>(host);
+			Fusion.Wait<CompositionAccsResult>(host);
+			var exec = host.Request("composition/equip/awake/execute/");
+			Assert.Equal(new object[] { "e201", "2000" }, new[] { exec["eid"], exec["price"] });
+			Assert.False(exec.ContainsKey("exp"));
+			Assert.Equal("25", Fusion.Label("Composition/main/CompositionAccsResult/maxLv"));
+		}
+	}
+}

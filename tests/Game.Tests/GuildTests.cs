@@ -1,0 +1,300 @@
+using System.Collections.Generic;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Social;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The guild: the entry screen My Page opens, the guild actions of another player's profile
+	/// (invite, approve, remove, bookmark), and the guild home with its members, chat and disbanding.
+	/// No SceneId names the guild home, and no line of the game opens it, so it is built here as its
+	/// scene file would hold it and started with the guild info it reads.
+	/// </summary>
+	public class GuildTests
+	{
+		/// <summary>The guild home's start param: a guild (status 1) with its info and members.</summary>
+		static Dictionary<string, object> HomeParam()
+		{
+			return Map(("status", 1), ("event", 1), ("guildinfo", Map(
+				("gid", "501"),
+				("members", new object[]
+				{
+					Map(("uid", "100001"), ("name", "Player One"), ("role", 1), ("mid", 1003), ("attr", 3), ("rare", 4)),
+					Map(("uid", "100002"), ("name", "Kaito"), ("role", 2), ("mid", 1002), ("attr", 2), ("rare", 2)),
+				}),
+				("leaved", new object[] { Map(("uid", "100011"), ("name", "Ken"), ("mid", 1001), ("attr", 1), ("rare", 3)) }),
+				("mystamps", new object[] { 1, 2 }),
+				("atlases", new object[] { 1 }))));
+		}
+
+		/// <summary>The guild home with its three latest-message rows and its chat rows, started.</summary>
+		static GuildHome Home(Host host)
+		{
+			var go = Engine.CreatePlaceholder("GuildHome", true);
+			go.SetActive(false);
+			var home = go.AddComponent<GuildHome>();
+			home.topMessages = Enumerable.Range(0, 3).Select(i =>
+			{
+				var row = new GameObject("TopMessage" + i).AddComponent<GuildHomeTopMessage>();
+				row.transform.SetParent(go.transform, false);
+				Engine.Fill(row);
+				return row;
+			}).ToList();
+			SocialSceneParts.ChatRows(Get(home.chatRoom, "chatPopup"));
+			go.SetActive(true);
+			home.OnStartScene(HomeParam());
+			Assert.True(host.WaitFor(() => ((GameObject)Get(home, "main")).activeSelf), "guild home; errors: " + string.Join("\n", host.Errors));
+			host.Game.Wait(0.5f);
+			return home;
+		}
+
+		static List<string> TopMessages(GuildHome home)
+		{
+			return home.topMessages.Where(m => m.gameObject.activeSelf).Select(m => Text(m, "nameLabel") + ": " + Text(m, "msgLabel")).ToList();
+		}
+
+		/// <summary>A friend's profile, opened from the friend list, and its guild button's popup.</summary>
+		static PopupGuildConfirm GuildPopup(Host host, string friend)
+		{
+			SubMenu(host, "Friend");
+			Wait<FriendListItem>(host);
+			Row<FriendListItem>(friend).OnDetail();
+			var profile = Wait<CharacterProfile>(host, p => ((GameObject)Get(p, "mainPanel")).activeSelf);
+			profile.OnPressGuild();
+			return Active<PopupGuildConfirm>();
+		}
+
+		static PopupMessageDialog Dialog(PopupGuildConfirm popup) { return (PopupMessageDialog)Get(popup, "msgDialog"); }
+
+		// ---- the jobs ----
+
+		[Fact]
+		public void TheGuildButtonOpensTheEntryScreen()
+		{
+			using var host = Boot();
+			host.Game.Call("MyPage", "OnPressMenu", "Guild");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+			var entry = Active<GuildEntry>();
+			Assert.NotNull(entry.loaders);
+			entry.UpdateScoutCount(2);
+			Assert.Equal(2, ((NoticeNumPrefab)Get(entry, "scoutNum")).Num);
+			entry.ClosePopup();
+			Assert.False(((GameObject)Get(entry, "popup")).activeSelf);
+		}
+
+		[Fact]
+		public void InvitingAPlayerSendsTheInviteAndRefreshesTheProfile()
+		{
+			using var host = Boot();
+			var popup = GuildPopup(host, "Kaito");
+			Assert.Equal("GLD_SOLICITATION", Text(popup, "labelMsg"));
+			Assert.True(((UISprite)Get(popup, "spriteBookmark")).gameObject.activeSelf);
+			Assert.Equal("1500", Text(popup, "favHp"));
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			var req = host.Request("guild/invite/");
+			Assert.Equal("100002", req["uid"]);
+			Assert.Equal("1", req["ctrl_flg"]);
+			Assert.Equal("GLD_INVITED", Dialog(popup).labelMessage.text);
+			Dialog(popup).OnTap();
+			host.Game.Wait(1f);
+			Assert.False(popup.gameObject.activeSelf);
+			// The profile is asked for again after OK.
+			Assert.Equal(2, Count(host, "home/profile/"));
+		}
+
+		[Fact]
+		public void ApprovingAndRejectingAnApplicant()
+		{
+			using var host = Boot();
+			var popup = GuildPopup(host, "Mina");
+			Assert.Equal("GLD_RECEIVE_APPLY_SUBSCRIPTION", Text(popup, "labelMsg"));
+			Assert.False(((UISprite)Get(popup, "spriteBookmark")).gameObject.activeSelf);
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal("1", host.Request("guild/approval/")["ctrl_flg"]);
+			Assert.Equal("MinaGLD_MEMBER_JOINED", Dialog(popup).labelMessage.text);
+			popup.OnClickCancel();
+			host.Game.Wait(1f);
+			Assert.Equal("0", host.Request("guild/approval/")["ctrl_flg"]);
+			Assert.Equal("100003", host.Request("guild/approval/")["uid"]);
+			Assert.Equal("MinaGLD_MEMBER_DENY", Dialog(popup).labelMessage.text);
+		}
+
+		[Fact]
+		public void RemovingAMember()
+		{
+			using var host = Boot();
+			var popup = GuildPopup(host, "Ryo");
+			Assert.Equal("GLD_DROP_CONFIRM", Text(popup, "labelMsg"));
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal("100004", host.Request("guild/deletemember/")["uid"]);
+			Assert.False(host.Request("guild/deletemember/").ContainsKey("ctrl_flg"));
+			Assert.Equal("GLD_DROPPED", Dialog(popup).labelMessage.text);
+		}
+
+		[Fact]
+		public void CancellingAnInviteSendsFlagZero()
+		{
+			using var host = Boot();
+			SubMenu(host, "Friend");
+			Wait<FriendListItem>(host);
+			GameObject.Find("Friend/AppTab").GetComponent<UIToggle>().value = true;
+			Wait<FriendAppItem>(host);
+			Row<FriendAppItem>("Sora").OnDetail();
+			Wait<CharacterProfile>(host, p => ((GameObject)Get(p, "mainPanel")).activeSelf).OnPressGuild();
+			var popup = Active<PopupGuildConfirm>();
+			Assert.Equal("GLD_CANCEL_SCOUT_CONFIRM", Text(popup, "labelMsg"));
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal("0", host.Request("guild/invite/")["ctrl_flg"]);
+			Assert.Equal("100005", host.Request("guild/invite/")["uid"]);
+			Assert.Equal("GLD_CANCELED_SCOUT", Dialog(popup).labelMessage.text);
+		}
+
+		[Fact]
+		public void BookmarkingAPlayer()
+		{
+			using var host = Boot();
+			var popup = GuildPopup(host, "Kaito");
+			Assert.Equal("GLD_ADD_FAVORITE", ((UISprite)Get(popup, "spriteBookmark")).GetComponentInChildren<UILabel>().text);
+			popup.OnClickBookmark();
+			host.Game.Wait(1f);
+			Assert.Equal("1", host.Request("guild/bookmark/")["ctrl_flg"]);
+			Assert.Equal("100002", host.Request("guild/bookmark/")["uid"]);
+			Assert.Equal("GLD_ADDED_FAVORITE", Dialog(popup).labelMessage.text);
+		}
+
+		[Fact]
+		public void GuildHomeShowsTheLatestChatNewestFirst()
+		{
+			using var host = Boot();
+			var home = Home(host);
+			Assert.Equal("501", host.Request("guild/chatlog/")["gid"]);
+			// The one who left keeps a name; the player's own words come first.
+			Assert.Equal(new[] { "Player One: On my way.", "Kaito: Let's take field 4!", "Ken: Good luck, everyone." }, TopMessages(home));
+			Assert.True(((Commons.LongTap)Get(home, "eventButton")).gameObject.activeSelf);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
+		public void GuildMembersAreListedFromTheServer()
+		{
+			using var host = Boot();
+			var home = Home(host);
+			home.OnClickGuildMember();
+			host.Game.Wait(1.5f);
+			Assert.Equal(0, System.Convert.ToInt32(host.Request("guild/member/")["type"]));
+			var rows = All<Guild.GuildMemberUserInfo>().Where(r => r.transform.parent.name == "grid").Select(r => r.Name).ToList();
+			Assert.Equal(new[] { "Player One", "Kaito", "Aoi" }, rows);
+		}
+
+		[Fact]
+		public void GuildChatSendsAndShowsTheMessage()
+		{
+			using var host = Boot();
+			var home = Home(host);
+			home.chatRoom.gameObject.SetActive(true);
+			home.chatRoom.GetType().GetMethod("Show", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(home.chatRoom, null);
+			var popup = Get(home.chatRoom, "chatPopup");
+			Assert.Equal("GLD_GUILD_CHAT_1", Text(popup, "titleLabel"));
+			((UIInputEx)Get(popup, "input")).value = "Field 4 is ours";
+			popup.GetType().GetMethod("OnSend").Invoke(popup, null);
+			host.Game.Wait(0.5f);
+			Assert.Equal("Player One: Field 4 is ours", TopMessages(home)[0]);
+			var rows = All<MessageItem>().Where(m => m.gameObject.name.StartsWith("Row") && m.msg.text.Length > 0).OrderBy(m => m.gameObject.name).ToList();
+			Assert.Equal(new[] { "Good luck, everyone.", "Let's take field 4!", "On my way.", "Field 4 is ours" }, rows.Select(r => r.msg.text));
+			Assert.True(rows[3].masterMark.activeSelf);
+			Assert.True(rows[1].subMasterMark.activeSelf);
+		}
+
+		[Fact]
+		public void DisbandingTheGuildGoesToTheEntryScreen()
+		{
+			using var host = Boot();
+			var home = Home(host);
+			home.OnClickGuildMenu();
+			var breakup = (GuildHomeBreakup)Get(Get(home, "guildHomeMenu"), "breakup");
+			((GuildHomeMenu)Get(home, "guildHomeMenu")).OnClickBreakup();
+			breakup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Contains("guild/delete/", host.Urls);
+			var dialog = (GuildMessageDialog)Get(breakup, "msgDialog");
+			Assert.Equal("GLD_BROKE_UP", dialog.labelMessage.text);
+			dialog.OnTapOk();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+		}
+
+		// ---- the rules they rest on ----
+
+		[Fact]
+		public void ALockedGuildShowsTheServersMessage()
+		{
+			using var host = Boot();
+			host.Server.Replies["guild/invite/"] = Map(("invstatus", 0), ("guildlock", Map(("locked", 1), ("message", "The guild is in battle."))));
+			var popup = GuildPopup(host, "Kaito");
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal("The guild is in battle.", Dialog(popup).labelMessage.text);
+		}
+
+		[Theory]
+		[InlineData(2, "GLD_INVITE_ALREADY")]
+		[InlineData(6, "GLD_CANT_INVITE_MEMBER_MAX")]
+		[InlineData(8, "GLD_USER_NOT_FOUND")]
+		[InlineData(99, "GLD_ERROR")]
+		public void AnInviteRefusedSaysWhy(int invstatus, string text)
+		{
+			using var host = Boot();
+			host.Server.Replies["guild/invite/"] = Map(("invstatus", invstatus));
+			var popup = GuildPopup(host, "Kaito");
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal(text, Dialog(popup).labelMessage.text);
+		}
+
+		[Fact]
+		public void AnErrorStatusLeadsBackToTheEntryScreen()
+		{
+			using var host = Boot();
+			host.Server.Replies["guild/approval/"] = Map(("status", 3));
+			var popup = GuildPopup(host, "Mina");
+			popup.OnClickOk();
+			host.Game.Wait(1f);
+			Dialog(popup).OnTap();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+		}
+
+		[Fact]
+		public void ANonMemberAskingForMembersGoesToTheEntryScreen()
+		{
+			using var host = Boot();
+			var home = Home(host);
+			host.Server.Replies["guild/member/"] = Map(("status", 1));
+			home.OnClickGuildMember();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+		}
+
+		[Fact]
+		public void DisbandingRefusedStaysInTheGuild()
+		{
+			using var host = Boot();
+			host.Server.Replies["guild/delete/"] = Map(("delstatus", 2));
+			var home = Home(host);
+			home.OnClickGuildMenu();
+			var breakup = (GuildHomeBreakup)Get(Get(home, "guildHomeMenu"), "breakup");
+			breakup.Show();
+			breakup.OnClickOk();
+			host.Game.Wait(1f);
+			var dialog = (GuildMessageDialog)Get(breakup, "msgDialog");
+			Assert.Equal("GLD_CANT_BREAKUP_REST_MEMBER", dialog.labelMessage.text);
+			dialog.OnTapOk();
+			host.Game.Wait(1f);
+			Assert.NotEqual(SceneId.GuildEntry, host.Game.CurrentScene);
+		}
+	}
+}

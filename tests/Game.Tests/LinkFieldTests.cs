@@ -1,0 +1,210 @@
+using System.Collections.Generic;
+using System.Linq;
+using LinkField;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The link field (guild battle on a 5x5 field): top, entry, the field, battles, members and results.</summary>
+	public class LinkFieldTests
+	{
+		/// <summary>Logs in and opens the link field from My Page's panel.</summary>
+		static Host Open(Dictionary<string, object> top = null)
+		{
+			var host = new Host();
+			EventScenes.LogIn(host);
+			if (top != null) host.Server.Replies["linkfield/top/"] = top;
+			host.Game.Call("MyPageLinkField", "OnClickEntryButton");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildLinkField));
+			host.Game.Wait(1);
+			return host;
+		}
+
+		/// <summary>Opens the field (the battle is in session).</summary>
+		static Host OpenField()
+		{
+			var host = Open();
+			host.Game.Call("LinkField", "OnEntryButton");
+			Assert.True(host.WaitFor(() => EventScenes.Find<LinkFieldMainView>() != null && (bool)EventScenes.Get(EventScenes.Find<LinkFieldMainView>(), "isInited")));
+			host.Game.Wait(0.5f);
+			return host;
+		}
+
+		static LinkFieldGridChildPrefab Cell(int no)
+		{
+			return EventScenes.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").First(c => (int)EventScenes.Get(c, "no") == no);
+		}
+
+		static void Attack(Host host, int no)
+		{
+			Cell(no).OnTapThis();
+			host.Game.Wait(0.5f);
+			host.Game.Call("LinkFieldBattleConfirm", "OnClickDone");
+			host.Game.Wait(1);
+		}
+
+		[Fact]
+		public void InSessionTheTopAlsoFetchesTheEntryData()
+		{
+			using var host = Open();
+			Assert.Equal(new[] { "linkfield/top/", "linkfield/entry/" }, host.Urls.Where(u => u.StartsWith("linkfield/")));
+		}
+
+		[Fact]
+		public void FieldShowsTheGridAndTickets()
+		{
+			using var host = OpenField();
+			Assert.Contains("linkfield/party/", host.Urls);
+			Assert.Contains("guild/chatlog/", host.Urls);
+			Assert.Equal(501L, System.Convert.ToInt64(host.Request("guild/chatlog/")["gid"]));
+			Assert.Equal("2", EventScenes.Label("ticketNumLabel"));
+			Assert.Equal(25, EventScenes.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").Length);
+			// Open cells can be attacked; defeated, spark and NPC cells cannot.
+			Assert.Equal("guild_linkfield_panel_3", Cell(1).transform.Find("bgSprite").GetComponent<UISprite>().spriteName);
+			Assert.Equal("guild_linkfield_panel_2", Cell(2).transform.Find("bgSprite").GetComponent<UISprite>().spriteName);
+			Assert.Equal("guild_linkfield_panel_0", Cell(5).transform.Find("bgSprite").GetComponent<UISprite>().spriteName);
+			Assert.True(Cell(5).transform.Find("defeatedMark").gameObject.activeSelf);
+			Assert.Equal("linkfield_spark_obj_blue", Cell(7).transform.Find("sparkMark").GetComponent<UISprite>().spriteName);
+			Assert.True(Cell(9).transform.Find("npcMark").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AttackingACellPlaysTheBattleAndShowsThePoints()
+		{
+			using var host = OpenField();
+			Cell(1).OnTapThis();
+			host.Game.Wait(0.5f);
+			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			host.Game.Call("LinkFieldBattleConfirm", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Battle));
+			var sent = host.Request("linkfield/battle/");
+			Assert.Equal(pid, sent["pid"]);
+			Assert.Equal(3, sent["field"]);
+			Assert.Equal(1, sent["grid"]);
+			Assert.True(host.WaitFor(() => EventScenes.Label("attackNumberLabel") == "1"));
+			Assert.Equal("[ffff00]30[-]", EventScenes.Label("battlePtLabel"));
+			Assert.Equal("400", EventScenes.Label("myGuildTotalPtLabel"));
+			Assert.Equal("Ghost Fleet", EventScenes.Label("userName"));
+			host.Game.Call("LinkFieldBattleResult", "OnClickReturn");
+			host.Game.Wait(1);
+			Assert.Contains("linkfield/status/", host.Urls);
+			Assert.Equal("1", EventScenes.Label("ticketNumLabel"));
+		}
+
+		[Fact]
+		public void AttackWithoutTicketsIsRefused()
+		{
+			using var host = Open();
+			var party = EventScenes.Data("linkfield/party/");
+			var status = EventScenes.Data("linkfield/status/");
+			((Dictionary<string, object>)status["status"])["ticket"] = 0;
+			party["status"] = status["status"];
+			host.Server.Replies["linkfield/party/"] = party;
+			host.Game.Call("LinkField", "OnEntryButton");
+			Assert.True(host.WaitFor(() => (bool)EventScenes.Get(EventScenes.Find<LinkFieldMainView>(), "isInited")));
+			Cell(1).OnTapThis();
+			Assert.Equal("LF_CANT_ATTACK_NO_COUNT", Alert.cautionDesc);
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
+			Assert.DoesNotContain("linkfield/battle/", host.Urls);
+		}
+
+		[Theory]
+		[InlineData(20, "LF_UPDATED_FIELD")]
+		[InlineData(21, "LF_SMASHED_ALREADY")]
+		public void AttackOnAChangedFieldTellsSoAndReloads(int rcode, string message)
+		{
+			using var host = OpenField();
+			host.Server.Replies["linkfield/battle/"] = new Dictionary<string, object> { { "rcode", rcode } };
+			Attack(host, 1);
+			Assert.Equal(message, Alert.cautionDesc);
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
+			Assert.NotEqual(SceneId.Battle, host.Game.CurrentScene);
+		}
+
+		[Fact]
+		public void MemberSettingShowsTheRolesAndSendsTheEditedOnes()
+		{
+			using var host = Open();
+			host.Game.Call("LinkFieldFirstView", "OnTapMemberSettingButton");
+			host.Game.Wait(1);
+			Assert.Contains("linkfield/member/", host.Urls);
+			Assert.Equal("Sora", EventScenes.Text(host, "bossPrefab/userNameLabel"));
+			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapMemberSettingButton");
+			host.Game.Wait(0.5f);
+			var rows = EventScenes.FindAll<LinkFieldMemberSettingPrefab>("prefab(Clone)");
+			var rin = rows.First(r => r.transform.Find("userNameLabel").GetComponent<UILabel>().text == "Rin");
+			var sora = rows.First(r => r.transform.Find("userNameLabel").GetComponent<UILabel>().text == "Sora");
+			// One boss only; at most two members of three people.
+			rin.OnTapSetBossButton();
+			Assert.Equal("common_btn_type06_pink_off", rin.transform.Find("setBossButton").GetComponent<UISprite>().spriteName);
+			rin.OnTapSetMemberButton();
+			Assert.Equal("2/2", EventScenes.Label("memberStatusLabel"));
+			sora.OnTapSetMemberButton();
+			Assert.Equal("1/1", EventScenes.Label("bossStatusLabel"));
+			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapDecisionButton");
+			host.Game.Wait(1);
+			var sent = ((object[])host.Request("linkfield/member/setting/")["member"]).Cast<Dictionary<string, object>>()
+				.Select(m => m["uid"] + ":" + m["type"]).ToArray();
+			Assert.Equal(new[] { "100001:1", "100002:2", "100004:1" }, sent);
+			Assert.Equal("LF_SUCCESSED_REGISTER", Alert.cautionDesc);
+		}
+
+		[Theory]
+		[InlineData(2, "LF_CANT_SETTING_AUTH")]
+		[InlineData(3, "LF_INVALID_SETTING")]
+		[InlineData(9, "LF_CANT_SETTING")]
+		public void RefusedMemberSettingSaysWhy(int rcode, string message)
+		{
+			using var host = Open();
+			host.Server.Replies["linkfield/member/setting/"] = new Dictionary<string, object> { { "rcode", rcode } };
+			host.Game.Call("LinkFieldFirstView", "OnTapMemberSettingButton");
+			host.Game.Wait(1);
+			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapMemberSettingButton");
+			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapDecisionButton");
+			host.Game.Wait(1);
+			Assert.Equal(message, Alert.cautionDesc);
+		}
+
+		[Fact]
+		public void ResultsListTheRoundsAndTheirMvps()
+		{
+			using var host = Open();
+			host.Game.Call("LinkFieldFirstView", "OnTapResultButton");
+			host.Game.Wait(1);
+			Assert.Contains("linkfield/result/", host.Urls);
+			// Latest round first.
+			Assert.Equal(new[] { "Sky Lancers", "Iron Wolves" }, EventScenes.Texts(host, "prefab(Clone)/vsGuildNameLabel"));
+			var latest = EventScenes.FindAll<LinkFieldResultPrefab>("prefab(Clone)").First();
+			latest.OnTapToShowMVP();
+			host.Game.Wait(1);
+			Assert.Equal(2, host.Request("linkfield/result/ranking/")["round"]);
+			Assert.Equal(new[] { "Sora", "Player One", "Player One", "Rin" }, EventScenes.Texts(host, "prefab(Clone)/userNameLabel"));
+		}
+
+		[Fact]
+		public void HistoryShowsAnOldFieldAsReadOnly()
+		{
+			using var host = OpenField();
+			var row = EventScenes.Find<LinkFieldHistoryButtonsPrefab>("prefab(Clone)");
+			row.OnTapThisPrefab(EventScenes.Button("1"));
+			host.Game.Wait(1);
+			Assert.Equal(1, host.Request("linkfield/grid/")["sfield"]);
+			Assert.Equal(1, host.Request("linkfield/grid/")["efield"]);
+			Assert.True(Cell(1).transform.Find("defeatedMark").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void GuildEntryBeforeEnteringRegistersTheGuild()
+		{
+			var top = EventScenes.Data("linkfield/top/");
+			top["isregist"] = 0;
+			top["stcode"] = 1;
+			using var host = Open(top);
+			Assert.Equal("LF_MSG_ENTRY_MASTER_ONLY", EventScenes.Label("otherDescLabel"));
+			host.Game.Call("LinkField", "OnEntryButton");
+			host.Game.Wait(1);
+			Assert.Contains("linkfield/guildentry/", host.Urls);
+			Assert.DoesNotContain("linkfield/party/", host.Urls);
+		}
+	}
+}

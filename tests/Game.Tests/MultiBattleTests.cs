@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Linq;
+using MultiBattle;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The multi battle: rooms, joining, party, ready, the battle and its result, popups and invitations.</summary>
+	public class MultiBattleTests
+	{
+		/// <summary>Logs in (the debug menu shown) and opens the multi battle from My Page's debug menu.</summary>
+		static Host Open()
+		{
+			var host = new Host();
+			EventScenes.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(EventScenes.Button("MultiBattle"));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
+			host.Game.Wait(1);
+			return host;
+		}
+
+		static T Panel<T>() where T : MultiBattlePanel
+		{
+			return EventScenes.Find<T>();
+		}
+
+		/// <summary>Home, "any" or "friend" rooms, then the room list.</summary>
+		static void FindRooms(Host host, string kind = "any")
+		{
+			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button(kind));
+			host.Game.Wait(0.5f);
+			Panel<MultiBattleRoomSelect>().OnPressButton(EventScenes.Button("find"));
+			host.Game.Wait(1);
+		}
+
+		/// <summary>Joins the first room listed: the room's lobby.</summary>
+		static Host Join()
+		{
+			var host = Open();
+			FindRooms(host);
+			UnityEngine.Object.FindObjectsOfType<MultiBattleRoomItem>().First().OnPressButton();
+			host.Game.Wait(1);
+			Assert.NotNull(Panel<MultiBattleBattleReady>());
+			return host;
+		}
+
+		/// <summary>The room's status as the server tells it, in that state.</summary>
+		static Dictionary<string, object> Status(int roomsts)
+		{
+			var reply = EventScenes.Data("multibattle/start/");
+			((Dictionary<string, object>)reply["status"])["roomsts"] = roomsts;
+			return reply;
+		}
+
+		static MultiBattleMember Slot(string uname)
+		{
+			return UnityEngine.Object.FindObjectsOfType<MultiBattleMember>().First(m => m.data != null && m.data.uname == uname);
+		}
+
+		[Theory]
+		[InlineData("any", "0")]
+		[InlineData("friend", "1")]
+		public void RoomListShowsTheRoomsOfThatKind(string kind, string type)
+		{
+			using var host = Open();
+			Assert.Contains("multibattle/", host.Urls);
+			FindRooms(host, kind);
+			Assert.Equal(type, host.Request("multibattle/room/")["type"]);
+			Assert.Equal(new[] { "Sora's room", "Rin's room" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			Assert.Equal(new[] { "Green Plains", "Ash Valley" }, EventScenes.Texts(host, "itemPrefab(Clone)/areaLabel"));
+		}
+
+		[Fact]
+		public void JoiningARoomShowsItsMembers()
+		{
+			using var host = Join();
+			Assert.Equal("7001", host.Request("multibattle/room/entry/")["roomid"]);
+			// Two members of three places; the empty place shows no one.
+			Assert.Equal(new[] { "Sora", "Player One", "" }, EventScenes.Labels("nameLabel"));
+			Assert.Equal(new[] { "MULTI_BTL_NOABILITY", "Twin Strike", "" }, EventScenes.Labels("skillLabel"));
+			Assert.True(EventScenes.Find<Commons.LongTap>("readyButton").isEnabled);
+		}
+
+		[Fact]
+		public void RefusedJoinShowsTheServersText()
+		{
+			using var host = Open();
+			FindRooms(host);
+			host.Server.Replies["multibattle/room/entry/"] = new Dictionary<string, object> { { "rcode", 1 }, { "err_info", "The room is full." } };
+			UnityEngine.Object.FindObjectsOfType<MultiBattleRoomItem>().First().OnPressButton();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(0.5f);
+			Assert.Equal("The room is full.", EventScenes.Label("msgLabel"));
+			Assert.Null(Panel<MultiBattleBattleReady>());
+		}
+
+		[Fact]
+		public void ReadyIsSentOnceAndThenLocked()
+		{
+			using var host = Join();
+			Panel<MultiBattleBattleReady>().OnPressButton(EventScenes.Button("ready"));
+			host.Game.Wait(1);
+			Assert.Equal("7001", host.Request("multibattle/ready/")["roomid"]);
+			Assert.False(EventScenes.Find<Commons.LongTap>("readyButton").isEnabled);
+		}
+
+		[Fact]
+		public void PartyChangeSendsThePartyPicked()
+		{
+			using var host = Join();
+			Slot("Player One").OnClickChange();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(1);
+			Assert.Contains("multibattle/party/", host.Urls);
+			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			host.Game.Call("MultiBattlePopupParty", "OnPressSelect");
+			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/party/change/")));
+			Assert.Equal(pid.ToString(), host.Request("multibattle/party/change/")["pid"]);
+		}
+
+		[Fact]
+		public void FriendInviteSendsTheFriendPicked()
+		{
+			using var host = Join();
+			Slot("Player One").OnClickInvite();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(1);
+			Assert.Equal(new[] { "Sora", "Rin" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			UnityEngine.Object.FindObjectsOfType<MultiBattleFriendItem>().Last().OnClickFriend();
+			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/invite/execute/")));
+			Assert.Equal("100004", host.Request("multibattle/invite/execute/")["target"]);
+		}
+
+		[Fact]
+		public void BattleWaitsForTheOwnerThenPlaysAndShowsTheResult()
+		{
+			using var host = Join();
+			host.Server.Replies["multibattle/room/status/"] = Status(1);
+			Assert.True(host.WaitFor(() => Panel<MultiBattleBattleWait>() != null, 20));
+			host.Game.Wait(3);
+			Assert.Equal(new[] { "5000", "5000" }, EventScenes.Texts(host, "player/powerLabel"));
+			// The enemy of a pair: its info asks for that index of the room.
+			EventScenes.Find<MultiBattleStartAnim>("1").OnPressEnemyButton();
+			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/room/npc/")));
+			Assert.Equal("1", host.Request("multibattle/room/npc/")["index"]);
+			host.Game.Wait(1);
+			Assert.Equal("Goblin", EventScenes.Text(host, "nameLabel"));
+			host.Game.Call("MultiBattlePopupInfo", "OnPressClose");
+			host.Server.Replies["multibattle/room/status/"] = Status(2);
+			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/result/"), 20));
+			Assert.Equal("7001", host.Request("multibattle/result/")["roomid"]);
+			Assert.True(host.WaitFor(() => Panel<MultiBattleBattleResult>() != null, 30));
+			host.Game.Wait(1);
+			Assert.Equal(new[] { "Sora", "Player One" }, EventScenes.Texts(host, "MultiBattleBattleResult/0/nameLabel").Concat(EventScenes.Texts(host, "MultiBattleBattleResult/1/nameLabel")));
+			Panel<MultiBattleBattleResult>().OnPressButton(EventScenes.Button("touch"));
+			Assert.Equal(new[] { "Stamina Potion", "CMN_COIN" }, EventScenes.Texts(host, "totalItemPrefab(Clone)/icon/name"));
+			Panel<MultiBattleBattleResult>().OnPressButton(EventScenes.Button("ok"));
+			Assert.True(host.WaitFor(() => Panel<MultiBattleHome>() != null));
+			Assert.Equal(2, host.Urls.Count(u => u == "multibattle/"));
+		}
+
+		[Fact]
+		public void InvitationFromMyPageJoinsThatRoom()
+		{
+			using var host = new Host();
+			EventScenes.LogIn(host);
+			host.Game.Call("Header", "OnPressMultiAlert");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(1);
+			Assert.Equal(new[] { "Sora's friends", "Rin's friends" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			UnityEngine.Object.FindObjectsOfType<MultiBattleInviteRoomItem>().Last().OnPressButton();
+			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/room/entry/")));
+			Assert.Equal(((int)MultiBattlePanel.CONTENT.BATTLEREADY).ToString(), host.Request("multibattle/")["cont"]);
+			Assert.Equal("7004", host.Request("multibattle/room/entry/")["roomid"]);
+		}
+
+		[Fact]
+		public void AbilityPopupOffersOnlyOwnedSkills()
+		{
+			using var host = Open();
+			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button("ability"));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(0.5f);
+			Assert.Contains("multibattle/ability/", host.Urls);
+			Assert.Equal(new[] { "Twin Strike" }, EventScenes.Texts(host, "itemPrefab(Clone)/namelabel"));
+			host.Game.Call("MultiBattlePopupAbility", "OnPressClose");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
+		}
+
+		[Fact]
+		public void NewRoomStartsFromTheAreasOfTheModePicked()
+		{
+			using var host = Open();
+			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button("friend"));
+			host.Game.Wait(0.5f);
+			Panel<MultiBattleRoomSelect>().OnPressButton(EventScenes.Button("create"));
+			host.Game.Wait(1);
+			Assert.Equal("MULTI_BTL_REMAIN2 days", EventScenes.Label("remainLabel"));
+			Panel<MultiBattleModeSelect>().OnPressButton(EventScenes.Button("normal"));
+			host.Game.Wait(1);
+			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<MultiBattleAreaItem>().Count(a => a.data != null));
+		}
+	}
+}
