@@ -29,7 +29,7 @@ public class ColosseumShinouRecord : ColosseumPopup
 	/// <summary>
 	/// The order here is the display order of the rows.
 	/// </summary>
-	private List<RecordInfo> recInfo = new List<RecordInfo>()
+	protected List<RecordInfo> recInfo = new List<RecordInfo>()
 	{
 		new RecordInfo("evpoint",					new LocalizeText("CLSM_RECORD_TOTAL_EP"),				new LocalizeText("CLSM_RECORD_TOTAL_EP_UNIT"), true),
 		new RecordInfo("evrank",					new LocalizeText("CLSM_RECORD_RANK"),					new LocalizeText("CMN_RANK_UNIT"), true),

@@ -1,36 +1,7 @@
-using UnityEngine;
-
 /// <summary>
 /// A label that pops up after delay seconds (for example "Lv UP!!"), plays its tweens and goes
-/// away when they call OnHide.
+/// away when they call OnHide: the same pop as BattleMiss.
 /// </summary>
-public class PopupLabel : MonoBehaviour
+public class PopupLabel : BattleMiss
 {
-	public UILabel label;
-	public float delay;
-
-	void Start()
-	{
-		label.gameObject.SetActive(false);
-		if (delay > 0f)
-			Invoke("Execute", delay);
-		else
-			Execute();
-	}
-
-	void Execute()
-	{
-		label.gameObject.SetActive(true);
-		foreach (UITweener tween in label.GetComponents<UITweener>())
-		{
-			tween.ResetToBeginning();
-			tween.PlayForward();
-		}
-	}
-
-	public void OnHide()
-	{
-		gameObject.SetActive(false);
-		Destroy(gameObject);
-	}
 }

@@ -269,17 +269,8 @@ public class SpineUtility : MonoBehaviour
 	/// </summary>
 	public TrackEntry SetAnimation(string animationName, bool loop = true)
 	{
-		SkeletonAnimation sa = skeletonAnimation;
-		if (!sa.valid)
-		{
-			return null;
-		}
-		Spine.Animation animation = sa.skeleton.Data.FindAnimation(animationName);
-		if (animation == null)
-		{
-			return null;
-		}
-		return sa.state.SetAnimation(0, animation, loop);
+		Spine.Animation animation = FindAnimation(animationName);
+		return (animation != null) ? skeletonAnimation.state.SetAnimation(0, animation, loop) : null;
 	}
 
 	/// <summary>Plays the INV_ version of the animation when inv and the skeleton has it.</summary>
@@ -300,17 +291,18 @@ public class SpineUtility : MonoBehaviour
 	/// </summary>
 	public TrackEntry AddAnimation(string animationName, bool loop, float delay = 0f)
 	{
+		Spine.Animation animation = FindAnimation(animationName);
+		return (animation != null) ? skeletonAnimation.state.AddAnimation(0, animation, loop, delay) : null;
+	}
+
+	/// <summary>
+	/// The skeleton's animation of that name; null without a skeleton or when it has no such
+	/// animation.
+	/// </summary>
+	private Spine.Animation FindAnimation(string animationName)
+	{
 		SkeletonAnimation sa = skeletonAnimation;
-		if (!sa.valid)
-		{
-			return null;
-		}
-		Spine.Animation animation = sa.skeleton.Data.FindAnimation(animationName);
-		if (animation == null)
-		{
-			return null;
-		}
-		return sa.state.AddAnimation(0, animation, loop, delay);
+		return sa.valid ? sa.skeleton.Data.FindAnimation(animationName) : null;
 	}
 
 	public TrackEntry AddAnimation(CHRANIM anim, bool loop, float delay = 0f)

@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Collections.Generic;
 
 namespace MultiBattle
@@ -7,18 +6,13 @@ namespace MultiBattle
 	/// Popup listing the rooms the player is invited to; picking one opens the multi battle ready
 	/// panel with that room id, which joins the room.
 	/// </summary>
-	public class MultiBattlePopupInvite : MultiBattlePopupBase
+	public class MultiBattlePopupInvite : MultiBattlePopupList<RoomData, MultiBattleInviteRoomItem>
 	{
 		/// <summary>The popup list of MultiBattlePopup finds this popup by its type.</summary>
 		public MultiBattlePopupInvite()
 		{
 			popupType = POPUPTYPE.INVITE;
 		}
-
-		[SerializeField] private AssetBundleLoader	loader;
-		[SerializeField] private UIScrollView		scrollView;
-		[SerializeField] private GameObject			itemPrefab;
-		[SerializeField] private UISlider			slider;
 
 		public class Param
 		{
@@ -27,72 +21,27 @@ namespace MultiBattle
 			}
 		}
 
-		private CharacterIconAsset	iconAsset	= null;
-		private List<RoomData>		contents	= new List<RoomData>();
+		protected override string url { get { return "multibattle/invite/"; } }
 
-		//-----------------------------------------------------------------
-		public override void Show(object param, UIPopup.Callback callback)
+		protected override IEnumerable<RoomData> ReadContents(IDictionary<string, object> param)
 		{
-			onClose = callback;
-
-			var service = new ProtocolService.DefaultService();
-			service.url = "multibattle/invite/";
-			service.onRecieveResponse += this.OnReceiveProtocol;
-			service.isLoading = false;
-			ProtocolManager.Request(service);
-			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
+			return new RoomListData(param).rooms;
 		}
 
-		public void OnReceiveProtocol(ProtocolService.ProtocolServiceBase service)
+		protected override CharaData Favorite(RoomData data)
 		{
-			if (iconAsset == null) {
-				iconAsset = new CharacterIconAsset(loader);
-			}
-
-			contents.Clear();
-			contents.AddRange(new RoomListData(service.responseObject.param).rooms);
-
-			loader.Clear();
-			foreach (var data in contents) {
-				if (data.favorite.mid != 0)
-					iconAsset.AddLoadMasterId(data.favorite.mid);
-			}
-			EventDelegate.Set(loader.onLoad, OnLoadAsset);
-			loader.Load(true);
+			return data.favorite;
 		}
 
-		public void OnLoadAsset()
+		protected override void InitItem(MultiBattleInviteRoomItem item, CharacterIconAsset asset)
 		{
-			MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
-			gameObject.SetActive(true);
-
-			var content = scrollView.GetComponent<UIScrollContent>();
-			content.ResetAll();
-			scrollView.restrictWithinPanel = true;
-			content.onInitializeItem	= OnInitializeItem;
-			content.minIndex	= 0;
-			content.maxIndex	= contents.Count - 1;
-			var num	= System.Math.Min(contents.Count, UIScrollContent.SHOW_MAX);
-			for (int i=0; i < num; i++)
-			{
-				GameObject	work	= NGUITools.AddChild(scrollView.gameObject, itemPrefab);
-
-				var item		= work.GetComponent<MultiBattleInviteRoomItem>();
-				item.asset		= iconAsset;
-				item.onClick	= OnClickItem;
-
-				OnInitializeItem(work, 0, i);
-			}
-			content.SortBasedOnScrollMovement();
-			scrollView.ResetPosition();
-			slider.value = 0.0f;
-
-			Show(onClose);
+			item.asset		= asset;
+			item.onClick	= OnClickItem;
 		}
 
-		public void OnInitializeItem(GameObject obj, int wrapIdx, int realIdx)
+		protected override void SetData(MultiBattleInviteRoomItem item, RoomData data)
 		{
-			obj.GetComponent<MultiBattleInviteRoomItem>().data = contents[realIdx];
+			item.data = data;
 		}
 
 		private void OnClickItem(MultiBattleInviteRoomItem item)
@@ -104,11 +53,6 @@ namespace MultiBattle
 			Close(roomid);
 			// The ready panel takes a room id string as an invitation and joins that room.
 			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MultiBattle, new BootParam(MultiBattlePanel.CONTENT.BATTLEREADY, roomid));
-		}
-
-		public void OnPressClose()
-		{
-			Close(string.Empty);
 		}
 	}
 }

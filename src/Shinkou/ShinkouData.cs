@@ -392,14 +392,15 @@ namespace Shinkou
     /// The shinkou/ reply as the top screen reads it: the companions, the selected one's mid, the
     /// number of presents waiting and the opening action.
     /// </summary>
-    public class ShinkouData
+    public class ShinkouData : ShinkouNaviData
     {
-        public long mid;
-        public List<MikoInfo> miko_list = new List<MikoInfo>();
         public int present_num;
         public ColosseumData.NaviAction openingAction;
 
-        public ShinkouData(IDictionary<string, object> data)
+        /// <summary>
+        /// The companions and the selected mid are read by ShinkouNaviData.
+        /// </summary>
+        public ShinkouData(IDictionary<string, object> data) : base(data)
         {
             if (data == null)
             {
@@ -407,18 +408,6 @@ namespace Shinkou
             }
 
             object obj;
-            if (data.TryGetValue("select_mid", out obj))
-            {
-                mid = long.Parse(obj.ToString());
-            }
-            if (data.TryGetValue("miko_list", out obj))
-            {
-                object[] objects = obj as object[];
-                for (int i = 0; i < objects.Length; i++)
-                {
-                    miko_list.Add(new MikoInfo(objects[i] as IDictionary<string, object>));
-                }
-            }
             if (data.TryGetValue("present_num", out obj))
             {
                 present_num = int.Parse(obj.ToString());

@@ -3,32 +3,15 @@ using System.Collections.Generic;
 namespace Shinkou
 {
 	/// <summary>
-	/// The shinkou/ reply as the select popup reads it: every companion and the selected one's mid.
+	/// The shinkou/ reply as the select popup reads it: every companion and the selected one's mid,
+	/// read as ShinkouNaviData reads them.
 	/// </summary>
-	public class ShinkouSelectData
+	public class ShinkouSelectData : ShinkouNaviData
 	{
-		public long mid;
-		public List<MikoInfo> mikolist = new List<MikoInfo>();
+		public List<MikoInfo> mikolist { get { return miko_list; } }
 
-		public ShinkouSelectData(IDictionary<string, object> data)
+		public ShinkouSelectData(IDictionary<string, object> data) : base(data)
 		{
-			if (data == null)
-			{
-				return;
-			}
-
-			object obj;
-			if (data.TryGetValue("select_mid", out obj))
-			{
-				mid = long.Parse(obj.ToString());
-			}
-			if (data.TryGetValue("miko_list", out obj))
-			{
-				foreach (object o in obj as object[])
-				{
-					mikolist.Add(new MikoInfo(o as IDictionary<string, object>));
-				}
-			}
 		}
 	}
 }

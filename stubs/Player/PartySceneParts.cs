@@ -31,12 +31,6 @@ namespace Player
 		/// readied here as those Awakes do.</summary>
 		public static void Add(string name, GameObject root)
 		{
-			if (name.StartsWith("Party"))
-			{
-				// The page arrows' tween (an abstract UITweener field, which the scene builder leaves empty).
-				foreach (var arrow in root.GetComponentsInChildren<ArrowButton>(true))
-					if (arrow.tween == null) arrow.tween = arrow.gameObject.AddComponent<TweenAlpha>();
-			}
 			switch (name)
 			{
 				case "PartyEdit":

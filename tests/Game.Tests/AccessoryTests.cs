@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.CharacterScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -21,12 +21,12 @@ namespace Game.Tests
 
 		static string[] Shown()
 		{
-			return All<AccessoryIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy)
+			return FindAll<AccessoryIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy)
 				.OrderBy(i => i.transform.parent.GetSiblingIndex()).ThenBy(i => i.transform.GetSiblingIndex())
 				.Select(i => i.data.eid ?? i.data.mid.ToString()).ToArray();
 		}
 
-		static AccessoryIcon Icon(string eid) { return All<AccessoryIcon>().First(i => i.data != null && i.data.eid == eid); }
+		static AccessoryIcon Icon(string eid) { return FindAll<AccessoryIcon>().First(i => i.data != null && i.data.eid == eid); }
 
 		[Fact]
 		public void ListShowsTheAccessoriesByRarityDescending()
@@ -109,7 +109,7 @@ namespace Game.Tests
 			Open(host, SceneId.AcceBook);
 			Assert.Contains("book/accessory/", host.Urls);
 			Assert.Equal("1/2", Label("AcceBook/numCount"));
-			var icons = All<AccessoryIcon>().Where(i => i.data != null).ToDictionary(i => i.data.mid);
+			var icons = FindAll<AccessoryIcon>().Where(i => i.data != null).ToDictionary(i => i.data.mid);
 			Assert.False(icons[7001].data.disable);
 			Assert.True(icons[7002].data.disable);
 			Assert.Equal("MaxLv 30", icons[7002].data.sortDispParam);

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Player;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -31,8 +31,6 @@ namespace Game.Tests
 			host.Dispose();
 		}
 
-		static string Text(string path) { return CommonUiTests.Text(path); }
-		static bool Shown(string path) { return GameHost.Find(path) != null; }
 
 		static Dictionary<string, object> Reply(Dictionary<string, object> header, params (string key, object value)[] fields)
 		{
@@ -60,9 +58,9 @@ namespace Game.Tests
 			OpenHelp();
 			Assert.True(AlertShown());
 			Assert.True(Shown("Alert/errorCodeView"));
-			Assert.Equal("Application error", Text("Alert/errorTitle"));
-			Assert.Equal("Error code: E4012", Text("Alert/errorCodeLabel"));
-			Assert.Equal("The page could not be found.", Text("Alert/errorDescLabel"));
+			Assert.Equal("Application error", Label("Alert/errorTitle"));
+			Assert.Equal("Error code: E4012", Label("Alert/errorCodeLabel"));
+			Assert.Equal("The page could not be found.", Label("Alert/errorDescLabel"));
 			Assert.True(Shown("Alert/noRetry"));
 			Assert.False(Shown("Alert/retryable"));
 			Assert.False(SceneManager.instance.isLoadingActive);
@@ -101,9 +99,9 @@ namespace Game.Tests
 			OpenHelp();
 			Assert.True(AlertShown());
 			Assert.True(Shown("Alert/maintenaunceView"));
-			Assert.Equal("Scheduled maintenance", Text("Alert/mainteTitleLabel"));
-			Assert.Equal("2024/05/01 10:00 - 2024/05/01 12:30", Text("Alert/mainteTimeLabel"));
-			Assert.Equal("New quests are on the way.", Text("Alert/mainteDescLabel"));
+			Assert.Equal("Scheduled maintenance", Label("Alert/mainteTitleLabel"));
+			Assert.Equal("2024/05/01 10:00 - 2024/05/01 12:30", Label("Alert/mainteTimeLabel"));
+			Assert.Equal("New quests are on the way.", Label("Alert/mainteDescLabel"));
 			Assert.False(Shown("Alert/mainteNoTimeLabel"));
 			Assert.False(Shown("Alert/retryable"));
 			host.Game.Call("Alert", "OnPressHome");
@@ -119,7 +117,7 @@ namespace Game.Tests
 				{ "mainte_start", new object[] { 2024, 5, 1, 10, 0 } } });
 			OpenHelp();
 			Assert.True(AlertShown());
-			Assert.Equal("Back soon.", Text("Alert/mainteNoTimeLabel"));
+			Assert.Equal("Back soon.", Label("Alert/mainteNoTimeLabel"));
 			Assert.False(Shown("Alert/mainteTimeLabel"));
 		}
 
@@ -142,7 +140,7 @@ namespace Game.Tests
 			Assert.True(SceneManager.instance.isLoadingActive);
 			Assert.True(host.WaitFor(() => !SceneManager.instance.isLoadingActive));
 			Assert.Equal(2, host.Urls.Count(u => u == "announce/url/"));
-			Assert.Equal("Help", Text("CommonWebView/titleLabel"));
+			Assert.Equal("Help", Label("CommonWebView/titleLabel"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.CommonWebView));
 		}
 
@@ -154,10 +152,10 @@ namespace Game.Tests
 				("title", "Open the page?"), ("msg", "It leaves the game."), ("oktxt", "Open"), ("notxt", "Stay"));
 			OpenHelp();
 			Assert.True(AlertShown());
-			Assert.Equal("Open the page?", Text("Alert/confirmTitle"));
-			Assert.Equal("It leaves the game.", Text("Alert/confirmMessage"));
-			Assert.Equal("Open", Text("Alert/confirmOKLabel"));
-			Assert.Equal("Stay", Text("Alert/confirmCancelLabel"));
+			Assert.Equal("Open the page?", Label("Alert/confirmTitle"));
+			Assert.Equal("It leaves the game.", Label("Alert/confirmMessage"));
+			Assert.Equal("Open", Label("Alert/confirmOKLabel"));
+			Assert.Equal("Stay", Label("Alert/confirmCancelLabel"));
 			Assert.False(ProtocolManager.instance.IsDisabled());
 			Assert.False(host.Request("announce/url/").ContainsKey("_confirm_"));
 
@@ -165,7 +163,7 @@ namespace Game.Tests
 			host.Game.Call("Alert", "OnConfirmOK");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.CommonWebView && !SceneManager.instance.isLoadingActive));
 			Assert.Equal("1", host.Request("announce/url/")["_confirm_"]);
-			Assert.Equal("Help", Text("CommonWebView/titleLabel"));
+			Assert.Equal("Help", Label("CommonWebView/titleLabel"));
 		}
 
 		[Fact]
@@ -176,8 +174,8 @@ namespace Game.Tests
 				("title", "Not now"), ("msg", "Help is being updated."), ("remv", (int)SceneId.CommonWebView));
 			OpenHelp();
 			Assert.True(AlertShown());
-			Assert.Equal("Not now", Text("Alert/cancelTitle"));
-			Assert.Equal("Help is being updated.", Text("Alert/cancelMessage"));
+			Assert.Equal("Not now", Label("Alert/cancelTitle"));
+			Assert.Equal("Help is being updated.", Label("Alert/cancelMessage"));
 			host.Game.Call("Alert", "OnPressClose");
 			Assert.True(host.WaitFor(() => !SceneManager.instance.sceneIds.Contains(SceneId.Alert)));
 			Assert.DoesNotContain(SceneId.CommonWebView, SceneManager.instance.sceneIds);
@@ -188,7 +186,7 @@ namespace Game.Tests
 				("title", "Not now"), ("next", (int)SceneId.Quest));
 			OpenHelp();
 			Assert.True(AlertShown());
-			Assert.Equal("Unexpected error", Text("Alert/cancelTitle"));
+			Assert.Equal("Unexpected error", Label("Alert/cancelTitle"));
 			host.Game.Call("Alert", "OnPressHome");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
 		}
@@ -202,7 +200,7 @@ namespace Game.Tests
 			host.Game.Call("Footer", "OnPressBattleLock");
 			Assert.True(AlertShown());
 			Assert.True(Shown("Alert/caution"));
-			Assert.Equal("[4C1D00]Battles open" + Environment.NewLine + "at level 5[-]", Text("Alert/cautionDescLabel"));
+			Assert.Equal("[4C1D00]Battles open" + Environment.NewLine + "at level 5[-]", Label("Alert/cautionDescLabel"));
 			Assert.False(Shown("Alert/noRetry"));
 			Assert.False(Shown("Alert/retryable"));
 			host.Game.Call("Alert", "OnPressClose");
@@ -217,7 +215,7 @@ namespace Game.Tests
 		{
 			host.LogIn();
 			var menu = UnityEngine.Object.FindObjectOfType<MypageSubMenu>();
-			var popup = (UIPopup)typeof(MypageSubMenu).GetField("cacheUpdatePopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu);
+			var popup = Field<UIPopup>(menu, "cacheUpdatePopup");
 			menu.OnPressSubMenu(new GameObject("CacheUpdate"));
 			Assert.True(popup.gameObject.activeSelf);
 			popup.Hide(new GameObject("no"));
@@ -245,8 +243,8 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ErrorDialog && Shown("ErrorDialog/main")));
 			Assert.DoesNotContain("shop/stone/check/", host.Urls);
 			Assert.True(Shown("ErrorDialog/errorCodeView"));
-			Assert.Equal("Unexpected error", Text("ErrorDialog/errorTitle"));
-			Assert.Equal("Error code: 2005", Text("ErrorDialog/errorCodeLabel"));
+			Assert.Equal("Unexpected error", Label("ErrorDialog/errorTitle"));
+			Assert.Equal("Error code: 2005", Label("ErrorDialog/errorCodeLabel"));
 			Assert.True(Shown("ErrorDialog/noRetry"));
 		}
 	}

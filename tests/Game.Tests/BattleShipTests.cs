@@ -11,9 +11,9 @@ namespace Game.Tests
 		static Host Open(Dictionary<string, object> top = null)
 		{
 			var host = new Host();
-			EventScenes.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
 			if (top != null) host.Server.Replies["battleship/top/"] = top;
-			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(EventScenes.Button("BattleShip"));
+			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("BattleShip"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.BattleShip));
 			host.Game.Wait(1);
 			return host;
@@ -30,7 +30,7 @@ namespace Game.Tests
 		/// <summary>The entry data of a state: the top reply with the player entered.</summary>
 		static Dictionary<string, object> Entered(int state, int remain)
 		{
-			var top = EventScenes.Data("battleship/entry/");
+			var top = Util.Data("battleship/entry/");
 			top["state"] = state;
 			((Dictionary<string, object>)top["userdata"])["remain"] = remain;
 			return top;
@@ -41,13 +41,13 @@ namespace Game.Tests
 		{
 			using var host = Open();
 			Assert.Contains("battleship/top/", host.Urls);
-			Assert.Equal("BTLSHP_DESC_MANY_STAGE", EventScenes.Label("entryDescLabel"));
+			Assert.Equal("BTLSHP_DESC_MANY_STAGE", Util.Label("entryDescLabel"));
 			Enter(host, "South Sea");
 			Assert.Equal(2, host.Request("battleship/entry/")["aid"]);
-			Assert.Equal("15", EventScenes.Label("myRankLabel"));
-			Assert.Equal("4200", EventScenes.Label("myScoreLabel"));
+			Assert.Equal("15", Util.Label("myRankLabel"));
+			Assert.Equal("4200", Util.Label("myScoreLabel"));
 			// The top rankers are shown by rank, whatever the order sent.
-			Assert.Equal(new[] { "Kai", "Sora", "Rin" }, EventScenes.Labels("userNameLabel"));
+			Assert.Equal(new[] { "Kai", "Sora", "Rin" }, Util.Labels("userNameLabel"));
 		}
 
 		[Fact]
@@ -62,7 +62,7 @@ namespace Game.Tests
 		[Fact]
 		public void EntryAfterTheEventIsRefused()
 		{
-			var top = EventScenes.Data("battleship/top/");
+			var top = Util.Data("battleship/top/");
 			top["state"] = 3;
 			using var host = Open(top);
 			Enter(host, "North Sea");
@@ -77,16 +77,16 @@ namespace Game.Tests
 			using var host = Open(Entered(2, 3));
 			host.Game.Call("BattleShip", "OnTapSelectPartyButton");
 			host.Game.Wait(1);
-			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			int pid = Util.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
 			host.Game.Call("BattleShipPartyView", "OnTapExecuteBattleButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Battle));
 			Assert.Equal(pid, host.Request("battleship/battle/")["pid"]);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.BattleShipResult));
 			host.Game.Wait(1);
-			Assert.Equal("5150pt", EventScenes.Label("totalScoreLabel"));
-			Assert.Equal("+500", EventScenes.Label("perfectWinLabel"));
-			Assert.Equal("12", EventScenes.Label("currentRankLabel"));
-			Assert.Equal("Ghost Fleet", EventScenes.Label("userName"));
+			Assert.Equal("5150pt", Util.Label("totalScoreLabel"));
+			Assert.Equal("+500", Util.Label("perfectWinLabel"));
+			Assert.Equal("12", Util.Label("currentRankLabel"));
+			Assert.Equal("Ghost Fleet", Util.Label("userName"));
 		}
 
 		[Theory]
@@ -99,7 +99,7 @@ namespace Game.Tests
 			host.Game.Call("BattleShip", "OnTapSelectPartyButton");
 			Assert.Equal(message, Alert.cautionDesc);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
-			Assert.Null(EventScenes.Find<Commons.PartySelector>());
+			Assert.Null(Util.Find<Commons.PartySelector>());
 		}
 
 		[Fact]
@@ -111,7 +111,7 @@ namespace Game.Tests
 			host.Game.Call("BattleShipPartyView", "OnTapExecuteBattleButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
 			Assert.Equal("The fleet is resting.", Alert.cautionDesc);
-			Assert.NotNull(EventScenes.Find<BattleShip.BattleShip>());
+			Assert.NotNull(Util.Find<BattleShip.BattleShip>());
 		}
 
 		[Fact]
@@ -121,10 +121,10 @@ namespace Game.Tests
 			host.Game.Call("BattleShip", "OnTapRankingButton");
 			host.Game.Wait(1);
 			Assert.False(host.Request("battleship/ranking/").ContainsKey("day"));
-			Assert.Equal("15", EventScenes.Label("myOldRankLabel"));
+			Assert.Equal("15", Util.Label("myOldRankLabel"));
 			Assert.Equal(new[] { "Kai", "Sora", "Rin" }, host.Game.Labels().Where(l => l.Contains("rankingView/") && l.Contains("/userNameLabel: ")).Select(l => l.Split(": ")[1]));
 			// Picking day 2 of the list asks for that day.
-			var days = EventScenes.Find<UIScrollablePopupList>("dayList");
+			var days = Util.Find<UIScrollablePopupList>("dayList");
 			days.items[1] = "day 2";
 			days.value = "day 2";
 			host.Game.Wait(1);

@@ -25,10 +25,9 @@ namespace Game.Tests
 		static Host LogInWith(string key, object value)
 		{
 			var host = new Host();
-			var home = HomeScenes.Data("home/");
+			var home = Util.Data("home/");
 			home[key] = value;
 			host.Server.Replies["home/"] = home;
-			HomeScenes.Use(host);
 			host.Game.Boot();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
 			host.Game.Tap("Title");
@@ -42,14 +41,14 @@ namespace Game.Tests
 		public void LoginBonusShowsTodaysRewardThenGoesOnToTheNews()
 		{
 			using var host = LogInWith("loginbonus", new object[] { Calendar(3) });
-			var bonus = HomeScenes.WaitFind<LoginBonus>(host);
-			Assert.True(host.WaitFor(() => ((GameObject)HomeScenes.Get(HomeScenes.Get(bonus, "getPopup"), "baseObject")).activeSelf, 10f));
-			var items = (List<LoginBonusItem>)HomeScenes.Get(bonus, "items");
-			Assert.Equal("Item 4", ((LoginBonusItem)HomeScenes.Get(bonus, "todayGetItem")).data.name);
-			Assert.Same(items[4], HomeScenes.Get(bonus, "nextGetItem"));
-			Assert.Equal("common_text_4", ((UISprite)HomeScenes.Get(bonus, "loginDaySprite")).spriteName);
-			Assert.Equal(Localization.Format("CMN_ITEMS_FORMAT", "Item 4", 4), ((UILabel)HomeScenes.Get(HomeScenes.Get(bonus, "getPopup"), "bonusNameLabel")).text);
-			Assert.True(((GameObject)HomeScenes.Get(items[3], "alreadyGetMask")).activeSelf);
+			var bonus = Util.WaitFind<LoginBonus>(host);
+			Assert.True(host.WaitFor(() => ((GameObject)Util.Get(Util.Get(bonus, "getPopup"), "baseObject")).activeSelf, 10f));
+			var items = (List<LoginBonusItem>)Util.Get(bonus, "items");
+			Assert.Equal("Item 4", ((LoginBonusItem)Util.Get(bonus, "todayGetItem")).data.name);
+			Assert.Same(items[4], Util.Get(bonus, "nextGetItem"));
+			Assert.Equal("common_text_4", ((UISprite)Util.Get(bonus, "loginDaySprite")).spriteName);
+			Assert.Equal(Localization.Format("CMN_ITEMS_FORMAT", "Item 4", 4), ((UILabel)Util.Get(Util.Get(bonus, "getPopup"), "bonusNameLabel")).text);
+			Assert.True(((GameObject)Util.Get(items[3], "alreadyGetMask")).activeSelf);
 
 			host.Game.Wait(1.5f);
 			bonus.OnTapToHidePopup();
@@ -65,11 +64,11 @@ namespace Game.Tests
 			using var host = LogInWith("loginbonus", new object[] { Calendar(3), Calendar(0, ("welcome_count", 7)) });
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.LoginBonus), 5f));
 			host.Game.Wait(4f);
-			HomeScenes.Find<LoginBonus>().OnTapToFinish();
+			Util.Find<LoginBonus>().OnTapToFinish();
 			host.Game.Wait(2f);
-			var second = HomeScenes.Find<LoginBonus>();
-			Assert.Equal("Item 1", ((LoginBonusItem)HomeScenes.Get(second, "todayGetItem")).data.name);
-			Assert.Equal("7", ((UILabel)HomeScenes.Get(second, "welcomeCountLabel")).text);
+			var second = Util.Find<LoginBonus>();
+			Assert.Equal("Item 1", ((LoginBonusItem)Util.Get(second, "todayGetItem")).data.name);
+			Assert.Equal("7", ((UILabel)Util.Get(second, "welcomeCountLabel")).text);
 			Assert.DoesNotContain(SceneId.Announce, SceneManager.instance.sceneIds);
 		}
 
@@ -88,7 +87,7 @@ namespace Game.Tests
 		public void WeeklyBonusSpinsToTheWonSlotAndHandsOnToMyPage()
 		{
 			using var host = LogInWith("weeklogin", Weekly());
-			var revolver = (WeeklyBonusRevolver)HomeScenes.Get(HomeScenes.WaitFind<WeeklyBonus>(host), "revolver");
+			var revolver = (WeeklyBonusRevolver)Util.Get(Util.WaitFind<WeeklyBonus>(host), "revolver");
 			Assert.True(host.WaitFor(() => revolver.msgLabel.text == Localization.Get("MYPG_WEEKLY_TOUCH_START"), 5f));
 			Assert.Equal("Gacha Ticket x1", revolver.items[2].name.text);
 			Assert.Equal("no_ability1", revolver.items[5].noability.spriteName);
@@ -96,8 +95,8 @@ namespace Game.Tests
 			host.Game.Wait(1f);
 			revolver.OnTouch();
 			Assert.True(host.WaitFor(() => revolver.bonusPopup.gameObject.activeSelf, 10f));
-			Assert.Equal(Localization.Format("CMN_GET_ITEMS_UNIT_FORMAT", "Gacha Ticket", 1), ((UILabel)HomeScenes.Get(revolver.bonusPopup, "bonusNameLabel")).text);
-			Assert.NotNull(((UITexture)HomeScenes.Get(revolver.bonusPopup, "texture")).mainTexture);
+			Assert.Equal(Localization.Format("CMN_GET_ITEMS_UNIT_FORMAT", "Gacha Ticket", 1), ((UILabel)Util.Get(revolver.bonusPopup, "bonusNameLabel")).text);
+			Assert.NotNull(((UITexture)Util.Get(revolver.bonusPopup, "texture")).mainTexture);
 			revolver.bonusPopup.OnPressClose();
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Announce), 3f));
 			Assert.DoesNotContain(SceneId.WeeklyBonus, SceneManager.instance.sceneIds);
@@ -107,7 +106,6 @@ namespace Game.Tests
 		public void CampaignPresentIsClaimedOnceAfterTheLogin()
 		{
 			using var host = new Host();
-			HomeScenes.Use(host);
 			host.Game.Boot();
 			DataManager.instance.campaignData = new CampaignData { cid = "cp10", code = "SPRING26" };
 			host.LogIn();
@@ -116,7 +114,7 @@ namespace Game.Tests
 			var request = host.Request("campaign/present/");
 			Assert.Equal("cp10", request["cid"]);
 			Assert.Equal("SPRING26", request["code"]);
-			var campaign = HomeScenes.Find<CampaignPresent>();
+			var campaign = Util.Find<CampaignPresent>();
 			Assert.True(campaign.main.activeSelf);
 			Assert.Null(DataManager.instance.campaignData);
 			campaign.OnClose();
@@ -129,7 +127,6 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			host.Server.Replies["campaign/present/"] = new Dictionary<string, object> { { "status", 2 } };
-			HomeScenes.Use(host);
 			host.Game.Boot();
 			DataManager.instance.campaignData = new CampaignData { cid = "cp10", code = "USED" };
 			host.LogIn();

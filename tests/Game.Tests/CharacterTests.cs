@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.CharacterScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -21,12 +21,12 @@ namespace Game.Tests
 
 		static string[] ShownCids()
 		{
-			return All<CharacterIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy)
+			return FindAll<CharacterIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy)
 				.OrderBy(i => i.transform.parent.GetSiblingIndex()).ThenBy(i => i.transform.GetSiblingIndex())
 				.Select(i => i.data.cid).ToArray();
 		}
 
-		static CharacterIcon Icon(string cid) { return All<CharacterIcon>().First(i => i.data != null && i.data.cid == cid); }
+		static CharacterIcon Icon(string cid) { return FindAll<CharacterIcon>().First(i => i.data != null && i.data.cid == cid); }
 
 		[Fact]
 		public void ListShowsTheCardsByRarityDescending()
@@ -250,7 +250,7 @@ namespace Game.Tests
 			Assert.All(ids, d => Assert.Equal("1", d["num"]));
 			Assert.Equal(270, request["price"]);
 			// The list the server returns after the sale is shown, with the result message.
-			Assert.Equal(new[] { "c1", "c3" }, All<CharacterIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.cid).OrderBy(c => c).ToArray());
+			Assert.Equal(new[] { "c1", "c3" }, FindAll<CharacterIcon>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.cid).OrderBy(c => c).ToArray());
 			Assert.True(((GameObject)Get(popup, "resultPopup")).activeSelf);
 			Assert.Empty(host.Errors);
 		}
@@ -346,7 +346,7 @@ namespace Game.Tests
 			var disposal = Find<CharacterDisposal>();
 			disposal.OnChangeType(Button("book"));
 			host.Game.Wait(0.5f);
-			var books = All<CompositionBook>().Where(b => b.data != null).ToDictionary(b => b.data.skillid);
+			var books = FindAll<CompositionBook>().Where(b => b.data != null).ToDictionary(b => b.data.skillid);
 			Assert.Equal(new[] { 2001, 2002, 3001 }, books.Keys.OrderBy(k => k).ToArray());
 			var select = (CompositionBook.OnClickButtonCallback)books[2002].onClickCallback;
 			select(books[2002], 1);
@@ -374,7 +374,7 @@ namespace Game.Tests
 			Open(host, SceneId.CharacterBook);
 			Assert.Contains("book/character/", host.Urls);
 			Assert.Equal("2/3", Label("CharacterBook/numCount"));
-			var icons = All<CharacterIcon>().Where(i => i.data != null).ToDictionary(i => i.data.mid);
+			var icons = FindAll<CharacterIcon>().Where(i => i.data != null).ToDictionary(i => i.data.mid);
 			Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Keys.OrderBy(k => k).ToArray());
 			Assert.True(icons[1002].data.disable);
 			Assert.False(icons[1003].data.disable);
@@ -389,7 +389,7 @@ namespace Game.Tests
 			Find<MypageSubMenu>().OnPressBookMenu(Button("CharacterBook"));
 			Open(host, SceneId.CharacterBook);
 			Assert.Equal("1/2", Label("CharacterBook/numCount"));
-			Assert.DoesNotContain(All<CharacterIcon>(), i => i.data != null && i.data.mid == 1003);
+			Assert.DoesNotContain(FindAll<CharacterIcon>(), i => i.data != null && i.data.mid == 1003);
 		}
 
 		[Fact]
@@ -415,7 +415,7 @@ namespace Game.Tests
 			var list = Find<CharacterList>();
 			list.OnChangeType(Button("book"));
 			host.Game.Wait(0.5f);
-			list.OnSelectBook(All<CompositionBook>().First(b => b.data != null && b.data.skillid == 2001));
+			list.OnSelectBook(FindAll<CompositionBook>().First(b => b.data != null && b.data.skillid == 2001));
 			Open(host, SceneId.SkillBookDetail);
 			Assert.Equal(2001, host.Request("card/skilldetail/")["skillid"]);
 			Assert.Equal("Dawn Slash", Label("SkillBookDetail/nameLabel"));
@@ -434,7 +434,7 @@ namespace Game.Tests
 			using var host = LogIn();
 			Find<MypageSubMenu>().OnPressBookMenu(Button("CharacterBook"));
 			Open(host, SceneId.CharacterBook);
-			All<CharacterIcon>().First(i => i.data != null && i.data.mid == 1001).OnTap();
+			FindAll<CharacterIcon>().First(i => i.data != null && i.data.mid == 1001).OnTap();
 			Open(host, SceneId.CharacterDetail);
 			Assert.Equal(1001L, System.Convert.ToInt64(host.Request("card/howtoget/")["mid"]));
 			Assert.DoesNotContain("card/carddetail/", host.Urls);
@@ -468,7 +468,7 @@ namespace Game.Tests
 			var disposal = Find<CharacterDisposal>();
 			disposal.OnChangeViewType();
 			host.Game.Wait(0.5f);
-			var rows = All<CompositionCharItemFrame>().Where(f => f.data != null && f.gameObject.activeInHierarchy).Select(f => f.data.cid).ToArray();
+			var rows = FindAll<CompositionCharItemFrame>().Where(f => f.data != null && f.gameObject.activeInHierarchy).Select(f => f.data.cid).ToArray();
 			Assert.Equal(new[] { "c2", "c4" }, rows);
 			Assert.Empty(host.Errors);
 		}

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.ArenaScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -33,19 +33,17 @@ namespace Game.Tests
 			return host;
 		}
 
-		static bool Active(string path) { return GameObject.Find(path) != null; }
-
 		[Fact]
 		public void TopShowsTheClassTicketsAndEnergyOfTheReply()
 		{
 			using var host = Open();
 			Assert.Equal("0", host.Request("colosseum/top/")["evid"]);
 			Assert.Equal(ColosseumData.MODE.NORMAL, Colosseum.bootParam.mode);
-			Assert.Equal("D3", Text("Colosseum/classInfo/classLabel"));
-			Assert.Equal("120/200", Text("Colosseum/classInfo/pointLabel"));
-			Assert.Equal("2", Text("Colosseum/ticketInfo/ticket_count"));
-			Assert.Equal("45/100", Text("Colosseum/energyLabel"));
-			Assert.Equal("Stamina Potion", Text("Colosseum/itemInfo/rewardNameLabel"));
+			Assert.Equal("D3", Label("Colosseum/classInfo/classLabel"));
+			Assert.Equal("120/200", Label("Colosseum/classInfo/pointLabel"));
+			Assert.Equal("2", Label("Colosseum/ticketInfo/ticket_count"));
+			Assert.Equal("45/100", Label("Colosseum/energyLabel"));
+			Assert.Equal("Stamina Potion", Label("Colosseum/itemInfo/rewardNameLabel"));
 			Assert.True(At<UILabel>(Find<Colosseum>(), "winsLabel").gameObject.activeSelf);
 			Assert.Empty(host.Errors);
 		}
@@ -62,7 +60,7 @@ namespace Game.Tests
 			var names = Object.FindObjectsOfType<ColosseumEntryVSUser>().Where(u => u.Data != null).Select(u => u.Data.name).ToList();
 			Assert.Equal(new[] { "Kaito", "Mira", "Ren" }, names.OrderBy(n => n));
 			// The last used party (pid 2) has no name: the default name with its number.
-			Assert.Equal("CMN_PARTY2", Text("BattleTeam/selectEntry/selfPartyName"));
+			Assert.Equal("CMN_PARTY2", Label("BattleTeam/selectEntry/selfPartyName"));
 		}
 
 		[Fact]
@@ -73,7 +71,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/entry/random/") && !SceneManager.instance.isLoadingActive));
 			host.Game.Wait(0.5f);
 			Assert.Equal(0, host.Request("colosseum/entry/random/")["evid"]);
-			Assert.Equal("2", Text("BattleTeam/shinouEntry/ticketNum"));
+			Assert.Equal("2", Label("BattleTeam/shinouEntry/ticketNum"));
 			var labels = host.Game.Labels().Where(l => l.Contains("partyBnName")).Select(l => l.Split(": ")[1]).ToList();
 			Assert.Equal(new[] { "First Battalion", "Second Battalion" }, labels);
 		}
@@ -89,7 +87,7 @@ namespace Game.Tests
 			var kaito = Object.FindObjectsOfType<ColosseumEntryVSUser>().First(u => u.Data != null && u.Data.name == "Kaito");
 			entry.OnSelectUser(kaito);
 			entry.OnClickStart();
-			Assert.Equal("Uses 1 ticket", Text("BattleTeam/selectEntry/confirmPopup/messageLabel"));
+			Assert.Equal("Uses 1 ticket", Label("BattleTeam/selectEntry/confirmPopup/messageLabel"));
 			Find<ColosseumBattleConfirm>().OnPressYes();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/battle/")));
 			var battle = host.Request("colosseum/battle/");
@@ -105,11 +103,11 @@ namespace Game.Tests
 		{
 			using var host = Open();
 			host.Game.Call("Colosseum", "OnClickRecord");
-			Assert.True(host.WaitFor(() => Active("Colosseum/recordPopup") && !SceneManager.instance.isLoadingActive));
+			Assert.True(host.WaitFor(() => Shown("Colosseum/recordPopup") && !SceneManager.instance.isLoadingActive));
 			Assert.Equal("0", host.Request("colosseum/record/")["evid"]);
-			Assert.Equal("Player One", Text("Colosseum/recordPopup/userName"));
-			Assert.Equal("42", Text("Colosseum/recordPopup/winCount"));
-			Assert.Equal("D3", Text("Colosseum/recordPopup/userRank"));
+			Assert.Equal("Player One", Label("Colosseum/recordPopup/userName"));
+			Assert.Equal("42", Label("Colosseum/recordPopup/winCount"));
+			Assert.Equal("D3", Label("Colosseum/recordPopup/userRank"));
 		}
 
 		[Fact]
@@ -135,11 +133,11 @@ namespace Game.Tests
 			host.Game.Call("Colosseum", "OnClickRandomEntry");
 			host.Game.Wait(0.5f);
 			Assert.Equal(SceneId.Colosseum, host.Game.CurrentScene);
-			Assert.True(Active("Colosseum/buyConfirmPopup"));
+			Assert.True(Shown("Colosseum/buyConfirmPopup"));
 			Find<ColosseumPopupBuyConfirm>().OnClickYes();
-			Assert.True(host.WaitFor(() => !Active("Colosseum/buyConfirmPopup")));
+			Assert.True(host.WaitFor(() => !Shown("Colosseum/buyConfirmPopup")));
 			Assert.Contains("colosseum/buy_ticket/", host.Urls);
-			Assert.Equal("3", Text("Colosseum/ticketInfo/ticket_count"));
+			Assert.Equal("3", Label("Colosseum/ticketInfo/ticket_count"));
 		}
 
 		[Fact]
@@ -160,8 +158,8 @@ namespace Game.Tests
 			Find<ColosseumPopupBuyConfirm>().OnClickYes();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/buy_ticket/") && !SceneManager.instance.isLoadingActive));
 			Assert.True(ApplicationManager.instance.gotoShopPopup.gameObject.activeSelf);
-			Assert.False(Active("Colosseum/buyConfirmPopup"));
-			Assert.Equal("0", Text("Colosseum/ticketInfo/ticket_count"));
+			Assert.False(Shown("Colosseum/buyConfirmPopup"));
+			Assert.Equal("0", Label("Colosseum/ticketInfo/ticket_count"));
 		}
 
 		[Fact]
@@ -171,7 +169,7 @@ namespace Game.Tests
 			host.Game.Call("Colosseum", "OnClickSelectEntry");
 			host.Game.Wait(0.5f);
 			Assert.Equal(SceneId.Colosseum, host.Game.CurrentScene);
-			Assert.True(Active("Colosseum/noticePopup"));
+			Assert.True(Shown("Colosseum/noticePopup"));
 		}
 
 		[Fact]

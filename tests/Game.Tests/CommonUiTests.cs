@@ -1,29 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using Player;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
 	/// <summary>The parts every screen leans on: header, footer, loading, sound, web views, the debug Spine screen.</summary>
 	public class CommonUiTests
 	{
-		/// <summary>The stand-in's data file for a URL, to be changed by a test.</summary>
-		internal static Dictionary<string, object> Data(string url)
-		{
-			var file = Path.Combine(AppContext.BaseDirectory, "data", url.TrimEnd('/') + ".json");
-			return (Dictionary<string, object>)GameServer.Server.FromJson(JsonDocument.Parse(File.ReadAllText(file)).RootElement);
-		}
-
-		internal static string Text(string path)
-		{
-			return GameHost.Find(path).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void HeaderShowsTheCurrenciesAndStaminaOfTheReply()
 		{
@@ -88,7 +75,7 @@ namespace Game.Tests
 			host.Game.Call("Footer", "OnPressHome");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MyPage));
 			var popup = UnityEngine.Object.FindObjectOfType<ReviewPopup>();
-			Assert.True(host.WaitFor(() => popup.gameObject.activeSelf && Text("MyPage/reviewPopup/m_Accept") == "MYPG_REVIEW"));
+			Assert.True(host.WaitFor(() => popup.gameObject.activeSelf && Label("MyPage/reviewPopup/m_Accept") == "MYPG_REVIEW"));
 
 			// Review, then the social page step: each answer goes out under its type.
 			popup.OnTapButton(new GameObject("Review"));
@@ -97,7 +84,7 @@ namespace Game.Tests
 			Assert.Equal(2, host.Request("home/review/")["status"]);
 			Assert.Equal(0, host.Request("home/review/")["type"]);
 			Assert.True(popup.gameObject.activeSelf);
-			Assert.Equal("MYPG_FACEBOOK", Text("MyPage/reviewPopup/m_Accept"));
+			Assert.Equal("MYPG_FACEBOOK", Label("MyPage/reviewPopup/m_Accept"));
 
 			host.Server.Replies["home/review/"] = new Dictionary<string, object> { { "status", 1 } };
 			popup.OnTapButton(new GameObject("Later"));
@@ -106,12 +93,6 @@ namespace Game.Tests
 			Assert.False(SceneManager.instance.isLoadingActive);
 			Assert.Equal(1, host.Request("home/review/")["status"]);
 			Assert.Equal(1, host.Request("home/review/")["type"]);
-		}
-
-		static void SetSceneMusic(string scene, BgmId bgm)
-		{
-			var root = GameHost.Find(scene).GetComponent<SceneRoot>();
-			typeof(SceneRoot).GetField("_bgmId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(root, bgm);
 		}
 
 		static void OpenAndCloseAnAlert(Host host)
@@ -131,7 +112,6 @@ namespace Game.Tests
 			// The quest scene's file names its music (Quest): back on it, the music is loaded and played.
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
-			SetSceneMusic("Quest", BgmId.Quest);
 			OpenAndCloseAnAlert(host);
 			Assert.True(SoundManager.instance.ExistBGM("5"));
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundSource>(), s => s.name == "5");
@@ -153,7 +133,6 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MyPage));
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
-			SetSceneMusic("Quest", BgmId.Quest);
 			OpenAndCloseAnAlert(host);
 			Assert.False(SoundManager.instance.ExistBGM("5"));
 			Assert.Empty(UnityEngine.Object.FindObjectsOfType<SoundSource>());
@@ -172,7 +151,6 @@ namespace Game.Tests
 			Assert.Equal(0.8f, SoundManager.instance.VoiceVolume, 3);
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
-			SetSceneMusic("Quest", BgmId.Quest);
 			OpenAndCloseAnAlert(host);
 			host.Game.Wait(1f);
 			var music = Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundSource>(), s => s.name == "5");
@@ -198,7 +176,7 @@ namespace Game.Tests
 				var sent = host.Request("announce/url/");
 				Assert.Equal(1, sent["type"]);
 				Assert.Equal(23, sent["urlid"]);
-				Assert.Equal("Help", Text("CommonWebView/titleLabel"));
+				Assert.Equal("Help", Label("CommonWebView/titleLabel"));
 				Assert.Contains(host.Server.Url + "web/help/index.html", logs.Select(l => l.Replace("WebView ", "")));
 				Assert.NotNull(GameHost.Find("CommonWebView/main"));
 

@@ -1,39 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Player;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
-	/// <summary>The fusion scene as the Player builds it, with the steps its scene file holds
-	/// (Player.SceneParts), and the moves of a player's finger on it.</summary>
+	/// <summary>The moves of a player's finger on the fusion scene (which the Player builds with the
+	/// steps its scene file holds, Player.SceneParts).</summary>
 	static class Fusion
 	{
-		/// <summary>Boots and logs in; each scene built gets the parts its scene file holds.</summary>
-		internal static Host Boot()
-		{
-			var host = new Host();
-			Engine.SceneBuilder = name =>
-			{
-				GameHost.BuildScene(name);
-				var scenes = (Dictionary<SceneId, SceneRoot>)typeof(SceneManager).GetField("_scenes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SceneManager.instance);
-				if (Enum.TryParse(name, out SceneId id) && scenes.TryGetValue(id, out var root)) SceneParts.Add(name, root.gameObject);
-			};
-			host.LogIn();
-			return host;
-		}
-
-		internal static T Active<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-		internal static void Wait<T>(Host host) where T : UnityEngine.Object
-		{
-			Assert.True(host.WaitFor(() => Active<T>() != null), typeof(T).Name + "; errors: " + string.Join("\n", host.Errors));
-			host.Game.Wait(0.5f);
-		}
-
 		/// <summary>My Page's footer to the party menu, then the party menu's button.</summary>
 		internal static void Open(Host host, string partyButton)
 		{
@@ -60,17 +37,6 @@ namespace Game.Tests
 			UnityEngine.Object.FindObjectsOfType<AccessoryIcon>().First(i => i.data != null && i.data.eid == eid).OnTap();
 		}
 
-		internal static GameObject Button(string name) { return new GameObject(name); }
-
-		internal static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
-
-		internal static string Strings(object list) { return string.Join(",", ((IEnumerable<object>)list).Select(o => o.ToString())); }
-
-		internal static T Field<T>(object obj, string name)
-		{
-			return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
-		}
-
 		/// <summary>Enhance: base c103, materials c104 and c105, through the checks to the pay type choice.</summary>
 		internal static void ToPayChoice(Host host, bool evolve = true)
 		{
@@ -80,11 +46,11 @@ namespace Game.Tests
 			Wait<CompositionMaterialSelect>(host);
 			Chara("c104");
 			Chara("c105");
-			Active<CompositionMaterialSelect>().OnClickDone();
+			Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
-			Active<CompositionRareConfirmPopup>().OnPressYes();
+			Find<CompositionRareConfirmPopup>().OnPressYes();
 			host.Game.Wait(0.5f);
-			if (host.Urls.Last() == "composition/confirm/") Active<CompositionSkillEvolutionCheckPopup>().OnPressButton(Button(evolve ? "yes" : "no"));
+			if (host.Urls.Last() == "composition/confirm/") Find<CompositionSkillEvolutionCheckPopup>().OnPressButton(Button(evolve ? "yes" : "no"));
 			Wait<CompositionConfirm>(host);
 		}
 
@@ -92,9 +58,9 @@ namespace Game.Tests
 		internal static void ToResult(Host host)
 		{
 			ToPayChoice(host);
-			Active<CompositionConfirm>().OnClickGran();
+			Find<CompositionConfirm>().OnClickGran();
 			Wait<CompositionSkillConfirm>(host);
-			Active<CompositionSkillConfirm>().OnClickExec();
+			Find<CompositionSkillConfirm>().OnClickExec();
 			Touch<CompositionAction>(host);
 			Wait<CompositionResult>(host);
 		}
@@ -103,7 +69,7 @@ namespace Game.Tests
 		internal static void Touch<T>(Host host) where T : CompositionContents
 		{
 			Wait<T>(host);
-			var action = Active<T>();
+			var action = Find<T>();
 			var touch = Field<GameObject>(action, "touchSprite");
 			Assert.True(host.WaitFor(() => touch.activeSelf, 20), "animation; errors: " + string.Join("\n", host.Errors));
 			UICamera.Tap(action.gameObject);
@@ -116,22 +82,22 @@ namespace Game.Tests
 		[Fact]
 		public void EnhanceShowsTheExpAndLevelTheMaterialsGive()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickComposition");
-			Fusion.Wait<CompositionBaseSelect>(host);
-			Assert.Equal("5/100", Fusion.Label("Composition/main/CompositionBaseSelect/charCount"));
+			Util.Wait<CompositionBaseSelect>(host);
+			Assert.Equal("5/100", Util.Label("Composition/main/CompositionBaseSelect/charCount"));
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
+			Util.Wait<CompositionMaterialSelect>(host);
 			Assert.Equal("c103", host.Request("composition/getskillevoneed/")["cid"]);
-			Assert.Equal("Cyra", Fusion.Label("Composition/main/CompositionMaterialSelect/baseName"));
+			Assert.Equal("Cyra", Util.Label("Composition/main/CompositionMaterialSelect/baseName"));
 			Fusion.Chara("c104");
 			Fusion.Chara("c105");
 			// 300 exp + 200 + 150 = 650: level 4 (from 450), 50 short of level 5 (700).
-			Assert.Equal("350", Fusion.Label("Composition/main/CompositionMaterialSelect/getExp"));
-			Assert.Equal("Lv.4", Fusion.Label("Composition/main/CompositionMaterialSelect/nextLv"));
-			Assert.Equal("[76D0DB]0000000[-]50 EXP", Fusion.Label("Composition/main/CompositionMaterialSelect/nextExp"));
+			Assert.Equal("350", Util.Label("Composition/main/CompositionMaterialSelect/getExp"));
+			Assert.Equal("Lv.4", Util.Label("Composition/main/CompositionMaterialSelect/nextLv"));
+			Assert.Equal("[76D0DB]0000000[-]50 EXP", Util.Label("Composition/main/CompositionMaterialSelect/nextExp"));
 			// getskillevoneed marks the materials that can evolve a skill (2001) or ability (3001) of the base.
-			var materials = Fusion.Active<CompositionMaterialSelect>().compData.materials;
+			var materials = Util.Find<CompositionMaterialSelect>().compData.materials;
 			Assert.True(materials.Single(c => c.cid == "c105").skillEvoFlag);
 			Assert.True(materials.Single(c => c.cid == "c105").pskillEvoFlag);
 			Assert.False(materials.Single(c => c.cid == "c104").skillEvoFlag);
@@ -140,36 +106,36 @@ namespace Game.Tests
 		[Fact]
 		public void EnhanceRunsWithTheGranPriceExpAndLevel()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.ToPayChoice(host);
-			Assert.Equal("c105,c104", Fusion.Strings(host.Request("composition/check/")["materials"]));
-			Assert.Equal("c105,c104", Fusion.Strings(host.Request("composition/confirm/")["materials"]));
-			Assert.Equal("3,000", Fusion.Label("Composition/main/CompositionConfirm/granPrice"));
-			Assert.Equal("650", Fusion.Label("Composition/main/CompositionConfirm/detailInfo/gran_exp"));
-			Fusion.Active<CompositionConfirm>().OnClickGran();
-			Fusion.Wait<CompositionSkillConfirm>(host);
-			Assert.Equal("3,000", Fusion.Label("Composition/main/CompositionSkillConfirm/priceLabel"));
-			Fusion.Active<CompositionSkillConfirm>().OnClickExec();
+			Assert.Equal("c105,c104", Util.Strings(host.Request("composition/check/")["materials"]));
+			Assert.Equal("c105,c104", Util.Strings(host.Request("composition/confirm/")["materials"]));
+			Assert.Equal("3,000", Util.Label("Composition/main/CompositionConfirm/granPrice"));
+			Assert.Equal("650", Util.Label("Composition/main/CompositionConfirm/detailInfo/gran_exp"));
+			Util.Find<CompositionConfirm>().OnClickGran();
+			Util.Wait<CompositionSkillConfirm>(host);
+			Assert.Equal("3,000", Util.Label("Composition/main/CompositionSkillConfirm/priceLabel"));
+			Util.Find<CompositionSkillConfirm>().OnClickExec();
 			Fusion.Touch<CompositionAction>(host);
-			Fusion.Wait<CompositionResult>(host);
+			Util.Wait<CompositionResult>(host);
 			var exec = host.Request("composition/execute/");
 			Assert.Equal("c103", exec["cid"]);
 			Assert.Equal(new object[] { "3000", "650", "4", "0" }, new[] { exec["price"], exec["exp"], exec["next"], exec["type"] });
-			Assert.Equal("Lv.4/", Fusion.Label("Composition/main/CompositionResult/lv"));
-			Assert.Equal("(+1)", Fusion.Label("Composition/main/CompositionResult/upLv"));
-			Assert.Equal("(+40)", Fusion.Label("Composition/main/CompositionResult/hpPlus"));
+			Assert.Equal("Lv.4/", Util.Label("Composition/main/CompositionResult/lv"));
+			Assert.Equal("(+1)", Util.Label("Composition/main/CompositionResult/upLv"));
+			Assert.Equal("(+40)", Util.Label("Composition/main/CompositionResult/hpPlus"));
 		}
 
 		[Fact]
 		public void PayingWithCoinSendsTheCoinPriceExpAndLevel()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.ToPayChoice(host);
-			Fusion.Active<CompositionConfirm>().OnClickCoin();
-			Fusion.Wait<CompositionSkillConfirm>(host);
-			Assert.Equal("25", Fusion.Label("Composition/main/CompositionSkillConfirm/priceLabel"));
-			Fusion.Active<CompositionSkillConfirm>().OnClickExec();
-			Fusion.Wait<CompositionAction>(host);
+			Util.Find<CompositionConfirm>().OnClickCoin();
+			Util.Wait<CompositionSkillConfirm>(host);
+			Assert.Equal("25", Util.Label("Composition/main/CompositionSkillConfirm/priceLabel"));
+			Util.Find<CompositionSkillConfirm>().OnClickExec();
+			Util.Wait<CompositionAction>(host);
 			var exec = host.Request("composition/execute/");
 			Assert.Equal(new object[] { "25", "825", "5", "1" }, new[] { exec["price"], exec["exp"], exec["next"], exec["type"] });
 		}
@@ -177,67 +143,67 @@ namespace Game.Tests
 		[Fact]
 		public void NotEnoughGranKeepsTheConfirmAndTellsWhy()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["composition/execute/"] = new Dictionary<string, object> { { "status", 1 } };
 			Fusion.ToPayChoice(host);
-			Fusion.Active<CompositionConfirm>().OnClickGran();
-			Fusion.Wait<CompositionSkillConfirm>(host);
-			Fusion.Active<CompositionSkillConfirm>().OnClickExec();
+			Util.Find<CompositionConfirm>().OnClickGran();
+			Util.Wait<CompositionSkillConfirm>(host);
+			Util.Find<CompositionSkillConfirm>().OnClickExec();
 			host.Game.Wait(1);
-			Assert.Equal("CMPS_NOT_ENOUGH_GRAN", Fusion.Label("Composition/exeError/checkLabel"));
-			Assert.NotNull(Fusion.Active<CompositionSkillConfirm>());
-			Assert.Null(Fusion.Active<CompositionAction>());
+			Assert.Equal("CMPS_NOT_ENOUGH_GRAN", Util.Label("Composition/exeError/checkLabel"));
+			Assert.NotNull(Util.Find<CompositionSkillConfirm>());
+			Assert.Null(Util.Find<CompositionAction>());
 		}
 
 		[Fact]
 		public void EvolvingSkillsRecalculatesWithEveryMark()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.ToPayChoice(host, evolve: true);
 			var recalc = host.Request("composition/recalculation/");
-			Assert.Equal("2003,2001", Fusion.Strings(recalc["evoskids"]));
-			Assert.Equal("1,1", Fusion.Strings(recalc["skchks"]));
+			Assert.Equal("2003,2001", Util.Strings(recalc["evoskids"]));
+			Assert.Equal("1,1", Util.Strings(recalc["skchks"]));
 			// The recalculated price replaces the confirm's.
-			Assert.Equal("3,000", Fusion.Label("Composition/main/CompositionConfirm/granPrice"));
+			Assert.Equal("3,000", Util.Label("Composition/main/CompositionConfirm/granPrice"));
 		}
 
 		[Fact]
 		public void DecliningEvolutionClearsTheMarkOfTheSkillThatCouldEvolve()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.ToPayChoice(host, evolve: false);
-			var popup = Fusion.Field<CompositionSkillEvolutionCheckPopup>(Fusion.Active<Composition>(), "evoCheckPopup");
-			Assert.Equal("Dawn Slash", Fusion.Field<UILabel>(popup, "skillLabel").text);
+			var popup = Util.Field<CompositionSkillEvolutionCheckPopup>(Util.Find<Composition>(), "evoCheckPopup");
+			Assert.Equal("Dawn Slash", Util.Field<UILabel>(popup, "skillLabel").text);
 			var recalc = host.Request("composition/recalculation/");
-			Assert.Equal("2003", Fusion.Strings(recalc["evoskids"]));
-			Assert.Equal("1,0", Fusion.Strings(recalc["skchks"]));
-			Assert.Equal("c104,c105", Fusion.Strings(recalc["materials"]));
+			Assert.Equal("2003", Util.Strings(recalc["evoskids"]));
+			Assert.Equal("1,0", Util.Strings(recalc["skchks"]));
+			Assert.Equal("c104,c105", Util.Strings(recalc["materials"]));
 		}
 
 		[Fact]
 		public void NoSkillThatCanEvolveAsksNothing()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			var confirm = GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "data/composition/confirm.json")).Replace("[0, 30]", "[0, 0]")).RootElement);
 			host.Server.Replies["composition/confirm/"] = (Dictionary<string, object>)confirm;
 			Fusion.ToPayChoice(host);
 			Assert.DoesNotContain("composition/recalculation/", host.Urls);
-			Assert.Equal("3,500", Fusion.Label("Composition/main/CompositionConfirm/granPrice"));
+			Assert.Equal("3,500", Util.Label("Composition/main/CompositionConfirm/granPrice"));
 		}
 
 		[Fact]
 		public void PartyAndLockedCharactersAreNotMaterials()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickComposition");
-			Fusion.Wait<CompositionBaseSelect>(host);
+			Util.Wait<CompositionBaseSelect>(host);
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
+			Util.Wait<CompositionMaterialSelect>(host);
 			Fusion.Chara("c101");
 			Fusion.Chara("c106");
-			Assert.Equal("0", Fusion.Label("Composition/main/CompositionMaterialSelect/getExp"));
-			Assert.All(Fusion.Active<CompositionMaterialSelect>().compData.materials, c => Assert.Equal(0, c.select));
-			Fusion.Active<CompositionMaterialSelect>().OnClickDone();
+			Assert.Equal("0", Util.Label("Composition/main/CompositionMaterialSelect/getExp"));
+			Assert.All(Util.Find<CompositionMaterialSelect>().compData.materials, c => Assert.Equal(0, c.select));
+			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("composition/check/", host.Urls);
 		}
@@ -245,119 +211,119 @@ namespace Game.Tests
 		[Fact]
 		public void TheMaterialCheckWarnsFirstWhenTheServerAsks()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["composition/check/"] = new Dictionary<string, object> { { "status", 1 }, { "message", "Aria is a rare material." } };
 			Fusion.Open(host, "OnClickComposition");
-			Fusion.Wait<CompositionBaseSelect>(host);
+			Util.Wait<CompositionBaseSelect>(host);
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
+			Util.Wait<CompositionMaterialSelect>(host);
 			Fusion.Chara("c105");
-			Fusion.Active<CompositionMaterialSelect>().OnClickDone();
+			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
-			Assert.Equal("Aria is a rare material.", Fusion.Label("Composition/main/CompositionMaterialSelect/checkMaterialPopup/msgLabel"));
+			Assert.Equal("Aria is a rare material.", Util.Label("Composition/main/CompositionMaterialSelect/checkMaterialPopup/msgLabel"));
 			Assert.DoesNotContain("composition/confirm/", host.Urls);
 		}
 
 		[Fact]
 		public void SkillBooksAsMaterialsAreSentByTheirSkill()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickComposition");
-			Fusion.Wait<CompositionBaseSelect>(host);
+			Util.Wait<CompositionBaseSelect>(host);
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
-			Fusion.Active<CompositionMaterialSelect>().OnChangeType(Fusion.Button("book"));
+			Util.Wait<CompositionMaterialSelect>(host);
+			Util.Find<CompositionMaterialSelect>().OnChangeType(Util.Button("book"));
 			host.Game.Wait(0.5f);
 			var book = UnityEngine.Object.FindObjectsOfType<CompositionBook>().Single(b => b.data != null && b.data.skillid == 2001);
-			book.OnPressButton(Fusion.Button("plus"));
-			book.OnPressButton(Fusion.Button("plus"));
+			book.OnPressButton(Util.Button("plus"));
+			book.OnPressButton(Util.Button("plus"));
 			Assert.Equal("2/3", book.countLabel.text);
-			Assert.Equal("200", Fusion.Label("Composition/main/CompositionMaterialSelect/getExp"));
-			Fusion.Active<CompositionMaterialSelect>().OnClickDone();
+			Assert.Equal("200", Util.Label("Composition/main/CompositionMaterialSelect/getExp"));
+			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
-			Assert.Equal("2001,2001", Fusion.Strings(host.Request("composition/check/")["skillids"]));
-			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
+			Assert.Equal("2001,2001", Util.Strings(host.Request("composition/check/")["skillids"]));
+			Util.Find<CompositionRareConfirmPopup>().OnPressYes();
 			host.Game.Wait(0.5f);
 			var confirm = host.Request("composition/confirm/");
-			Assert.Equal("2001,2001", Fusion.Strings(confirm["skillids"]));
+			Assert.Equal("2001,2001", Util.Strings(confirm["skillids"]));
 			Assert.False(confirm.ContainsKey("materials"));
 		}
 
 		[Fact]
 		public void SettingSkillsKeepsTheChosenOnes()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.ToResult(host);
 			// Three skills for two slots: the two marked first are kept.
-			Assert.Equal("CMPS_SELECT_SKILL", Fusion.Label("Composition/main/CompositionResult/skillSelectPopup/messageLabel"));
-			Fusion.Active<CompositionAbilitySelect>().OnPressExec();
+			Assert.Equal("CMPS_SELECT_SKILL", Util.Label("Composition/main/CompositionResult/skillSelectPopup/messageLabel"));
+			Util.Find<CompositionAbilitySelect>().OnPressExec();
 			host.Game.Wait(0.5f);
-			Assert.Equal("CMPS_SELECT_ABILITY", Fusion.Label("Composition/main/CompositionResult/skillSelectPopup/messageLabel"));
-			Fusion.Active<CompositionAbilitySelect>().OnPressExec();
+			Assert.Equal("CMPS_SELECT_ABILITY", Util.Label("Composition/main/CompositionResult/skillSelectPopup/messageLabel"));
+			Util.Find<CompositionAbilitySelect>().OnPressExec();
 			host.Game.Wait(0.5f);
-			Fusion.Active<CompositionSkillSelectConfirm>().OnPressButton(Fusion.Button("yes"));
+			Util.Find<CompositionSkillSelectConfirm>().OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			// Guard Up is left out: the warning lists it, then nothing is salvaged.
-			Assert.Equal("Guard Up", Fusion.Label("Composition/main/CompositionResult/skillWarningPopup/scrollView/itemPrefab(Clone)/nameLabel"));
-			Fusion.Active<CompositionSkillBookWarning>().OnPressButton(Fusion.Button("yes"));
+			Assert.Equal("Guard Up", Util.Label("Composition/main/CompositionResult/skillWarningPopup/scrollView/itemPrefab(Clone)/nameLabel"));
+			Util.Find<CompositionSkillBookWarning>().OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("card/booklize/some/precheck/", host.Urls);
-			Fusion.Active<CompositionSkillBookSalvage>().OnPressButton(Fusion.Button("yes"));
+			Util.Find<CompositionSkillBookSalvage>().OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			var set = host.Request("composition/setskill/");
 			Assert.Equal("c103", set["cid"]);
-			Assert.Equal("2003,2001", Fusion.Strings(set["skills"]));
-			Assert.Equal("3001", Fusion.Strings(set["abilities"]));
+			Assert.Equal("2003,2001", Util.Strings(set["skills"]));
+			Assert.Equal("3001", Util.Strings(set["abilities"]));
 			Assert.False(set.ContainsKey("blanks"));
-			Assert.Equal(2, Fusion.Active<CompositionResult>().exeData.skills.Count);
+			Assert.Equal(2, Util.Find<CompositionResult>().exeData.skills.Count);
 		}
 
 		/// <summary>To the salvage popup with Guard Up (the skill left out) marked to become a book.</summary>
 		static void ToSalvage(Host host)
 		{
 			Fusion.ToResult(host);
-			Fusion.Active<CompositionAbilitySelect>().OnPressExec();
+			Util.Find<CompositionAbilitySelect>().OnPressExec();
 			host.Game.Wait(0.5f);
-			Fusion.Active<CompositionAbilitySelect>().OnPressExec();
+			Util.Find<CompositionAbilitySelect>().OnPressExec();
 			host.Game.Wait(0.5f);
-			Fusion.Active<CompositionSkillSelectConfirm>().OnPressButton(Fusion.Button("yes"));
+			Util.Find<CompositionSkillSelectConfirm>().OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			UnityEngine.Object.FindObjectsOfType<CompositionResultSkillItem>().Single(i => i.isSelectable && i.data != null && i.data.master.id == 2002).OnClickSelect();
-			Fusion.Active<CompositionSkillBookWarning>().OnPressButton(Fusion.Button("yes"));
+			Util.Find<CompositionSkillBookWarning>().OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 		}
 
 		[Fact]
 		public void SalvagedSkillsBecomeBooksWithTheBlankBooksHeld()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			ToSalvage(host);
-			Assert.Equal("2002", Fusion.Strings(host.Request("card/booklize/some/precheck/")["skillids"]));
+			Assert.Equal("2002", Util.Strings(host.Request("card/booklize/some/precheck/")["skillids"]));
 			// Two blank skill books held, one used.
-			Assert.Equal(" 1", Fusion.Label("Composition/main/CompositionResult/skillWarningPopup/salvagePopup/afterCount/numLabel"));
-			var salvage = Fusion.Active<CompositionSkillBookSalvage>();
-			Assert.True(Fusion.Field<Commons.LongTap>(salvage, "yesButton").isEnabled);
-			salvage.OnPressButton(Fusion.Button("yes"));
+			Assert.Equal(" 1", Util.Label("Composition/main/CompositionResult/skillWarningPopup/salvagePopup/afterCount/numLabel"));
+			var salvage = Util.Find<CompositionSkillBookSalvage>();
+			Assert.True(Util.Field<Commons.LongTap>(salvage, "yesButton").isEnabled);
+			salvage.OnPressButton(Util.Button("yes"));
 			host.Game.Wait(0.5f);
-			Assert.Equal("2002", Fusion.Strings(host.Request("composition/setskill/")["blanks"]));
+			Assert.Equal("2002", Util.Strings(host.Request("composition/setskill/")["blanks"]));
 		}
 
 		[Fact]
 		public void ShortOfBlankBooksTheyAreBoughtFirst()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["card/booklize/some/precheck/"] = new Dictionary<string, object>
 			{
 				{ "status", 1 }, { "price", 50 }, { "num", 1 },
 				{ "item", new Dictionary<string, object> { { "category", 1 }, { "type", 2 }, { "mid", 102 }, { "num", 1 } } },
 			};
 			ToSalvage(host);
-			var salvage = Fusion.Active<CompositionSkillBookSalvage>();
-			Assert.False(Fusion.Field<Commons.LongTap>(salvage, "yesButton").isEnabled);
-			Assert.True(Fusion.Field<GameObject>(salvage, "buyBlankbookButton").activeSelf);
+			var salvage = Util.Find<CompositionSkillBookSalvage>();
+			Assert.False(Util.Field<Commons.LongTap>(salvage, "yesButton").isEnabled);
+			Assert.True(Util.Field<GameObject>(salvage, "buyBlankbookButton").activeSelf);
 			salvage.OnClickBuyBlankbookButton();
 			host.Game.Wait(0.5f);
-			Fusion.Active<CharacterDetailBrankBookBuyConfirmPopup>().OnClickYes();
+			Util.Find<CharacterDetailBrankBookBuyConfirmPopup>().OnClickYes();
 			host.Game.Wait(1);
 			var buy = host.Request("card/buyblank/");
 			Assert.Equal(new object[] { "1", "1" }, new[] { buy["type"].ToString(), buy["num"].ToString() });
@@ -369,57 +335,57 @@ namespace Game.Tests
 		[Fact]
 		public void AnUnfinishedSkillSetReopensTheResult()
 		{
-			using var host = Fusion.Boot();
-			var top = GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "data/composition.json"))).RootElement);
+			using var host = Util.LogIn();
+			var top = Util.Data("composition/");
 			((Dictionary<string, object>)top)["skillsetflg"] = 1;
 			host.Server.Replies["composition/"] = (Dictionary<string, object>)top;
 			Fusion.Open(host, "OnClickComposition");
-			Fusion.Wait<CompositionResult>(host);
+			Util.Wait<CompositionResult>(host);
 			Assert.Contains("composition/result/", host.Urls);
-			Assert.Equal("Cyra", Fusion.Label("Composition/main/CompositionResult/continueConfirm/nameLabel"));
-			Assert.Equal("Lv.4/", Fusion.Label("Composition/main/CompositionResult/lv"));
+			Assert.Equal("Cyra", Util.Label("Composition/main/CompositionResult/continueConfirm/nameLabel"));
+			Assert.Equal("Lv.4/", Util.Label("Composition/main/CompositionResult/lv"));
 		}
 
 		[Fact]
 		public void AwakeningACharacterShowsItsPriceAndNewLimit()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickAwake");
-			Fusion.Wait<CompositionBaseSelect>(host);
+			Util.Wait<CompositionBaseSelect>(host);
 			Assert.Equal("composition/awake/", host.Urls.Last());
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
+			Util.Wait<CompositionMaterialSelect>(host);
 			Assert.Equal("c103", host.Request("composition/awake/select/")["cid"]);
 			Fusion.Chara("c107");
-			Fusion.Active<CompositionMaterialSelect>().OnClickDone();
+			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("composition/check/", host.Urls);
-			Fusion.Active<CompositionRareConfirmPopup>().OnPressYes();
-			Fusion.Wait<CompositionAwakeConfirm>(host);
-			Assert.Equal("c107", Fusion.Strings(host.Request("composition/awake/confirm/")["materials"]));
-			Assert.Equal("5,000", Fusion.Label("Composition/main/CompositionAwakeConfirm/need_gran"));
-			Assert.True(Fusion.Active<CompositionAwakeConfirm>().execButton.isEnabled);
-			Fusion.Active<CompositionAwakeConfirm>().OnClickExec();
+			Util.Find<CompositionRareConfirmPopup>().OnPressYes();
+			Util.Wait<CompositionAwakeConfirm>(host);
+			Assert.Equal("c107", Util.Strings(host.Request("composition/awake/confirm/")["materials"]));
+			Assert.Equal("5,000", Util.Label("Composition/main/CompositionAwakeConfirm/need_gran"));
+			Assert.True(Util.Find<CompositionAwakeConfirm>().execButton.isEnabled);
+			Util.Find<CompositionAwakeConfirm>().OnClickExec();
 			Fusion.Touch<CompositionAwakeCharaAction>(host);
-			Fusion.Wait<CompositionResult>(host);
+			Util.Wait<CompositionResult>(host);
 			var exec = host.Request("composition/awake/execute/");
 			Assert.Equal("5000", exec["price"]);
 			Assert.False(exec.ContainsKey("exp"));
-			Assert.Equal("70", Fusion.Label("Composition/main/CompositionResult/maxLv"));
-			Assert.Equal("CMPS_CONTINUE_AWAKE", Fusion.Label("Composition/main/CompositionResult/nextLabel"));
+			Assert.Equal("70", Util.Label("Composition/main/CompositionResult/maxLv"));
+			Assert.Equal("CMPS_CONTINUE_AWAKE", Util.Label("Composition/main/CompositionResult/nextLabel"));
 			// The skill book the awakening gave is shown.
-			Assert.Single(Fusion.Field<List<CompositionData.SkillBookInfo>>(Fusion.Active<CompositionSkillBookConfirm>(), "itemData"));
+			Assert.Single(Util.Field<List<CompositionData.SkillBookInfo>>(Util.Find<CompositionSkillBookConfirm>(), "itemData"));
 		}
 
 		[Fact]
 		public void AwakeningTakesNoMoreThanFourAwakeningsInAll()
 		{
-			using var host = Fusion.Boot();
+			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickAwake");
-			Fusion.Wait<CompositionBaseSelect>(host);
+			Util.Wait<CompositionBaseSelect>(host);
 			Fusion.Chara("c103");
-			Fusion.Wait<CompositionMaterialSelect>(host);
-			var materials = Fusion.Active<CompositionMaterialSelect>().compData.materials;
+			Util.Wait<CompositionMaterialSelect>(host);
+			var materials = Util.Find<CompositionMaterialSelect>().compData.materials;
 			// Base awake 1 + material awake 3 + one material = 5 > 4: refused; c105 (awake 0) makes 2.
 			Fusion.Chara("c108");
 			Assert.Equal(0, materials.Single(c => c.cid == "c108").select);

@@ -10,19 +10,18 @@ namespace Game.Tests
 	{
 		static ConfigPopup Open(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			var page = HomeScenes.Find<MyPage>();
+			var page = Util.Find<MyPage>();
 			page.OnOpenSubMenu();
-			page._submenu.OnPressSubMenu(HomeScenes.Button("Config"));
+			page._submenu.OnPressSubMenu(Util.Button("Config"));
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.ConfigMenu)));
 			host.Game.Wait(1f);
-			return HomeScenes.Find<ConfigPopup>();
+			return Util.Find<ConfigPopup>();
 		}
 
 		static UIToggle Toggle(ConfigPopup popup, string list, string type)
 		{
-			return ((List<UIToggle>)HomeScenes.Get(popup, list)).First(t => t.name == type);
+			return ((List<UIToggle>)Util.Get(popup, list)).First(t => t.name == type);
 		}
 
 		static void Switch(ConfigPopup popup, UIToggle toggle, bool on)
@@ -60,7 +59,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var popup = Open(host);
-			var bar = ((List<UIScrollBar>)HomeScenes.Get(popup, "volumeBar")).First(b => b.name == "1");
+			var bar = ((List<UIScrollBar>)Util.Get(popup, "volumeBar")).First(b => b.name == "1");
 			bar.value = 0.5f;
 			popup.OnVolumeChange(bar);
 			Assert.Equal(0.3f, SoundManager.instance.BGMVolume, 3);
@@ -75,7 +74,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var popup = Open(host);
-			var noticeLabel = (UILabel)HomeScenes.Get(popup, "noticeLabel");
+			var noticeLabel = (UILabel)Util.Get(popup, "noticeLabel");
 			Switch(popup, Toggle(popup, "soundToggles", "4"), false);
 			Assert.True(noticeLabel.gameObject.activeSelf);
 			popup.OnPressClose();

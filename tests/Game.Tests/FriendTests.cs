@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Social;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -14,7 +15,7 @@ namespace Game.Tests
 		{
 			SubMenu(host, "Friend");
 			Wait<FriendListItem>(host);
-			return Active<Friend>();
+			return Find<Friend>();
 		}
 
 		/// <summary>Taps the tab of that name (the toggle goes on and shows its view).</summary>
@@ -22,7 +23,7 @@ namespace Game.Tests
 		{
 			GameObject.Find("Friend/" + tab + "Tab").GetComponent<UIToggle>().value = true;
 			host.Game.Wait(1f);
-			return Active<T>();
+			return Find<T>();
 		}
 
 		static FriendSearchView Search(Host host, string id)
@@ -41,10 +42,10 @@ namespace Game.Tests
 		[Fact]
 		public void FriendListShowsTheFriendsAndTheCounts()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			Assert.Contains("friend/", host.Urls);
-			Assert.Equal(new[] { "Kaito", "Mina", "Ryo" }, All<FriendListItem>().Select(r => r.userName.text).OrderBy(n => n));
+			Assert.Equal(new[] { "Kaito", "Mina", "Ryo" }, FindAll<FriendListItem>().Select(r => r.userName.text).OrderBy(n => n));
 			Assert.Equal("FRND_NUM 3/50", Footer(friend));
 			Assert.Equal(2, friend.ApprovalNum);
 			Assert.True(friend.extentionBtn.activeSelf);
@@ -58,7 +59,7 @@ namespace Game.Tests
 		[Fact]
 		public void SearchingAnIdShowsTheUserFound()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			var view = Search(host, "HO5555");
 			Assert.Equal("HO7X2K9Q", view.userId.value);
@@ -72,7 +73,7 @@ namespace Game.Tests
 		[Fact]
 		public void ApplyingSendsTheRequestForTheUserFound()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			var view = Search(host, "HO5555");
 			view.applyItem.OnApply();
@@ -87,11 +88,11 @@ namespace Game.Tests
 		[Fact]
 		public void ApprovingARequestAddsAFriendAndTellsMyPage()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			var view = Tab<FriendApprovalView>(host, "Approval");
 			Assert.False(friend.extentionBtn.activeSelf);
-			Assert.Equal(new[] { "Haru", "Nao" }, All<FriendApprovalItem>().Select(r => r.userName.text).OrderBy(n => n));
+			Assert.Equal(new[] { "Haru", "Nao" }, FindAll<FriendApprovalItem>().Select(r => r.userName.text).OrderBy(n => n));
 			Row<FriendApprovalItem>("Haru").OnApproval();
 			host.Game.Wait(0.2f);
 			Assert.Equal(100007L, System.Convert.ToInt64(host.Request("friend/appok/")["friendid"]));
@@ -107,7 +108,7 @@ namespace Game.Tests
 		[Fact]
 		public void DenyingARequestLowersOnlyThePendingCount()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			var view = Tab<FriendApprovalView>(host, "Approval");
 			Row<FriendApprovalItem>("Nao").OnDeny();
@@ -122,10 +123,10 @@ namespace Game.Tests
 		[Fact]
 		public void CancellingARequestSentAsksForTheListAgain()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			var view = Tab<FriendAppView>(host, "App");
-			Assert.Equal(new[] { "Sora", "Yuki" }, All<FriendAppItem>().Select(r => r.userName.text).OrderBy(n => n));
+			Assert.Equal(new[] { "Sora", "Yuki" }, FindAll<FriendAppItem>().Select(r => r.userName.text).OrderBy(n => n));
 			Row<FriendAppItem>("Yuki").OnCancel();
 			Assert.True(view.cancelPopup.gameObject.activeSelf);
 			Assert.Equal("FRND_APPLY_CANCEL", view.cancelPopup.name.text);
@@ -139,9 +140,9 @@ namespace Game.Tests
 		[Fact]
 		public void RemovingAFriendAsksForTheListAgain()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
-			var view = Active<FriendListView>();
+			var view = Find<FriendListView>();
 			Row<FriendListItem>("Kaito").OnRemove();
 			Assert.True(view.popup.gameObject.activeSelf);
 			Assert.Equal("KaitoFRND_CANCEL", view.popup.name.text);
@@ -155,10 +156,10 @@ namespace Game.Tests
 		[Fact]
 		public void ExpandingTheLimitShowsTheCostAndTheNewLimit()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			host.Game.Tap("Friend/extentionBtn");
-			var popup = Active<FriendExtentionPopup>();
+			var popup = Find<FriendExtentionPopup>();
 			Assert.Equal("1,500", Text(popup, "beforeStoneNum"));
 			Assert.Equal("1,490", Text(popup, "afterStoneNum"));
 			popup.OnExtention();
@@ -171,7 +172,7 @@ namespace Game.Tests
 		[Fact]
 		public void CallingBackAnIdleFriendShowsTheServersWord()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			var ryo = Row<FriendListItem>("Ryo");
 			Assert.True(((GameObject)Get(ryo, "comebackButton")).activeSelf);
@@ -187,7 +188,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendsProfileAndMessageRoomOpenFromTheList()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			Row<FriendListItem>("Mina").OnDetail();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("home/profile/")));
@@ -202,7 +203,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheInvitationScreenShowsWhatIsLeftAndShares()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			SubMenu(host, "FriendInvitation");
 			var screen = Wait<FriendInvitation>(host, s => ((GameObject)Get(s, "main")).activeSelf);
 			Assert.Contains("invitation/", host.Urls);
@@ -218,7 +219,7 @@ namespace Game.Tests
 		[Fact]
 		public void ASearchWithoutResultSaysTheIdIsInvalid()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			host.Server.Replies["friend/search/"] = Map(("friendmax", 50), ("searchresults", new object[0]));
 			var view = Search(host, "NOSUCH");
@@ -236,7 +237,7 @@ namespace Game.Tests
 		[InlineData(9, "FRND_APPLY_ERROR")]
 		public void AnApplicationRefusedSaysWhy(int status, string text)
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			var view = Search(host, "HO5555");
 			host.Server.Replies["friend/appreq/"] = Map(("status", status));
@@ -253,7 +254,7 @@ namespace Game.Tests
 		[InlineData(7, "FRND_APPLY_ERROR")]
 		public void AnApprovalRefusedSaysWhyAndCountsNothing(int status, string text)
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			var view = Tab<FriendApprovalView>(host, "Approval");
 			host.Server.Replies["friend/appok/"] = Map(("status", status));
@@ -267,10 +268,10 @@ namespace Game.Tests
 		[Fact]
 		public void ExpandingPastTheTopAlertsAndWithoutStonesOffersTheShop()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var friend = Open(host);
 			host.Game.Tap("Friend/extentionBtn");
-			var popup = Active<FriendExtentionPopup>();
+			var popup = Find<FriendExtentionPopup>();
 			host.Server.Replies["friend/maxplus/"] = Map(("status", 1), ("friendmax", 99));
 			popup.OnExtention();
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Alert)));

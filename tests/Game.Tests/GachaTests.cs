@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.GachaShopScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -14,7 +14,6 @@ namespace Game.Tests
 		static Host OpenGacha()
 		{
 			var host = new Host();
-			GachaShopScenes.Use(host);
 			host.LogIn();
 			host.Game.Call("Footer", "OnPressGacha");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Gacha && ((GameObject)Get(Object.FindObjectOfType<Gacha>(), "main")).activeSelf));

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using GuildBattle;
-using Player;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Social;
+using static Game.Tests.Util;
 using Screen = GuildBattle.GuildBattle;
 
 namespace Game.Tests
@@ -17,14 +17,6 @@ namespace Game.Tests
 	/// </summary>
 	public class GuildBattleTests
 	{
-		static T Part<T>(Component parent, string name) where T : Component
-		{
-			var c = new GameObject(name).AddComponent<T>();
-			c.transform.SetParent(parent.transform, false);
-			Engine.Fill(c);
-			return c;
-		}
-
 		static Screen Open(Host host)
 		{
 			var go = Engine.CreatePlaceholder("GuildBattle", true);
@@ -85,7 +77,7 @@ namespace Game.Tests
 		[Fact]
 		public void EntryShowsTheGuildsOwnFirstAndTheParty()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			Assert.Equal("0", host.Request("guildbattle/entry/")["pgid"]);
 			Assert.Equal(new[] { "Dawn Riders", "Blue Fang", "Iron Crows" }, Enumerable.Range(0, 3).Select(i => Icon(screen, i).name));
@@ -104,7 +96,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheStatusIsPolledAndMovesThePoints()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			Assert.True(host.WaitFor(() => host.Urls.Contains("guildbattle/status/"), 7f));
 			host.Game.Wait(0.5f);
@@ -120,7 +112,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheBattleLogIsShownAndGrowsWithTheStatus()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			screen.OnPressLogButton();
 			host.Game.Wait(0.5f);
@@ -136,7 +128,7 @@ namespace Game.Tests
 		[Fact]
 		public void ABattleIsFoughtAndItsResultShown()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			Attack(host, screen, 1, "battle", 0);
 			var req = host.Request("guildbattle/battle/");
@@ -158,7 +150,7 @@ namespace Game.Tests
 		[Fact]
 		public void AChainAttackShowsTheChainPopup()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			Attack(host, screen, 2, "chain", 2);
 			var req = host.Request("guildbattle/chain/");
@@ -174,7 +166,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMemberStillCoolingDownCannotBeSent()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var screen = Open(host);
 			Attack(host, screen, 1, "battle", 1);
 			Assert.Equal(0, ((GuildBattleSelect)Get(screen, "selectPopup")).selectPid);
@@ -184,7 +176,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnEntryRefusedEndsTheBattle()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Server.Replies["guildbattle/entry/"] = Map(("rcode", 1));
 			var go = Engine.CreatePlaceholder("GuildBattle", true);
 			var screen = go.AddComponent<Screen>();
@@ -195,7 +187,7 @@ namespace Game.Tests
 		[Fact]
 		public void AStatusRefusedEndsTheBattle()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			Open(host);
 			host.Server.Replies["guildbattle/status/"] = Map(("rcode", 2));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildBattleFinish, 8f));
@@ -207,8 +199,8 @@ namespace Game.Tests
 		[InlineData(0, "CMN_REMAIN_END")]
 		public void TheTimeLeftShowsItsLargestUnit(int remain, string text)
 		{
-			using var host = Boot();
-			var entry = (Dictionary<string, object>)GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data/guildbattle/entry.json"))).RootElement);
+			using var host = LogIn();
+			var entry = Data("guildbattle/entry/");
 			((Dictionary<string, object>)entry["status"])["remain"] = remain;
 			host.Server.Replies["guildbattle/entry/"] = entry;
 			var screen = Open(host);

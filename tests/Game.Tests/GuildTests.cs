@@ -4,6 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Social;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -64,7 +65,7 @@ namespace Game.Tests
 			Row<FriendListItem>(friend).OnDetail();
 			var profile = Wait<CharacterProfile>(host, p => ((GameObject)Get(p, "mainPanel")).activeSelf);
 			profile.OnPressGuild();
-			return Active<PopupGuildConfirm>();
+			return Find<PopupGuildConfirm>();
 		}
 
 		static PopupMessageDialog Dialog(PopupGuildConfirm popup) { return (PopupMessageDialog)Get(popup, "msgDialog"); }
@@ -74,10 +75,10 @@ namespace Game.Tests
 		[Fact]
 		public void TheGuildButtonOpensTheEntryScreen()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Game.Call("MyPage", "OnPressMenu", "Guild");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
-			var entry = Active<GuildEntry>();
+			var entry = Find<GuildEntry>();
 			Assert.NotNull(entry.loaders);
 			entry.UpdateScoutCount(2);
 			Assert.Equal(2, ((NoticeNumPrefab)Get(entry, "scoutNum")).Num);
@@ -88,7 +89,7 @@ namespace Game.Tests
 		[Fact]
 		public void InvitingAPlayerSendsTheInviteAndRefreshesTheProfile()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var popup = GuildPopup(host, "Kaito");
 			Assert.Equal("GLD_SOLICITATION", Text(popup, "labelMsg"));
 			Assert.True(((UISprite)Get(popup, "spriteBookmark")).gameObject.activeSelf);
@@ -109,7 +110,7 @@ namespace Game.Tests
 		[Fact]
 		public void ApprovingAndRejectingAnApplicant()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var popup = GuildPopup(host, "Mina");
 			Assert.Equal("GLD_RECEIVE_APPLY_SUBSCRIPTION", Text(popup, "labelMsg"));
 			Assert.False(((UISprite)Get(popup, "spriteBookmark")).gameObject.activeSelf);
@@ -127,7 +128,7 @@ namespace Game.Tests
 		[Fact]
 		public void RemovingAMember()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var popup = GuildPopup(host, "Ryo");
 			Assert.Equal("GLD_DROP_CONFIRM", Text(popup, "labelMsg"));
 			popup.OnClickOk();
@@ -140,14 +141,14 @@ namespace Game.Tests
 		[Fact]
 		public void CancellingAnInviteSendsFlagZero()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			SubMenu(host, "Friend");
 			Wait<FriendListItem>(host);
 			GameObject.Find("Friend/AppTab").GetComponent<UIToggle>().value = true;
 			Wait<FriendAppItem>(host);
 			Row<FriendAppItem>("Sora").OnDetail();
 			Wait<CharacterProfile>(host, p => ((GameObject)Get(p, "mainPanel")).activeSelf).OnPressGuild();
-			var popup = Active<PopupGuildConfirm>();
+			var popup = Find<PopupGuildConfirm>();
 			Assert.Equal("GLD_CANCEL_SCOUT_CONFIRM", Text(popup, "labelMsg"));
 			popup.OnClickOk();
 			host.Game.Wait(1f);
@@ -159,7 +160,7 @@ namespace Game.Tests
 		[Fact]
 		public void BookmarkingAPlayer()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var popup = GuildPopup(host, "Kaito");
 			Assert.Equal("GLD_ADD_FAVORITE", ((UISprite)Get(popup, "spriteBookmark")).GetComponentInChildren<UILabel>().text);
 			popup.OnClickBookmark();
@@ -172,7 +173,7 @@ namespace Game.Tests
 		[Fact]
 		public void GuildHomeShowsTheLatestChatNewestFirst()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var home = Home(host);
 			Assert.Equal("501", host.Request("guild/chatlog/")["gid"]);
 			// The one who left keeps a name; the player's own words come first.
@@ -184,19 +185,19 @@ namespace Game.Tests
 		[Fact]
 		public void GuildMembersAreListedFromTheServer()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var home = Home(host);
 			home.OnClickGuildMember();
 			host.Game.Wait(1.5f);
 			Assert.Equal(0, System.Convert.ToInt32(host.Request("guild/member/")["type"]));
-			var rows = All<Guild.GuildMemberUserInfo>().Where(r => r.transform.parent.name == "grid").Select(r => r.Name).ToList();
+			var rows = FindAll<Guild.GuildMemberUserInfo>().Where(r => r.transform.parent.name == "grid").Select(r => r.Name).ToList();
 			Assert.Equal(new[] { "Player One", "Kaito", "Aoi" }, rows);
 		}
 
 		[Fact]
 		public void GuildChatSendsAndShowsTheMessage()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var home = Home(host);
 			home.chatRoom.gameObject.SetActive(true);
 			home.chatRoom.GetType().GetMethod("Show", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(home.chatRoom, null);
@@ -206,7 +207,7 @@ namespace Game.Tests
 			popup.GetType().GetMethod("OnSend").Invoke(popup, null);
 			host.Game.Wait(0.5f);
 			Assert.Equal("Player One: Field 4 is ours", TopMessages(home)[0]);
-			var rows = All<MessageItem>().Where(m => m.gameObject.name.StartsWith("Row") && m.msg.text.Length > 0).OrderBy(m => m.gameObject.name).ToList();
+			var rows = FindAll<MessageItem>().Where(m => m.gameObject.name.StartsWith("Row") && m.msg.text.Length > 0).OrderBy(m => m.gameObject.name).ToList();
 			Assert.Equal(new[] { "Good luck, everyone.", "Let's take field 4!", "On my way.", "Field 4 is ours" }, rows.Select(r => r.msg.text));
 			Assert.True(rows[3].masterMark.activeSelf);
 			Assert.True(rows[1].subMasterMark.activeSelf);
@@ -215,7 +216,7 @@ namespace Game.Tests
 		[Fact]
 		public void DisbandingTheGuildGoesToTheEntryScreen()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var home = Home(host);
 			home.OnClickGuildMenu();
 			var breakup = (GuildHomeBreakup)Get(Get(home, "guildHomeMenu"), "breakup");
@@ -234,7 +235,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALockedGuildShowsTheServersMessage()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Server.Replies["guild/invite/"] = Map(("invstatus", 0), ("guildlock", Map(("locked", 1), ("message", "The guild is in battle."))));
 			var popup = GuildPopup(host, "Kaito");
 			popup.OnClickOk();
@@ -249,7 +250,7 @@ namespace Game.Tests
 		[InlineData(99, "GLD_ERROR")]
 		public void AnInviteRefusedSaysWhy(int invstatus, string text)
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Server.Replies["guild/invite/"] = Map(("invstatus", invstatus));
 			var popup = GuildPopup(host, "Kaito");
 			popup.OnClickOk();
@@ -260,7 +261,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnErrorStatusLeadsBackToTheEntryScreen()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Server.Replies["guild/approval/"] = Map(("status", 3));
 			var popup = GuildPopup(host, "Mina");
 			popup.OnClickOk();
@@ -272,7 +273,7 @@ namespace Game.Tests
 		[Fact]
 		public void ANonMemberAskingForMembersGoesToTheEntryScreen()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			var home = Home(host);
 			host.Server.Replies["guild/member/"] = Map(("status", 1));
 			home.OnClickGuildMember();
@@ -282,7 +283,7 @@ namespace Game.Tests
 		[Fact]
 		public void DisbandingRefusedStaysInTheGuild()
 		{
-			using var host = Boot();
+			using var host = LogIn();
 			host.Server.Replies["guild/delete/"] = Map(("delstatus", 2));
 			var home = Home(host);
 			home.OnClickGuildMenu();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -10,12 +11,11 @@ namespace Game.Tests
 	{
 		static ItemList Open(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			var page = HomeScenes.Find<MyPage>();
+			var page = Util.Find<MyPage>();
 			page.OnOpenSubMenu();
-			page._submenu.OnPressSubMenu(HomeScenes.Button("ItemList"));
-			var list = HomeScenes.WaitFind<ItemList>(host);
+			page._submenu.OnPressSubMenu(Util.Button("ItemList"));
+			var list = Util.WaitFind<ItemList>(host);
 			host.Game.Wait(1f);
 			return list;
 		}
@@ -24,8 +24,6 @@ namespace Game.Tests
 		{
 			return list.GetComponentsInChildren<ItemListPrefab>().First(r => r._name.text == name);
 		}
-
-		static T Field<T>(object obj, string name) { return (T)HomeScenes.Get(obj, name); }
 
 		[Fact]
 		public void TheListShowsEachItemWithItsCount()
@@ -67,7 +65,7 @@ namespace Game.Tests
 		public void AnItemThatCanNotBeUsedHasNoUseButton()
 		{
 			using var host = new Host();
-			var reply = HomeScenes.Data("item/");
+			var reply = Util.Data("item/");
 			((Dictionary<string, object>)((object[])reply["items"])[0])["is_enable"] = 0;
 			host.Server.Replies["item/"] = reply;
 			var list = Open(host);
@@ -82,7 +80,7 @@ namespace Game.Tests
 			using var host = new Host();
 			var list = Open(host);
 			Row(list, "Gold Key").OnTap();
-			var view = HomeScenes.WaitFind<AnnounceWebView>(host);
+			var view = Util.WaitFind<AnnounceWebView>(host);
 			Assert.False(Field<ItemListDetailPopup>(list, "detailPopup").gameObject.activeSelf);
 		}
 
@@ -112,7 +110,7 @@ namespace Game.Tests
 			users[0].OnClickUser();
 			var message = Field<ItemMessagePopup>(select, "messagePopup");
 			Assert.Equal(Localization.Format("ITEM_GIFT_FORMAT", "Mina", "Gacha Ticket", 2), Field<UILabel>(message, "confirmLabel").text);
-			message.OnClickButton(HomeScenes.Button("yes"));
+			message.OnClickButton(Util.Button("yes"));
 			host.Game.Wait(1f);
 			var send = host.Request("item/sendexe/");
 			Assert.Equal("200003", send["send_uid"]);
@@ -120,7 +118,7 @@ namespace Game.Tests
 			Assert.Equal("2", send["consume_num"]);
 			Assert.True(Field<GameObject>(message, "resultPanel").activeSelf);
 
-			message.OnClickButton(HomeScenes.Button("ok"));
+			message.OnClickButton(Util.Button("ok"));
 			host.Game.Wait(1f);
 			Assert.False(gift.gameObject.activeSelf);
 			Assert.Equal(2, host.Urls.Count(u => u == "item/"));
@@ -159,7 +157,7 @@ namespace Game.Tests
 			host.Game.Wait(1f);
 			var select = Field<ItemSelectUserPopup>(gift, "selectPopup");
 			select.GetComponentsInChildren<ItemSendUser>()[1].OnClickUser();
-			Field<ItemMessagePopup>(select, "messagePopup").OnClickButton(HomeScenes.Button("no"));
+			Field<ItemMessagePopup>(select, "messagePopup").OnClickButton(Util.Button("no"));
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("item/sendexe/", host.Urls);
 			Assert.True(gift.gameObject.activeSelf);

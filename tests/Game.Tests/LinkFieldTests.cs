@@ -12,7 +12,7 @@ namespace Game.Tests
 		static Host Open(Dictionary<string, object> top = null)
 		{
 			var host = new Host();
-			EventScenes.LogIn(host);
+			Util.LogIn(host);
 			if (top != null) host.Server.Replies["linkfield/top/"] = top;
 			host.Game.Call("MyPageLinkField", "OnClickEntryButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildLinkField));
@@ -25,14 +25,14 @@ namespace Game.Tests
 		{
 			var host = Open();
 			host.Game.Call("LinkField", "OnEntryButton");
-			Assert.True(host.WaitFor(() => EventScenes.Find<LinkFieldMainView>() != null && (bool)EventScenes.Get(EventScenes.Find<LinkFieldMainView>(), "isInited")));
+			Assert.True(host.WaitFor(() => Util.Find<LinkFieldMainView>() != null && (bool)Util.Get(Util.Find<LinkFieldMainView>(), "isInited")));
 			host.Game.Wait(0.5f);
 			return host;
 		}
 
 		static LinkFieldGridChildPrefab Cell(int no)
 		{
-			return EventScenes.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").First(c => (int)EventScenes.Get(c, "no") == no);
+			return Util.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").First(c => (int)Util.Get(c, "no") == no);
 		}
 
 		static void Attack(Host host, int no)
@@ -57,8 +57,8 @@ namespace Game.Tests
 			Assert.Contains("linkfield/party/", host.Urls);
 			Assert.Contains("guild/chatlog/", host.Urls);
 			Assert.Equal(501L, System.Convert.ToInt64(host.Request("guild/chatlog/")["gid"]));
-			Assert.Equal("2", EventScenes.Label("ticketNumLabel"));
-			Assert.Equal(25, EventScenes.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").Length);
+			Assert.Equal("2", Util.Label("ticketNumLabel"));
+			Assert.Equal(25, Util.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").Length);
 			// Open cells can be attacked; defeated, spark and NPC cells cannot.
 			Assert.Equal("guild_linkfield_panel_3", Cell(1).transform.Find("bgSprite").GetComponent<UISprite>().spriteName);
 			Assert.Equal("guild_linkfield_panel_2", Cell(2).transform.Find("bgSprite").GetComponent<UISprite>().spriteName);
@@ -74,34 +74,34 @@ namespace Game.Tests
 			using var host = OpenField();
 			Cell(1).OnTapThis();
 			host.Game.Wait(0.5f);
-			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			int pid = Util.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
 			host.Game.Call("LinkFieldBattleConfirm", "OnClickDone");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Battle));
 			var sent = host.Request("linkfield/battle/");
 			Assert.Equal(pid, sent["pid"]);
 			Assert.Equal(3, sent["field"]);
 			Assert.Equal(1, sent["grid"]);
-			Assert.True(host.WaitFor(() => EventScenes.Label("attackNumberLabel") == "1"));
-			Assert.Equal("[ffff00]30[-]", EventScenes.Label("battlePtLabel"));
-			Assert.Equal("400", EventScenes.Label("myGuildTotalPtLabel"));
-			Assert.Equal("Ghost Fleet", EventScenes.Label("userName"));
+			Assert.True(host.WaitFor(() => Util.Label("attackNumberLabel") == "1"));
+			Assert.Equal("[ffff00]30[-]", Util.Label("battlePtLabel"));
+			Assert.Equal("400", Util.Label("myGuildTotalPtLabel"));
+			Assert.Equal("Ghost Fleet", Util.Label("userName"));
 			host.Game.Call("LinkFieldBattleResult", "OnClickReturn");
 			host.Game.Wait(1);
 			Assert.Contains("linkfield/status/", host.Urls);
-			Assert.Equal("1", EventScenes.Label("ticketNumLabel"));
+			Assert.Equal("1", Util.Label("ticketNumLabel"));
 		}
 
 		[Fact]
 		public void AttackWithoutTicketsIsRefused()
 		{
 			using var host = Open();
-			var party = EventScenes.Data("linkfield/party/");
-			var status = EventScenes.Data("linkfield/status/");
+			var party = Util.Data("linkfield/party/");
+			var status = Util.Data("linkfield/status/");
 			((Dictionary<string, object>)status["status"])["ticket"] = 0;
 			party["status"] = status["status"];
 			host.Server.Replies["linkfield/party/"] = party;
 			host.Game.Call("LinkField", "OnEntryButton");
-			Assert.True(host.WaitFor(() => (bool)EventScenes.Get(EventScenes.Find<LinkFieldMainView>(), "isInited")));
+			Assert.True(host.WaitFor(() => (bool)Util.Get(Util.Find<LinkFieldMainView>(), "isInited")));
 			Cell(1).OnTapThis();
 			Assert.Equal("LF_CANT_ATTACK_NO_COUNT", Alert.cautionDesc);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
@@ -128,19 +128,19 @@ namespace Game.Tests
 			host.Game.Call("LinkFieldFirstView", "OnTapMemberSettingButton");
 			host.Game.Wait(1);
 			Assert.Contains("linkfield/member/", host.Urls);
-			Assert.Equal("Sora", EventScenes.Text(host, "bossPrefab/userNameLabel"));
+			Assert.Equal("Sora", Util.Text(host, "bossPrefab/userNameLabel"));
 			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapMemberSettingButton");
 			host.Game.Wait(0.5f);
-			var rows = EventScenes.FindAll<LinkFieldMemberSettingPrefab>("prefab(Clone)");
+			var rows = Util.FindAll<LinkFieldMemberSettingPrefab>("prefab(Clone)");
 			var rin = rows.First(r => r.transform.Find("userNameLabel").GetComponent<UILabel>().text == "Rin");
 			var sora = rows.First(r => r.transform.Find("userNameLabel").GetComponent<UILabel>().text == "Sora");
 			// One boss only; at most two members of three people.
 			rin.OnTapSetBossButton();
 			Assert.Equal("common_btn_type06_pink_off", rin.transform.Find("setBossButton").GetComponent<UISprite>().spriteName);
 			rin.OnTapSetMemberButton();
-			Assert.Equal("2/2", EventScenes.Label("memberStatusLabel"));
+			Assert.Equal("2/2", Util.Label("memberStatusLabel"));
 			sora.OnTapSetMemberButton();
-			Assert.Equal("1/1", EventScenes.Label("bossStatusLabel"));
+			Assert.Equal("1/1", Util.Label("bossStatusLabel"));
 			host.Game.Call("LinkFieldMemberSettingPopup", "OnTapDecisionButton");
 			host.Game.Wait(1);
 			var sent = ((object[])host.Request("linkfield/member/setting/")["member"]).Cast<Dictionary<string, object>>()
@@ -173,20 +173,20 @@ namespace Game.Tests
 			host.Game.Wait(1);
 			Assert.Contains("linkfield/result/", host.Urls);
 			// Latest round first.
-			Assert.Equal(new[] { "Sky Lancers", "Iron Wolves" }, EventScenes.Texts(host, "prefab(Clone)/vsGuildNameLabel"));
-			var latest = EventScenes.FindAll<LinkFieldResultPrefab>("prefab(Clone)").First();
+			Assert.Equal(new[] { "Sky Lancers", "Iron Wolves" }, Util.Texts(host, "prefab(Clone)/vsGuildNameLabel"));
+			var latest = Util.FindAll<LinkFieldResultPrefab>("prefab(Clone)").First();
 			latest.OnTapToShowMVP();
 			host.Game.Wait(1);
 			Assert.Equal(2, host.Request("linkfield/result/ranking/")["round"]);
-			Assert.Equal(new[] { "Sora", "Player One", "Player One", "Rin" }, EventScenes.Texts(host, "prefab(Clone)/userNameLabel"));
+			Assert.Equal(new[] { "Sora", "Player One", "Player One", "Rin" }, Util.Texts(host, "prefab(Clone)/userNameLabel"));
 		}
 
 		[Fact]
 		public void HistoryShowsAnOldFieldAsReadOnly()
 		{
 			using var host = OpenField();
-			var row = EventScenes.Find<LinkFieldHistoryButtonsPrefab>("prefab(Clone)");
-			row.OnTapThisPrefab(EventScenes.Button("1"));
+			var row = Util.Find<LinkFieldHistoryButtonsPrefab>("prefab(Clone)");
+			row.OnTapThisPrefab(Util.Button("1"));
 			host.Game.Wait(1);
 			Assert.Equal(1, host.Request("linkfield/grid/")["sfield"]);
 			Assert.Equal(1, host.Request("linkfield/grid/")["efield"]);
@@ -196,11 +196,11 @@ namespace Game.Tests
 		[Fact]
 		public void GuildEntryBeforeEnteringRegistersTheGuild()
 		{
-			var top = EventScenes.Data("linkfield/top/");
+			var top = Util.Data("linkfield/top/");
 			top["isregist"] = 0;
 			top["stcode"] = 1;
 			using var host = Open(top);
-			Assert.Equal("LF_MSG_ENTRY_MASTER_ONLY", EventScenes.Label("otherDescLabel"));
+			Assert.Equal("LF_MSG_ENTRY_MASTER_ONLY", Util.Label("otherDescLabel"));
 			host.Game.Call("LinkField", "OnEntryButton");
 			host.Game.Wait(1);
 			Assert.Contains("linkfield/guildentry/", host.Urls);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.GachaShopScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -13,7 +13,6 @@ namespace Game.Tests
 		static Host OpenBag()
 		{
 			var host = new Host();
-			GachaShopScenes.Use(host);
 			host.LogIn();
 			new GameObject("MysteryBag");
 			host.Game.Call("MyPage", "OnPressMenu", "MysteryBag");
@@ -55,7 +54,6 @@ namespace Game.Tests
 		public void BagCostingMoreThanTheCoinsHeldCantBeConfirmed()
 		{
 			using var host = new Host();
-			GachaShopScenes.Use(host);
 			host.Server.Replies["shop/luckybox/"] = new Dictionary<string, object> { { "name", "Royal Bag" }, { "cost_num", 5000 }, { "box_list", new object[] { new Dictionary<string, object> { { "itemid", 102 }, { "name", "Gold Box" }, { "count", 1 }, { "limit", 1 } } } } };
 			host.LogIn();
 			new GameObject("MysteryBag");
@@ -74,7 +72,6 @@ namespace Game.Tests
 		public void BagWhoseBoxesAreAllGoneCantBeBought()
 		{
 			using var host = new Host();
-			GachaShopScenes.Use(host);
 			host.Server.Replies["shop/luckybox/"] = new Dictionary<string, object>
 			{
 				{ "name", "Spring Lucky Bag" }, { "cost_num", 300 },

@@ -12,8 +12,8 @@ namespace Game.Tests
 		static Host Open()
 		{
 			var host = new Host();
-			EventScenes.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
-			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(EventScenes.Button("MultiBattle"));
+			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("MultiBattle"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
 			host.Game.Wait(1);
 			return host;
@@ -21,15 +21,15 @@ namespace Game.Tests
 
 		static T Panel<T>() where T : MultiBattlePanel
 		{
-			return EventScenes.Find<T>();
+			return Util.Find<T>();
 		}
 
 		/// <summary>Home, "any" or "friend" rooms, then the room list.</summary>
 		static void FindRooms(Host host, string kind = "any")
 		{
-			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button(kind));
+			Panel<MultiBattleHome>().OnPressButton(Util.Button(kind));
 			host.Game.Wait(0.5f);
-			Panel<MultiBattleRoomSelect>().OnPressButton(EventScenes.Button("find"));
+			Panel<MultiBattleRoomSelect>().OnPressButton(Util.Button("find"));
 			host.Game.Wait(1);
 		}
 
@@ -47,7 +47,7 @@ namespace Game.Tests
 		/// <summary>The room's status as the server tells it, in that state.</summary>
 		static Dictionary<string, object> Status(int roomsts)
 		{
-			var reply = EventScenes.Data("multibattle/start/");
+			var reply = Util.Data("multibattle/start/");
 			((Dictionary<string, object>)reply["status"])["roomsts"] = roomsts;
 			return reply;
 		}
@@ -66,8 +66,8 @@ namespace Game.Tests
 			Assert.Contains("multibattle/", host.Urls);
 			FindRooms(host, kind);
 			Assert.Equal(type, host.Request("multibattle/room/")["type"]);
-			Assert.Equal(new[] { "Sora's room", "Rin's room" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
-			Assert.Equal(new[] { "Green Plains", "Ash Valley" }, EventScenes.Texts(host, "itemPrefab(Clone)/areaLabel"));
+			Assert.Equal(new[] { "Sora's room", "Rin's room" }, Util.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			Assert.Equal(new[] { "Green Plains", "Ash Valley" }, Util.Texts(host, "itemPrefab(Clone)/areaLabel"));
 		}
 
 		[Fact]
@@ -76,9 +76,9 @@ namespace Game.Tests
 			using var host = Join();
 			Assert.Equal("7001", host.Request("multibattle/room/entry/")["roomid"]);
 			// Two members of three places; the empty place shows no one.
-			Assert.Equal(new[] { "Sora", "Player One", "" }, EventScenes.Labels("nameLabel"));
-			Assert.Equal(new[] { "MULTI_BTL_NOABILITY", "Twin Strike", "" }, EventScenes.Labels("skillLabel"));
-			Assert.True(EventScenes.Find<Commons.LongTap>("readyButton").isEnabled);
+			Assert.Equal(new[] { "Sora", "Player One", "" }, Util.Labels("nameLabel"));
+			Assert.Equal(new[] { "MULTI_BTL_NOABILITY", "Twin Strike", "" }, Util.Labels("skillLabel"));
+			Assert.True(Util.Find<Commons.LongTap>("readyButton").isEnabled);
 		}
 
 		[Fact]
@@ -90,7 +90,7 @@ namespace Game.Tests
 			UnityEngine.Object.FindObjectsOfType<MultiBattleRoomItem>().First().OnPressButton();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(0.5f);
-			Assert.Equal("The room is full.", EventScenes.Label("msgLabel"));
+			Assert.Equal("The room is full.", Util.Label("msgLabel"));
 			Assert.Null(Panel<MultiBattleBattleReady>());
 		}
 
@@ -98,10 +98,10 @@ namespace Game.Tests
 		public void ReadyIsSentOnceAndThenLocked()
 		{
 			using var host = Join();
-			Panel<MultiBattleBattleReady>().OnPressButton(EventScenes.Button("ready"));
+			Panel<MultiBattleBattleReady>().OnPressButton(Util.Button("ready"));
 			host.Game.Wait(1);
 			Assert.Equal("7001", host.Request("multibattle/ready/")["roomid"]);
-			Assert.False(EventScenes.Find<Commons.LongTap>("readyButton").isEnabled);
+			Assert.False(Util.Find<Commons.LongTap>("readyButton").isEnabled);
 		}
 
 		[Fact]
@@ -112,7 +112,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(1);
 			Assert.Contains("multibattle/party/", host.Urls);
-			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			int pid = Util.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
 			host.Game.Call("MultiBattlePopupParty", "OnPressSelect");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/party/change/")));
 			Assert.Equal(pid.ToString(), host.Request("multibattle/party/change/")["pid"]);
@@ -125,7 +125,7 @@ namespace Game.Tests
 			Slot("Player One").OnClickInvite();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(1);
-			Assert.Equal(new[] { "Sora", "Rin" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			Assert.Equal(new[] { "Sora", "Rin" }, Util.Texts(host, "itemPrefab(Clone)/nameLabel"));
 			UnityEngine.Object.FindObjectsOfType<MultiBattleFriendItem>().Last().OnClickFriend();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/invite/execute/")));
 			Assert.Equal("100004", host.Request("multibattle/invite/execute/")["target"]);
@@ -138,23 +138,23 @@ namespace Game.Tests
 			host.Server.Replies["multibattle/room/status/"] = Status(1);
 			Assert.True(host.WaitFor(() => Panel<MultiBattleBattleWait>() != null, 20));
 			host.Game.Wait(3);
-			Assert.Equal(new[] { "5000", "5000" }, EventScenes.Texts(host, "player/powerLabel"));
+			Assert.Equal(new[] { "5000", "5000" }, Util.Texts(host, "player/powerLabel"));
 			// The enemy of a pair: its info asks for that index of the room.
-			EventScenes.Find<MultiBattleStartAnim>("1").OnPressEnemyButton();
+			Util.Find<MultiBattleStartAnim>("1").OnPressEnemyButton();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/room/npc/")));
 			Assert.Equal("1", host.Request("multibattle/room/npc/")["index"]);
 			host.Game.Wait(1);
-			Assert.Equal("Goblin", EventScenes.Text(host, "nameLabel"));
+			Assert.Equal("Goblin", Util.Text(host, "nameLabel"));
 			host.Game.Call("MultiBattlePopupInfo", "OnPressClose");
 			host.Server.Replies["multibattle/room/status/"] = Status(2);
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/result/"), 20));
 			Assert.Equal("7001", host.Request("multibattle/result/")["roomid"]);
 			Assert.True(host.WaitFor(() => Panel<MultiBattleBattleResult>() != null, 30));
 			host.Game.Wait(1);
-			Assert.Equal(new[] { "Sora", "Player One" }, EventScenes.Texts(host, "MultiBattleBattleResult/0/nameLabel").Concat(EventScenes.Texts(host, "MultiBattleBattleResult/1/nameLabel")));
-			Panel<MultiBattleBattleResult>().OnPressButton(EventScenes.Button("touch"));
-			Assert.Equal(new[] { "Stamina Potion", "CMN_COIN" }, EventScenes.Texts(host, "totalItemPrefab(Clone)/icon/name"));
-			Panel<MultiBattleBattleResult>().OnPressButton(EventScenes.Button("ok"));
+			Assert.Equal(new[] { "Sora", "Player One" }, Util.Texts(host, "MultiBattleBattleResult/0/nameLabel").Concat(Util.Texts(host, "MultiBattleBattleResult/1/nameLabel")));
+			Panel<MultiBattleBattleResult>().OnPressButton(Util.Button("touch"));
+			Assert.Equal(new[] { "Stamina Potion", "CMN_COIN" }, Util.Texts(host, "totalItemPrefab(Clone)/icon/name"));
+			Panel<MultiBattleBattleResult>().OnPressButton(Util.Button("ok"));
 			Assert.True(host.WaitFor(() => Panel<MultiBattleHome>() != null));
 			Assert.Equal(2, host.Urls.Count(u => u == "multibattle/"));
 		}
@@ -163,11 +163,11 @@ namespace Game.Tests
 		public void InvitationFromMyPageJoinsThatRoom()
 		{
 			using var host = new Host();
-			EventScenes.LogIn(host);
+			Util.LogIn(host);
 			host.Game.Call("Header", "OnPressMultiAlert");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(1);
-			Assert.Equal(new[] { "Sora's friends", "Rin's friends" }, EventScenes.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			Assert.Equal(new[] { "Sora's friends", "Rin's friends" }, Util.Texts(host, "itemPrefab(Clone)/nameLabel"));
 			UnityEngine.Object.FindObjectsOfType<MultiBattleInviteRoomItem>().Last().OnPressButton();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/room/entry/")));
 			Assert.Equal(((int)MultiBattlePanel.CONTENT.BATTLEREADY).ToString(), host.Request("multibattle/")["cont"]);
@@ -178,11 +178,11 @@ namespace Game.Tests
 		public void AbilityPopupOffersOnlyOwnedSkills()
 		{
 			using var host = Open();
-			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button("ability"));
+			Panel<MultiBattleHome>().OnPressButton(Util.Button("ability"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(0.5f);
 			Assert.Contains("multibattle/ability/", host.Urls);
-			Assert.Equal(new[] { "Twin Strike" }, EventScenes.Texts(host, "itemPrefab(Clone)/namelabel"));
+			Assert.Equal(new[] { "Twin Strike" }, Util.Texts(host, "itemPrefab(Clone)/namelabel"));
 			host.Game.Call("MultiBattlePopupAbility", "OnPressClose");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
 		}
@@ -191,12 +191,12 @@ namespace Game.Tests
 		public void NewRoomStartsFromTheAreasOfTheModePicked()
 		{
 			using var host = Open();
-			Panel<MultiBattleHome>().OnPressButton(EventScenes.Button("friend"));
+			Panel<MultiBattleHome>().OnPressButton(Util.Button("friend"));
 			host.Game.Wait(0.5f);
-			Panel<MultiBattleRoomSelect>().OnPressButton(EventScenes.Button("create"));
+			Panel<MultiBattleRoomSelect>().OnPressButton(Util.Button("create"));
 			host.Game.Wait(1);
-			Assert.Equal("MULTI_BTL_REMAIN2 days", EventScenes.Label("remainLabel"));
-			Panel<MultiBattleModeSelect>().OnPressButton(EventScenes.Button("normal"));
+			Assert.Equal("MULTI_BTL_REMAIN2 days", Util.Label("remainLabel"));
+			Panel<MultiBattleModeSelect>().OnPressButton(Util.Button("normal"));
 			host.Game.Wait(1);
 			Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<MultiBattleAreaItem>().Count(a => a.data != null));
 		}

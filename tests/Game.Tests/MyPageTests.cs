@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -10,12 +11,9 @@ namespace Game.Tests
 	{
 		static MyPage LogIn(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			return HomeScenes.Find<MyPage>();
+			return Util.Find<MyPage>();
 		}
-
-		static T Field<T>(object obj, string name) { return (T)HomeScenes.Get(obj, name); }
 
 		[Fact]
 		public void HomeReplyFillsMyPage()
@@ -24,7 +22,7 @@ namespace Game.Tests
 			var page = LogIn(host);
 			Assert.Equal("Dawn Riders", Field<UILabel>(page, "guildNameLabel").text);
 			Assert.Equal("Dawn Squad", page._partydata._name.text);
-			Assert.Equal("3", ((UILabel)HomeScenes.Get(Field<NoticeNumPrefab>(page, "menuButtonNoticeNumPrefab"), "_label")).text);
+			Assert.Equal("3", ((UILabel)Util.Get(Field<NoticeNumPrefab>(page, "menuButtonNoticeNumPrefab"), "_label")).text);
 			Assert.Equal(1003, page.GetComponentsInChildren<CharacterIconBase>().First(i => i.name == "myCharIcon").data.mid);
 			Assert.Equal(new[] { "0", "1", "2" }, page._bannerParent.transform.Cast<Transform>().Select(t => t.name));
 			Assert.All(page._bannerParent.GetComponentsInChildren<BannerSmall>(), b => Assert.NotNull(b.GetComponent<UITexture>().mainTexture));
@@ -44,7 +42,7 @@ namespace Game.Tests
 			page.OnClickNextBanner();
 			Assert.False(page._bannerNextButton.activeSelf);
 			page.OnClickNextBanner();
-			Assert.Equal(2, (int)HomeScenes.Get(page, "_currentBannerIdx"));
+			Assert.Equal(2, (int)Util.Get(page, "_currentBannerIdx"));
 			page.OnClickPrevBanner();
 			page.OnClickPrevBanner();
 			Assert.False(page._bannerPrevButton.activeSelf);
@@ -54,7 +52,7 @@ namespace Game.Tests
 		public void OneBannerLeavesNothingToPage()
 		{
 			using var host = new Host();
-			var home = HomeScenes.Data("home/");
+			var home = Util.Data("home/");
 			home["banners"] = new object[] { new Dictionary<string, object> { { "url", "img/banner/home_1.png" } } };
 			host.Server.Replies["home/"] = home;
 			var page = LogIn(host);
@@ -65,11 +63,11 @@ namespace Game.Tests
 		public void GuildApplicationsShowAMarkInsteadOfTheUnreadCount()
 		{
 			using var host = new Host();
-			var home = HomeScenes.Data("home/");
+			var home = Util.Data("home/");
 			home["applycnt"] = 1;
 			host.Server.Replies["home/"] = home;
 			var page = LogIn(host);
-			Assert.Equal("!", ((UILabel)HomeScenes.Get(Field<NoticeNumPrefab>(page, "guildNoticeNumPrefab"), "_label")).text);
+			Assert.Equal("!", ((UILabel)Util.Get(Field<NoticeNumPrefab>(page, "guildNoticeNumPrefab"), "_label")).text);
 		}
 
 		[Fact]
@@ -80,17 +78,17 @@ namespace Game.Tests
 			var popup = Field<ContactPopup>(page, "contactPopup");
 			page.OnTapContact();
 			Assert.Equal("Maintenance notice", Field<UILabel>(popup, "contactTitle").text);
-			popup.Hide(HomeScenes.Button("no"));
+			popup.Hide(Util.Button("no"));
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("home/contact/read/", host.Urls);
 
 			page.OnTapContact();
-			popup.Hide(HomeScenes.Button("yes"));
+			popup.Hide(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			Assert.Equal("11", host.Request("home/contact/read/")["number"]);
 			page.OnTapContact();
 			Assert.Equal("Compensation", Field<UILabel>(popup, "contactTitle").text);
-			popup.Hide(HomeScenes.Button("yes"));
+			popup.Hide(Util.Button("yes"));
 			host.Game.Wait(0.5f);
 			Assert.Equal("12", host.Request("home/contact/read/")["number"]);
 			Assert.False(Field<GameObject>(page, "contactButton").activeSelf);
@@ -110,14 +108,14 @@ namespace Game.Tests
 				host.Game.Wait(0.5f);
 			}
 			Opens(() => page.OnPressBox(null), SceneId.Present);
-			Opens(() => page.OnPressMenu(HomeScenes.Button("Mission")), SceneId.Mission);
+			Opens(() => page.OnPressMenu(Util.Button("Mission")), SceneId.Mission);
 			page.OnOpenSubMenu();
 			Assert.True(page._submenu.gameObject.activeSelf);
 			foreach (var (button, scene) in new[] { ("ItemList", SceneId.ItemList), ("Config", SceneId.ConfigMenu), ("SearchGameData", SceneId.SearchGameData), ("Serial", SceneId.Serial) })
-				Opens(() => page._submenu.OnPressSubMenu(HomeScenes.Button(button)), scene);
+				Opens(() => page._submenu.OnPressSubMenu(Util.Button(button)), scene);
 			Assert.False(page._submenu.mainMenu.activeSelf);
 			page._submenu.ShowBookMenu();
-			Opens(() => page._submenu.OnPressBookMenu(HomeScenes.Button("StoryBook")), SceneId.StoryBook);
+			Opens(() => page._submenu.OnPressBookMenu(Util.Button("StoryBook")), SceneId.StoryBook);
 			Assert.True(host.Errors.Count == 0, string.Join("\n----\n", host.Errors));
 		}
 
@@ -170,7 +168,7 @@ namespace Game.Tests
 			using var host = new Host();
 			var page = LogIn(host);
 			page.RenewHomeNumNoticeBadge("3_x_9");
-			Assert.Equal("3", ((UILabel)HomeScenes.Get(Field<NoticeNumPrefab>(page, "presentNoticeNumPrefab"), "_label")).text);
+			Assert.Equal("3", ((UILabel)Util.Get(Field<NoticeNumPrefab>(page, "presentNoticeNumPrefab"), "_label")).text);
 			Assert.Equal(0, Field<NoticeNumPrefab>(page, "clearedMissionNoticeNumPrefab").Num);
 		}
 	}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -12,17 +11,16 @@ namespace Game.Tests
 	public class PartyBattalionTests
 	{
 		static string P(Host host, string url, string key) { return Convert.ToString(host.Request(url)[key]); }
-		static string Strs(object o) { return string.Join(",", ((IEnumerable)o).Cast<object>()); }
-		static PartyBn Scene() { return Parties.Active<PartyBn>(); }
-		static PartyBnSelector Selector() { return Parties.Field<PartyBnSelector>(Scene(), "partyBnSelector"); }
-		static Commons.LongTap Button(string name) { return Parties.Field<Commons.LongTap>(Scene(), name); }
+		static PartyBn Scene() { return Util.Find<PartyBn>(); }
+		static PartyBnSelector Selector() { return Util.Field<PartyBnSelector>(Scene(), "partyBnSelector"); }
+		static Commons.LongTap Button(string name) { return Util.Field<Commons.LongTap>(Scene(), name); }
 
 		/// <summary>The party menu's battalion button: the battalion pages built.</summary>
 		static void Open(Host host)
 		{
 			Parties.Menu(host);
 			host.Game.Call("Party", "OnClickPartyBnEdit");
-			Assert.True(host.WaitFor(() => Scene() != null && Parties.Field<GameObject>(Scene(), "main").activeSelf), "PartyBnEdit; errors: " + string.Join("\n", host.Errors));
+			Assert.True(host.WaitFor(() => Scene() != null && Util.Field<GameObject>(Scene(), "main").activeSelf), "PartyBnEdit; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(0.5f);
 		}
 
@@ -38,13 +36,13 @@ namespace Game.Tests
 		static PartyPn Edit(Host host, int n)
 		{
 			var item = Selector().GetCurrent();
-			((PartyBnSelectorItemParty)Parties.List(Parties.Field<object>(item, "parties"))[n - 1]).OnTapEdit();
-			Assert.True(host.WaitFor(() => Parties.Active<PartyPn>() != null && Parties.Field<GameObject>(Parties.Active<PartyPn>(), "main").activeSelf), "PartyPnEdit; errors: " + string.Join("\n", host.Errors));
+			((PartyBnSelectorItemParty)Util.List(Util.Field<object>(item, "parties"))[n - 1]).OnTapEdit();
+			Assert.True(host.WaitFor(() => Util.Find<PartyPn>() != null && Util.Field<GameObject>(Util.Find<PartyPn>(), "main").activeSelf), "PartyPnEdit; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(1f);
-			var pn = Parties.Active<PartyPn>();
+			var pn = Util.Find<PartyPn>();
 			for (int i = 1; i < n; i++)
 			{
-				Parties.Field<Commons.PartySelector>(pn, "partySelector").OnTapNext();
+				Util.Field<Commons.PartySelector>(pn, "partySelector").OnTapNext();
 				host.Game.Wait(1.5f);
 			}
 			return pn;
@@ -53,17 +51,17 @@ namespace Game.Tests
 		[Fact]
 		public void BattalionEditShowsEachBattalionWithItsTotalPower()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			Assert.Contains("party/battalion/", host.Urls);
-			Assert.Equal("First Legion", Parties.Label(host, "Battalion1/partyBnName"));
+			Assert.Equal("First Legion", Util.Text(host, "Battalion1/partyBnName"));
 			// The total is the sum of the battalion's parties' power.
-			Assert.Equal((20430 + 15372).ToString(), Parties.Label(host, "Battalion1/totalBpt"));
-			Assert.Equal("20430", Parties.Label(host, "Battalion1/Party1/bpt"));
-			Assert.Equal("Lv.30", Parties.Label(host, "Battalion1/Party1/Char1/level"));
-			Assert.Equal("Lv.45", Parties.Label(host, "Battalion1/Party2/Char1/level"));
-			Assert.Equal(Localization.Format("PARTY_BATTALION_FORMAT", "2"), Parties.Label(host, "Battalion2/partyBnName"));
-			Assert.Equal("8360", Parties.Label(host, "Battalion2/totalBpt"));
+			Assert.Equal((20430 + 15372).ToString(), Util.Text(host, "Battalion1/totalBpt"));
+			Assert.Equal("20430", Util.Text(host, "Battalion1/Party1/bpt"));
+			Assert.Equal("Lv.30", Util.Text(host, "Battalion1/Party1/Char1/level"));
+			Assert.Equal("Lv.45", Util.Text(host, "Battalion1/Party2/Char1/level"));
+			Assert.Equal(Localization.Format("PARTY_BATTALION_FORMAT", "2"), Util.Text(host, "Battalion2/partyBnName"));
+			Assert.Equal("8360", Util.Text(host, "Battalion2/totalBpt"));
 			// Battalion 1 is the main one.
 			Assert.False(Button("mainPartyBtn").isEnabled);
 			Assert.True(Button("swapBtn").gameObject.activeSelf);
@@ -73,14 +71,14 @@ namespace Game.Tests
 		[Fact]
 		public void SettingTheMainBattalionSendsItsPgid()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			Next(host);
 			Assert.True(Button("mainPartyBtn").isEnabled);
 			host.Game.Call("PartyBn", "OnTapMainPartyButton");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("party/setbtmain/") && !Button("mainPartyBtn").isEnabled));
 			Assert.Equal("2", P(host, "party/setbtmain/", "pgid"));
-			var data = Parties.Field<PartyBnData>(Scene(), "partyData");
+			var data = Util.Field<PartyBnData>(Scene(), "partyData");
 			Assert.True(data.bnParties[1].is_main);
 			Assert.False(data.bnParties[0].is_main);
 		}
@@ -88,7 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMainBattalionTheServerRefusesStaysAsItWas()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["party/setbtmain/"] = new Dictionary<string, object> { { "status", "0" } };
 			Open(host);
 			Next(host);
@@ -96,7 +94,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Urls.Contains("party/setbtmain/")));
 			host.Game.Wait(0.5f);
 			Assert.True(Button("mainPartyBtn").isEnabled);
-			Assert.True(Parties.Field<PartyBnData>(Scene(), "partyData").bnParties[0].is_main);
+			Assert.True(Util.Field<PartyBnData>(Scene(), "partyData").bnParties[0].is_main);
 			// An empty battalion can be neither main nor swapped.
 			Next(host);
 			Assert.False(Button("mainPartyBtn").gameObject.activeSelf);
@@ -106,23 +104,23 @@ namespace Game.Tests
 		[Fact]
 		public void SwappingTwoPartiesSendsThemAndShowsTheNewOrder()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			host.Game.Call("PartyBn", "OnTapPartySwap");
 			host.Game.Call("PartyBnSwap", "OnSelect", "0");
 			host.Game.Call("PartyBnSwap", "OnSelect", "1");
-			Assert.True(host.WaitFor(() => Parties.Label(host, "Battalion1/Party1/bpt") == "15372"));
+			Assert.True(host.WaitFor(() => Util.Text(host, "Battalion1/Party1/bpt") == "15372"));
 			Assert.Equal("1", P(host, "party/battalion/replace/", "pgid"));
 			Assert.Equal("1", P(host, "party/battalion/replace/", "b_pid"));
 			Assert.Equal("2", P(host, "party/battalion/replace/", "a_pid"));
-			Assert.Equal("Lv.45", Parties.Label(host, "Battalion1/Party1/Char1/level"));
-			Assert.Equal("Lv.30", Parties.Label(host, "Battalion1/Party2/Char1/level"));
+			Assert.Equal("Lv.45", Util.Text(host, "Battalion1/Party1/Char1/level"));
+			Assert.Equal("Lv.30", Util.Text(host, "Battalion1/Party2/Char1/level"));
 		}
 
 		[Fact]
 		public void ASecondTapOnTheSamePartyTakesThePickBack()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			host.Game.Call("PartyBn", "OnTapPartySwap");
 			host.Game.Call("PartyBnSwap", "OnSelect", "0");
@@ -138,11 +136,11 @@ namespace Game.Tests
 		[Fact]
 		public void EditingABattalionsPartySendsItAndTheBattalionTakesItBack()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			var pn = Edit(host, 2);
-			Assert.False(Parties.Field<GameObject>(Scene(), "content").activeSelf);
-			Assert.Equal(Localization.Get("PARTY_NAME_2"), Parties.Label(host, "partyName"));
+			Assert.False(Util.Field<GameObject>(Scene(), "content").activeSelf);
+			Assert.Equal(Localization.Get("PARTY_NAME_2"), Util.Text(host, "partyName"));
 			var select = Parties.Select(host, "PartyPn");
 			Assert.Equal("1", P(host, "party/cardlist/", "pgid"));
 			Assert.Equal("2", P(host, "party/cardlist/", "pid"));
@@ -154,24 +152,24 @@ namespace Game.Tests
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
 			Parties.DragAccs(host, select, "e3", 2);
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
-			Assert.Equal((13340 + 2032 + 420).ToString(), Parties.Label(host, "powerLabel"));
+			Assert.Equal((13340 + 2032 + 420).ToString(), Util.Text(host, "powerLabel"));
 			host.Game.Call("PartyConfirmPopup", "Hide", "ok");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("party/setup/all/") && !select.gameObject.activeSelf), string.Join("\n", host.Errors));
 			Assert.Equal("1", P(host, "party/setup/all/", "pgid"));
 			Assert.Equal("2", P(host, "party/setup/all/", "pid"));
-			Assert.Equal("0,c3,0,0,0", Strs(host.Request("party/setup/all/")["cids"]));
-			Assert.Equal("e2,e3,0,0,0", Strs(host.Request("party/setup/all/")["eids"]));
-			Assert.Equal("35802", Parties.Label(host, "scrollViewPrefab(Clone)/Party2/bpt"));
+			Assert.Equal("0,c3,0,0,0", Util.Strings(host.Request("party/setup/all/")["cids"]));
+			Assert.Equal("e2,e3,0,0,0", Util.Strings(host.Request("party/setup/all/")["eids"]));
+			Assert.Equal("35802", Util.Text(host, "scrollViewPrefab(Clone)/Party2/bpt"));
 
 			host.Game.Call("PartyPn", "OnClickReturn");
-			Assert.True(host.WaitFor(() => Parties.Active<PartyPn>() == null && Parties.Field<GameObject>(Scene(), "content").activeSelf));
-			Assert.Equal((20430 + 35802).ToString(), Parties.Label(host, "Battalion1/totalBpt"));
+			Assert.True(host.WaitFor(() => Util.Find<PartyPn>() == null && Util.Field<GameObject>(Scene(), "content").activeSelf));
+			Assert.Equal((20430 + 35802).ToString(), Util.Text(host, "Battalion1/totalBpt"));
 		}
 
 		[Fact]
 		public void AMemberOfAnotherPartyOfTheBattalionIsRefused()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			Edit(host, 2);
 			var select = Parties.Select(host, "PartyPn");
@@ -180,7 +178,7 @@ namespace Game.Tests
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
 			host.Game.Call("PartyConfirmPopup", "Hide", "ok");
 			host.Game.Wait(0.5f);
-			var window = Parties.Field<ErrorMessageWindow>(Parties.Active<PartyPn>(), "widnow");
+			var window = Util.Field<ErrorMessageWindow>(Util.Find<PartyPn>(), "widnow");
 			Assert.Equal(Localization.Format("PARTY_SAME_ERROR_FORMAT", "Aria", Localization.Get("PARTY_NAME_1"), Localization.Get("PARTY_NAME_2")), window.text.text);
 			Assert.DoesNotContain("party/setup/all/", host.Urls);
 		}
@@ -188,14 +186,14 @@ namespace Game.Tests
 		[Fact]
 		public void AnotherPartysMembersCanBeTakenOver()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Open(host);
 			Edit(host, 3);
 			var select = Parties.Select(host, "PartyPn");
 			Assert.Equal("-,-,-,-,-", Parties.Slots(select));
 			host.Game.Call("PartyEditCharSelect", "OnTapLoadParty");
-			Assert.True(host.WaitFor(() => host.Urls.Contains("party/") && Parties.Active<PartyEditLoader>() != null && Parties.Label(host, "partyNo") != null), string.Join("\n", host.Errors));
-			Assert.Equal("Dawn Squad", Parties.Label(host, "partyNo"));
+			Assert.True(host.WaitFor(() => host.Urls.Contains("party/") && Util.Find<PartyEditLoader>() != null && Util.Text(host, "partyNo") != null), string.Join("\n", host.Errors));
+			Assert.Equal("Dawn Squad", Util.Text(host, "partyNo"));
 			host.Game.Call("PartyEditLoader", "OnPressSelect");
 			host.Game.Wait(0.5f);
 			Assert.Equal("c1,c2,-,-,-", Parties.Slots(select));

@@ -1,37 +1,21 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Player;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
-	/// <summary>The party scenes as the Player builds them, with the slot lists their scene files hold
-	/// (Player.PartySceneParts), and the moves of a player's finger on them.</summary>
+	/// <summary>The moves of a player's finger on the party scenes (which the Player builds with the
+	/// slot lists their scene files hold, Player.PartySceneParts).</summary>
 	static class Parties
 	{
-		/// <summary>Boots and logs in; each scene built gets the parts its scene file holds.</summary>
-		internal static Host Boot()
-		{
-			var host = new Host();
-			Engine.SceneBuilder = name =>
-			{
-				GameHost.BuildScene(name);
-				var scenes = (Dictionary<SceneId, SceneRoot>)typeof(SceneManager).GetField("_scenes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SceneManager.instance);
-				if (Enum.TryParse(name, out SceneId id) && scenes.TryGetValue(id, out var root)) PartySceneParts.Add(name, root.gameObject);
-			};
-			host.LogIn();
-			return host;
-		}
-
 		/// <summary>My Page's footer to the party menu.</summary>
 		internal static void Menu(Host host)
 		{
 			host.Game.Call("Footer", "OnPressParty");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Party && Field<GameObject>(Active<Party>(), "main").activeSelf), "Party; errors: " + string.Join("\n", host.Errors));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Party && Field<GameObject>(Find<Party>(), "main").activeSelf), "Party; errors: " + string.Join("\n", host.Errors));
 		}
 
 		/// <summary>The party menu's edit button: the party edit with its pages built.</summary>
@@ -39,39 +23,18 @@ namespace Game.Tests
 		{
 			Menu(host);
 			host.Game.Call("Party", "OnClickPartyEdit");
-			Assert.True(host.WaitFor(() => Active<PartyEdit>() != null && Field<GameObject>(Active<PartyEdit>(), "main").activeSelf), "PartyEdit; errors: " + string.Join("\n", host.Errors));
+			Assert.True(host.WaitFor(() => Find<PartyEdit>() != null && Field<GameObject>(Find<PartyEdit>(), "main").activeSelf), "PartyEdit; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(0.5f);
-			return Active<PartyEdit>();
+			return Find<PartyEdit>();
 		}
 
 		/// <summary>The edit button of the page shown: the member select with the card lists.</summary>
 		internal static PartyEditCharSelect Select(Host host, string controller)
 		{
 			host.Game.Call(controller, "OnClickEditButton");
-			Assert.True(host.WaitFor(() => Active<PartyEditCharSelect>() != null && Active<IconDragPanel>() != null), "select; errors: " + string.Join("\n", host.Errors));
+			Assert.True(host.WaitFor(() => Find<PartyEditCharSelect>() != null && Find<IconDragPanel>() != null), "select; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(0.5f);
-			return Active<PartyEditCharSelect>();
-		}
-
-		internal static T Active<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-		internal static T Field<T>(object obj, string name)
-		{
-			for (var t = obj.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return (T)f.GetValue(obj);
-			}
-			throw new ArgumentException(name);
-		}
-
-		internal static object Invoke(object obj, string method, params object[] args)
-		{
-			for (var t = obj.GetType(); ; t = t.BaseType)
-			{
-				var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (m != null) return m.Invoke(obj, args);
-			}
+			return Find<PartyEditCharSelect>();
 		}
 
 		/// <summary>A card lifted off the list (the icon showing it) and let go over slot n (1-based) of
@@ -105,70 +68,61 @@ namespace Game.Tests
 		{
 			var drag = select.GetDragAccessory();
 			return string.Join(",", Enumerable.Range(0, 5).Select(i => drag.GetTarget<PartyDropAccessory>(i).iconData?.eid ?? "-"));
-		}
-
-		internal static string Label(Host host, string path)
-		{
-			return host.Game.Labels().Where(l => l.StartsWith(path + ": ") || l.Contains("/" + path + ": ")).Select(l => l.Substring(l.IndexOf(": ") + 2)).FirstOrDefault();
-		}
-
-		internal static List<object> List(object o) { return ((IEnumerable)o).Cast<object>().ToList(); }
-	}
+		}	}
 
 	/// <summary>Parties: the party menu, viewing and editing a party, naming it, the main and defense
 	/// party, and the party limit's expansion.</summary>
 	public class PartyTests
 	{
 		static string P(Host host, string url, string key) { return Convert.ToString(host.Request(url)[key]); }
-		static string Strs(object o) { return string.Join(",", ((IEnumerable)o).Cast<object>()); }
 		static string Page(int n, string label) { return "scrollViewPrefab(Clone)/Party" + n + "/" + label; }
-		static Commons.LongTap Button(PartyEdit edit, string name) { return Parties.Field<Commons.LongTap>(edit, name); }
-		static PartyData.Party Data(PartyEdit edit, int i) { return Parties.Field<PartyData.Parties>(edit, "dataparties").parties[i]; }
+		static Commons.LongTap Button(PartyEdit edit, string name) { return Util.Field<Commons.LongTap>(edit, name); }
+		static PartyData.Party Data(PartyEdit edit, int i) { return Util.Field<PartyData.Parties>(edit, "dataparties").parties[i]; }
 
 		/// <summary>Swipes the party pages to the next one.</summary>
 		static void Next(Host host, PartyEdit edit)
 		{
-			Parties.Field<Commons.PartySelector>(edit, "partySelector").OnTapNext();
+			Util.Field<Commons.PartySelector>(edit, "partySelector").OnTapNext();
 			host.Game.Wait(1.5f);
 		}
 
 		[Fact]
 		public void PartyMenuShowsTheFusionBonus()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Menu(host);
 			Assert.Contains("party/top/", host.Urls);
-			Assert.Equal("Fusion great success x2 until 12/31", Parties.Label(host, "bonusLabel"));
-			Assert.True(Parties.Field<Commons.LongTap>(Parties.Active<Party>(), "bnEditLock").isEnabled);
+			Assert.Equal("Fusion great success x2 until 12/31", Util.Text(host, "bonusLabel"));
+			Assert.True(Util.Field<Commons.LongTap>(Util.Find<Party>(), "bnEditLock").isEnabled);
 		}
 
 		[Fact]
 		public void LockedBattalionsAndNoBonusGreyTheButtonAndHideTheLabel()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["party/top/"] = new Dictionary<string, object> { { "bnedit_lock", 1 }, { "comp_rate_info", "" } };
 			Parties.Menu(host);
-			var party = Parties.Active<Party>();
-			Assert.False(Parties.Field<Commons.LongTap>(party, "bnEditLock").isEnabled);
-			Assert.False(Parties.Field<UILabel>(party, "bonusLabel").gameObject.activeSelf);
+			var party = Util.Find<Party>();
+			Assert.False(Util.Field<Commons.LongTap>(party, "bnEditLock").isEnabled);
+			Assert.False(Util.Field<UILabel>(party, "bonusLabel").gameObject.activeSelf);
 		}
 
 		[Fact]
 		public void PartyEditShowsThePartiesOfTheServer()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			var edit = Parties.Edit(host);
 			Assert.Contains("party/", host.Urls);
-			Assert.Equal("Dawn Squad", Parties.Label(host, "partyname"));
-			Assert.Equal("20430", Parties.Label(host, Page(1, "bpt")));
-			Assert.Equal("Aria", Parties.Label(host, Page(1, "Char1/name")));
-			Assert.Equal("Lv.30", Parties.Label(host, Page(1, "Char1/level")));
-			Assert.Equal("Bram", Parties.Label(host, Page(1, "Char2/name")));
-			Assert.Null(Parties.Label(host, Page(1, "Char3/name")));
-			Assert.Equal("Cyra", Parties.Label(host, Page(2, "Char1/name")));
-			Assert.Equal("15372", Parties.Label(host, Page(2, "bpt")));
+			Assert.Equal("Dawn Squad", Util.Text(host, "partyname"));
+			Assert.Equal("20430", Util.Text(host, Page(1, "bpt")));
+			Assert.Equal("Aria", Util.Text(host, Page(1, "Char1/name")));
+			Assert.Equal("Lv.30", Util.Text(host, Page(1, "Char1/level")));
+			Assert.Equal("Bram", Util.Text(host, Page(1, "Char2/name")));
+			Assert.Null(Util.Text(host, Page(1, "Char3/name")));
+			Assert.Equal("Cyra", Util.Text(host, Page(2, "Char1/name")));
+			Assert.Equal("15372", Util.Text(host, Page(2, "bpt")));
 			// Parties 4 and 5 that the server did not send are left out of the pages.
-			Assert.Null(Parties.Label(host, Page(4, "bpt")));
+			Assert.Null(Util.Text(host, Page(4, "bpt")));
 			Assert.True(Button(edit, "expandBtn").isEnabled);
 			Assert.True(host.Errors.Count == 0, string.Join("\n", host.Errors));
 		}
@@ -176,26 +130,26 @@ namespace Game.Tests
 		[Fact]
 		public void InTheTutorialPartyEditShowsTheTutorialPartyAndItsGuide()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			ProtocolManager.instance.tutorial = Tutorial.PHASE.PHASE_3;
 			var edit = Parties.Edit(host);
 			Assert.Contains("tutorial/party/", host.Urls);
 			Assert.DoesNotContain("party/", host.Urls);
-			Assert.True(Parties.Field<TutorialGuide>(edit, "tutorialGuide").gameObject.activeSelf);
-			Assert.Equal("20430", Parties.Label(host, Page(1, "bpt")));
+			Assert.True(Util.Field<TutorialGuide>(edit, "tutorialGuide").gameObject.activeSelf);
+			Assert.Equal("20430", Util.Text(host, Page(1, "bpt")));
 			Assert.True(host.Errors.Count == 0, string.Join("\n", host.Errors));
 		}
 
 		[Fact]
 		public void MainAndDefenseButtonsFollowThePageShown()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			var edit = Parties.Edit(host);
 			// Party 1 is the main party: its main button is greyed, its defense button is not.
 			Assert.False(Button(edit, "mainPartyBtn").isEnabled);
 			Assert.True(Button(edit, "dfnsPartyBtn").isEnabled);
 			Next(host, edit);
-			Assert.Equal(Localization.Get("NONAMEPARTY") + "2", Parties.Label(host, "partyname"));
+			Assert.Equal(Localization.Get("NONAMEPARTY") + "2", Util.Text(host, "partyname"));
 			Assert.True(Button(edit, "mainPartyBtn").isEnabled);
 			Assert.False(Button(edit, "dfnsPartyBtn").isEnabled);
 			// Party 3 has no member: neither can be set.
@@ -207,7 +161,7 @@ namespace Game.Tests
 		[Fact]
 		public void SettingTheMainAndDefensePartySendsItsPid()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			var edit = Parties.Edit(host);
 			Next(host, edit);
 			host.Game.Call("PartyEdit", "OnTapMainPartyButton");
@@ -216,7 +170,7 @@ namespace Game.Tests
 			Assert.False(Data(edit, 0).is_main);
 			Assert.False(Button(edit, "mainPartyBtn").isEnabled);
 
-			Parties.Field<Commons.PartySelector>(edit, "partySelector").OnTapPrev();
+			Util.Field<Commons.PartySelector>(edit, "partySelector").OnTapPrev();
 			host.Game.Wait(1.5f);
 			// Party 1 is no longer the main party.
 			Assert.True(Button(edit, "mainPartyBtn").isEnabled);
@@ -230,14 +184,14 @@ namespace Game.Tests
 		[Fact]
 		public void EditingAPartyPlacesSwapsAndSendsItsMembers()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Edit(host);
 			var select = Parties.Select(host, "PartyEdit");
 			Assert.Equal("1", P(host, "party/cardlist/", "pid"));
 			// The party's members and accessory start in their slots.
 			Assert.Equal("c1,c2,-,-,-", Parties.Slots(select));
 			Assert.Equal("e1,-,-,-,-", Parties.AccsSlots(select));
-			Assert.Equal("3/100", Parties.Label(host, "countLabel"));
+			Assert.Equal("3/100", Util.Text(host, "countLabel"));
 
 			Parties.DragChar(host, select, "c3", 3);
 			// A card already in a slot, let go over another, swaps with the card there.
@@ -249,22 +203,22 @@ namespace Game.Tests
 
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
 			// The total power: hp + 4 atk + 4 def + 40 agi of each member and accessory.
-			Assert.Equal((8360 + 11420 + 13340 + 650 + 2032).ToString(), Parties.Label(host, "powerLabel"));
+			Assert.Equal((8360 + 11420 + 13340 + 650 + 2032).ToString(), Util.Text(host, "powerLabel"));
 			host.Game.Call("PartyConfirmPopup", "Hide", "ok");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("party/setup/all/") && !select.gameObject.activeSelf), string.Join("\n", host.Errors));
 			Assert.Equal("1", P(host, "party/setup/all/", "pid"));
-			Assert.Equal("c2,c1,c3,0,0", Strs(host.Request("party/setup/all/")["cids"]));
-			Assert.Equal("e1,0,e2,0,0", Strs(host.Request("party/setup/all/")["eids"]));
+			Assert.Equal("c2,c1,c3,0,0", Util.Strings(host.Request("party/setup/all/")["cids"]));
+			Assert.Equal("e1,0,e2,0,0", Util.Strings(host.Request("party/setup/all/")["eids"]));
 			// The page shows the party of the reply; with fewer than five members the notice shows.
-			Assert.Equal("35802", Parties.Label(host, Page(1, "bpt")));
-			Assert.Equal("Cyra", Parties.Label(host, Page(1, "Char3/name")));
-			Assert.True(Parties.Field<GameObject>(Parties.Active<PartyEdit>(), "notMaxMember").activeSelf);
+			Assert.Equal("35802", Util.Text(host, Page(1, "bpt")));
+			Assert.Equal("Cyra", Util.Text(host, Page(1, "Char3/name")));
+			Assert.True(Util.Field<GameObject>(Util.Find<PartyEdit>(), "notMaxMember").activeSelf);
 		}
 
 		[Fact]
 		public void ATapOnASlotEmptiesItAndThePowerLeavesItOut()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Edit(host);
 			var select = Parties.Select(host, "PartyEdit");
 			host.Game.Tap("char1");
@@ -272,7 +226,7 @@ namespace Game.Tests
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
 			host.Game.Call("PartyEditCharSelect", "OnTapOk");
 			// Bram and the Silver Ring left in slot 1.
-			Assert.Equal((8360 + 650).ToString(), Parties.Label(host, "powerLabel"));
+			Assert.Equal((8360 + 650).ToString(), Util.Text(host, "powerLabel"));
 			// Any close but OK goes back to the select.
 			host.Game.Call("PartyConfirmPopup", "Hide", "back");
 			host.Game.Wait(0.5f);
@@ -283,7 +237,7 @@ namespace Game.Tests
 		[Fact]
 		public void ASetupTheServerRefusesShowsItsMessageAndKeepsTheParty()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["party/setup/all/"] = new Dictionary<string, object> { { "message", "That card is on a quest." } };
 			Parties.Edit(host);
 			var select = Parties.Select(host, "PartyEdit");
@@ -293,17 +247,17 @@ namespace Game.Tests
 			host.Game.Call("PartyConfirmPopup", "Hide", "ok");
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Alert)));
 			Assert.Equal("That card is on a quest.", Alert.cautionDesc);
-			Assert.Equal("20430", Parties.Label(host, Page(1, "bpt")));
-			Assert.Equal("c1,c2", string.Join(",", Parties.Field<PartyData.Parties>(Parties.Active<PartyEdit>(), "dataparties").parties[0].GetCharMap().Keys));
+			Assert.Equal("20430", Util.Text(host, Page(1, "bpt")));
+			Assert.Equal("c1,c2", string.Join(",", Util.Field<PartyData.Parties>(Util.Find<PartyEdit>(), "dataparties").parties[0].GetCharMap().Keys));
 		}
 
 		/// <summary>The name popup of the party shown, with the name typed.</summary>
 		static PartyNameEdit Name(Host host, string name)
 		{
 			host.Game.Call("PartyEdit", "OnTapPartyName");
-			var edit = Parties.Active<PartyNameEdit>();
-			Assert.Equal("Dawn Squad", Parties.Field<UIInputEx>(edit, "nameInput").value);
-			Parties.Field<UIInputEx>(edit, "nameInput").value = name;
+			var edit = Util.Find<PartyNameEdit>();
+			Assert.Equal("Dawn Squad", Util.Field<UIInputEx>(edit, "nameInput").value);
+			Util.Field<UIInputEx>(edit, "nameInput").value = name;
 			host.Game.Call("PartyNameEdit", "OnChange");
 			return edit;
 		}
@@ -311,7 +265,7 @@ namespace Game.Tests
 		[Fact]
 		public void NamingAPartySendsTheNameAndShowsIt()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Edit(host);
 			var popup = Name(host, "Blaze");
 			host.Game.Call("PartyNameEdit", "OnPressOk", "ok");
@@ -319,14 +273,14 @@ namespace Game.Tests
 			Assert.Equal("1", P(host, "party/setname/", "pid"));
 			Assert.Equal("0", P(host, "party/setname/", "pgid"));
 			Assert.Equal("Blaze", P(host, "party/setname/", "name"));
-			Assert.Equal("Blaze", Parties.Label(host, "partyname"));
-			Assert.Equal("Blaze", Data(Parties.Active<PartyEdit>(), 0).name);
+			Assert.Equal("Blaze", Util.Text(host, "partyname"));
+			Assert.Equal("Blaze", Data(Util.Find<PartyEdit>(), 0).name);
 		}
 
 		[Fact]
 		public void ANameWithAnNGWordOrOverEightLettersIsRefusedBeforeSending()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Edit(host);
 			var popup = Name(host, "Mybadword");
 			host.Game.Call("PartyNameEdit", "OnPressOk", "ok");
@@ -335,17 +289,17 @@ namespace Game.Tests
 			host.Game.Call("PartyNameEdit", "OnPressOk", "ok");
 			Assert.Equal(Localization.Get("GLD_NAME_WITHIN"), Alert.cautionDesc);
 			Assert.DoesNotContain("party/setname/", host.Urls);
-			Assert.Equal("Dawn Squad", Parties.Label(host, "partyname"));
+			Assert.Equal("Dawn Squad", Util.Text(host, "partyname"));
 			Assert.True(popup.gameObject.activeSelf);
 		}
 
 		[Fact]
 		public void TheOkButtonTakesOneToSixLetters()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			Parties.Edit(host);
 			var popup = Name(host, "Sevenxx");
-			var ok = Parties.Field<Commons.LongTap>(popup, "submitButton");
+			var ok = Util.Field<Commons.LongTap>(popup, "submitButton");
 			Assert.False(ok.isEnabled);
 			Name(host, "Sixxxx");
 			Assert.True(ok.isEnabled);
@@ -356,7 +310,7 @@ namespace Game.Tests
 		[Fact]
 		public void ANameTheServerRefusesKeepsThePopupAndTheOldName()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["party/setname/"] = new Dictionary<string, object> { { "status", "ng" } };
 			Parties.Edit(host);
 			var popup = Name(host, "Blaze");
@@ -364,7 +318,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Alert)));
 			Assert.Equal(Localization.Get("CMN_CANT_SET_NG_WORD"), Alert.cautionDesc);
 			Assert.True(popup.gameObject.activeSelf);
-			Assert.Equal("Dawn Squad", Parties.Label(host, "partyname"));
+			Assert.Equal("Dawn Squad", Util.Text(host, "partyname"));
 		}
 
 		/// <summary>The party edit's expand button: the expansion scene with its price.</summary>
@@ -372,44 +326,44 @@ namespace Game.Tests
 		{
 			Parties.Edit(host);
 			host.Game.Call("PartyEdit", "OnTapPartyExpand");
-			Assert.True(host.WaitFor(() => Parties.Active<PartyExpandLimit>() != null && host.Urls.Contains("shop/expand/")));
+			Assert.True(host.WaitFor(() => Util.Find<PartyExpandLimit>() != null && host.Urls.Contains("shop/expand/")));
 			host.Game.Wait(0.5f);
-			return Parties.Active<PartyExpandLimit>();
+			return Util.Find<PartyExpandLimit>();
 		}
 
 		[Fact]
 		public void ExpandingTheLimitBuysASlotAndReloadsTheParties()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			var expand = Expand(host);
-			Assert.Equal("1,500", Parties.Label(host, "beforeStone"));
-			Assert.Equal("1,450", Parties.Label(host, "afterStone"));
+			Assert.Equal("1,500", Util.Text(host, "beforeStone"));
+			Assert.Equal("1,450", Util.Text(host, "afterStone"));
 			host.Game.Call("PartyExpandLimit", "ExecExpand");
-			Assert.True(host.WaitFor(() => Parties.Label(host, "afterLimit") != null));
+			Assert.True(host.WaitFor(() => Util.Text(host, "afterLimit") != null));
 			Assert.Equal("5", P(host, "shop/expand/exec/", "target"));
-			Assert.Equal("5", Parties.Label(host, "beforeLimit"));
-			Assert.Equal("6", Parties.Label(host, "afterLimit"));
-			Assert.False(Parties.Field<GameObject>(Parties.Field<object>(expand, "confirmView"), "baseObject").activeSelf);
+			Assert.Equal("5", Util.Text(host, "beforeLimit"));
+			Assert.Equal("6", Util.Text(host, "afterLimit"));
+			Assert.False(Util.Field<GameObject>(Util.Field<object>(expand, "confirmView"), "baseObject").activeSelf);
 			host.Game.Call("PartyExpandLimit", "OnClickCancel");
 			Assert.True(host.WaitFor(() => host.Urls.Count(u => u == "party/") == 2));
 			host.Game.Wait(1f);
 			Assert.DoesNotContain(SceneId.PartyExpandLimit, SceneManager.instance.sceneIds);
-			Assert.Equal("20430", Parties.Label(host, Page(1, "bpt")));
+			Assert.Equal("20430", Util.Text(host, Page(1, "bpt")));
 		}
 
 		[Fact]
 		public void WithoutCoinsTheExpansionOffersTheShopAndReloadsNothing()
 		{
-			using var host = Parties.Boot();
+			using var host = Util.LogIn();
 			host.Server.Replies["shop/expand/"] = new Dictionary<string, object> { { "price", 1500 }, { "party_limit", 5 }, { "is_enable_expand_party", 1 } };
 			host.Server.Replies["shop/expand/exec/"] = new Dictionary<string, object>();
 			var expand = Expand(host);
 			// Coins down to the price show red.
-			Assert.Equal("0", Parties.Label(host, "afterStone"));
-			Assert.Equal(new Color32(255, 0, 0, 255), (Color32)Parties.Field<UILabel>(Parties.Field<object>(expand, "confirmView"), "afterStone").color);
+			Assert.Equal("0", Util.Text(host, "afterStone"));
+			Assert.Equal(new Color32(255, 0, 0, 255), (Color32)Util.Field<UILabel>(Util.Field<object>(expand, "confirmView"), "afterStone").color);
 			host.Game.Call("PartyExpandLimit", "ExecExpand");
 			Assert.True(host.WaitFor(() => ApplicationManager.instance.gotoShopPopup.gameObject.activeSelf));
-			Assert.Null(Parties.Label(host, "afterLimit"));
+			Assert.Null(Util.Text(host, "afterLimit"));
 			host.Game.Call("PartyExpandLimit", "OnClickCancel");
 			host.Game.Wait(1f);
 			Assert.Equal(1, host.Urls.Count(u => u == "party/"));

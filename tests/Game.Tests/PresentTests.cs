@@ -10,12 +10,11 @@ namespace Game.Tests
 	{
 		static Present Open(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			HomeScenes.Find<MyPage>().OnPressBox(null);
+			Util.Find<MyPage>().OnPressBox(null);
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Present)));
 			host.Game.Wait(1f);
-			return HomeScenes.Find<Present>();
+			return Util.Find<Present>();
 		}
 
 		/// <summary>The rows shown (a re-render drops the old rows at the end of the frame).</summary>
@@ -33,7 +32,7 @@ namespace Game.Tests
 		/// <summary>The data file's gifts without the ones given, for the reply after a receive.</summary>
 		static Dictionary<string, object> Without(params int[] ids)
 		{
-			var reply = HomeScenes.Data("present/");
+			var reply = Util.Data("present/");
 			reply["presents"] = ((object[])reply["presents"]).Where(p => !ids.Contains((int)((Dictionary<string, object>)p)["id"])).ToArray();
 			return reply;
 		}
@@ -51,8 +50,8 @@ namespace Game.Tests
 			Assert.Contains("present/", host.Urls);
 			Assert.Equal(4, present.ActiveTabView.ItemCount);
 			Assert.Equal(new[] { "Starter Pack", "Silver Ring", "Bram", "Stamina Potion" }, Rows(present).Select(r => r.data.name));
-			Assert.Equal(new[] { "PRESENT_OPEN", "PRESENT_RECEIVE", "PRESENT_RECEIVE", "PRESENT_RECEIVE" }, Rows(present).Select(r => ((UILabel)HomeScenes.Get(r, "_buttonLabel")).text));
-			Assert.Equal("2027-01-12 18:30", ((UILabel)HomeScenes.Get(Row(present, "Silver Ring"), "_date")).text);
+			Assert.Equal(new[] { "PRESENT_OPEN", "PRESENT_RECEIVE", "PRESENT_RECEIVE", "PRESENT_RECEIVE" }, Rows(present).Select(r => ((UILabel)Util.Get(r, "_buttonLabel")).text));
+			Assert.Equal("2027-01-12 18:30", ((UILabel)Util.Get(Row(present, "Silver Ring"), "_date")).text);
 			Assert.Equal(2, Row(present, "Bram").data.rare);
 		}
 
@@ -74,7 +73,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var present = Open(host);
-			var confirm = (ConfirmPopup)HomeScenes.Get(present, "confirmPopup");
+			var confirm = (ConfirmPopup)Util.Get(present, "confirmPopup");
 			present.OnClickAllGetButton();
 			Assert.True(confirm.gameObject.activeSelf);
 			host.Server.Replies["present/"] = Without(501, 502, 503, 504);
@@ -91,7 +90,7 @@ namespace Game.Tests
 			var present = Open(host);
 			present.ChangeSortSettings(PresentSortMenu.TYPE.TIMELIMIT, PresentOrderType.ORDER.ASCENDING, PresentFilterType.FILTER.ALL);
 			present.OnClickItemGetButton();
-			((ConfirmPopup)HomeScenes.Get(present, "confirmPopup")).OnClickYes();
+			((ConfirmPopup)Util.Get(present, "confirmPopup")).OnClickYes();
 			host.Game.Wait(1f);
 			Assert.Equal(new List<int> { 501, 502, 503, 504 }, Ids(host.Request("present/")["receive"]));
 		}
@@ -106,7 +105,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Silver Ring" }, Rows(present).Where(r => r.gameObject.activeSelf).Select(r => r.data.name));
 			present.ChangeSortSettings(PresentSortMenu.TYPE.TIMELIMIT, PresentOrderType.ORDER.DESC, PresentFilterType.FILTER.BATTLETICKET);
 			Assert.Equal(1, tab.ItemCount);
-			Assert.Equal(Localization.Format("PRESENT_DISP_ONLY_FORMAT", "Gacha Ticket") + Localization.Get("PRESENT_ORDER_ADD"), ((UILabel)HomeScenes.Get(tab, "labelSortFilter")).text);
+			Assert.Equal(Localization.Format("PRESENT_DISP_ONLY_FORMAT", "Gacha Ticket") + Localization.Get("PRESENT_ORDER_ADD"), ((UILabel)Util.Get(tab, "labelSortFilter")).text);
 			present.ChangeSortSettings(PresentSortMenu.TYPE.TIMELIMIT, PresentOrderType.ORDER.DESC, PresentFilterType.FILTER.ITEM);
 			Assert.Equal(1, tab.ItemCount);
 			present.ChangeSortSettings(PresentSortMenu.TYPE.TIMELIMIT, PresentOrderType.ORDER.DESC, PresentFilterType.FILTER.CHARACTER);
@@ -123,12 +122,12 @@ namespace Game.Tests
 			Row(present, "Silver Ring").OnPressButton();
 			Row(present, "Bram").OnPressButton();
 			var tab = present.ActiveTabView;
-			Assert.Equal("2/10", ((UILabel)HomeScenes.Get(tab, "selCountLabel")).text);
-			Assert.Equal("450", ((UILabel)HomeScenes.Get(tab, "totalGranLabel")).text);
+			Assert.Equal("2/10", ((UILabel)Util.Get(tab, "selCountLabel")).text);
+			Assert.Equal("450", ((UILabel)Util.Get(tab, "totalGranLabel")).text);
 			present.OnSellSelected();
-			var popup = (PresentSellPopup)HomeScenes.Get(tab, "sellPopup");
+			var popup = (PresentSellPopup)Util.Get(tab, "sellPopup");
 			Assert.True(popup.gameObject.activeSelf);
-			Assert.True(((Commons.LongTap)HomeScenes.Get(popup, "doneBtn")).isEnabled);
+			Assert.True(((Commons.LongTap)Util.Get(popup, "doneBtn")).isEnabled);
 			host.Server.Replies["present/"] = Without(502, 503);
 			popup.OnDone();
 			host.Game.Wait(1f);
@@ -142,7 +141,7 @@ namespace Game.Tests
 		public void SellingStopsAtTheServersLimitAndARareItemNeedsTheCheck()
 		{
 			using var host = new Host();
-			var reply = HomeScenes.Data("present/");
+			var reply = Util.Data("present/");
 			reply["options"] = new Dictionary<string, object> { { "sellmax", 1 } };
 			reply["presents"] = ((object[])reply["presents"]).Append(new Dictionary<string, object> { { "id", 505 }, { "category", 8 }, { "type", 0 }, { "mid", 2003 }, { "num", 1 }, { "name", "Gale Tome" }, { "skill_rare", 30 }, { "sndtime", "2026-12-13 09:00" }, { "price", 800 } }).ToArray();
 			host.Server.Replies["present/"] = reply;
@@ -151,12 +150,12 @@ namespace Game.Tests
 			Row(present, "Gale Tome").OnPressButton();
 			Row(present, "Bram").OnPressButton();
 			var tab = present.ActiveTabView;
-			Assert.Equal("1/1", ((UILabel)HomeScenes.Get(tab, "selCountLabel")).text);
+			Assert.Equal("1/1", ((UILabel)Util.Get(tab, "selCountLabel")).text);
 			Assert.False(Row(present, "Bram").data.selected);
 			present.OnSellSelected();
-			var popup = (PresentSellPopup)HomeScenes.Get(tab, "sellPopup");
-			var done = (Commons.LongTap)HomeScenes.Get(popup, "doneBtn");
-			Assert.True(((GameObject)HomeScenes.Get(popup, "caution")).activeSelf);
+			var popup = (PresentSellPopup)Util.Get(tab, "sellPopup");
+			var done = (Commons.LongTap)Util.Get(popup, "doneBtn");
+			Assert.True(((GameObject)Util.Get(popup, "caution")).activeSelf);
 			Assert.False(done.isEnabled);
 			popup.OnTapCheck();
 			Assert.True(done.isEnabled);
@@ -167,7 +166,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var present = Open(host);
-			var popup = (PresentPackItemOpenPopup)HomeScenes.Get(present, "packOpenPopup");
+			var popup = (PresentPackItemOpenPopup)Util.Get(present, "packOpenPopup");
 			Row(present, "Starter Pack").OnPressButton();
 			Assert.True(popup.gameObject.activeSelf);
 			Assert.Single(host.Urls, u => u == "present/");
@@ -175,8 +174,8 @@ namespace Game.Tests
 			host.Game.Wait(1f);
 			Assert.Equal(504, System.Convert.ToInt32(host.Request("present/packopen/")["id"]));
 			Assert.Equal(2, host.Urls.Count(u => u == "present/"));
-			var success = HomeScenes.Get(popup, "successView");
-			Assert.True(((GameObject)HomeScenes.Get(success, "baseGroup")).activeSelf);
+			var success = Util.Get(popup, "successView");
+			Assert.True(((GameObject)Util.Get(success, "baseGroup")).activeSelf);
 		}
 
 		[Fact]
@@ -185,13 +184,13 @@ namespace Game.Tests
 			using var host = new Host();
 			host.Server.Replies["present/packopen/"] = new Dictionary<string, object> { { "own_card", 200 }, { "card_limit", 200 }, { "own_accs", 12 } };
 			var present = Open(host);
-			var popup = (PresentPackItemOpenPopup)HomeScenes.Get(present, "packOpenPopup");
+			var popup = (PresentPackItemOpenPopup)Util.Get(present, "packOpenPopup");
 			Row(present, "Starter Pack").OnPressButton();
 			popup.OnClickPackOpen();
 			host.Game.Wait(1f);
-			var failure = HomeScenes.Get(popup, "failureView");
-			Assert.True(((GameObject)HomeScenes.Get(failure, "baseGroup")).activeSelf);
-			Assert.Equal(Localization.Format("PRESENT_HAVE_FORMAT", System.Environment.NewLine, "200", "200", "12", "0"), ((UILabel)HomeScenes.Get(failure, "label")).text);
+			var failure = Util.Get(popup, "failureView");
+			Assert.True(((GameObject)Util.Get(failure, "baseGroup")).activeSelf);
+			Assert.Equal(Localization.Format("PRESENT_HAVE_FORMAT", System.Environment.NewLine, "200", "200", "12", "0"), ((UILabel)Util.Get(failure, "label")).text);
 			Assert.Single(host.Urls, u => u == "present/");
 		}
 
@@ -200,27 +199,27 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var present = Open(host);
-			var history = ((List<PresentScrollView>)HomeScenes.Get(present, "viewList"))[1];
-			present.OnChangeValue(history, HomeScenes.Part<UIToggle>(present, "HistoryToggle"));
+			var history = ((List<PresentScrollView>)Util.Get(present, "viewList"))[1];
+			present.OnChangeValue(history, Util.Part<UIToggle>(present, "HistoryToggle"));
 			host.Game.Wait(1f);
 			Assert.Contains("present/history/", host.Urls);
 			Assert.Same(history, present.ActiveTabView);
 			Assert.True(history.gameObject.activeSelf);
 			Assert.Equal(new[] { "Gold Key", "Coin" }, Rows(present).Select(r => r.data.name));
-			Assert.All(Rows(present), r => Assert.False(((Commons.LongTap)HomeScenes.Get(r, "_button")).gameObject.activeSelf));
-			Assert.Equal(Localization.Format("PRESENT_RECEIVED_FORMAT", "2026-12-02 10:00"), ((UILabel)HomeScenes.Get(Rows(present)[0], "_date")).text);
+			Assert.All(Rows(present), r => Assert.False(((Commons.LongTap)Util.Get(r, "_button")).gameObject.activeSelf));
+			Assert.Equal(Localization.Format("PRESENT_RECEIVED_FORMAT", "2026-12-02 10:00"), ((UILabel)Util.Get(Rows(present)[0], "_date")).text);
 		}
 
 		[Fact]
 		public void GiftsThatDidNotFitAreListedInThePopup()
 		{
 			using var host = new Host();
-			var reply = HomeScenes.Data("present/");
+			var reply = Util.Data("present/");
 			reply["disables"] = new object[] { new Dictionary<string, object> { { "name", "Bram" }, { "num", 1 } }, new Dictionary<string, object> { { "name", "Silver Ring" }, { "num", 2 } } };
 			reply["disablecnt"] = 3;
 			host.Server.Replies["present/"] = reply;
 			var present = Open(host);
-			var popup = (GameObject)HomeScenes.Get(present, "limitHavePopup");
+			var popup = (GameObject)Util.Get(present, "limitHavePopup");
 			Assert.True(popup.activeSelf);
 			var labels = popup.GetComponentsInChildren<UILabel>(true).ToDictionary(l => l.name, l => l.text);
 			var nl = System.Environment.NewLine;
@@ -238,37 +237,36 @@ namespace Game.Tests
 		static SerialSubscribe Open(Host host, MyPage page)
 		{
 			page.OnOpenSubMenu();
-			page._submenu.OnPressSubMenu(HomeScenes.Button("Serial"));
-			var serial = HomeScenes.WaitFind<SerialSubscribe>(host);
+			page._submenu.OnPressSubMenu(Util.Button("Serial"));
+			var serial = Util.WaitFind<SerialSubscribe>(host);
 			host.Game.Wait(0.5f);
 			return serial;
 		}
 
 		static void Type(SerialSubscribe serial, string keys)
 		{
-			foreach (var key in keys.Split(' ')) serial.OnPressNumber(HomeScenes.Button(key));
+			foreach (var key in keys.Split(' ')) serial.OnPressNumber(Util.Button(key));
 		}
 
 		[Fact]
 		public void ACodeIsTypedConfirmedAndSent()
 		{
 			using var host = new Host();
-			HomeScenes.Use(host);
 			host.LogIn();
-			var page = HomeScenes.Find<MyPage>();
+			var page = Util.Find<MyPage>();
 			var serial = Open(host, page);
-			var ok = (Commons.LongTap)HomeScenes.Get(serial, "okButton");
+			var ok = (Commons.LongTap)Util.Get(serial, "okButton");
 			Type(serial, "0 0 1 2 3 4 5 9 bs 6");
 			Assert.True(ok.isEnabled);
-			Assert.Equal("00123456", string.Concat(((List<UILabel>)HomeScenes.Get(serial, "numbers")).Select(l => l.text)));
+			Assert.Equal("00123456", string.Concat(((List<UILabel>)Util.Get(serial, "numbers")).Select(l => l.text)));
 			serial.OnPressOk();
-			Assert.Equal("00123456", ((UILabel)HomeScenes.Get(serial, "roomNoLabel")).text);
-			((UIPopup)HomeScenes.Get(serial, "findConfirmPopup")).Hide(HomeScenes.Button("yes"));
+			Assert.Equal("00123456", ((UILabel)Util.Get(serial, "roomNoLabel")).text);
+			((UIPopup)Util.Get(serial, "findConfirmPopup")).Hide(Util.Button("yes"));
 			host.Game.Wait(1f);
 			Assert.Equal("123456", host.Request("present/subscribe/")["id"]);
-			var message = (FreeBattle.ErrorPopup)HomeScenes.Get(serial, "messagePopup");
+			var message = (FreeBattle.ErrorPopup)Util.Get(serial, "messagePopup");
 			Assert.True(message.gameObject.activeSelf);
-			Assert.Equal("Serial code accepted: 3 Gacha Tickets were sent to your present box.", ((UILabel)HomeScenes.Get(message, "messageLabel")).text);
+			Assert.Equal("Serial code accepted: 3 Gacha Tickets were sent to your present box.", ((UILabel)Util.Get(message, "messageLabel")).text);
 			Assert.False(ok.isEnabled);
 			serial.OnCloseDialog();
 			host.Game.Wait(0.5f);
@@ -280,19 +278,18 @@ namespace Game.Tests
 		public void AShortCodeCanNotBeSentExtraDigitsAreIgnoredAndADeclinedCodeIsNotSent()
 		{
 			using var host = new Host();
-			HomeScenes.Use(host);
 			host.LogIn();
-			var serial = Open(host, HomeScenes.Find<MyPage>());
-			var ok = (Commons.LongTap)HomeScenes.Get(serial, "okButton");
+			var serial = Open(host, Util.Find<MyPage>());
+			var ok = (Commons.LongTap)Util.Get(serial, "okButton");
 			Type(serial, "1 2 3");
 			Assert.False(ok.isEnabled);
 			Type(serial, "4 5 6 7 8 9");
-			Assert.Equal("12345678", string.Concat(((List<UILabel>)HomeScenes.Get(serial, "numbers")).Select(l => l.text)));
+			Assert.Equal("12345678", string.Concat(((List<UILabel>)Util.Get(serial, "numbers")).Select(l => l.text)));
 			Type(serial, "clear");
 			Assert.False(ok.isEnabled);
 			Type(serial, "8 7 6 5 4 3 2 1");
 			serial.OnPressOk();
-			((UIPopup)HomeScenes.Get(serial, "findConfirmPopup")).Hide(HomeScenes.Button("no"));
+			((UIPopup)Util.Get(serial, "findConfirmPopup")).Hide(Util.Button("no"));
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("present/subscribe/", host.Urls);
 		}

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.CharacterScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -112,7 +112,7 @@ namespace Game.Tests
 			Open(host, SceneId.CharacterSelect);
 			Assert.Contains("card/select/", host.Urls);
 			Assert.Equal("3/100", Label("CharacterSelect/charCount"));
-			var icon = All<CharacterIcon>().First(i => i.data != null && i.data.cid == "c2");
+			var icon = FindAll<CharacterIcon>().First(i => i.data != null && i.data.cid == "c2");
 			Find<CharacterSelect>().OnSelect(icon);
 			host.Game.Wait(1f);
 			Assert.DoesNotContain(SceneId.CharacterSelect, SceneManager.instance.sceneIds);
@@ -183,7 +183,7 @@ namespace Game.Tests
 
 		static TitleItem1 Item(string name)
 		{
-			return All<TitleItem1>().First(i => i.data != null && i.data.title.name == name && i.gameObject.activeInHierarchy);
+			return FindAll<TitleItem1>().First(i => i.data != null && i.data.title.name == name && i.gameObject.activeInHierarchy);
 		}
 
 		[Fact]
@@ -194,7 +194,7 @@ namespace Game.Tests
 			var title = Find<CharacterTitle>();
 			title.OnPressTitleSelect(Button("front"));
 			// The front list holds the owned titles that can go in front.
-			Assert.Equal(new[] { "Brave", "Novice" }, All<TitleItem1>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.title.name).OrderBy(n => n).ToArray());
+			Assert.Equal(new[] { "Brave", "Novice" }, FindAll<TitleItem1>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.title.name).OrderBy(n => n).ToArray());
 			Item("Brave").onItemTap(Item("Brave"));
 			title.OnPressTitleSelect(Button("back"));
 			Item("of the Wind").onItemTap(Item("of the Wind"));
@@ -232,7 +232,7 @@ namespace Game.Tests
 			using var host = OpenTitles();
 			var title = Find<CharacterTitle>();
 			title.OnPressTitleShop();
-			Assert.Equal(new[] { "Brave", "of the Wind" }, All<TitleItem1>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.title.name).OrderBy(n => n).ToArray());
+			Assert.Equal(new[] { "Brave", "of the Wind" }, FindAll<TitleItem1>().Where(i => i.data != null && i.gameObject.activeInHierarchy).Select(i => i.data.title.name).OrderBy(n => n).ToArray());
 			var item = Item("Brave");
 			Assert.True(item.isEnable);
 			item.onItemTap(item);

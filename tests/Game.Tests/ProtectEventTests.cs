@@ -11,7 +11,7 @@ namespace Game.Tests
 		static Host OpenHistory()
 		{
 			var host = new Host();
-			EventScenes.LogIn(host);
+			Util.LogIn(host);
 			host.Game.Call("MypageProtectEventInfo", "OnPressShowHistory");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ProtectHistory));
 			host.Game.Wait(1);
@@ -21,7 +21,7 @@ namespace Game.Tests
 		/// <summary>The rows of a list of the history (the prefab clones), in order.</summary>
 		static T[] Rows<T>() where T : UnityEngine.Component
 		{
-			return EventScenes.FindAll<T>("prefab(Clone)");
+			return Util.FindAll<T>("prefab(Clone)");
 		}
 
 		[Fact]
@@ -43,11 +43,11 @@ namespace Game.Tests
 		{
 			using var host = OpenHistory();
 			var day = Rows<UnityEngine.MonoBehaviour>().First(r => r.GetType().Name == "ProtectHistoryDatePrefab");
-			EventScenes.Invoke(day, "OnTapDetailButton");
+			Util.Invoke(day, "OnTapDetailButton");
 			host.Game.Wait(1);
-			Assert.Equal(new[] { "0:00-8:00", "8:00-16:00" }, EventScenes.Labels("periodLabel"));
-			Assert.Equal(new[] { "4200", "3900" }, EventScenes.Labels("scoreLabel"));
-			Assert.Equal(new[] { "12000", "11800" }, EventScenes.Labels("totalLabel"));
+			Assert.Equal(new[] { "0:00-8:00", "8:00-16:00" }, Util.Labels("periodLabel"));
+			Assert.Equal(new[] { "4200", "3900" }, Util.Labels("scoreLabel"));
+			Assert.Equal(new[] { "12000", "11800" }, Util.Labels("totalLabel"));
 			host.Game.Call("ProtectHistory", "OnTapCloseButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene != SceneId.ProtectHistory));
 		}
@@ -56,12 +56,12 @@ namespace Game.Tests
 		static Host ShowResult(Dictionary<string, object> result = null)
 		{
 			var host = new Host();
-			EventScenes.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
-			var home = EventScenes.Data("home/");
+			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			var home = Util.Data("home/");
 			home["protect_result"] = 1;
 			host.Server.Replies["home/"] = home;
 			if (result != null) host.Server.Replies["home/event/result/"] = result;
-			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(EventScenes.Button("BattleShip"));
+			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("BattleShip"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.BattleShip));
 			host.Game.Call("BattleShip", "OnTapReturnButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ProtectResultPopup));
@@ -73,10 +73,10 @@ namespace Game.Tests
 		public void ResultPopupShowsTheRewardWhenMyPageOpensAgain()
 		{
 			using var host = ShowResult();
-			Assert.Equal("Fort Defence results", EventScenes.Label("titleLabel"));
-			Assert.Equal("Gold Key x2", EventScenes.Label("rewardLabel"));
-			Assert.Equal("Sent to your present box.", EventScenes.Label("noticeLabel"));
-			Assert.Equal("The next defence starts on Friday.", EventScenes.Label("announceLabel"));
+			Assert.Equal("Fort Defence results", Util.Label("titleLabel"));
+			Assert.Equal("Gold Key x2", Util.Label("rewardLabel"));
+			Assert.Equal("Sent to your present box.", Util.Label("noticeLabel"));
+			Assert.Equal("The next defence starts on Friday.", Util.Label("announceLabel"));
 			host.Game.Call("ProtectResultPopup", "OnRemoveScene");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MyPage));
 		}
@@ -85,9 +85,9 @@ namespace Game.Tests
 		public void ResultWithoutBonusOrAnnounceHidesThoseParts()
 		{
 			using var host = ShowResult(new Dictionary<string, object> { { "title", "Fort Defence results" }, { "rewardtext", "unused" } });
-			Assert.Equal("Fort Defence results", EventScenes.Label("titleLabel"));
-			Assert.Null(EventScenes.Find<UITable>("baseTable"));
-			Assert.Null(EventScenes.Label("announceLabel"));
+			Assert.Equal("Fort Defence results", Util.Label("titleLabel"));
+			Assert.Null(Util.Find<UITable>("baseTable"));
+			Assert.Null(Util.Label("announceLabel"));
 		}
 
 		/// <summary>The popup hands on the callback My Page gives it (the popups shown after it).</summary>
@@ -95,7 +95,7 @@ namespace Game.Tests
 		public void ResultPopupRunsTheCallbackItWasGivenOnClose()
 		{
 			using var host = new Host();
-			EventScenes.LogIn(host);
+			Util.LogIn(host);
 			int called = 0;
 			var param = typeof(ProtectResultPopup).GetNestedType("BootParam", System.Reflection.BindingFlags.NonPublic)
 				.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)[0]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -30,19 +31,6 @@ namespace Game.Tests
 			return condition();
 		}
 
-		static string Label(Host host, string path)
-		{
-			var line = host.Game.Labels().FirstOrDefault(l => l.StartsWith(path + ": "));
-			return line == null ? null : line.Substring(path.Length + 2);
-		}
-
-		/// <summary>A reply as the server stand-in's data file holds it.</summary>
-		static Dictionary<string, object> Data(string url)
-		{
-			var file = System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", url.TrimEnd('/') + ".json");
-			return (Dictionary<string, object>)GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)).RootElement);
-		}
-
 		static BattleAnimation CurrentBattle()
 		{
 			return Object.FindObjectsOfType<BattleAnimation>().FirstOrDefault(b => b.players.Count > 0);
@@ -53,13 +41,13 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			StartQuest(host);
-			Assert.Equal("Cyra", Label(host, "QuestPlay/support/icon/name"));
-			Assert.Equal("Goblin Camp", Label(host, "QuestPlay/menu/questDetail/questName"));
+			Assert.Equal("Cyra", Text(host, "QuestPlay/support/icon/name"));
+			Assert.Equal("Goblin Camp", Text(host, "QuestPlay/menu/questDetail/questName"));
 			// One outcome asked per stop (battle, treasure, battle), each with the party order.
 			Assert.True(PlayUntil(host, () => host.Urls.Count(u => u == "quest/play/next/") == 3), "third stop");
 			Assert.True(host.Request("quest/play/next/").ContainsKey("cids"));
 			// Three outcomes of 250 gran each.
-			Assert.True(PlayUntil(host, () => Label(host, "QuestPlay/gran") == "32,750"), "gran");
+			Assert.True(PlayUntil(host, () => Text(host, "QuestPlay/gran") == "32,750"), "gran");
 			Assert.True(PlayUntil(host, () => host.Urls.Contains("quest/play/boss/")), "boss");
 			Assert.Equal(3, host.Urls.Count(u => u == "quest/play/next/"));
 			var boss = host.Request("quest/play/boss/");
@@ -79,7 +67,7 @@ namespace Game.Tests
 			// Fighters' names: players from the character master, the monster from the reply.
 			Assert.Equal(new[] { "Aria", "Bram", "Cyra" }, battle.players.Values.Select(c => c.Data.name));
 			Assert.Equal("Stone Golem", battle.enemies[1].Data.name);
-			Assert.True(host.WaitFor(() => Label(host, "Battle/battleAnimation/player_skill/name") == "Gale"), "skill shown");
+			Assert.True(host.WaitFor(() => Text(host, "Battle/battleAnimation/player_skill/name") == "Gale"), "skill shown");
 			var golem = battle.enemies[1];
 			Assert.True(host.WaitFor(() => golem.Data.hp == 0, 30f), "golem falls");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult, 30f), "result");
@@ -93,7 +81,7 @@ namespace Game.Tests
 			Assert.True(PlayUntil(host, () => host.Urls.Count(u => u == "quest/play/next/") == 2), "second stop");
 			host.Game.Call("QuestPlay", "OnClickMenu");
 			// Drops so far by rarity: 2 of rarity 1, 1 of rarity 3.
-			Assert.Equal(new[] { "2", "0", "1", "0" }, new[] { 1, 2, 3, 4 }.Select(r => Label(host, "QuestPlay/menu/rare" + r)));
+			Assert.Equal(new[] { "2", "0", "1", "0" }, new[] { 1, 2, 3, 4 }.Select(r => Text(host, "QuestPlay/menu/rare" + r)));
 			host.Game.Call("QuestMenu", "OnRetire");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect), "back to the areas");
 			Assert.Contains("quest/play/retire/", host.Urls);
@@ -133,7 +121,7 @@ namespace Game.Tests
 			// The run goes on from the stop it was left at (evno 2: the first stop is played again).
 			Assert.True(host.WaitFor(() => host.Urls.Contains("quest/play/next/")));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Battle, 5f), "battle of the first stop");
-			Assert.True(host.WaitFor(() => Label(host, "QuestPlay/gran") == "32,250"), "gran so far");
+			Assert.True(host.WaitFor(() => Text(host, "QuestPlay/gran") == "32,250"), "gran so far");
 		}
 
 		[Fact]

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -13,20 +12,12 @@ namespace Game.Tests
 		/// <summary>My Page with a protect event (its banner leads to the event quests), then its "go to quest" button.</summary>
 		internal static void OpenEventQuests(Host host)
 		{
-			var home = (Dictionary<string, object>)GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "data", "home.json"))).RootElement);
+			var home = Data("home/");
 			home["protect"] = new Dictionary<string, object> { { "bname", "Goblin Raid" }, { "mhp", 1000 }, { "chp", 400 }, { "remain", 3600 }, { "numbering", 1 } };
 			host.Server.Replies["home/"] = home;
 			host.LogIn();
 			host.Game.Call("MypageProtectEventInfo", "OnPressGoToQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect && Page<EventQuestTopPopup>("startPopup").GetComponentsInChildren<EventQuestItem>().Length > 0), "EventQuestSelect");
-			ArrowTweens(Object.FindObjectOfType<EventQuestArea>());
-		}
-
-		/// <summary>Arrow buttons get the tween their prefab holds (an abstract UITweener field, which the scene builder leaves empty).</summary>
-		internal static void ArrowTweens(Component scene)
-		{
-			foreach (var arrow in scene.GetComponentsInChildren<ArrowButton>(true))
-				if (arrow.tween == null) arrow.tween = arrow.gameObject.AddComponent<TweenAlpha>();
 		}
 
 		/// <summary>A page of the event quest screen, by its field name.</summary>
@@ -42,7 +33,7 @@ namespace Game.Tests
 		/// <summary>A tap on a quest row (its collider's OnClick).</summary>
 		internal static void Tap(QuestSelectItem row)
 		{
-			typeof(QuestSelectItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, null);
+			Invoke(row, "OnClick");
 		}
 
 		/// <summary>Area, quest and support user chosen by their place in the lists: the party page shows.</summary>
@@ -56,12 +47,6 @@ namespace Game.Tests
 			host.Game.Wait(0.5f);
 		}
 
-		static string Label(Host host, string path)
-		{
-			var line = host.Game.Labels().FirstOrDefault(l => l.StartsWith(path + ": "));
-			return line == null ? null : line.Substring(path.Length + 2);
-		}
-
 		[Fact]
 		public void AreasAndTheirQuestsAreListed()
 		{
@@ -69,15 +54,15 @@ namespace Game.Tests
 			OpenEventQuests(host);
 			Assert.Equal("0", host.Request("quest/eventarea/")["special"]);
 			Assert.Equal(3, Areas().Length);
-			Assert.Equal("3", Label(host, "EventQuestSelect/startPopup/unlockItemNum"));
+			Assert.Equal("3", Text(host, "EventQuestSelect/startPopup/unlockItemNum"));
 			Areas()[0].OnTap();
 			host.Game.Wait(0.5f);
 			var rows = Quests();
 			Assert.Equal(new[] { "Slime Meadow", "Goblin Camp", "Golem Gate" }, rows.Select(r => r.Data.name));
 			// Captions come from the chapter master; 1 of 3 stamps cleared.
 			Assert.Equal("Raiders by the river", rows[1].Data.caption);
-			Assert.Equal("33%", Label(host, "EventQuestSelect/questPopup/stampClearRate"));
-			Assert.Equal("12,345pt", Label(host, "EventQuestSelect/questPopup/eventPoint"));
+			Assert.Equal("33%", Text(host, "EventQuestSelect/questPopup/stampClearRate"));
+			Assert.Equal("12,345pt", Text(host, "EventQuestSelect/questPopup/eventPoint"));
 		}
 
 		[Fact]
@@ -91,8 +76,8 @@ namespace Game.Tests
 			Quests()[1].OnClickQuestDetail();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestDetail));
 			host.Game.Wait(0.5f);
-			Assert.Equal("Goblin Camp", Label(host, "QuestDetail/popup/questSelectItem/questName"));
-			Assert.Equal("8", Label(host, "QuestDetail/popup/questSelectItem/questPtLabel"));
+			Assert.Equal("Goblin Camp", Text(host, "QuestDetail/popup/questSelectItem/questName"));
+			Assert.Equal("8", Text(host, "QuestDetail/popup/questSelectItem/questPtLabel"));
 			Assert.False(list.gameObject.activeSelf);
 			host.Game.Call("QuestDetail", "OnClickClose");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect));
@@ -105,7 +90,7 @@ namespace Game.Tests
 			using var host = new Host();
 			OpenEventQuests(host);
 			Choose(host, 0, 1, 1);
-			Assert.Equal("Otto", Label(host, "EventQuestSelect/decidePartyPopup/support/nickname"));
+			Assert.Equal("Otto", Text(host, "EventQuestSelect/decidePartyPopup/support/nickname"));
 			Assert.Equal(new[] { "3200", "2800" }, host.Game.Labels().Where(l => l.Contains("/partySelector/") && l.EndsWith("/bpt: " + l.Split(' ').Last())).Select(l => l.Split(' ').Last()));
 			// The second party page.
 			host.Game.Call("PartySelector", "OnTapNext");
@@ -133,7 +118,7 @@ namespace Game.Tests
 			host.Game.Wait(0.5f);
 			Assert.False(Page<PopupEventQuestSupportSelect>("supportPopup").gameObject.activeSelf && Page<PopupEventQuestSupportSelect>("supportPopup").transform.localPosition.x == 0);
 			Assert.Null(Page<PopupEventQuestConfirm>("questPopup").GetComponentInParent<EventQuestArea>().GetAreaData().selectedQuest);
-			Assert.Equal("Clear Goblin Camp", Label(host, "EventQuestSelect/lockInfoDetail"));
+			Assert.Equal("Clear Goblin Camp", Text(host, "EventQuestSelect/lockInfoDetail"));
 		}
 
 		[Fact]
@@ -148,7 +133,7 @@ namespace Game.Tests
 			Assert.True(areas[2].lockMask.activeSelf);
 			Assert.False(areas[2].GetComponent<BoxCollider>().enabled);
 			areas[2].OnDownLock();
-			Assert.Equal("Clear Storm Peak\nRank 20 or above", Label(host, "EventQuestSelect/lockInfoDetail").Replace("\r", ""));
+			Assert.Equal("Clear Storm Peak\nRank 20 or above", Text(host, "EventQuestSelect/lockInfoDetail").Replace("\r", ""));
 		}
 
 		/// <summary>Slime Meadow costs more quest points than are left: the recovery opens.</summary>
@@ -186,7 +171,7 @@ namespace Game.Tests
 			Assert.Equal("1001", use["qid"].ToString());
 			// The potion's count becomes what the server says remains.
 			Assert.True(host.WaitFor(() => RecoveryItems(popup)[1]._num.text == "1"), "remains");
-			Assert.Equal("QST_PT_RECOVER_CHANGE_FORMAT", Label(host, "QuestPointRecovery/label"));
+			Assert.Equal("QST_PT_RECOVER_CHANGE_FORMAT", Text(host, "QuestPointRecovery/label"));
 			popup.OnClickClose();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect));
 		}
@@ -219,18 +204,15 @@ namespace Game.Tests
 			Assert.Equal("QST_NOT_ENOUGH_ITEM", Alert.cautionDesc);
 		}
 
-		/// <summary>The unlock popup's link to the area list, as the scene holds it (a field the builder fills with a blank page).</summary>
+		/// <summary>The unlock popup (which points at the screen's area list, as the scene holds it).</summary>
 		static EventQuestUnlockConfirmPopup UnlockPopup()
 		{
-			var area = Object.FindObjectOfType<EventQuestArea>();
-			var popup = area.GetComponentsInChildren<EventQuestUnlockConfirmPopup>(true).First();
-			typeof(EventQuestUnlockConfirmPopup).GetField("topPopup", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, Page<EventQuestTopPopup>("startPopup"));
-			return popup;
+			return Object.FindObjectOfType<EventQuestArea>().GetComponentsInChildren<EventQuestUnlockConfirmPopup>(true).First();
 		}
 
 		static string ResultText(EventQuestUnlockConfirmPopup popup)
 		{
-			return ((UILabel)typeof(EventQuestUnlockConfirmPopup).GetField("resultDesc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup)).text;
+			return Text(popup, "resultDesc");
 		}
 
 		[Fact]
@@ -240,15 +222,15 @@ namespace Game.Tests
 			OpenEventQuests(host);
 			var popup = UnlockPopup();
 			Areas()[1].OnTapLock();
-			Assert.Equal("3", Label(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
-			Assert.Equal("2", Label(host, "EventQuestSelect/unlockConfirmPopup/afterNumLabel"));
+			Assert.Equal("3", Text(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
+			Assert.Equal("2", Text(host, "EventQuestSelect/unlockConfirmPopup/afterNumLabel"));
 			popup.OnClickExecuteUnlock();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("quest/eventarea/unlocktemp/")));
 			var unlock = host.Request("quest/eventarea/unlocktemp/");
 			Assert.Equal("2", unlock["qcid"].ToString());
 			Assert.Equal("201", unlock["qaid"].ToString());
 			Assert.True(host.WaitFor(() => ResultText(popup) == "EQUEST_CAN_CHALLENGE"));
-			Assert.Equal("2", Label(host, "EventQuestSelect/startPopup/unlockItemNum"));
+			Assert.Equal("2", Text(host, "EventQuestSelect/startPopup/unlockItemNum"));
 		}
 
 		[Fact]
@@ -260,19 +242,19 @@ namespace Game.Tests
 			var popup = UnlockPopup();
 			// A locked area offers no unlock.
 			Areas()[2].OnTapLock();
-			Assert.Null(Label(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
+			Assert.Null(Text(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
 			Areas()[0].OnTapLock();
-			Assert.Equal("3", Label(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
+			Assert.Equal("3", Text(host, "EventQuestSelect/unlockConfirmPopup/beforeNumLabel"));
 			popup.OnClickExecuteUnlock();
 			Assert.True(host.WaitFor(() => ResultText(popup) == "EQUEST_UNLOCK_NOT_ENOUGH_ITEM"));
-			Assert.Equal("3", Label(host, "EventQuestSelect/startPopup/unlockItemNum"));
+			Assert.Equal("3", Text(host, "EventQuestSelect/startPopup/unlockItemNum"));
 		}
 
 		[Fact]
 		public void ComebackQuestOpensOnItsArea()
 		{
 			using var host = new Host();
-			var home = (Dictionary<string, object>)GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "data", "home.json"))).RootElement);
+			var home = Data("home/");
 			home["comeback_quest"] = new Dictionary<string, object> { { "qcid", 2 }, { "qaid", 201 } };
 			host.Server.Replies["home/"] = home;
 			host.LogIn();
@@ -289,7 +271,6 @@ namespace Game.Tests
 			host.LogIn();
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
-			ArrowTweens(Object.FindObjectOfType<Quest>());
 			Assert.True(host.WaitFor(() => Object.FindObjectOfType<QuestChapterInfo>() != null), "chapters");
 			Assert.Contains("quest/", host.Urls);
 			var cards = Object.FindObjectsOfType<QuestChapterInfo>();

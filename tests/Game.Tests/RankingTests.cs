@@ -3,7 +3,7 @@ using System.Linq;
 using Ranking;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.ArenaScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -15,7 +15,6 @@ namespace Game.Tests
 			var host = new Host();
 			try
 			{
-				Use(host);
 				before?.Invoke(host);
 				host.LogIn();
 			}

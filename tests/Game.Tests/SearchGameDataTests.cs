@@ -12,19 +12,18 @@ namespace Game.Tests
 	{
 		static Search Open(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			var page = HomeScenes.Find<MyPage>();
+			var page = Util.Find<MyPage>();
 			page.OnOpenSubMenu();
-			page._submenu.OnPressSubMenu(HomeScenes.Button("SearchGameData"));
-			var search = HomeScenes.WaitFind<Search>(host);
+			page._submenu.OnPressSubMenu(Util.Button("SearchGameData"));
+			var search = Util.WaitFind<Search>(host);
 			host.Game.Wait(0.5f);
 			return search;
 		}
 
 		static void Find(Host host, Search search, string text)
 		{
-			((UIInputEx)HomeScenes.Get(search, "input")).value = text;
+			((UIInputEx)Util.Get(search, "input")).value = text;
 			search.OnTapSearchExecuteButton();
 			host.Game.Wait(0.5f);
 		}
@@ -34,10 +33,10 @@ namespace Game.Tests
 		{
 			Engine.Step(0.01f);
 			var shown = new List<string>();
-			foreach (var row in ((UIScrollView)HomeScenes.Get(search, "scrollView")).GetComponentsInChildren<Row>())
+			foreach (var row in ((UIScrollView)Util.Get(search, "scrollView")).GetComponentsInChildren<Row>())
 			{
-				var chars = (List<CharacterIconBase>)HomeScenes.Get(row, "charIcons");
-				var accs = (List<AccessoryIconBase>)HomeScenes.Get(row, "accsIcons");
+				var chars = (List<CharacterIconBase>)Util.Get(row, "charIcons");
+				var accs = (List<AccessoryIconBase>)Util.Get(row, "accsIcons");
 				for (int i = 0; i < 5; i++)
 				{
 					if (chars[i].gameObject.activeSelf) shown.Add(chars[i].data.mid.ToString());
@@ -53,7 +52,7 @@ namespace Game.Tests
 			using var host = new Host();
 			var search = Open(host);
 			Assert.Equal(new[] { "book/search/precheck/" }, host.Urls.SkipWhile(u => u != "book/search/precheck/"));
-			Assert.True(((GameObject)HomeScenes.Get(search, "main")).activeSelf);
+			Assert.True(((GameObject)Util.Get(search, "main")).activeSelf);
 			Find(host, search, "A");
 			Assert.Equal(new[] { "1003", "1001", "1002", "a7002" }, Results(search));
 			Assert.DoesNotContain("book/search/", host.Urls);
@@ -82,8 +81,8 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var search = Open(host);
-			((UIInputEx)HomeScenes.Get(search, "input")).value = "a";
-			var buttons = (List<SearchGameData.SearchGameDataTypeToggleButton>)HomeScenes.Get(search, "selectSearchModeButtons");
+			((UIInputEx)Util.Get(search, "input")).value = "a";
+			var buttons = (List<SearchGameData.SearchGameDataTypeToggleButton>)Util.Get(search, "selectSearchModeButtons");
 			buttons[1].OnTapThisButton();
 			host.Game.Wait(0.5f);
 			var request = host.Request("book/search/");
@@ -91,8 +90,8 @@ namespace Game.Tests
 			Assert.Equal(new long[] { 7002 }, ((object[])request["amids"]).Select(System.Convert.ToInt64));
 			Assert.Equal(new long[] { 2001, 2002, 2003 }, ((object[])request["skids"]).Select(System.Convert.ToInt64));
 			Assert.Equal(new[] { "1003", "1001", "a7001" }, Results(search));
-			Assert.Equal(Color.white, ((UILabel)HomeScenes.Get(buttons[1], "label")).color);
-			Assert.Equal(Color.gray, ((UILabel)HomeScenes.Get(buttons[0], "label")).color);
+			Assert.Equal(Color.white, ((UILabel)Util.Get(buttons[1], "label")).color);
+			Assert.Equal(Color.gray, ((UILabel)Util.Get(buttons[0], "label")).color);
 		}
 
 		[Fact]
@@ -100,8 +99,8 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			var search = Open(host);
-			var buttons = (List<SearchGameData.SearchGameDataTypeToggleButton>)HomeScenes.Get(search, "selectSearchModeButtons");
-			((UIInputEx)HomeScenes.Get(search, "input")).value = "a";
+			var buttons = (List<SearchGameData.SearchGameDataTypeToggleButton>)Util.Get(search, "selectSearchModeButtons");
+			((UIInputEx)Util.Get(search, "input")).value = "a";
 			buttons[1].OnTapThisButton();
 			host.Game.Wait(0.5f);
 			search.OnTapSearchExecuteButton();

@@ -12,7 +12,7 @@ namespace Game.Tests
 		static Host Open()
 		{
 			var host = new Host();
-			EventScenes.LogIn(host);
+			Util.LogIn(host);
 			host.Game.Call("MyPageShareEventInfo", "OnPressShareEvent");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShareEvent));
 			host.Game.Wait(1);
@@ -21,7 +21,7 @@ namespace Game.Tests
 
 		static void Tab(Host host, ShareEventPanel.CONTENT tab)
 		{
-			EventScenes.Find<ShareEvent.ShareEvent>().OnPressTab(EventScenes.Button(((int)tab).ToString()));
+			Util.Find<ShareEvent.ShareEvent>().OnPressTab(Util.Button(((int)tab).ToString()));
 			host.Game.Wait(1);
 		}
 
@@ -47,9 +47,9 @@ namespace Game.Tests
 		{
 			using var host = Open();
 			Assert.Contains("share/", host.Urls);
-			Assert.Equal("CMN_EVENT_INFO", EventScenes.Label("titleLabel"));
-			Assert.Equal("2", EventScenes.Text(host, "guildShareBadge/label"));
-			Assert.Equal(31, EventScenes.Find<ShareEvent.ShareEvent>().eventData.info.evid);
+			Assert.Equal("CMN_EVENT_INFO", Util.Label("titleLabel"));
+			Assert.Equal("2", Util.Text(host, "guildShareBadge/label"));
+			Assert.Equal(31, Util.Find<ShareEvent.ShareEvent>().eventData.info.evid);
 		}
 
 		[Fact]
@@ -57,19 +57,19 @@ namespace Game.Tests
 		{
 			using var host = Open();
 			Tab(host, ShareEventPanel.CONTENT.LIST);
-			var row = EventScenes.Find<EnemyListItem>("itemPrefab(Clone)");
+			var row = Util.Find<EnemyListItem>("itemPrefab(Clone)");
 			Assert.Equal(new[] { "Slime", "Goblin", "Stone Golem" }, row.data.Select(e => e.name));
-			row.OnPressButton(EventScenes.Button("1"));
+			row.OnPressButton(Util.Button("1"));
 			host.Game.Wait(1);
 			Assert.Equal("5002", host.Request("share/detail/")["seid"]);
-			Assert.Equal("Thief of the Hills", EventScenes.Text(host, "detailPopup/titleLabel"));
+			Assert.Equal("Thief of the Hills", Util.Text(host, "detailPopup/titleLabel"));
 			// Battles are own and shared wins and losses: 1+0+5+3; wins 1+5.
-			Assert.Equal("9", EventScenes.Label("battleCount"));
-			Assert.Equal("6", EventScenes.Label("winCount"));
-			Assert.Equal(new[] { "3/5", "1/1" }, EventScenes.Labels("countLabel"));
-			Assert.Equal(new[] { "Hill Road", "Bandit Camp" }, EventScenes.Texts(host, "questItemPrefab(Clone)/label"));
+			Assert.Equal("9", Util.Label("battleCount"));
+			Assert.Equal("6", Util.Label("winCount"));
+			Assert.Equal(new[] { "3/5", "1/1" }, Util.Labels("countLabel"));
+			Assert.Equal(new[] { "Hill Road", "Bandit Camp" }, Util.Texts(host, "questItemPrefab(Clone)/label"));
 			// Drops: sharers' only, then the finder's, then everyone's.
-			Assert.Equal(new[] { "Stamina Potion", "Silver Ring", "Gold Key" }, EventScenes.Texts(host, "dropIcon/name"));
+			Assert.Equal(new[] { "Stamina Potion", "Silver Ring", "Gold Key" }, Util.Texts(host, "dropIcon/name"));
 		}
 
 		[Fact]
@@ -81,7 +81,7 @@ namespace Game.Tests
 			var items = UnityEngine.Object.FindObjectsOfType<GuildShareItem>().Where(i => i.data != null).ToArray();
 			Assert.Equal(new[] { "Goblin", "Stone Golem" }, items.Select(i => i.data.name));
 			Assert.Equal(new[] { "black_window_02_blue", "black_window" }, items.Select(i => i.transform.Find("bgSprite").GetComponent<UISprite>().spriteName));
-			Assert.Equal(new[] { "Player One", "Sora" }, EventScenes.Labels("finderName"));
+			Assert.Equal(new[] { "Player One", "Sora" }, Util.Labels("finderName"));
 		}
 
 		[Fact]
@@ -90,10 +90,10 @@ namespace Game.Tests
 			using var host = Open();
 			OpenBattle(host, "Goblin");
 			Assert.Contains("share/entry/", host.Urls);
-			Assert.Equal("Thief of the Hills", EventScenes.Label("titleLabel"));
-			Assert.Equal("It stole the guild's supplies.", EventScenes.Label("infoLabel"));
-			Assert.Equal("ESHARE_GUILD_SHARE", EventScenes.Label("shareButtonLabel"));
-			Assert.Equal("2", EventScenes.Label("remainLabel"));
+			Assert.Equal("Thief of the Hills", Util.Label("titleLabel"));
+			Assert.Equal("It stole the guild's supplies.", Util.Label("infoLabel"));
+			Assert.Equal("ESHARE_GUILD_SHARE", Util.Label("shareButtonLabel"));
+			Assert.Equal("2", Util.Label("remainLabel"));
 		}
 
 		[Fact]
@@ -101,8 +101,8 @@ namespace Game.Tests
 		{
 			using var host = Open();
 			OpenBattle(host, "Stone Golem");
-			Assert.Null(EventScenes.Find<Commons.LongTap>("shareButton"));
-			Assert.Null(EventScenes.Find<UnityEngine.Transform>("remainPanel"));
+			Assert.Null(Util.Find<Commons.LongTap>("shareButton"));
+			Assert.Null(Util.Find<UnityEngine.Transform>("remainPanel"));
 		}
 
 		[Fact]
@@ -115,9 +115,9 @@ namespace Game.Tests
 			var sent = host.Request("share/share/");
 			Assert.Equal("5002", sent["seid"]);
 			Assert.Equal("1", sent["index"]);
-			Assert.Equal("1", EventScenes.Label("remainLabel"));
-			Assert.Equal("ESHARE_GUILD_SHARE_FINISH", EventScenes.Label("shareButtonLabel"));
-			Assert.False(EventScenes.Find<Commons.LongTap>("shareButton").isEnabled);
+			Assert.Equal("1", Util.Label("remainLabel"));
+			Assert.Equal("ESHARE_GUILD_SHARE_FINISH", Util.Label("shareButtonLabel"));
+			Assert.False(Util.Find<Commons.LongTap>("shareButton").isEnabled);
 		}
 
 		[Fact]
@@ -128,9 +128,9 @@ namespace Game.Tests
 			host.Server.Replies["share/share/"] = new Dictionary<string, object> { { "status", 1 } };
 			host.Game.Call("ShareEventBattle", "OnPressShare");
 			host.Game.Wait(1);
-			Assert.Equal("ESHARE_GUILD_SHARE_ERROR", EventScenes.Label("messageLabel"));
-			Assert.Equal("2", EventScenes.Label("remainLabel"));
-			Assert.True(EventScenes.Find<Commons.LongTap>("shareButton").isEnabled);
+			Assert.Equal("ESHARE_GUILD_SHARE_ERROR", Util.Label("messageLabel"));
+			Assert.Equal("2", Util.Label("remainLabel"));
+			Assert.True(Util.Find<Commons.LongTap>("shareButton").isEnabled);
 		}
 
 		[Fact]
@@ -140,14 +140,14 @@ namespace Game.Tests
 			OpenBattle(host, "Goblin");
 			host.Game.Call("ShareEventBattle", "OnPressBattle");
 			host.Game.Wait(0.5f);
-			int pid = EventScenes.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
+			int pid = Util.Find<Commons.PartySelector>().GetCurrentPartyData().pid;
 			host.Game.Call("ShareEventBattle", "OnPressBattleStart");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Battle));
 			var sent = host.Request("share/battle/");
 			Assert.Equal(pid.ToString(), sent["pid"]);
 			Assert.Equal("5002", sent["seid"]);
-			Assert.True(host.WaitFor(() => EventScenes.Text(host, "resultPopup/icon/name") != null));
-			Assert.Equal("Gacha Ticket", EventScenes.Text(host, "resultPopup/icon/name"));
+			Assert.True(host.WaitFor(() => Util.Text(host, "resultPopup/icon/name") != null));
+			Assert.Equal("Gacha Ticket", Util.Text(host, "resultPopup/icon/name"));
 		}
 
 		[Fact]
@@ -157,12 +157,12 @@ namespace Game.Tests
 			OpenBattle(host, "Goblin");
 			host.Server.Replies["share/battle/"] = new Dictionary<string, object> { { "status", 1 } };
 			StartBattle(host);
-			Assert.Equal("ESHARE_ESCAPE_FORMAT", EventScenes.Label("messageLabel"));
+			Assert.Equal("ESHARE_ESCAPE_FORMAT", Util.Label("messageLabel"));
 			Assert.NotEqual(SceneId.Battle, host.Game.CurrentScene);
-			EventScenes.Find<UIPopup>("messagePopup").Close(null);
+			Util.Find<UIPopup>("messagePopup").Close(null);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShareEvent));
 			host.Game.Wait(1);
-			Assert.Equal("ESHARE_GUILD_SHARE", EventScenes.Label("titleLabel"));
+			Assert.Equal("ESHARE_GUILD_SHARE", Util.Label("titleLabel"));
 		}
 	}
 }

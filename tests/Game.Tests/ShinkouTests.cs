@@ -3,7 +3,7 @@ using System.Linq;
 using Shinkou;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.ArenaScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -16,7 +16,6 @@ namespace Game.Tests
 			var host = new Host();
 			try
 			{
-				Use(host);
 				if (top != null)
 				{
 					var reply = Data("shinkou/");

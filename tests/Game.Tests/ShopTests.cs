@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.GachaShopScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -14,7 +14,6 @@ namespace Game.Tests
 		static Host LogIn()
 		{
 			var host = new Host();
-			GachaShopScenes.Use(host);
 			host.LogIn();
 			return host;
 		}
@@ -37,11 +36,6 @@ namespace Game.Tests
 		static List<ShopLineupItem> Rows<T>() where T : Component
 		{
 			return ((UIScrollView)Get(Object.FindObjectOfType<T>(), "scrollView")).GetComponentsInChildren<ShopLineupItem>().ToList();
-		}
-
-		static string Text(object owner, string label)
-		{
-			return ((UILabel)Get(owner, label)).text;
 		}
 
 		[Fact]

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.CharacterScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -13,7 +13,7 @@ namespace Game.Tests
 	{
 		static string[] Plates()
 		{
-			return All<SkillInfo>().Where(s => s.data != null && s.transform.parent.name.StartsWith("containerPrefab")).Select(s => s.data.name).ToArray();
+			return FindAll<SkillInfo>().Where(s => s.data != null && s.transform.parent.name.StartsWith("containerPrefab")).Select(s => s.data.name).ToArray();
 		}
 
 		[Fact]
@@ -85,7 +85,7 @@ namespace Game.Tests
 				.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(long) }, null).Invoke(new object[] { 2L });
 			SceneManager.instance.AddScene(SceneId.ChatStampDetail, param);
 			Open(host, SceneId.ChatStampDetail);
-			var detail = All<MonoBehaviour>().First(b => b.GetType().Name == "ChatStampDetail");
+			var detail = FindAll<MonoBehaviour>().First(b => b.GetType().Name == "ChatStampDetail");
 			Assert.True(((GameObject)Get(detail, "main")).activeSelf);
 			Assert.Contains("chat/stamp/1", ((AssetBundleLoader)Get(detail, "loader")).assetNames);
 			Assert.Equal("2", ((UISprite)Get(detail, "stampSprite")).spriteName);

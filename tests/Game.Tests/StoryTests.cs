@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -10,18 +11,15 @@ namespace Game.Tests
 	{
 		static StoryBook OpenBook(Host host)
 		{
-			HomeScenes.Use(host);
 			host.LogIn();
-			var page = HomeScenes.Find<MyPage>();
+			var page = Util.Find<MyPage>();
 			page.OnOpenSubMenu();
 			page._submenu.ShowBookMenu();
-			page._submenu.OnPressBookMenu(HomeScenes.Button("StoryBook"));
-			var book = HomeScenes.WaitFind<StoryBook>(host);
+			page._submenu.OnPressBookMenu(Util.Button("StoryBook"));
+			var book = Util.WaitFind<StoryBook>(host);
 			host.Game.Wait(0.5f);
 			return book;
 		}
-
-		static T Field<T>(object obj, string name) { return (T)HomeScenes.Get(obj, name); }
 
 		static List<StoryBookButton> Buttons(StoryBookView view)
 		{
@@ -32,7 +30,7 @@ namespace Game.Tests
 		/// <summary>Main story, first chapter: the episode list.</summary>
 		static StoryBookStoryView OpenChapter(Host host, StoryBook book)
 		{
-			Field<StoryBookTopView>(book, "topView").OnSelect(HomeScenes.Button("MainBtn"));
+			Field<StoryBookTopView>(book, "topView").OnSelect(Util.Button("MainBtn"));
 			host.Game.Wait(0.5f);
 			Buttons(Field<StoryBookCaptionView>(book, "captionView"))[0].OnTap();
 			host.Game.Wait(0.5f);
@@ -46,7 +44,7 @@ namespace Game.Tests
 			var book = OpenBook(host);
 			Assert.Equal(Localization.Get("BOOK_STORY"), Field<UILabel>(book, "titleLabel").text);
 			var caption = Field<StoryBookCaptionView>(book, "captionView");
-			Field<StoryBookTopView>(book, "topView").OnSelect(HomeScenes.Button("MainBtn"));
+			Field<StoryBookTopView>(book, "topView").OnSelect(Util.Button("MainBtn"));
 			host.Game.Wait(0.5f);
 			Assert.Equal(1, System.Convert.ToInt32(host.Request("book/story/caption/")["mode"]));
 			Assert.Equal(Localization.Get("BOOK_MAIN_STORY"), Field<UILabel>(book, "titleLabel").text);
@@ -76,7 +74,7 @@ namespace Game.Tests
 			Assert.True(Field<StoryBookCaptionView>(book, "captionView").gameObject.activeSelf);
 			Assert.False(Field<StoryBookStoryView>(book, "storyView").gameObject.activeSelf);
 			Assert.Single(host.Urls, u => u == "book/story/caption/");
-			Field<StoryBookTopView>(book, "topView").OnSelect(HomeScenes.Button("EventBtn"));
+			Field<StoryBookTopView>(book, "topView").OnSelect(Util.Button("EventBtn"));
 			book.OnClickReturn();
 			host.Game.Wait(0.5f);
 			Assert.Equal(2, host.Urls.Count(u => u == "book/story/caption/"));
@@ -90,11 +88,11 @@ namespace Game.Tests
 			var book = OpenBook(host);
 			var stories = OpenChapter(host, book);
 			Buttons(stories)[0].OnTap();
-			var story = HomeScenes.WaitFind<Story>(host);
+			var story = Util.WaitFind<Story>(host);
 			host.Game.Wait(0.5f);
 			Assert.Equal("A10101001", host.Request("story/")["name"]);
 			Assert.False(Field<GameObject>(book, "main").activeSelf);
-			var header = HomeScenes.Get(story, "headerUI");
+			var header = Util.Get(story, "headerUI");
 			Assert.Equal("Chapter 1", Field<UILabel>(header, "chapterCName").text);
 			Assert.Equal("Fort Gate", Field<UILabel>(header, "areaName").text);
 			Assert.Equal("Area 1 ", Field<UILabel>(header, "areaCaption").text);
@@ -124,12 +122,12 @@ namespace Game.Tests
 		public void ATapWhileTextIsTypedShowsItAllAtOnce()
 		{
 			using var host = new Host();
-			var reply = HomeScenes.Data("story/");
+			var reply = Util.Data("story/");
 			reply["scenario"] = new object[] { new Dictionary<string, object> { { "command", "textwait" }, { "cname", "Aria" }, { "text", "A long line that takes its time to appear on the board." }, { "args", "cps=2" } } };
 			host.Server.Replies["story/"] = reply;
 			var book = OpenBook(host);
 			Buttons(OpenChapter(host, book))[1].OnTap();
-			var story = HomeScenes.WaitFind<Story>(host);
+			var story = Util.WaitFind<Story>(host);
 			host.Game.Wait(1f);
 			var board = Field<StoryActiveBoard>(story, "boards").GetCurrentBoard();
 			Assert.NotEqual("A long line that takes its time to appear on the board.", Field<UILabel>(board, "charText").text);
@@ -144,7 +142,7 @@ namespace Game.Tests
 			using var host = new Host();
 			var book = OpenBook(host);
 			Buttons(OpenChapter(host, book))[2].OnTap();
-			var story = HomeScenes.WaitFind<Story>(host);
+			var story = Util.WaitFind<Story>(host);
 			host.Game.Wait(0.5f);
 			story.OnTapSkip();
 			Assert.True(Field<GameObject>(story, "skipConfirm").activeSelf);

@@ -13,7 +13,7 @@ namespace Game.Tests
 			host.Game.Boot();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
 			host.Game.Wait(0.5f);
-			return HomeScenes.Find<Title>();
+			return Util.Find<Title>();
 		}
 
 		[Fact]
@@ -24,8 +24,8 @@ namespace Game.Tests
 			host.Game.Call("Title", "OnClickMenu");
 			host.Game.Wait(1f);
 			Assert.Equal(new[] { "tutorial/util/" }, host.Urls);
-			Assert.True(((GameObject)HomeScenes.Get(title, "cacheClearConfirmView")).activeSelf);
-			Assert.True(((GameObject)HomeScenes.Get(title, "undebugGroup")).activeSelf);
+			Assert.True(((GameObject)Util.Get(title, "cacheClearConfirmView")).activeSelf);
+			Assert.True(((GameObject)Util.Get(title, "undebugGroup")).activeSelf);
 			Assert.False(ProtocolManager.instance.debugMode);
 		}
 
@@ -38,8 +38,8 @@ namespace Game.Tests
 			host.Game.Call("Title", "OnClickMenu");
 			host.Game.Wait(1f);
 			Assert.True(ProtocolManager.instance.debugMode);
-			Assert.True(((GameObject)HomeScenes.Get(title, "debugGroup")).activeSelf);
-			Assert.False(((GameObject)HomeScenes.Get(title, "undebugGroup")).activeSelf);
+			Assert.True(((GameObject)Util.Get(title, "debugGroup")).activeSelf);
+			Assert.False(((GameObject)Util.Get(title, "undebugGroup")).activeSelf);
 		}
 
 		[Fact]
@@ -53,7 +53,7 @@ namespace Game.Tests
 			host.Game.Call("Title", "OnPressClear");
 			host.Game.Wait(1f);
 			Assert.Equal(string.Empty, DataManager.instance.acc);
-			Assert.False(((GameObject)HomeScenes.Get(title, "cacheClearConfirmView")).activeSelf);
+			Assert.False(((GameObject)Util.Get(title, "cacheClearConfirmView")).activeSelf);
 		}
 
 		[Fact]
@@ -75,24 +75,23 @@ namespace Game.Tests
 		static TutorialNickname OpenNameEntry(Host host)
 		{
 			host.Server.Replies["auth/zalvanor_login/"] = new Dictionary<string, object> { { "acc", "100001" }, { "token", "local-token" }, { "is_new_account", 1 } };
-			var login = HomeScenes.Data("auth/login/");
+			var login = Util.Data("auth/login/");
 			login["tutorial"] = 1;
 			host.Server.Replies["auth/login/"] = login;
-			HomeScenes.Use(host);
 			BootToTitle(host);
 			host.Game.Tap("Title");
 			host.Game.Wait(0.5f);
 			host.Game.Tap("Title");
 			host.Game.Wait(1f);
-			HomeScenes.Find<Title>().OnSkipConfirm(HomeScenes.Button("OKBtn"));
+			Util.Find<Title>().OnSkipConfirm(Util.Button("OKBtn"));
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.TutorialNickname)));
 			host.Game.Wait(0.5f);
-			return HomeScenes.Find<TutorialNickname>();
+			return Util.Find<TutorialNickname>();
 		}
 
 		static void Enter(TutorialNickname entry, string name)
 		{
-			((UIInputEx)HomeScenes.Get(entry, "nickname")).value = name;
+			((UIInputEx)Util.Get(entry, "nickname")).value = name;
 			entry.OnClickDone();
 		}
 
@@ -116,10 +115,10 @@ namespace Game.Tests
 			using var host = new Host();
 			var entry = OpenNameEntry(host);
 			Enter(entry, "");
-			Assert.True(((TweenAlpha)HomeScenes.Get(entry, "warning")).gameObject.activeSelf);
-			Assert.Equal(Localization.Get("TTRL_NOT_INPUT_NAME"), ((UILabel)HomeScenes.Get(entry, "warnLabel")).text);
+			Assert.True(((TweenAlpha)Util.Get(entry, "warning")).gameObject.activeSelf);
+			Assert.Equal(Localization.Get("TTRL_NOT_INPUT_NAME"), ((UILabel)Util.Get(entry, "warnLabel")).text);
 			host.Game.Wait(3f);
-			Assert.False((bool)HomeScenes.Get(entry, "isWarn"));
+			Assert.False((bool)Util.Get(entry, "isWarn"));
 
 			Enter(entry, "xbadwordx");
 			Assert.Equal(Localization.Get("CMN_CANT_SET_NG_WORD"), Alert.cautionDesc);

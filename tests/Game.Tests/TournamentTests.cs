@@ -3,7 +3,7 @@ using System.Linq;
 using Tournament;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.ArenaScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -17,7 +17,6 @@ namespace Game.Tests
 			var host = new Host();
 			try
 			{
-				Use(host);
 				if (home) host.Server.Replies["tournament/top/"] = Data("tournament/entry/");
 				before?.Invoke(host);
 				host.LogIn();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.GachaShopScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {
@@ -13,7 +13,6 @@ namespace Game.Tests
 		static Host OpenDraw(Dictionary<string, object> reply = null)
 		{
 			var host = new Host();
-			GachaShopScenes.Use(host);
 			if (reply != null) host.Server.Replies["colosseum/treasure/"] = reply;
 			host.LogIn();
 			host.Game.Call("MyPageRookieRanking", "OnClickColosseum");

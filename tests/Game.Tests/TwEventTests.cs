@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.ArenaScenes;
+using static Game.Tests.Util;
 
 namespace Game.Tests
 {

@@ -1,0 +1,106 @@
+// The start (not the game): what the scene files and prefabs of the shop and gacha area (shop top,
+// gacha list and detail, treasure draw) hold that the scene builder cannot tell from the controllers'
+// fields – the shop top's buttons, each set to its shop, the gacha list item's draw buttons and their
+// layouts, the stamp slots, the detail rows' icons, the rate rows, the winners and the ticket slots.
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using static Player.SceneParts;
+
+namespace Player
+{
+	public static class ShopSceneParts
+	{
+		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before the controller wakes.</summary>
+		public static void Add(string name, GameObject root)
+		{
+			switch (name)
+			{
+				case "Shop": Shop(root.GetComponent<global::Shop.Shop>()); break;
+				case "Gacha": Gacha(root.GetComponent<global::Gacha>()); break;
+				case "GachaDetail": GachaDetail(root.GetComponent<global::GachaDetail>()); break;
+				case "TreasureDraw": TreasureDraw(root.GetComponent<global::TreasureDraw>()); break;
+			}
+		}
+
+		/// <summary>The shop top's buttons, one per shop (named Shop + its type), each with the LongTap it listens to.</summary>
+		static void Shop(global::Shop.Shop shop)
+		{
+			var buttons = (List<GotoShopButton>)Get(shop, "gotoButtons");
+			foreach (var type in new[] { ShopData.SHOPTYPE.COIN, ShopData.SHOPTYPE.ITEM, ShopData.SHOPTYPE.GEM, ShopData.SHOPTYPE.EVENT })
+			{
+				var go = new GameObject("Shop" + type);
+				go.transform.SetParent(shop.transform, false);
+				Engine.Fill(go.AddComponent<Commons.LongTap>());
+				var button = go.AddComponent<GotoShopButton>();
+				Set(button, "shopType", type);
+				Engine.Fill(button);
+				buttons.Add(button);
+			}
+		}
+
+		/// <summary>The list item prefab's draw buttons: a layout for single + multi, one for a ticket,
+		/// one for multi alone, and the bonus/select draw's multi; the stamp card's three slots.</summary>
+		static void Gacha(global::Gacha gacha)
+		{
+			var prefab = (GameObject)Get(gacha, "itemPrefab");
+			var item = prefab.AddComponent<GachaListItem>();
+			Engine.Fill(item);
+			var single = Part<GachaExecuteButton>(item, "single");
+			var multi = Part<GachaExecuteButton>(item, "multi");
+			var ticket = Part<GachaExecuteButton>(item, "ticket");
+			var layouts = (IList)Get(item, "buttonInfo");
+			layouts.Add(Layout((GachaListItem.GTYPE.Single, single), (GachaListItem.GTYPE.Multi, multi)));
+			layouts.Add(Layout((GachaListItem.GTYPE.Ticket, ticket)));
+			layouts.Add(Layout((GachaListItem.GTYPE.Multi, multi)));
+			Set(item, "bgMultiButtonInfo", Layout((GachaListItem.GTYPE.Multi, multi)));
+			Set(item, "bgSingleButtonInfo", Layout((GachaListItem.GTYPE.Single, single)));
+
+			var stamp = (GachaStamp)Get(gacha, "stamp");
+			var slots = (List<GachaStampItem>)Get(stamp, "items");
+			for (int i = 0; i < 3; i++) slots.Add(Part<GachaStampItem>(stamp, "stamp" + i));
+		}
+
+		static GachaListItem.GButtonInfo Layout(params (GachaListItem.GTYPE type, GachaExecuteButton btn)[] buttons)
+		{
+			var info = new GachaListItem.GButtonInfo();
+			foreach (var b in buttons) info.buttons.Add(new GachaListItem.GButton { type = b.type, btn = b.btn });
+			return info;
+		}
+
+		/// <summary>The row prefab's five icons and the rate table's three rows.</summary>
+		static void GachaDetail(global::GachaDetail detail)
+		{
+			var rowPrefab = (GameObject)Get(detail, "itemPrefab");
+			var row = rowPrefab.AddComponent<GachaDetailRareItem>();
+			Engine.Fill(row);
+			var icons = (IList)Get(row, "icons");
+			for (int i = 0; i < 5; i++) icons.Add(Part(row, "icon" + i, typeof(GachaDetailRareItem).Assembly.GetType("GachaDetailIcon")));
+
+			var ratePrefab = (GameObject)Get(detail, "ratingTableItem");
+			var rateItem = ratePrefab.AddComponent<GachaRateItem>();
+			Engine.Fill(rateItem);
+			var rates = (List<GachaRateItem.Rate>)Get(rateItem, "rates");
+			for (int i = 0; i < 3; i++)
+				rates.Add(new GachaRateItem.Rate { label = Part<UILabel>(rateItem, "rate" + i), upMark = Part<UISprite>(rateItem, "up" + i) });
+		}
+
+		/// <summary>The result view's three winner slots and the ticket row prefab's three tickets.</summary>
+		static void TreasureDraw(global::TreasureDraw draw)
+		{
+			var result = (TreasureDrawViewResult)Get(draw, "resultView");
+			var electeds = (List<TreasureDrawElected>)Get(result, "electeds");
+			for (int i = 0; i < 3; i++) electeds.Add(Part<TreasureDrawElected>(result, "elected" + i));
+
+			var ticketView = (TreasureDrawViewTicket)Get(draw, "ticketView");
+			var rowPrefab = (GameObject)Get(ticketView, "listItem");
+			var row = rowPrefab.AddComponent<TreasureDrawListItem>();
+			var tickets = (List<TreasureDrawListItem.TicketUI>)Get(row, "ticketUI");
+			for (int i = 0; i < 3; i++)
+			{
+				var label = Part<UILabel>(row, "ticket" + i);
+				tickets.Add(new TreasureDrawListItem.TicketUI { obj = label.gameObject, label = label });
+			}
+		}
+	}
+}
