@@ -40,7 +40,8 @@ public class Battle : MonoBehaviour
 
 	void OnLoadAsset()
 	{
-		MonoSingleton<SceneManager>.instance.HideLoading();
+		// The battle is ready: the loading goes, a boss warning's (locked, with its music) too.
+		MonoSingleton<SceneManager>.instance.HideSpineLoading();
 		MonoSingleton<SceneManager>.instance.CameraFadeIn(0f);
 		Invoke("StartBattle", bootParam.startDelay);
 	}

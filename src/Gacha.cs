@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Gacha top scene: the draws on offer ("gacha/"), one GachaListItem each, and the stamp card a
-/// draw's sheet opens.
+/// Gacha top scene: the draws on offer ("gacha/"), one GachaListItem each, the stamp card a
+/// draw's sheet opens, and the result of a draw.
 /// </summary>
 public class Gacha : MonoBehaviour
 {
@@ -21,13 +21,18 @@ public class Gacha : MonoBehaviour
 	private GameObject itemPrefab;
 	[SerializeField]
 	private GachaStamp stamp;
+	[SerializeField]
+	private GachaResult result;
 
 	private GachaData.GachaTopData topData;
 	private List<GachaListItem> items = new List<GachaListItem>();
+	private BonusData.Loaders loaders;
 
 	void Awake()
 	{
 		main.gameObject.SetActive(false);
+		loaders = new BonusData.Loaders(loader);
+		result.onFinished = OnFinishedResult;
 	}
 
 	public void OnStartScene(object param)
@@ -49,10 +54,11 @@ public class Gacha : MonoBehaviour
 		loader.Clear();
 		for (int i = 0; i < topData.gachaList.Count; i++)
 		{
-			GachaListItem item = NGUITools.AddChild(table.gameObject, itemPrefab).GetComponent<GachaListItem>();
-			item.Init(i, i, topData.gachaList[i], null, null, imageLoader, loader);
+			// After a draw the list is read again and its items are reused.
+			GachaListItem item = i < items.Count ? items[i] : NGUITools.AddChild(table.gameObject, itemPrefab).GetComponent<GachaListItem>();
+			item.Init(i, i, topData.gachaList[i], null, OnExecute, imageLoader, loader);
 			item.onClickStamp = stamp.Show;
-			items.Add(item);
+			if (i == items.Count) items.Add(item);
 		}
 		loader.Add(Commons.AssetBundleNameUtility.GetBackGroundTexture(topData.bgTextureId, topData.collaboId));
 		EventDelegate.Set(loader.onLoad, OnLoadAsset);
@@ -70,5 +76,44 @@ public class Gacha : MonoBehaviour
 		main.SetActive(true);
 
 		MonoSingleton<SceneManager>.instance.HideLoading(0.0f, false);
+	}
+
+	/// <summary>
+	/// A draw button's table: sends the draw, then shows the cards and bonus of the reply. The reply's
+	/// "player" updates the player's currencies (ApplicationManager).
+	/// </summary>
+	private void OnExecute(GachaData.GachaTable data)
+	{
+		// The first commit names no URL for the draw: "gacha/exec/", as shop/luckybox/exec/.
+		ProtocolService.DefaultService request = new ProtocolService.DefaultService();
+		request.url = "gacha/exec/";
+		request.request.param.Add("gid", data.gid);
+		request.request.param.Add("tid", data.tid);
+		request.request.param.Add("num", data.count);
+		request.onRecieveResponse += (ProtocolService.ProtocolServiceBase service) =>
+		{
+			result.AddAssets(data.gachaType, loaders, service.responseObject.param);
+			EventDelegate.Set(loader.onLoad, OnLoadResult);
+			loader.Load(true);
+		};
+		request.isLoading = false;
+		ProtocolManager.Request(request);
+
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0.0f);
+	}
+
+	private void OnLoadResult()
+	{
+		result.OnLoadAssets(topData, loaders);
+		result.Show();
+
+		MonoSingleton<SceneManager>.instance.HideLoading(0.0f, false);
+	}
+
+	/// <summary>Back to the list, read again for the tickets held and the draws' counts.</summary>
+	private void OnFinishedResult()
+	{
+		result.Hide();
+		OnStartScene(null);
 	}
 }

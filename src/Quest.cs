@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The quest top: the chapters the "quest/" reply lists, one card each in the chapter selector,
-/// named from the chapter masters. The chapter the player is on ("qcid") is the one shown.
+/// named from the chapter masters. The chapter the player is on ("qcid") is the one shown; a tap
+/// on a chapter opens its areas.
 /// </summary>
 public class Quest : MonoBehaviour
 {
@@ -16,6 +17,7 @@ public class Quest : MonoBehaviour
 	void Awake()
 	{
 		EventDelegate.Set(loader.onLoad, OnLoadAsset);
+		chapterSelector.onClick = OnClickChapter;
 	}
 
 	void OnStartScene(object param)
@@ -64,5 +66,10 @@ public class Quest : MonoBehaviour
 		chapterSelector.Show(chapters.Find(c => c.id == chapterId));
 
 		MonoSingleton<SceneManager>.instance.HideLoading();
+	}
+
+	public void OnClickChapter(QuestData.ChapterSummary chapter)
+	{
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestArea, new QuestData.QuestAreaBootParam(chapter.id));
 	}
 }

@@ -4,7 +4,8 @@ namespace QuestData
 {
 	/// <summary>
 	/// The boss battle of a quest (quest/play/boss/): the battle to play, the stories before and
-	/// after it, and what follows it. The chapter and area names come from the chapter master.
+	/// after it, what follows it, and what clearing the quest gave (the result's data). The chapter
+	/// and area names come from the chapter master.
 	/// </summary>
 	public class PlayBoss
 	{
@@ -22,6 +23,7 @@ namespace QuestData
 		public string bossStory = string.Empty;
 		public RESULTTYPE next;
 		public List<CharExpInfo> charExpList = new List<CharExpInfo>();
+		public PlayClear clearData;
 
 		/// <summary>
 		/// A boss battle resumed after a lost battle: no battle to play, only the quest it belongs
@@ -34,7 +36,8 @@ namespace QuestData
 		}
 
 		/// <summary>
-		/// Reads the boss reply. The battle loads its own assets, so nothing is queued on loader.
+		/// Reads the boss reply. The battle loads its own assets; the clear data's icons are queued on
+		/// loader.
 		/// </summary>
 		public PlayBoss(AssetBundleLoader loader, IDictionary<string, object> data)
 		{
@@ -70,6 +73,10 @@ namespace QuestData
 			if (data.TryGetValue("next", out obj))
 			{	// next:int
 				next = (RESULTTYPE)int.Parse(obj.ToString());
+			}
+			if (data.TryGetValue("clear_info", out obj))
+			{	// clear_info:Dictionary/only when the boss was beaten
+				clearData = new PlayClear(new Loaders(loader), obj as IDictionary<string, object>);
 			}
 		}
 

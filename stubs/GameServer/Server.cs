@@ -62,13 +62,18 @@ namespace GameServer
 				HttpListenerContext ctx;
 				try { ctx = listener.GetContext(); }
 				catch (Exception) { return; }
-				try { Handle(ctx); }
-				catch (Exception e)
+				try
 				{
-					Console.Error.WriteLine("GameServer: " + e);
-					ctx.Response.StatusCode = 500;
+					try { Handle(ctx); }
+					catch (Exception e) when (listener.IsListening)
+					{
+						Console.Error.WriteLine("GameServer: " + e);
+						ctx.Response.StatusCode = 500;
+					}
+					ctx.Response.Close();
 				}
-				finally { ctx.Response.Close(); }
+				// The listener was stopped (the run ended), or the client went, while it answered.
+				catch (Exception) { if (!listener.IsListening) return; }
 			}
 		}
 

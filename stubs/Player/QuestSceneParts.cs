@@ -1,6 +1,10 @@
 // The start (not the game): what the scene files of the quest scenes hold that the scene builder
-// cannot tell from the controllers' fields – the quest scene's music, and the event quest screen's
-// unlock popup pointing at the screen's own area list (not a blank one of its own).
+// cannot tell from the controllers' fields – the quest scene's music, the event quest screen's
+// unlock popup pointing at the screen's own area list (not a blank one of its own), the area
+// screen's party pages in their scroll view with their toggles, and the result's card rows,
+// opened-content rows and the bar tweens' callbacks.
+using System.Collections;
+using System.Linq;
 using UnityEngine;
 using static Player.SceneParts;
 
@@ -26,6 +30,49 @@ namespace Player
 					Set(popup, "topPopup", area.startPopup);
 					break;
 				}
+				case "QuestArea":
+				{
+					// The parties are centered inside the selector's scroll view (its panel's window);
+					// one toggle per party page.
+					var selector = (QuestPartySelector)Get(root.GetComponent<QuestArea>(), "partySelector");
+					selector.scrollView.gameObject.AddComponent<UIPanel>();
+					selector.centerOnChild.transform.SetParent(selector.scrollView.transform, false);
+					selector.partyToggles = Enumerable.Range(0, 5).Select(i => Part<UIToggle>(selector, i.ToString(), t => t.gameObject.AddComponent<BoxCollider>())).ToList();
+					break;
+				}
+				case "QuestResult":
+					QuestResult(root.GetComponent<global::QuestResult>());
+					break;
+			}
+		}
+
+		/// <summary>The rank-up popup hidden until it plays; the five card rows under the player's
+		/// experience, each bar's tween telling its row (or the view) that it ended; the three rows of
+		/// contents the chapter clear opened, hidden until shown.</summary>
+		static void QuestResult(global::QuestResult result)
+		{
+			var user = (QuestResultUserView)Get(result, "userView");
+			((Component)Get(user, "rankupPopup")).gameObject.SetActive(false);
+			EventDelegate.Add(user.rewardInfo.slider.onFinished, user.OnRankExpProgressFinished);
+			var rows = (System.Collections.Generic.List<QuestResultExpItem>)Get(user, "expItems");
+			for (int i = 0; i < 5; i++)
+			{
+				var row = Part<QuestResultExpItem>(user, "expItem" + i);
+				EventDelegate.Add(row.slider.onFinished, row.OnProgressFinished);
+				EventDelegate.Add(row.friendSlider.onFinished, row.OnFriendProgressFinished);
+				rows.Add(row);
+			}
+			var clear = (QuestResultChapterClear)Get(result, "chapterClear");
+			var infos = (IList)Get(clear, "openInfos");
+			var infoType = infos.GetType().GetGenericArguments()[0];
+			for (int i = 0; i < 3; i++)
+			{
+				var info = System.Activator.CreateInstance(infoType, true);
+				var obj = Part<Transform>(clear, "openInfo" + i).gameObject;
+				obj.SetActive(false);
+				Set(info, "obj", obj);
+				Set(info, "label", Part<UILabel>(obj.transform, "label"));
+				infos.Add(info);
 			}
 		}
 	}

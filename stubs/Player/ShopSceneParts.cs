@@ -1,7 +1,8 @@
 // The start (not the game): what the scene files and prefabs of the shop and gacha area (shop top,
-// gacha list and detail, treasure draw) hold that the scene builder cannot tell from the controllers'
-// fields – the shop top's buttons, each set to its shop, the gacha list item's draw buttons and their
-// layouts, the stamp slots, the detail rows' icons, the rate rows, the winners and the ticket slots.
+// gacha list, result and detail, treasure draw) hold that the scene builder cannot tell from the
+// controllers' fields – the shop top's buttons, each set to its shop, the gacha list item's draw
+// buttons, their layouts and taps, the stamp slots, the result's card and bonus slots, the detail
+// rows' icons, the rate rows, the winners and the ticket slots.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,7 +41,8 @@ namespace Player
 		}
 
 		/// <summary>The list item prefab's draw buttons: a layout for single + multi, one for a ticket,
-		/// one for multi alone, and the bonus/select draw's multi; the stamp card's three slots.</summary>
+		/// one for multi alone, and the bonus/select draw's multi, each wired to its tap; the stamp card's
+		/// three slots; the result's card and bonus slots.</summary>
 		static void Gacha(global::Gacha gacha)
 		{
 			var prefab = (GameObject)Get(gacha, "itemPrefab");
@@ -56,9 +58,24 @@ namespace Player
 			Set(item, "bgMultiButtonInfo", Layout((GachaListItem.GTYPE.Multi, multi)));
 			Set(item, "bgSingleButtonInfo", Layout((GachaListItem.GTYPE.Single, single)));
 
+			// Each draw button's LongTap calls its OnPressGacha.
+			foreach (var btn in new[] { single, multi, ticket })
+				((Commons.LongTap)Get(btn, "button")).onTap.Add(new EventDelegate(btn, "OnPressGacha"));
+
 			var stamp = (GachaStamp)Get(gacha, "stamp");
 			var slots = (List<GachaStampItem>)Get(stamp, "items");
 			for (int i = 0; i < 3; i++) slots.Add(Part<GachaStampItem>(stamp, "stamp" + i));
+
+			// The result (hidden until a draw): the multi view's eleven card slots, the bonus view's three
+			// (each icon with the LongTap it turns on when tappable).
+			var result = (GachaResult)Get(gacha, "result");
+			result.gameObject.SetActive(false);
+			var cards = (List<GachaCharIcon>)Get(Get(result, "multiView"), "charIcons");
+			for (int i = 0; i < 11; i++) cards.Add(Part<GachaCharIcon>(result, "card" + i));
+			var bonus = (GachaResultBonus)Get(result, "bonusView");
+			var bonusIcons = (List<GachaResultBonus.BonusIconUI>)Get(bonus, "icons");
+			for (int i = 0; i < 3; i++)
+				bonusIcons.Add(new GachaResultBonus.BonusIconUI { icon = Part<MultiTypeIcon>(bonus, "bonus" + i, c => c.gameObject.AddComponent<Commons.LongTap>()), numLabel = Part<UILabel>(bonus, "bonusNum" + i) });
 		}
 
 		static GachaListItem.GButtonInfo Layout(params (GachaListItem.GTYPE type, GachaExecuteButton btn)[] buttons)

@@ -1,7 +1,8 @@
 // The start (not the game): what the scene files of the friend and message scenes hold that the
 // scene builder cannot tell from the controllers' fields – the friend screen's four tab views with
 // the tabs wired to Friend.OnTabChange and its limit popup behind the expand button, the rows of
-// the message room's chat list, and the name of the profile's guild popup OK button.
+// the message room's chat list, the name of the profile's guild popup OK button, and the guild
+// entry screen's popups side by side in its popup layer.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -29,6 +30,7 @@ namespace Player
 			{
 				case "Friend": Friend(root.GetComponent<global::Friend>()); break;
 				case "MessageRoom": ChatRows(Get(root.GetComponent<global::MessageRoom>(), "chatPopup")); break;
+				case "GuildEntry": GuildEntry(root.GetComponent<global::GuildEntry>()); break;
 				case "CharacterProfile":
 					// The guild popup's OK button, whose name the profile checks when the popup closes.
 					((Component)Get(Get(root.GetComponent<CharacterProfile>(), "guildConfirmPopup"), "btnOk")).gameObject.name = "OkBtn";
@@ -54,6 +56,21 @@ namespace Player
 			popup.Bg.SetActive(false);
 			var button = friend.extentionBtn.AddComponent<UIButton>();
 			button.onClick.Add(new EventDelegate(popup, "Show"));
+		}
+
+		/// <summary>The guild entry screen's popup layer: the search list and the guild detail side by side
+		/// in it (the list hides itself to show the detail), each hidden until opened, as are the
+		/// message boxes.</summary>
+		static void GuildEntry(global::GuildEntry entry)
+		{
+			var popup = (GameObject)Get(entry, "popup");
+			var list = (Component)Get(entry, "searchList");
+			var detail = (Component)Get(list, "popupDetail");
+			list.transform.SetParent(popup.transform, false);
+			detail.transform.SetParent(popup.transform, false);
+			foreach (var c in new[] { list, detail, (Component)Get(list, "msgDialog"), (Component)Get(detail, "msgDialog") })
+				c.gameObject.SetActive(false);
+			popup.SetActive(false);
 		}
 
 		/// <summary>The row objects under a chat popup's list (Commons.ChatRoomPopupPrefab).</summary>

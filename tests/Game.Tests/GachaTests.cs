@@ -7,8 +7,9 @@ using static Game.Tests.Util;
 
 namespace Game.Tests
 {
-	/// <summary>The gacha: the list of draws (gacha/), the detail and rates (gacha/card_list/), the
-	/// chosen prize of a select draw (gacha/select/) and the stamp card (gacha/stamp/, reset).</summary>
+	/// <summary>The gacha: the list of draws (gacha/), a draw and its result (gacha/exec/), the detail
+	/// and rates (gacha/card_list/), the chosen prize of a select draw (gacha/select/) and the stamp
+	/// card (gacha/stamp/, reset).</summary>
 	public class GachaTests
 	{
 		static Host OpenGacha()
@@ -25,6 +26,17 @@ namespace Game.Tests
 			var table = (UITable)Get(Object.FindObjectOfType<Gacha>(), "table");
 			return table.GetComponentsInChildren<GachaListItem>().ToList();
 		}
+
+		/// <summary>A finger on a list item's draw button (single, multi or ticket): its LongTap.</summary>
+		static void TapDraw(GachaListItem item, string button)
+		{
+			var btn = item.GetComponentsInChildren<GachaExecuteButton>().Single(b => b.name == button);
+			UICamera.Tap(((Commons.LongTap)Get(btn, "button")).gameObject);
+		}
+
+		static GachaResult Result() { return (GachaResult)Get(Object.FindObjectOfType<Gacha>(), "result"); }
+
+		static bool Active(object owner, string field) { return ((Component)Get(owner, field)).gameObject.activeSelf; }
 
 		static bool DetailShown(Host host)
 		{
@@ -63,12 +75,94 @@ namespace Game.Tests
 		public void DrawOverItsLimitIsDisabled()
 		{
 			using var host = OpenGacha();
-			// Select Gacha: a 10-draw with limit_num 3 can't be tried.
+			// Select Gacha: a 10-draw with limit_num 3 can't be tried; a tap on it sends nothing.
 			var multi = (GachaExecuteButton)((GachaListItem.GButtonInfo)Get(Items()[2], "bgMultiButtonInfo")).buttons[0].btn;
 			Assert.False(((Commons.LongTap)Get(multi, "button")).isEnabled);
+			TapDraw(Items()[2], "multi");
+			host.Game.Wait(1f);
+			Assert.DoesNotContain("gacha/exec/", host.Urls);
 			var single = (GachaExecuteButton)((GachaListItem.GButtonInfo)((IList)Get(Items()[0], "buttonInfo"))[0]).buttons[0].btn;
 			Assert.True(((Commons.LongTap)Get(single, "button")).isEnabled);
 			Assert.False(((UILabel)Get(single, "defaultPrice")).gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void SingleDrawShowsTheCardThenTheBonusThenTheListReadAgain()
+		{
+			using var host = OpenGacha();
+			TapDraw(Items()[1], "ticket");
+			var result = Result();
+			Assert.True(host.WaitFor(() => result.gameObject.activeSelf));
+			var sent = host.Request("gacha/exec/");
+			Assert.Equal((102, 3, 1), ((int)sent["gid"], (int)sent["tid"], (int)sent["num"]));
+			Assert.True(Active(result, "singleView"));
+			Assert.False(Active(result, "multiView"));
+			var card = (GachaCharIcon)Get(Get(result, "singleView"), "charIcon");
+			Assert.Equal(1003L, ((CharacterIconBase)Get(card, "charIcon")).data.mid);
+			Assert.True(Active(card, "newMark"));
+			// The reply's player: the coins left reach the header.
+			Assert.Equal(1050, DataManager.instance.playerData.coin);
+			Assert.Contains("SceneManager/header/coin: 1,050", host.Game.Labels());
+
+			// Done: first the draw's bonus, then back to the list, read again (a ticket fewer).
+			var list = Data("gacha/");
+			var ticketTable = (Dictionary<string, object>)((object[])((Dictionary<string, object>)((object[])list["gacha_list"])[1])["table_list"])[0];
+			ticketTable["have_num"] = 2;
+			host.Server.Replies["gacha/"] = list;
+			host.Game.Call("GachaResult", "OnClickDone");
+			Assert.True(Active(result, "bonusView"));
+			Assert.False(Active(result, "singleView"));
+			Assert.Equal("Draw bonus!", Text(Get(result, "bonusView"), "msgMain"));
+			Assert.Equal(new[] { "Stamina Potion", "Bram" }, Labels("bonusView/bonus0/name").Concat(Labels("bonusView/bonus1/name")));
+			Assert.Equal(1, Count(host, "gacha/"));
+			host.Game.Call("GachaResult", "OnClickDone");
+			Assert.False(result.gameObject.activeSelf);
+			Assert.True(host.WaitFor(() => ((GachaListItem.Wallet)Get(Items()[1], "tickets")).info.have_num == 2));
+			Assert.Equal(2, Count(host, "gacha/"));
+			Assert.Equal(3, Items().Count);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
+		public void MultiDrawShowsEachCardAndHidesTheSpareSlots()
+		{
+			using var host = OpenGacha();
+			// A result without a bonus: Done goes straight back to the list.
+			var reply = Data("gacha/exec/");
+			((Dictionary<string, object>)reply["param"]).Remove("addbonus");
+			host.Server.Replies["gacha/exec/"] = reply;
+			TapDraw(Items()[0], "multi");
+			var result = Result();
+			Assert.True(host.WaitFor(() => result.gameObject.activeSelf));
+			var sent = host.Request("gacha/exec/");
+			Assert.Equal((101, 2, 10), ((int)sent["gid"], (int)sent["tid"], (int)sent["num"]));
+			Assert.True(Active(result, "multiView"));
+			Assert.False(Active(result, "singleView"));
+			var cards = (List<GachaCharIcon>)Get(Get(result, "multiView"), "charIcons");
+			Assert.Equal(3, cards.Count(c => c.gameObject.activeSelf));
+			Assert.All(cards.Skip(3), c => Assert.False(c.gameObject.activeSelf));
+			// The third card is an accessory: its icon, not the character's.
+			Assert.True(Active(cards[2], "acceIcon"));
+			Assert.False(Active(cards[2], "charIcon"));
+			Assert.Equal(7001L, ((AccessoryIconBase)Get(cards[2], "acceIcon")).data.mid);
+
+			host.Game.Call("GachaResult", "OnClickDone");
+			Assert.False(result.gameObject.activeSelf);
+			Assert.False(Active(result, "bonusView"));
+			Assert.True(host.WaitFor(() => Count(host, "gacha/") == 2));
+		}
+
+		[Fact]
+		public void DrawTheServerRefusesShowsTheErrorAndNoResult()
+		{
+			using var host = OpenGacha();
+			// Not enough coins: the server answers the draw with an error status.
+			host.Server.Replies["gacha/exec/"] = Map(("header", Map(("status", "1"), ("errorcode", "E3001"), ("errordesc", "Not enough coins."))));
+			TapDraw(Items()[0], "single");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
+			Assert.True(host.WaitFor(() => Label("Alert/errorDescLabel") == "Not enough coins."));
+			Assert.False(Result().gameObject.activeSelf);
+			Assert.Equal(1500, DataManager.instance.playerData.coin);
 		}
 
 		[Fact]

@@ -9,8 +9,9 @@ using static Game.Tests.Util;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The guild: the entry screen My Page opens, the guild actions of another player's profile
-	/// (invite, approve, remove, bookmark), and the guild home with its members, chat and disbanding.
+	/// The guild: the entry screen My Page opens (its guild search, a guild's detail, applying to it),
+	/// the guild actions of another player's profile (invite, approve, remove, bookmark), and the
+	/// guild home with its members, chat and disbanding.
 	/// No SceneId names the guild home, and no line of the game opens it, so it is built here as its
 	/// scene file would hold it and started with the guild info it reads.
 	/// </summary>
@@ -70,6 +71,28 @@ namespace Game.Tests
 
 		static PopupMessageDialog Dialog(PopupGuildConfirm popup) { return (PopupMessageDialog)Get(popup, "msgDialog"); }
 
+		/// <summary>The entry screen My Page's guild button opens, once its search rows are built.</summary>
+		static GuildEntry Entry(Host host)
+		{
+			host.Game.Call("MyPage", "OnPressMenu", "Guild");
+			Open(host, SceneId.GuildEntry);
+			return Find<GuildEntry>();
+		}
+
+		/// <summary>The guild names of the search rows shown.</summary>
+		static List<string> SearchRows()
+		{
+			return FindAll<GuildSearchList>().Select(r => Text(r, "_guild_name")).ToList();
+		}
+
+		/// <summary>A finger on the search row of that guild: its detail opens.</summary>
+		static GuildPopupDetail TapGuild(string name)
+		{
+			var row = FindAll<GuildSearchList>().First(r => Text(r, "_guild_name") == name);
+			EventDelegate.Execute(row.GetComponent<Commons.LongTap>().onTap);
+			return Find<GuildPopupDetail>();
+		}
+
 		// ---- the jobs ----
 
 		[Fact]
@@ -84,6 +107,39 @@ namespace Game.Tests
 			Assert.Equal(2, ((NoticeNumPrefab)Get(entry, "scoutNum")).Num);
 			entry.ClosePopup();
 			Assert.False(((GameObject)Get(entry, "popup")).activeSelf);
+		}
+
+		[Fact]
+		public void TheEntryScreenListsTheGuildsFoundAndShowsOnesDetail()
+		{
+			using var host = LogIn();
+			Entry(host);
+			Assert.Contains("guild/search/", host.Urls);
+			Assert.Equal(new[] { "Dawn Lancers", "Quiet Harbor", "Iron Wolves" }, SearchRows());
+			var detail = TapGuild("Quiet Harbor");
+			Assert.Empty(SearchRows());
+			Assert.Equal("7", Text(detail, "guildLevel"));
+			Assert.Equal("Yui", Text(detail, "masterName"));
+			Assert.Equal("GLD_POLICY_CHAT_QUIET_OK", Text(detail, "policyChat"));
+			detail.OnClickCancel();
+			Assert.Equal(3, SearchRows().Count);
+		}
+
+		[Fact]
+		public void ApplyingToAGuildSendsItsIdAndTakesItOffTheList()
+		{
+			using var host = LogIn();
+			Entry(host);
+			var detail = TapGuild("Quiet Harbor");
+			detail.OnClickEntry();
+			host.Game.Wait(1f);
+			Assert.Equal("502", host.Request("guild/apply/")["gid"]);
+			var dialog = (GuildMessageDialog)Get(detail, "msgDialog");
+			Assert.Equal("GLD_APPLIED", dialog.labelMessage.text);
+			dialog.OnTapOk();
+			host.Game.Wait(0.1f);
+			Assert.False(detail.gameObject.activeSelf);
+			Assert.Equal(new[] { "Dawn Lancers", "Iron Wolves" }, SearchRows());
 		}
 
 		[Fact]
@@ -231,6 +287,35 @@ namespace Game.Tests
 		}
 
 		// ---- the rules they rest on ----
+
+		[Fact]
+		public void ARefusedApplicationKeepsTheGuildListed()
+		{
+			using var host = LogIn();
+			host.Server.Replies["guild/apply/"] = Map(("appstatus", 5));
+			Entry(host);
+			var detail = TapGuild("Iron Wolves");
+			detail.OnClickEntry();
+			host.Game.Wait(1f);
+			var dialog = (GuildMessageDialog)Get(detail, "msgDialog");
+			Assert.Equal("GLD_ERROR", dialog.labelMessage.text);
+			dialog.OnTapOk();
+			host.Game.Wait(0.1f);
+			Assert.Equal(3, SearchRows().Count);
+		}
+
+		[Fact]
+		public void NoGuildFoundSaysSoAndOkClosesThePopup()
+		{
+			using var host = LogIn();
+			host.Server.Replies["guild/search/"] = Map(("guilds", new object[0]));
+			var entry = Entry(host);
+			var list = Find<GuildPopupSearchList>();
+			var dialog = (GuildMessageDialog)Get(list, "msgDialog");
+			Assert.Equal("GLD_NOT_FOUND", dialog.labelMessage.text);
+			dialog.OnTapOk();
+			Assert.False(((GameObject)Get(entry, "popup")).activeSelf);
+		}
 
 		[Fact]
 		public void ALockedGuildShowsTheServersMessage()

@@ -10,7 +10,7 @@ namespace Game.Tests
 	public class QuestPlayTests
 	{
 		/// <summary>Event quest "Goblin Camp" with the first support user and the first party: the field shows.</summary>
-		static void StartQuest(Host host)
+		internal static void StartQuest(Host host)
 		{
 			QuestTests.OpenEventQuests(host);
 			QuestTests.Choose(host, 0, 1, 0);
@@ -19,7 +19,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs the quest, tapping the field whenever it waits for a tap, until the condition holds.</summary>
-		static bool PlayUntil(Host host, System.Func<bool> condition, float seconds = 60f)
+		internal static bool PlayUntil(Host host, System.Func<bool> condition, float seconds = 60f)
 		{
 			for (float t = 0; t < seconds; t += 0.5f)
 			{

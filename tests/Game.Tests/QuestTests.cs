@@ -283,5 +283,100 @@ namespace Game.Tests
 			Assert.Equal(2, Object.FindObjectOfType<QuestChapterSelector>().GetSelected().id);
 			Assert.Empty(host.Errors);
 		}
+
+		/// <summary>The quest top, then a tap on the chapter card of that place: its area screen shows its marks.</summary>
+		internal static QuestAreaMark[] OpenArea(Host host, int chapter = 0)
+		{
+			host.LogIn();
+			host.Game.Call("Footer", "OnPressQuest");
+			Assert.True(host.WaitFor(() => Object.FindObjectsOfType<QuestChapterInfo>().Length == 2), "chapters");
+			Invoke(Object.FindObjectsOfType<QuestChapterInfo>()[chapter], "OnClick");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestArea && Object.FindObjectOfType<QuestAreaMark>() != null), "QuestArea; errors: " + string.Join("\n", host.Errors));
+			return Object.FindObjectsOfType<QuestAreaMark>();
+		}
+
+		internal static QuestSelectItem[] AreaQuests() { return GameObject.Find("QuestArea/questList").GetComponentsInChildren<QuestSelectItem>(); }
+		internal static QuestSupportUser[] AreaUsers() { return GameObject.Find("QuestArea/supportList").GetComponentsInChildren<QuestSupportUser>(); }
+
+		/// <summary>Area, quest and support user of the chapter's area screen chosen by their place: the parties show.</summary>
+		internal static void ChooseInArea(Host host, int area, int quest, int user)
+		{
+			OpenArea(host)[area].OnPressMark();
+			Tap(AreaQuests()[quest]);
+			AreaUsers()[user].OnTap();
+			host.Game.Wait(0.5f);
+		}
+
+		[Fact]
+		public void NormalQuestIsChosenByChapterAreaAndQuestAndStarted()
+		{
+			using var host = new Host();
+			var marks = OpenArea(host);
+			Assert.Equal("1", host.Request("quest/")["qcid"].ToString());
+			// Names from the chapter master; the sub area's campaign shows on its mark.
+			Assert.Equal(new[] { "Wind Plains", "Misty Woods" }, marks.Select(m => Text(m, "_name")));
+			Assert.Equal("EXP x2", Text(marks[1], "_eventMarkLabel"));
+			marks[1].OnPressMark();
+			var rows = AreaQuests();
+			Assert.Equal(new[] { "Wolf Den", "Old Mill" }, rows.Select(r => r.Data.name));
+			Assert.Equal("Howls in the fog", rows[0].Data.caption);
+			Tap(rows[0]);
+			Assert.Equal(new[] { "Lina", "Otto" }, AreaUsers().Select(u => u.data.name));
+			AreaUsers()[1].OnTap();
+			host.Game.Wait(0.5f);
+			// The party used last opens first; the next page is the second party.
+			Assert.Equal("Vanguard", Text(host, "QuestArea/partySelector/currentName"));
+			host.Game.Call("QuestPartySelector", "OnClickNextButton");
+			host.Game.Wait(0.5f);
+			Assert.Equal("2800", Text(host, "QuestArea/partySelector/currentBpt"));
+			host.Game.Call("QuestArea", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPlay && host.Urls.Contains("quest/play/start/")), "QuestPlay");
+			Assert.Equal("1011", host.Request("quest/area/lastcheck/")["qid"].ToString());
+			var start = host.Request("quest/play/start/");
+			Assert.Equal("1", start["qcid"].ToString());
+			Assert.Equal("1011", start["qid"].ToString());
+			Assert.Equal("2", start["pid"].ToString());
+			Assert.Equal("200002", start["uid"]);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
+		public void LockedNormalQuestIsNotChosenAndQuestPointsShortOpenTheRecovery()
+		{
+			using var host = new Host();
+			OpenArea(host)[1].OnPressMark();
+			// Old Mill is locked: the tap chooses nothing.
+			Tap(AreaQuests()[1]);
+			Assert.False(GameObject.Find("QuestArea").transform.Find("supportList").gameObject.activeSelf);
+			// Slime Meadow costs more quest points than are left.
+			Object.FindObjectsOfType<QuestAreaMark>()[0].OnPressMark();
+			Tap(AreaQuests()[0]);
+			AreaUsers()[0].OnTap();
+			host.Game.Wait(0.5f);
+			host.Game.Call("QuestArea", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPointRecovery && Object.FindObjectOfType<ItemListPrefab>() != null), "QuestPointRecovery");
+			Assert.Equal("1001", host.Request("quest/area/lastcheck/")["qid"].ToString());
+			Assert.DoesNotContain("quest/play/start/", host.Urls);
+			var returnBtn = GameObject.Find("QuestArea").transform.Find("returnBtn").gameObject;
+			Assert.False(returnBtn.activeSelf);
+			Object.FindObjectOfType<QuestAreaRecoveryQuestPointPopup>().OnClickClose();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestArea));
+			Assert.True(returnBtn.activeSelf);
+		}
+
+		[Fact]
+		public void AreaAndQuestOfTheBootParamAreChosenAtOnce()
+		{
+			using var host = new Host();
+			host.LogIn();
+			// As a share event's battle sends its player back to the quest's area.
+			SceneManager.instance.ChangeScene(SceneId.QuestArea, new QuestData.QuestAreaBootParam(1, 102, 1011));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestArea && Object.FindObjectOfType<QuestSupportUser>() != null), "support users");
+			Assert.Equal(new[] { "Wolf Den", "Old Mill" }, AreaQuests().Select(r => r.Data.name));
+			AreaUsers()[0].OnTap();
+			host.Game.Call("QuestArea", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Urls.Contains("quest/play/start/")), "start");
+			Assert.Equal("1011", host.Request("quest/play/start/")["qid"].ToString());
+		}
 	}
 }
