@@ -1,7 +1,5 @@
 // Stand-in for SimpleJSON (outside code): JSON.Parse into a JSONNode tree via System.Text.Json.
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -24,29 +22,14 @@ namespace SimpleJSON
 		}
 	}
 
-	public class JSONNode : IEnumerable
+	public class JSONNode
 	{
-		public virtual JSONNode this[string aKey] { get { return null; } set { } }
-		public virtual JSONNode this[int aIndex] { get { return null; } set { } }
-		public virtual string Value { get { return ""; } set { } }
-		public virtual int Count { get { return 0; } }
+		public virtual JSONNode this[string aKey] { get { return null; } }
+		public virtual string Value { get { return ""; } }
 		public virtual IEnumerable<JSONNode> Children { get { yield break; } }
 		public virtual void Add(string aKey, JSONNode aItem) { }
 		public void Add(JSONNode aItem) { Add("", aItem); }
-		public virtual JSONNode Remove(string aKey) { return null; }
 
-		public int AsInt { get { return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (int)AsDouble; } set { Value = value.ToString(CultureInfo.InvariantCulture); } }
-		public long AsLong { get { return long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : (long)AsDouble; } set { Value = value.ToString(CultureInfo.InvariantCulture); } }
-		public float AsFloat { get { return (float)AsDouble; } set { Value = value.ToString("R", CultureInfo.InvariantCulture); } }
-		public double AsDouble { get { return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0; } set { Value = value.ToString("R", CultureInfo.InvariantCulture); } }
-		public bool AsBool { get { return bool.TryParse(Value, out var v) ? v : !string.IsNullOrEmpty(Value); } set { Value = value ? "true" : "false"; } }
-		public JSONArray AsArray { get { return this as JSONArray; } }
-		public JSONClass AsObject { get { return this as JSONClass; } }
-
-		public static implicit operator JSONNode(string s) { return new JSONData(s); }
-		public static implicit operator string(JSONNode d) { return d is null ? null : d.Value; }
-
-		public IEnumerator GetEnumerator() { return Children.GetEnumerator(); }
 		public override string ToString() { var sb = new StringBuilder(); Write(sb); return sb.ToString(); }
 		internal virtual void Write(StringBuilder sb) { sb.Append("null"); }
 
@@ -74,13 +57,6 @@ namespace SimpleJSON
 	public class JSONArray : JSONNode
 	{
 		readonly List<JSONNode> list = new List<JSONNode>();
-		public override JSONNode this[int aIndex]
-		{
-			get { return aIndex >= 0 && aIndex < list.Count ? list[aIndex] : null; }
-			set { if (aIndex >= 0 && aIndex < list.Count) list[aIndex] = value; else list.Add(value); }
-		}
-		public override JSONNode this[string aKey] { get { return null; } set { list.Add(value); } }
-		public override int Count { get { return list.Count; } }
 		public override IEnumerable<JSONNode> Children { get { return list.ToArray(); } }
 		public override void Add(string aKey, JSONNode aItem) { list.Add(aItem); }
 		internal override void Write(StringBuilder sb)
@@ -98,14 +74,7 @@ namespace SimpleJSON
 		public override JSONNode this[string aKey]
 		{
 			get { int i = IndexOf(aKey); return i < 0 ? null : items[i].Value; }
-			set { Add(aKey, value); }
 		}
-		public override JSONNode this[int aIndex]
-		{
-			get { return aIndex >= 0 && aIndex < items.Count ? items[aIndex].Value : null; }
-			set { if (aIndex >= 0 && aIndex < items.Count) items[aIndex] = new KeyValuePair<string, JSONNode>(items[aIndex].Key, value); }
-		}
-		public override int Count { get { return items.Count; } }
 		public IEnumerable<string> Keys { get { return items.Select(p => p.Key).ToArray(); } }
 		public override IEnumerable<JSONNode> Children { get { return items.Select(p => p.Value).ToArray(); } }
 		public override void Add(string aKey, JSONNode aItem)
@@ -114,15 +83,6 @@ namespace SimpleJSON
 			var pair = new KeyValuePair<string, JSONNode>(aKey ?? System.Guid.NewGuid().ToString(), aItem);
 			if (i >= 0) items[i] = pair; else items.Add(pair);
 		}
-		public override JSONNode Remove(string aKey)
-		{
-			int i = IndexOf(aKey);
-			if (i < 0) return null;
-			var v = items[i].Value;
-			items.RemoveAt(i);
-			return v;
-		}
-		public new IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator() { return items.ToList().GetEnumerator(); }
 		internal override void Write(StringBuilder sb)
 		{
 			sb.Append('{');
@@ -143,11 +103,7 @@ namespace SimpleJSON
 		string value;
 		internal bool quoted = true;
 		public JSONData(string aData) { value = aData; }
-		public JSONData(float aData) { AsFloat = aData; quoted = false; }
-		public JSONData(double aData) { AsDouble = aData; quoted = false; }
-		public JSONData(bool aData) { AsBool = aData; quoted = false; }
-		public JSONData(int aData) { AsInt = aData; quoted = false; }
-		public override string Value { get { return value; } set { this.value = value; } }
+		public override string Value { get { return value; } }
 		internal override void Write(StringBuilder sb) { if (quoted) JsonText.Quote(sb, value ?? ""); else sb.Append(value); }
 	}
 }

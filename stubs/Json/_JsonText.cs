@@ -1,4 +1,4 @@
-// Part of the JSON stand-ins (stubs/Json): reading and writing JSON text with System.Text.Json for MiniJSON and XUPorterJSON.
+// Part of the JSON stand-ins (stubs/Json): reading and writing JSON text with System.Text.Json for MiniJSON and SimpleJSON.
 using System;
 using System.Collections;
 using System.Collections.Generic;

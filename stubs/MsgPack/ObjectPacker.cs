@@ -31,7 +31,6 @@ namespace MsgPack
 			var reader = new MessagePackReader(new ReadOnlyMemory<byte>(buf));
 			return Read(ref reader);
 		}
-		public T Unpack<T>(byte[] buf) { return (T)Unpack(typeof(T), buf); }
 
 		static void Write(ref MessagePackWriter w, object o, int depth)
 		{

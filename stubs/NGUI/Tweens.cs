@@ -15,9 +15,6 @@ public class TweenPosition : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenAlpha : UITweener
@@ -51,9 +48,6 @@ public class TweenAlpha : UITweener
 		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
 		return comp;
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenScale : UITweener
@@ -64,9 +58,6 @@ public class TweenScale : UITweener
 	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenRotation : UITweener
@@ -81,9 +72,6 @@ public class TweenRotation : UITweener
 	{
 		value = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor)));
 	}
-
-	public override void SetStartToCurrentValue() { from = value.eulerAngles; }
-	public override void SetEndToCurrentValue() { to = value.eulerAngles; }
 }
 
 public class TweenColor : UITweener
@@ -100,7 +88,4 @@ public class TweenColor : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Color.Lerp(from, to, factor); }
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }

@@ -16,7 +16,6 @@ public class UISpriteAnimation : MonoBehaviour
 	bool mActive = true;
 	readonly List<string> mSpriteNames = new List<string>();
 
-	public int framesPerSecond { get { return mFPS; } set { mFPS = value; } }
 	public string namePrefix { get { return mPrefix; } set { if (mPrefix != value) { mPrefix = value; RebuildSpriteList(); } } }
 	public bool loop { get { return mLoop; } set { mLoop = value; } }
 	public bool isPlaying { get { return mActive; } }
@@ -49,7 +48,6 @@ public class UISpriteAnimation : MonoBehaviour
 	}
 
 	public void Play() { mActive = true; }
-	public void Pause() { mActive = false; }
 
 	/// <summary>Back to the first frame, playing.</summary>
 	public void ResetToBeginning()

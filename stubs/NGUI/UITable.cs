@@ -22,9 +22,6 @@ public class UITable : MonoBehaviour
 
 	/// <summary>The size given to a child without widgets.</summary>
 	const float DefaultSize = 100f;
-	protected bool mReposition = false;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
 
 	protected virtual void Start()
 	{
@@ -34,7 +31,6 @@ public class UITable : MonoBehaviour
 
 	protected virtual void LateUpdate()
 	{
-		if (mReposition) Reposition();
 		enabled = false;
 	}
 
@@ -75,7 +71,6 @@ public class UITable : MonoBehaviour
 
 	public virtual void Reposition()
 	{
-		mReposition = false;
 		var list = GetChildList();
 		int cols = columns > 0 ? columns : Mathf.Max(list.Count, 1);
 		int rows = (list.Count + cols - 1) / cols;

@@ -87,15 +87,11 @@ namespace com.adjust.sdk
 		{
 			if (n is null) return null;
 			if (n is SimpleJSON.JSONClass c) return new JSONClass(c);
-			if (n is SimpleJSON.JSONArray a) return new JSONArray(a);
 			return new JSONNode(n);
 		}
 		public JSONNode this[string aKey] { get { return Wrap(node[aKey]); } }
-		public JSONNode this[int aIndex] { get { return Wrap(node[aIndex]); } }
 		public string Value { get { return node.Value; } }
-		public int Count { get { return node.Count; } }
 		public JSONClass AsObject { get { return this as JSONClass; } }
-		public JSONArray AsArray { get { return this as JSONArray; } }
 		public override string ToString() { return node.ToString(); }
 	}
 
@@ -103,10 +99,5 @@ namespace com.adjust.sdk
 	{
 		internal JSONClass(SimpleJSON.JSONClass c) : base(c) { }
 		public IEnumerable<string> Keys { get { return ((SimpleJSON.JSONClass)node).Keys; } }
-	}
-
-	public class JSONArray : JSONNode
-	{
-		internal JSONArray(SimpleJSON.JSONArray a) : base(a) { }
 	}
 }

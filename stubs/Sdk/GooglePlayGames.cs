@@ -7,7 +7,6 @@ namespace GooglePlayGames.BasicApi
 {
 	public struct PlayGamesClientConfiguration
 	{
-		public static readonly PlayGamesClientConfiguration DefaultConfiguration = new Builder().Build();
 		public class Builder
 		{
 			public PlayGamesClientConfiguration Build() { return new PlayGamesClientConfiguration(); }
@@ -41,8 +40,6 @@ namespace GooglePlayGames
 		/// <summary>The local player, never signed in; Authenticate asks the platform.</summary>
 		sealed class User : ILocalUser
 		{
-			public string userName { get { return ""; } }
-			public string id { get { return "0"; } }
 			public bool authenticated { get { return false; } }
 			public void Authenticate(Action<bool> callback) { Instance.Authenticate(this, callback); }
 		}

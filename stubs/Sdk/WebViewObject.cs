@@ -22,5 +22,4 @@ public class WebViewObject : MonoBehaviour
 	}
 	public void SetMargins(int left, int top, int right, int bottom) { this.left = left; this.top = top; this.right = right; this.bottom = bottom; }
 	public void SetVisibility(bool v) { visibility = v; }
-	public bool GetVisibility() { return visibility; }
 }

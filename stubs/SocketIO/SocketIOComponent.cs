@@ -23,7 +23,7 @@ namespace SocketIO
 	/// the member's "uid" for that room and answers "&lt;room&gt; connected" with the data sent;
 	/// "&lt;room&gt; message" (e.g. "g message" with text and stamp) is sent back to the room as
 	/// "&lt;room&gt; message" with {uid: the joined uid or "0", text, stamp, date: now as "yyyy-M-d H:m:s"};
-	/// any other event (e.g. "g reset unread") gets no answer. An ack callback is called with an empty array.
+	/// any other event (e.g. "g reset unread") gets no answer.
 	/// </summary>
 	public class SocketIOComponent : MonoBehaviour
 	{
@@ -67,19 +67,12 @@ namespace SocketIO
 			if (!handlers.TryGetValue(ev, out var list)) handlers[ev] = list = new List<Action<SocketIOEvent>>();
 			list.Add(callback);
 		}
-		public void Off(string ev, Action<SocketIOEvent> callback)
-		{
-			if (handlers.TryGetValue(ev, out var list)) { list.Remove(callback); if (list.Count == 0) handlers.Remove(ev); }
-		}
 
-		public void Emit(string ev) { Emit(ev, null, null); }
-		public void Emit(string ev, Action<JSONObject> action) { Emit(ev, null, action); }
-		public void Emit(string ev, JSONObject data) { Emit(ev, data, null); }
-		public void Emit(string ev, JSONObject data, Action<JSONObject> action)
+		public void Emit(string ev) { Emit(ev, null); }
+		public void Emit(string ev, JSONObject data)
 		{
 			if (!connected) return;
 			Serve(ev, data);
-			if (action != null) queue.Add((Time.frameCount, () => action(JSONObject.Create(JSONObject.Type.ARRAY))));
 		}
 
 		/// <summary>The chat server's answer to an emitted event (see the class's rules).</summary>

@@ -19,11 +19,6 @@ namespace Spine
 			this.data = data ?? throw new ArgumentNullException(nameof(data));
 			this.time = time; @int = data.@int; @float = data.@float; @string = data.@string;
 		}
-		public EventData Data { get { return data; } }
-		public float Time { get { return time; } }
-		public int Int { get { return @int; } set { @int = value; } }
-		public float Float { get { return @float; } set { @float = value; } }
-		public string String { get { return @string; } set { @string = value; } }
 		/// <summary>The event's name.</summary>
 		public override string ToString() { return data.name; }
 	}
@@ -45,18 +40,8 @@ namespace Spine
 		public event AnimationState.EventDelegate Event;
 		public event AnimationState.CompleteDelegate Complete;
 
-		public Animation Animation { get { return animation; } }
-		public TrackEntry Next { get { return next; } }
-		public bool Loop { get { return loop; } set { loop = value; } }
-		public float Delay { get { return delay; } set { delay = value; } }
 		public float Time { get { return time; } set { time = value; } }
-		public float LastTime { get { return lastTime; } set { lastTime = value; } }
 		public float EndTime { get { return endTime; } set { endTime = value; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-		public float Mix { get { return mixDuration; } set { mixDuration = value; } }
-		public int TrackIndex { get { return trackIndex; } }
-		/// <summary>True once a non-looping entry has reached its end time.</summary>
-		public bool IsComplete { get { return !loop && time >= endTime; } }
 
 		internal void OnStart(AnimationState s, int i) { Start?.Invoke(s, i); }
 		internal void OnEnd(AnimationState s, int i) { End?.Invoke(s, i); }
@@ -70,7 +55,7 @@ namespace Spine
 	/// SetAnimation replaces the track's entry at once (End of the old one, Start of the new one, both before
 	/// it returns) and drops what was queued. AddAnimation queues after the last entry of the track; a delay
 	/// of 0 or less means "when that entry reaches its end time" (plus the delay); on an empty track it starts
-	/// at once. Update advances each current entry by delta * TimeScale * entry.timeScale, fires the Event keys
+	/// at once. Update advances each current entry by delta * timeScale * entry.timeScale, fires the Event keys
 	/// passed, Complete when the end time is reached (each loop end for a looping entry, with the loop count),
 	/// then starts the queued entry whose delay has passed (End, then Start). A finished non-looping entry
 	/// with nothing queued stays current until the next Update, which clears the track (End).
@@ -93,8 +78,6 @@ namespace Spine
 
 		public AnimationState(AnimationStateData data) { this.data = data ?? throw new ArgumentNullException(nameof(data)); }
 		public AnimationStateData Data { get { return data; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-		public List<TrackEntry> Tracks { get { return tracks; } }
 
 		public TrackEntry GetCurrent(int trackIndex) { return trackIndex >= 0 && trackIndex < tracks.Count ? tracks[trackIndex] : null; }
 
@@ -114,7 +97,6 @@ namespace Spine
 			return entry;
 		}
 
-		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) { return AddAnimation(trackIndex, Find(animationName), loop, delay); }
 		public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
 		{
 			if (animation == null) throw new ArgumentNullException(nameof(animation));

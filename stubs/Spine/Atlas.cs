@@ -8,7 +8,6 @@ namespace Spine
 	public interface TextureLoader
 	{
 		void Load(AtlasPage page, string path);
-		void Unload(object texture);
 	}
 
 	public class AtlasPage
@@ -32,14 +31,11 @@ namespace Spine
 	{
 		readonly List<AtlasPage> pages = new List<AtlasPage>();
 		readonly List<AtlasRegion> regions = new List<AtlasRegion>();
-		readonly TextureLoader textureLoader;
 
-		public Atlas(List<AtlasPage> pages, List<AtlasRegion> regions) { this.pages.AddRange(pages); this.regions.AddRange(regions); }
 		/// <summary>Reads the .atlas text: a page name after a blank line, then "key: value" lines; each other
 		/// name line starts a region whose indented "key: value" lines follow.</summary>
 		public Atlas(TextReader reader, string imagesDir, TextureLoader textureLoader)
 		{
-			this.textureLoader = textureLoader;
 			AtlasPage page = null;
 			AtlasRegion region = null;
 			bool newPage = true;
@@ -76,8 +72,6 @@ namespace Spine
 		}
 
 		public List<AtlasPage> Pages { get { return pages; } }
-		public List<AtlasRegion> Regions { get { return regions; } }
 		public AtlasRegion FindRegion(string name) { return regions.Find(r => r.name == name); }
-		public void Dispose() { if (textureLoader != null) foreach (var p in pages) textureLoader.Unload(p.rendererObject); }
 	}
 }

@@ -24,20 +24,6 @@ namespace Spine
 		}
 
 		public SkeletonData Data { get { return data; } }
-		public List<Bone> Bones { get { return bones; } }
-		public List<Slot> Slots { get { return slots; } }
-		public List<Slot> DrawOrder { get { return drawOrder; } }
-		public Bone RootBone { get { return bones.Count == 0 ? null : bones[0]; } }
-		public Skin Skin { get { return skin; } set { SetSkin(value); } }
-		public float R { get { return r; } set { r = value; } }
-		public float G { get { return g; } set { g = value; } }
-		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
-		public bool FlipX { get { return flipX; } set { flipX = value; } }
-		public bool FlipY { get { return flipY; } set { flipY = value; } }
-		public float Time { get { return time; } set { time = value; } }
 
 		Bone AddBone(BoneData bd)
 		{
@@ -58,29 +44,13 @@ namespace Spine
 		public void SetColor(UnityEngine.Color color) { r = color.r; g = color.g; b = color.b; a = color.a; }
 		public void Update(float delta) { time += delta; }
 		public void UpdateWorldTransform() { foreach (var bone in bones) bone.UpdateWorldTransform(); }
-		public void SetToSetupPose() { SetBonesToSetupPose(); SetSlotsToSetupPose(); }
-		public void SetBonesToSetupPose() { foreach (var bone in bones) bone.SetToSetupPose(); }
-		public void SetSlotsToSetupPose()
-		{
-			drawOrder.Clear();
-			drawOrder.AddRange(slots);
-			foreach (var slot in slots) slot.SetToSetupPose();
-		}
 
-		public Bone FindBone(string boneName)
-		{
-			var bone = bones.Find(p => p.data.name == boneName);
-			if (bone == null && data.blank && boneName != null) bone = AddBone(data.FindBone(boneName));
-			return bone;
-		}
-		public int FindBoneIndex(string boneName) { var bone = FindBone(boneName); return bone == null ? -1 : bones.IndexOf(bone); }
 		public Slot FindSlot(string slotName)
 		{
 			var slot = slots.Find(p => p.data.name == slotName);
 			if (slot == null && data.blank && slotName != null) slot = AddSlot(data.FindSlot(slotName));
 			return slot;
 		}
-		public int FindSlotIndex(string slotName) { var slot = FindSlot(slotName); return slot == null ? -1 : slots.IndexOf(slot); }
 
 		public void SetSkin(string skinName)
 		{
@@ -101,25 +71,10 @@ namespace Spine
 				}
 			skin = newSkin;
 		}
-		public Attachment GetAttachment(string slotName, string attachmentName) { return GetAttachment(FindSlotIndex(slotName), attachmentName); }
 		public Attachment GetAttachment(int slotIndex, string attachmentName)
 		{
 			if (slotIndex < 0 || attachmentName == null) return null;
 			return skin?.GetAttachment(slotIndex, attachmentName) ?? data.defaultSkin?.GetAttachment(slotIndex, attachmentName);
-		}
-		/// <summary>A null attachment name clears the slot; an unknown one throws, as Spine does.</summary>
-		public void SetAttachment(string slotName, string attachmentName)
-		{
-			int i = FindSlotIndex(slotName);
-			if (i < 0) throw new ArgumentException("Slot not found: " + slotName, nameof(slotName));
-			Attachment att = null;
-			if (attachmentName != null)
-			{
-				att = GetAttachment(i, attachmentName);
-				if (att == null && data.blank) att = new RegionAttachment(attachmentName);
-				if (att == null) throw new ArgumentException("Attachment not found: " + attachmentName + ", for slot: " + slotName, nameof(attachmentName));
-			}
-			slots[i].Attachment = att;
 		}
 		public override string ToString() { return data.name ?? base.ToString(); }
 	}
@@ -139,17 +94,6 @@ namespace Spine
 			if (parent != null) parent.children.Add(this);
 			SetToSetupPose();
 		}
-		public BoneData Data { get { return data; } }
-		public Skeleton Skeleton { get { return skeleton; } }
-		public Bone Parent { get { return parent; } }
-		public List<Bone> Children { get { return children; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
-		public float Rotation { get { return rotation; } set { rotation = value; } }
-		public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-		public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-		public float WorldX { get { return worldX; } }
-		public float WorldY { get { return worldY; } }
 
 		public void SetToSetupPose() { x = data.x; y = data.y; rotation = data.rotation; scaleX = data.scaleX; scaleY = data.scaleY; }
 		/// <summary>World placement from the local values and the parent's (flip of the skeleton applied at the root).</summary>
@@ -181,20 +125,13 @@ namespace Spine
 		internal float attachmentTime;
 
 		public Slot(SlotData data, Bone bone) { this.data = data; this.bone = bone; }
-		public SlotData Data { get { return data; } }
-		public Bone Bone { get { return bone; } }
 		public Skeleton Skeleton { get { return bone?.skeleton; } }
-		public float R { get { return r; } set { r = value; } }
-		public float G { get { return g; } set { g = value; } }
-		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
 		/// <summary>The attachment shown in this slot; null shows nothing.</summary>
 		public Attachment Attachment
 		{
 			get { return attachment; }
 			set { if (attachment == value) return; attachment = value; attachmentTime = Skeleton?.time ?? 0; }
 		}
-		public float AttachmentTime { get { return (Skeleton?.time ?? 0) - attachmentTime; } set { attachmentTime = (Skeleton?.time ?? 0) - value; } }
 		public void SetToSetupPose()
 		{
 			r = data.r; g = data.g; b = data.b; a = data.a;
@@ -220,20 +157,8 @@ namespace Spine
 		public RegionAttachment(string name) : base(name) { }
 		public string Path { get; set; }
 		public object RendererObject { get; set; }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
-		public float Rotation { get { return rotation; } set { rotation = value; } }
-		public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-		public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-		public float Width { get { return width; } set { width = value; } }
-		public float Height { get { return height; } set { height = value; } }
-		public float R { get { return r; } set { r = value; } }
-		public float G { get { return g; } set { g = value; } }
-		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
 		public float RegionWidth { get; set; }
 		public float RegionHeight { get; set; }
-		public void UpdateOffset() { }
 	}
 
 	/// <summary>Makes region attachments from an atlas's regions (a missing region gives an attachment without one).</summary>

@@ -13,7 +13,6 @@ namespace Spine.Unity
 		public Material[] materials = new Material[0];
 		Atlas atlas;
 
-		public void Reset() { atlas = null; }
 		/// <summary>The atlas read from atlasFile (null without one); page i gets materials[i] as its renderer object.</summary>
 		public Atlas GetAtlas()
 		{
@@ -90,14 +89,11 @@ namespace Spine.Unity
 		[NonSerialized] public bool valid;
 		[NonSerialized] public Skeleton skeleton;
 
-		public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
-		public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
 		public event Action<SkeletonRenderer> OnRebuild;
 
 		public virtual void Awake() { Initialize(false); }
 		/// <summary>Rebuilds the skeleton from the data asset (the spine-unity 2.x name of Initialize(true)).</summary>
 		public virtual void Reset() { Initialize(true); }
-		public void ClearState() { if (skeleton != null) skeleton.SetToSetupPose(); }
 
 		/// <summary>Builds the skeleton (again when <paramref name="overwrite"/>): invalid without data.</summary>
 		public virtual void Initialize(bool overwrite)
@@ -130,7 +126,6 @@ namespace Spine.Unity
 		[SerializeField] string _animationName;
 
 		public event UpdateBonesDelegate UpdateLocal, UpdateWorld, UpdateComplete;
-		public AnimationState AnimationState { get { Initialize(false); return state; } }
 
 		/// <summary>The animation on track 0 (null when none); setting it plays it with <c>loop</c>, null clears track 0.</summary>
 		public string AnimationName
@@ -161,8 +156,6 @@ namespace Spine.Unity
 			if (!string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
 		}
 
-		public new void ClearState() { base.ClearState(); if (state != null) state.ClearTracks(); }
-
 		/// <summary>Runs each frame: advances by Time.deltaTime (spine-unity's Update(float) is left out, as the
 		/// engine stand-in would pick that overload for the frame's Update).</summary>
 		public virtual void Update() { Advance(Time.deltaTime); }
@@ -178,15 +171,6 @@ namespace Spine.Unity
 			skeleton.UpdateWorldTransform();
 			if (UpdateWorld != null) { UpdateWorld(this); skeleton.UpdateWorldTransform(); }
 			UpdateComplete?.Invoke(this);
-		}
-
-		/// <summary>Adds a SkeletonAnimation with <paramref name="skeletonDataAsset"/> to the object and builds it.</summary>
-		public static SkeletonAnimation AddToGameObject(GameObject gameObject, SkeletonDataAsset skeletonDataAsset)
-		{
-			var sa = gameObject.AddComponent<SkeletonAnimation>();
-			sa.skeletonDataAsset = skeletonDataAsset;
-			sa.Initialize(true);
-			return sa;
 		}
 	}
 }

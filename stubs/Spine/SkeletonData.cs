@@ -22,18 +22,9 @@ namespace Spine
 		internal bool blank;
 		readonly Dictionary<string, Animation> defaults = new Dictionary<string, Animation>();
 
-		public string Name { get { return name; } set { name = value; } }
-		public List<BoneData> Bones { get { return bones; } }
-		public List<SlotData> Slots { get { return slots; } }
-		public List<Skin> Skins { get { return skins; } }
-		public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
-		public List<EventData> Events { get { return events; } }
 		public List<Animation> Animations { get { return animations; } }
-		public float Width { get { return width; } }
-		public float Height { get { return height; } }
 
 		public BoneData FindBone(string boneName) { return bones.Find(b => b.name == boneName) ?? (blank && boneName != null ? AddBone(boneName) : null); }
-		public int FindBoneIndex(string boneName) { var b = FindBone(boneName); return b == null ? -1 : bones.IndexOf(b); }
 		public SlotData FindSlot(string slotName) { return slots.Find(s => s.name == slotName) ?? (blank && slotName != null ? AddSlot(slotName) : null); }
 		public int FindSlotIndex(string slotName) { var s = FindSlot(slotName); return s == null ? -1 : slots.IndexOf(s); }
 		public Skin FindSkin(string skinName) { return skins.Find(s => s.name == skinName); }
@@ -70,9 +61,6 @@ namespace Spine
 		public BoneData parent;
 		public float length, x, y, rotation, scaleX = 1, scaleY = 1;
 		public BoneData(int index, string name, BoneData parent) { this.index = index; this.name = name; this.parent = parent; }
-		public int Index { get { return index; } }
-		public string Name { get { return name; } }
-		public BoneData Parent { get { return parent; } }
 		public override string ToString() { return name; }
 	}
 
@@ -84,10 +72,6 @@ namespace Spine
 		public float r = 1, g = 1, b = 1, a = 1;
 		public string attachmentName;
 		public SlotData(int index, string name, BoneData boneData) { this.index = index; this.name = name; this.boneData = boneData; }
-		public int Index { get { return index; } }
-		public string Name { get { return name; } }
-		public BoneData BoneData { get { return boneData; } }
-		public string AttachmentName { get { return attachmentName; } set { attachmentName = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -96,11 +80,8 @@ namespace Spine
 		public string name;
 		readonly Dictionary<(int, string), Attachment> attachments = new Dictionary<(int, string), Attachment>();
 		public Skin(string name) { this.name = name ?? throw new ArgumentNullException(nameof(name)); }
-		public string Name { get { return name; } }
 		public void AddAttachment(int slotIndex, string name, Attachment attachment) { attachments[(slotIndex, name)] = attachment; }
 		public Attachment GetAttachment(int slotIndex, string name) { attachments.TryGetValue((slotIndex, name), out var a); return a; }
-		public void FindNamesForSlot(int slotIndex, List<string> names) { foreach (var k in attachments.Keys) if (k.Item1 == slotIndex) names.Add(k.Item2); }
-		public void FindAttachmentsForSlot(int slotIndex, List<Attachment> found) { foreach (var p in attachments) if (p.Key.Item1 == slotIndex) found.Add(p.Value); }
 		public override string ToString() { return name; }
 	}
 
@@ -110,10 +91,6 @@ namespace Spine
 		public int @int;
 		public float @float;
 		public EventData(string name) { this.name = name ?? throw new ArgumentNullException(nameof(name)); }
-		public string Name { get { return name; } }
-		public int Int { get { return @int; } set { @int = value; } }
-		public float Float { get { return @float; } set { @float = value; } }
-		public string String { get { return @string; } set { @string = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -132,7 +109,6 @@ namespace Spine
 			this.duration = duration;
 		}
 		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -143,10 +119,8 @@ namespace Spine
 		public float defaultMix;
 		readonly Dictionary<(string, string), float> mixes = new Dictionary<(string, string), float>();
 		public AnimationStateData(SkeletonData skeletonData) { this.skeletonData = skeletonData; }
-		public SkeletonData SkeletonData { get { return skeletonData; } }
 		public float DefaultMix { get { return defaultMix; } set { defaultMix = value; } }
 		public void SetMix(string fromName, string toName, float duration) { mixes[(fromName, toName)] = duration; }
-		public void SetMix(Animation from, Animation to, float duration) { SetMix(from.name, to.name, duration); }
 		public float GetMix(Animation from, Animation to) { return from != null && to != null && mixes.TryGetValue((from.name, to.name), out var d) ? d : defaultMix; }
 	}
 

@@ -25,8 +25,6 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public void Set<T>(string fieldName, T val) { }
 		public T GetStatic<T>(string fieldName)
 		{
 			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))

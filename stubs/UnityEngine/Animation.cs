@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public bool legacy { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public float frameRate { get; set; } = 60f;
 		/// <summary>The last key time of its curves.</summary>
 		public float length { get { return curves.Values.Select(c => c.keys.Length == 0 ? 0f : c.keys[c.keys.Length - 1].time).DefaultIfEmpty(0f).Max(); } }
 
@@ -43,8 +42,6 @@ namespace UnityEngine
 
 			public string name { get; private set; }
 			public AnimationClip clip { get; internal set; }
-			public bool enabled { get { return playing; } set { if (value && !playing) Start(); else if (!value) playing = false; } }
-			public float weight { get; set; } = 1f;
 			public WrapMode wrapMode { get; set; }
 			public float length { get { return clip != null ? clip.length : 0f; } }
 			public float speed { get { return speedValue; } set { float t = time; speedValue = value; time = t; } }
@@ -53,7 +50,6 @@ namespace UnityEngine
 				get { return playing ? (Time.time - startTime) * speedValue : 0f; }
 				set { if (speedValue != 0f) startTime = Time.time - value / speedValue; }
 			}
-			public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 
 			WrapMode Wrap { get { var w = wrapMode != WrapMode.Default ? wrapMode : clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : owner.wrapMode; return w; } }
 			internal void Start() { playing = true; startTime = Time.time; startFrame = Time.frameCount; }
@@ -75,7 +71,6 @@ namespace UnityEngine
 		readonly List<State> states = new List<State>();
 		AnimationClip defaultClip;
 
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		/// <summary>The default clip. On a placeholder (a prefab that does not exist here) a blank one is grown.</summary>
 		public AnimationClip clip
@@ -100,7 +95,6 @@ namespace UnityEngine
 		}
 
 		public State this[string name] { get { return Find(name, true); } }
-		public int GetClipCount() { return states.Count; }
 		public AnimationClip GetClip(string name) { var s = Find(name, false); return s != null ? s.clip : null; }
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -108,7 +102,6 @@ namespace UnityEngine
 			if (s != null) s.clip = clip; else states.Add(new State(this, newName, clip));
 		}
 		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
-		public void RemoveClip(AnimationClip clip) { states.RemoveAll(s => s.clip == clip); }
 
 		public bool isPlaying { get { return states.Any(s => s.Running); } }
 		public bool IsPlaying(string name) { var s = Find(name, false); return s != null && s.Running; }
@@ -142,7 +135,5 @@ namespace UnityEngine
 		public void Stop() { foreach (var s in states) s.playing = false; }
 		public void Stop(string name) { var s = Find(name, false); if (s != null) s.playing = false; }
 		public void Rewind() { foreach (var s in states) if (s.playing) s.time = 0f; }
-		public void Rewind(string name) { var s = Find(name, false); if (s != null && s.playing) s.time = 0f; }
-		public void Sample() { }
 	}
 }

@@ -19,10 +19,6 @@ namespace UnityEngine
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public int GetInteger(string name) { return Get<int>(name); }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return Get<float>(name); }
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{

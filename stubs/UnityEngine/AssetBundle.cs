@@ -38,10 +38,7 @@ namespace UnityEngine
 		}
 
 		public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes(binary, Origin(binary)); }
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest(LoadFromMemory(binary)); }
 		static string Origin(byte[] binary) { string url; return binary != null && origins.TryGetValue(binary, out url) ? url : null; }
-		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(File.ReadAllBytes(path), path) : null; }
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(LoadFromFile(path)); }
 
 		/// <summary>The held name that <paramref name="n"/> means: as Unity, case-insensitive and with or without extension.</summary>
 		string Held(string n)
@@ -53,12 +50,7 @@ namespace UnityEngine
 				?? texts.Keys.FirstOrDefault(k => string.Equals(Path.GetFileNameWithoutExtension(k), bare, StringComparison.OrdinalIgnoreCase) && (Path.GetExtension(n) == "" || Path.GetExtension(k) == ""));
 		}
 
-		public bool Contains(string name) { return Held(name) != null; }
-		public string[] GetAllAssetNames() { return texts.Keys.ToArray(); }
-		public Object mainAsset { get { return texts.Count == 0 ? null : LoadAsset(texts.Keys.First()); } }
-
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (destroyed || name == null) return null;
@@ -76,17 +68,6 @@ namespace UnityEngine
 			if (o != null) loaded[key] = o;
 			return o;
 		}
-		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(LoadAsset(name)); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset<T>(name)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
-
-		public Object[] LoadAllAssets() { return texts.Keys.Select(k => LoadAsset(k)).Where(o => o != null).ToArray(); }
-		public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-		public Object[] LoadAllAssets(Type type)
-		{
-			return texts.Keys.Select(k => LoadAsset(k)).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
-		}
-		public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest(LoadAllAssets()); }
 
 		/// <summary>Unload(true) also destroys the assets loaded from the bundle.</summary>
 		public void Unload(bool unloadAllLoadedObjects)
@@ -96,20 +77,5 @@ namespace UnityEngine
 			loaded.Clear();
 			destroyed = true;
 		}
-	}
-
-	public sealed class AssetBundleRequest : AsyncOperation
-	{
-		readonly Object[] assets;
-		internal AssetBundleRequest(Object asset) : base(true) { assets = asset == null ? new Object[0] : new[] { asset }; }
-		internal AssetBundleRequest(Object[] assets) : base(true) { this.assets = assets; }
-		public Object asset { get { return assets.Length > 0 ? assets[0] : null; } }
-		public Object[] allAssets { get { return assets; } }
-	}
-
-	public sealed class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundleCreateRequest(AssetBundle bundle) : base(true) { assetBundle = bundle; }
-		public AssetBundle assetBundle { get; private set; }
 	}
 }

@@ -8,9 +8,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public float length { get; private set; }
-		public int channels { get { return 1; } }
-		public int frequency { get { return 44100; } }
-		public int samples { get { return (int)(length * frequency); } }
 		internal AudioClip(string name, float length) { this.name = name; this.length = length; }
 	}
 

@@ -4,10 +4,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		/// <summary>The viewport rect, in parts of the screen (0..1).</summary>
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public Rect pixelRect
@@ -18,19 +15,11 @@ namespace UnityEngine
 		public float aspect { get { var p = pixelRect; return p.height == 0 ? 1f : p.width / p.height; } }
 
 		public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.width == 0 ? 0 : (p.x - r.x) / r.width, r.height == 0 ? 0 : (p.y - r.y) / r.height, p.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p)
 		{
 			var local = new Vector3((p.x * 2f - 1f) * orthographicSize * aspect, (p.y * 2f - 1f) * orthographicSize, p.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
-			var local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			float h = orthographicSize == 0 ? 1f : orthographicSize;
-			return new Vector3((local.x / (h * aspect) + 1f) / 2f, (local.y / h + 1f) / 2f, local.z);
-		}
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 	}
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
 	{
 		internal bool isDoneValue;
 		public bool isDone { get { return isDoneValue; } }
-		public float progress { get { return isDoneValue ? 1f : 0f; } }
 		internal AsyncOperation() { }
 		internal AsyncOperation(bool done) { isDoneValue = done; }
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's device classes (Screen, Input, Touch, TouchPhase, SystemInfo; Unity engine):
+// Stand-in for Unity's device classes (Screen, Input, Touch, SystemInfo; Unity engine):
 // a plain landscape phone screen of the game's design size, and no fingers on it.
 using System;
 
@@ -11,22 +11,15 @@ namespace UnityEngine
 		public static float dpi { get { return 326f; } }
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
 	{
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 	}
 

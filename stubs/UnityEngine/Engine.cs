@@ -56,12 +56,6 @@ namespace UnityEngine
 			RunDestroys();
 		}
 
-		/// <summary>Steps frames of <paramref name="frame"/> seconds until <paramref name="seconds"/> have passed.</summary>
-		public static void Run(float seconds, float frame = 1f / 30f)
-		{
-			for (float t = 0; t < seconds - 1e-4f; t += frame) Step(frame);
-		}
-
 		/// <summary>Destroys every object and clears the loop, so a new game can boot (tests). Objects made
 		/// while it runs (a singleton an OnDestroy asks for again) go too.</summary>
 		public static void Reset()

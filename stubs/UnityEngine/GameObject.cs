@@ -57,13 +57,10 @@ namespace UnityEngine
 			else if (was && !now) Engine.Deactivate(this);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { req.m_Type0, req.m_Type1 })
-					if (rt != null && FindComponent(rt) == null) AddComponent(rt);
+				if (req.m_Type0 != null && FindComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			if (isPlaceholder) Engine.Fill(c);
@@ -93,11 +90,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return FindComponent(type) ?? Grow(type); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
-		}
-		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 
 		internal IEnumerable<GameObject> Subtree(bool includeInactive)
@@ -121,15 +113,6 @@ namespace UnityEngine
 		{
 			return Subtree(includeInactive).SelectMany(g => g.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return Subtree(includeInactive).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
-		}
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			result.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
 		public Component GetComponentInParent(Type type)
 		{
 			for (var t = transform; t != null; t = t.parent)
@@ -140,13 +123,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (var t = transform; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeChain) list.AddRange(t.gameObject.components.Where(c => c is T && !c.destroyed).Cast<T>());
-			return list.ToArray();
-		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -154,7 +130,6 @@ namespace UnityEngine
 			if (!Messages.Send(this, methodName, value, true) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!activeInHierarchy) return;
@@ -164,7 +139,6 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool any = false;

@@ -37,11 +37,9 @@ namespace UnityEngine
 		public void SetColor(string n, Color value) { props[n] = value; }
 		public Color GetColor(string n) { return Get<Color>(n); }
 		public void SetFloat(string n, float value) { props[n] = value; }
-		public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) ? (v is int i ? i : v is float f ? f : 0f) : 0f; }
 		public void SetInt(string n, int value) { props[n] = value; }
 		public int GetInt(string n) { object v; return props.TryGetValue(n, out v) ? (v is float f ? (int)f : v is int i ? i : 0) : 0; }
 		public void SetTexture(string n, Texture value) { props[n] = value; }
-		public Texture GetTexture(string n) { return Get<Texture>(n); }
 
 		object ICloneableAsset.CloneAsset() { return new Material(this); }
 	}

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return instanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return this == (other as Object); }
 		public override int GetHashCode() { return instanceId; }
@@ -40,14 +39,6 @@ namespace UnityEngine
 			throw new ArgumentException("The Object you want to instantiate is null.");
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			var r = Instantiate(original);
-			var go = r is GameObject g ? g : ((Component)r).gameObject;
-			go.transform.SetParent(parent, false);
-			return r;
-		}
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
@@ -61,7 +52,6 @@ namespace UnityEngine
 			Engine.DestroyNow(obj);
 		}
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object FindObjectOfType(Type type)
 		{

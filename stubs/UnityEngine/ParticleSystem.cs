@@ -5,14 +5,12 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		bool alive;
-		public bool isPlaying { get { return alive; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { alive = true; }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { alive = false; }
 		public bool IsAlive() { return alive; }
-		public bool IsAlive(bool withChildren) { return alive; }
 		public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true) { alive = true; }
 	}
 }

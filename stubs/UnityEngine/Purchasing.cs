@@ -3,7 +3,6 @@
 // of 120 JPY); every purchase fails on the next frame (OnPurchaseFailed, PurchasingUnavailable).
 // Nothing is ever bought.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,7 +16,6 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId ?? id; this.type = type; }
-		public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
 		public string id { get; private set; }
 		public string storeSpecificId { get; private set; }
 		public ProductType type { get; private set; }
@@ -42,8 +40,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get; private set; }
-		public string transactionID { get { return null; } }
-		public bool hasReceipt { get { return false; } }
 		public string receipt { get { return null; } }
 	}
 
@@ -52,34 +48,25 @@ namespace UnityEngine.Purchasing
 		readonly Product[] products;
 		internal ProductCollection(Product[] products) { this.products = products; }
 		public Product[] all { get { return products; } }
-		public HashSet<Product> set { get { return new HashSet<Product>(products); } }
-		public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
-		public Product WithStoreSpecificID(string id) { return products.FirstOrDefault(p => p.definition.storeSpecificId == id); }
 	}
 
 	public class PurchaseEventArgs
 	{
-		internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
 		public Product purchasedProduct { get; private set; }
 	}
 
-	public interface IStoreExtension { }
-	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+	public interface IExtensionProvider { }
 
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(Product product, string payload);
-		void InitiatePurchase(string productId);
-		void InitiatePurchase(string productId, string payload);
 		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreListener
 	{
 		void OnInitializeFailed(InitializationFailureReason error);
-		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
 	}
@@ -93,31 +80,16 @@ namespace UnityEngine.Purchasing
 		public static StandardPurchasingModule Instance() { return instance; }
 	}
 
-	public static class GooglePlay { public const string Name = "GooglePlay"; }
-	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
-
-	/// <summary>Store-specific product ids: store name -> id.</summary>
-	public class IDs : IEnumerable<KeyValuePair<string, string>>
-	{
-		internal readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-		public void Add(string id, params string[] stores) { foreach (var s in stores) ids[s] = id; }
-		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
-		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-	}
-
 	public class ConfigurationBuilder
 	{
 		readonly HashSet<ProductDefinition> definitions = new HashSet<ProductDefinition>();
 		ConfigurationBuilder() { }
 		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
 		public HashSet<ProductDefinition> products { get { return definitions; } }
-		public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
-		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			string specific = null;
-			if (storeIDs != null && !storeIDs.ids.TryGetValue(GooglePlay.Name, out specific)) specific = storeIDs.ids.Values.FirstOrDefault();
 			definitions.RemoveWhere(d => d.id == id);
-			definitions.Add(new ProductDefinition(id, specific ?? id, type));
+			definitions.Add(new ProductDefinition(id, id, type));
 			return this;
 		}
 	}
@@ -134,24 +106,19 @@ namespace UnityEngine.Purchasing
 				else listener.OnInitialized(controller, controller);
 			});
 		}
-		public static void ClearTransactionLog() { }
 
 		sealed class Controller : IStoreController, IExtensionProvider
 		{
 			readonly IStoreListener listener;
 			public Controller(IStoreListener listener, Product[] products) { this.listener = listener; this.products = new ProductCollection(products); }
 			public ProductCollection products { get; private set; }
-			public void InitiatePurchase(Product product) { InitiatePurchase(product, null); }
 			/// <summary>The stand-in takes no payment: the purchase fails on the next frame.</summary>
-			public void InitiatePurchase(Product product, string payload)
+			public void InitiatePurchase(Product product)
 			{
 				Debug.Log("Billing stand-in: purchase of " + (product != null ? product.definition.id : "null") + " refused (no payment here)");
 				Deferred.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
 			}
-			public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId), null); }
-			public void InitiatePurchase(string productId, string payload) { InitiatePurchase(products.WithID(productId), payload); }
 			public void ConfirmPendingPurchase(Product product) { }
-			public T GetExtension<T>() where T : IStoreExtension { return default(T); }
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 		static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
 
 		public static Object Load(string path) { return Load(path, null); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			var type = systemTypeInstance == null || systemTypeInstance == typeof(Object) ? Assets.TypeFor(path, null) : systemTypeInstance;
@@ -18,7 +17,6 @@ namespace UnityEngine
 			if (!loaded.TryGetValue((path, type), out o) || o == null) loaded[(path, type)] = o = Assets.Create(type, path);
 			return o;
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(true); }
 	}
 }

@@ -5,13 +5,7 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
@@ -20,7 +14,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ISocialPlatform
 	{
 		ILocalUser localUser { get; }
-		void Authenticate(ILocalUser user, Action<bool> callback);
 		void ReportProgress(string achievementID, double progress, Action<bool> callback);
 		void ShowAchievementsUI();
 	}
@@ -30,14 +23,11 @@ namespace UnityEngine.SocialPlatforms
 	{
 		sealed class User : ILocalUser
 		{
-			public string userName { get { return ""; } }
-			public string id { get { return "0"; } }
 			public bool authenticated { get { return false; } }
 			public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
 		}
 		readonly User user = new User();
 		public ILocalUser localUser { get { return user; } }
-		public void Authenticate(ILocalUser u, Action<bool> callback) { if (callback != null) callback(false); }
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
 		public void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI"); }
 	}

@@ -32,10 +32,6 @@ namespace UnityEngine
 			widthValue = w; heightValue = h;
 			return true;
 		}
-		public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		object ICloneableAsset.CloneAsset() { return new Texture2D(widthValue, heightValue, format, true) { name = name, wrapMode = wrapMode }; }
 
@@ -71,11 +67,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class RenderTexture : Texture
-	{
-		public int depth { get; set; }
-		public RenderTexture(int width, int height, int depth) { widthValue = width; heightValue = height; this.depth = depth; }
-	}
+	public class RenderTexture : Texture { }
 
 	public sealed class Sprite : Object
 	{

@@ -23,15 +23,11 @@ namespace UnityEngine
 			get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
 			set { localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 position
 		{
 			get { return parentValue == null ? localPositionValue : parentValue.TransformPoint(localPositionValue); }
 			set { localPositionValue = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
 		}
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -56,9 +52,6 @@ namespace UnityEngine
 			parentValue.children.Remove(this);
 			parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -94,8 +87,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}

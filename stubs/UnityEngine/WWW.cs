@@ -22,12 +22,10 @@ namespace UnityEngine
 		byte[] result = new byte[0];
 		string failure;
 		Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		AssetBundle bundle;
 
 		public string url { get; private set; }
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -84,7 +82,6 @@ namespace UnityEngine
 			}
 		}
 		public override bool keepWaiting { get { return !isDone; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 
 		/// <summary>Null on success; the status line (e.g. "404 Not Found") or the transport failure's message otherwise.</summary>
 		public string error { get { return isDone ? failure : null; } }
@@ -110,11 +107,7 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public AssetBundle assetBundle { get { return isDone ? bundle ?? (bundle = AssetBundle.FromBytes(bytes, url)) : null; } }
 
-		public AudioClip GetAudioClip() { return GetAudioClip(true, false, AudioType.UNKNOWN); }
-		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false, AudioType.UNKNOWN); }
-		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioType.UNKNOWN); }
 		/// <summary>A silent clip named after the file.</summary>
 		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip(FileName(), 0f); }
 

@@ -14,15 +14,11 @@ public class Gesture
 
 public class EasyTouch : MonoBehaviour
 {
-	public delegate void TouchDownHandler(Gesture gesture);
-	public delegate void TouchUpHandler(Gesture gesture);
 	public delegate void PinchHandler(Gesture gesture);
 	public delegate void TouchDown2FingersHandler(Gesture gesture);
 	public delegate void TouchUp2FingersHandler(Gesture gesture);
 
 #pragma warning disable 67
-	public static event TouchDownHandler On_TouchDown;
-	public static event TouchUpHandler On_TouchUp;
 	public static event PinchHandler On_Pinch;
 	public static event TouchDown2FingersHandler On_TouchDown2Fingers;
 	public static event TouchUp2FingersHandler On_TouchUp2Fingers;

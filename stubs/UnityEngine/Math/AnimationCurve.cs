@@ -22,7 +22,6 @@ namespace UnityEngine
 				m_Keys.Sort((p, q) => p.time.CompareTo(q.time));
 			}
 		}
-		public int length { get { return m_Keys.Count; } }
 
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

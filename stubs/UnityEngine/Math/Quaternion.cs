@@ -77,44 +77,6 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		public static Quaternion Normalize(Quaternion q)
-		{
-			float m = (float)Math.Sqrt(Dot(q, q));
-			if (m < Mathf.Epsilon) return identity;
-			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
-		public Quaternion normalized { get { return Normalize(this); } }
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			Quaternion r = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-			return Normalize(r);
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			a = Normalize(a); b = Normalize(b);
-			double cos = Dot(a, b);
-			if (cos < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); cos = -cos; }
-			double ka, kb;
-			if (cos > 0.9995)
-			{
-				ka = 1 - t; kb = t;
-			}
-			else
-			{
-				double theta = Math.Acos(Math.Min(cos, 1.0));
-				double sin = Math.Sin(theta);
-				ka = Math.Sin((1 - t) * theta) / sin;
-				kb = Math.Sin(t * theta) / sin;
-			}
-			Quaternion r = new Quaternion((float)(a.x * ka + b.x * kb), (float)(a.y * ka + b.y * kb), (float)(a.z * ka + b.z * kb), (float)(a.w * ka + b.w * kb));
-			return Normalize(r);
-		}
-
 		public static Quaternion operator *(Quaternion l, Quaternion r)
 		{
 			return new Quaternion(
@@ -135,9 +97,6 @@ namespace UnityEngine
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }

@@ -14,21 +14,6 @@ namespace UnityEngine
 		public float y { get { return m_YMin; } set { m_YMin = value; } }
 		public float width { get { return m_Width; } set { m_Width = value; } }
 		public float height { get { return m_Height; } set { m_Height = value; } }
-		public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
-		public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
-		public Vector2 center { get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); } }
-		public float xMin { get { return m_XMin; } }
-		public float yMin { get { return m_YMin; } }
-		public float xMax { get { return m_XMin + m_Width; } }
-		public float yMax { get { return m_YMin + m_Height; } }
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public static bool operator ==(Rect lhs, Rect rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Rect lhs, Rect rhs) { return !lhs.Equals(rhs); }
 
 		public bool Equals(Rect other) { return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height); }
 		public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }
