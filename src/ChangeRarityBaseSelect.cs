@@ -342,7 +342,7 @@ public class ChangeRarityBaseSelect : PopupParentInterface
 
     public void OnClickSkill(CompositionCharItemFrame frame, MasterData.Skill skill)
     {
-        MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, new SkillDetail.BootParam { skillId = (int)skill.id });
+        MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, new SkillDetail.BootParam { skillId = skill.id });
     }
 
     /// <summary>

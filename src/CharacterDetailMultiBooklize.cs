@@ -164,13 +164,13 @@ public class CharacterDetailMultiBooklize : MonoBehaviour {
 		for (var i = 0; i < skills.Count; i++) {
 			var item = skills[i];
 			if (item.isSelected && item.index >= 0) {
-				s_slot_ids.Add((int)item.master.id);
+				s_slot_ids.Add(item.master.id);
 			}
 		}
 		for (var i = 0; i < abilis.Count; i++) {
 			var item = abilis[i];
 			if (item.isSelected && item.index >= 0) {
-				a_slot_ids.Add((int)item.master.id);
+				a_slot_ids.Add(item.master.id);
 			}
 		}
 		var service = new ProtocolService.DefaultService();

@@ -129,7 +129,7 @@ public class CharacterDetailSkillInfo : MonoBehaviour
 
 		// OPEN fires before the popup is activated.
 		if (this.onEvent != null && this.data != null) {
-			this.onEvent(EVENT.OPEN, (int)this.data.id, null);
+			this.onEvent(EVENT.OPEN, this.data.id, null);
 		}
 
 		gameObject.SetActive(true);
@@ -141,13 +141,13 @@ public class CharacterDetailSkillInfo : MonoBehaviour
 	public void OnClickBookButton()
 	{
 		if (this.onEvent != null && this.data != null) {
-			this.onEvent(EVENT.TOBOOK, (int)this.data.id, null);
+			this.onEvent(EVENT.TOBOOK, this.data.id, null);
 		}
 	}
 	public void OnClickRelease()
 	{
 		if (this.onEvent != null && this.data != null) {
-			this.onEvent(EVENT.RELEASE, (int)this.data.id, null);
+			this.onEvent(EVENT.RELEASE, this.data.id, null);
 		}
 	}
 	public void OnClickClose()
@@ -155,7 +155,7 @@ public class CharacterDetailSkillInfo : MonoBehaviour
 		// Deactivated before CLOSE fires, so the listener sees the popup already hidden.
 		gameObject.SetActive(false);
 		if (this.onEvent != null && this.data != null) {
-			this.onEvent(EVENT.CLOSE, (int)this.data.id, null);
+			this.onEvent(EVENT.CLOSE, this.data.id, null);
 		}
 	}
 }

@@ -180,7 +180,7 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 		}
 		void ConvertFromSkillMasterData(MasterData.Skill master)
 		{
-			skillid = (int)master.id;
+			skillid = master.id;
 			attr = master.attr;
 			rare = master.rare;
 			MasterData.Character cmst = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(master);

@@ -416,7 +416,7 @@ public class CharacterList : PopupParentInterface {
 
 	void OnClickSkill(CompositionCharItemFrame frame, MasterData.Skill skill) {
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, new SkillDetail.BootParam() {
-			skillId = (int)skill.id,
+			skillId = skill.id,
 		});
 	}
 

@@ -279,7 +279,7 @@ public class CharacterTitle : MonoBehaviour
 		foreach (MasterData.Title master in titleMaster.Values)
 		{
 			int userNum;
-			if (titles.TryGetValue((int)master.tid, out userNum))
+			if (titles.TryGetValue(master.tid, out userNum))
 			{
 				userTitles.Add(new UserTitle(master, userNum));
 			}
@@ -392,12 +392,12 @@ public class CharacterTitle : MonoBehaviour
     {
         if (obj.ToString() == "front")
         {
-            nextFrontTid = (int)titleSelect.selectedTitle.title.tid;
+            nextFrontTid = titleSelect.selectedTitle.title.tid;
             UpdateTitle();
         }
         else if (obj.ToString() == "back")
         {
-            nextBackTid = (int)titleSelect.selectedTitle.title.tid;
+            nextBackTid = titleSelect.selectedTitle.title.tid;
             UpdateTitle();
         }
     }

@@ -1318,7 +1318,7 @@ public class Composition : MonoBehaviour
 			{
 				foreach (var skill in chara.pskills)
 				{
-					if (skill != null && pskillAry.IndexOf((int)skill.id) >= 0)
+					if (skill != null && pskillAry.IndexOf(skill.id) >= 0)
 					{
 						chara.pskillEvoFlag = true;
 						break;
@@ -1330,7 +1330,7 @@ public class Composition : MonoBehaviour
 			{
 				foreach (var skill in chara.skills)
 				{
-					if (skill != null && skillAry.IndexOf((int)skill.id) >= 0)
+					if (skill != null && skillAry.IndexOf(skill.id) >= 0)
 					{
 						chara.skillEvoFlag = true;
 						break;
@@ -1351,14 +1351,14 @@ public class Composition : MonoBehaviour
 
 			if (book.type == BOOKTYPE.ABILITY)
 			{
-				if (pskillAry.IndexOf((int)book.skill.id) >= 0)
+				if (pskillAry.IndexOf(book.skill.id) >= 0)
 				{
 					book.pskillEvoFlag = true;
 				}
 			}
 			else if (book.type == BOOKTYPE.ACTION)
 			{
-				if (skillAry.IndexOf((int)book.skill.id) >= 0)
+				if (skillAry.IndexOf(book.skill.id) >= 0)
 				{
 					book.skillEvoFlag = true;
 				}

@@ -317,7 +317,7 @@ public class CompositionBaseSelect : CompositionContents
 	public void OnClickSkill( CompositionCharItemFrame frame, MasterData.Skill skill )
 	{
 		SkillDetail.BootParam param = new SkillDetail.BootParam();
-		param.skillId = (int)skill.id;
+		param.skillId = skill.id;
 		MonoSingleton<SceneManager>.instance.AddScene( SceneId.SkillDetail, param );
 	}
 

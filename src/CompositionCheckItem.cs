@@ -34,7 +34,7 @@ public class CompositionCheckItem : MonoBehaviour
             // are still copied.
             if (skill_data.master != null)
             {
-                id = (int)skill_data.master.id;
+                id = skill_data.master.id;
                 attr = skill_data.master.attr;
                 rare = skill_data.master.rare;
                 name = skill_data.master.name;

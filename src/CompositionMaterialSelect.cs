@@ -1118,7 +1118,7 @@ public class CompositionMaterialSelect : CompositionContents
   {
     MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, new SkillDetail.BootParam()
     {
-      skillId = (int)skill.id
+      skillId = skill.id
     });
   }
 

@@ -116,7 +116,7 @@ public class CompositionSkillBookSalvage : MonoBehaviour
 		item.useButton		= false;
 		item.onClickThis	= ( MasterData.Skill master ) => 
 		{
-			MonoSingleton<SceneManager>.instance.AddScene( SceneId.SkillBookDetail, new SkillBookDetail.Param( (int)master.id ) );
+			MonoSingleton<SceneManager>.instance.AddScene( SceneId.SkillBookDetail, new SkillBookDetail.Param( master.id ) );
 		};
 		
 		// Must pick the same list that SetScrollView was given, or realIndex would point into the
@@ -208,7 +208,7 @@ public class CompositionSkillBookSalvage : MonoBehaviour
 					// both hold the same isSalvage items.
 					onSetSkills( true, allItemData
 							.Where( i => i.data.isSalvage )
-							.Select( i => (int)i.data.master.id )
+							.Select( i => i.data.master.id )
 							.ToArray() );
 				}
 				else

@@ -26,7 +26,7 @@ public class CompositionSkillCheckItem : MonoBehaviour
 		
 		public Data( CompositionData.CompositionExecute.Skill_and_New skill_data, TYPE type )
 		{
-			this.id     = (int)skill_data.master.id;
+			this.id     = skill_data.master.id;
 			this.attr   = skill_data.master.attr;
 			this.rare   = skill_data.master.rare;
 			this.name   = skill_data.master.name;

@@ -72,7 +72,7 @@ public class SkillBook : PopupParentInterface
 		{
 			bool disable = false;
 			if (type == SkillBook.TYPE.SKILL) {
-				disable = !historyMap.ContainsKey((int)data.id);
+				disable = !historyMap.ContainsKey(data.id);
 			}
 			else {
 				disable = !historyMap.ContainsKey(data.group);
@@ -238,7 +238,7 @@ public class SkillBook : PopupParentInterface
 	{
 		var param = new SkillDetail.BootParam();
 		param.parent = this;
-		param.skillId = (int)skill.data.id;
+		param.skillId = skill.data.id;
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillDetail, param);
 	}
 
@@ -327,10 +327,10 @@ public class SkillBook : PopupParentInterface
 		var skills = this.listData.Sort(result);
 		if(this.bootParam.type == TYPE.ABILITY) {
 			if(this.abilityType == SkillBook.ABILITYTYPE.LATENT) {
-				skills = skills.Where(s => this.uskills.Contains((int)s.id)).ToList();
+				skills = skills.Where(s => this.uskills.Contains(s.id)).ToList();
 			}
 			else {
-				skills = skills.Where(s => !this.uskills.Contains((int)s.id)).ToList();
+				skills = skills.Where(s => !this.uskills.Contains(s.id)).ToList();
 			}
 		}
 		return skills;

@@ -234,7 +234,7 @@ namespace CompositionData {
             /// index.
             /// </summary>
             internal Skill_and_New Clone() {
-                return new Skill_and_New((int)this.master.id, this.type, this.index);
+                return new Skill_and_New(this.master.id, this.type, this.index);
             }
         }
 

@@ -46,7 +46,7 @@ namespace CompositionData {
             this.master = master;
             // ConvertFromSkillToCard is dereferenced at once, so a skill with no card throws here.
             this.mid = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(master).id;
-            this.skillid = (int)master.id;
+            this.skillid = master.id;
             this.name = master.name;
         }
     }

@@ -128,7 +128,7 @@ namespace MasterData
 			return RareString(rare);
 		}
 
-		public long id;
+		public int id;
 		public string name;
 		public string info;
 		public int type;
@@ -140,7 +140,7 @@ namespace MasterData
 
 		public override void Init(IDictionary<string, object> data)
 		{
-			id = Long(data, "id");
+			id = Int(data, "id");
 			name = Str(data, "name");
 			info = Str(data, "info");
 			type = Int(data, "type");
@@ -170,7 +170,7 @@ namespace MasterData
 
 	public class Title : Base
 	{
-		public long tid;
+		public int tid;
 		public int no;
 		public string name;
 		public string text;
@@ -186,7 +186,7 @@ namespace MasterData
 
 		public override void Init(IDictionary<string, object> data)
 		{
-			tid = Long(data, "tid");
+			tid = Int(data, "tid");
 			no = Int(data, "no");
 			name = Str(data, "name");
 			text = Str(data, "text");

@@ -169,7 +169,7 @@ namespace SearchGameData {
       accsMidList = accsMidList.Distinct().ToList();
       skillIdList.AddRange(MonoSingleton<DataManager>.instance.AllSkillList()
                                                               .Where(sk => {
-                                                                       if (System.Array.IndexOf(hideSkillids, (int)sk.id) != -1) return false;
+                                                                       if (System.Array.IndexOf(hideSkillids, sk.id) != -1) return false;
                                                                        if (sk.attr == ElementAttribute.Non) return false;
                                                                        // Accessory skills were already counted as
                                                                        // accessories above, so they are skipped here to
@@ -185,7 +185,7 @@ namespace SearchGameData {
                                                                        }
                                                                        return true;
                                                                      })
-                                                              .Select(sk => (int)sk.id));
+                                                              .Select(sk => sk.id));
 
       // Shown here but hidden only by the loader's onLoad, after ConvertSetData calls Load.
       MonoSingleton<SceneManager>.instance.ShowLoading(false);

@@ -129,7 +129,7 @@ public class SkillDetail : PopupParentInterface
 	public void OnSelect(SkillInfo skill)
 	{
 		var param = new SkillDetail.BootParam();
-		param.skillId = (int)skill.data.id;
+		param.skillId = skill.data.id;
 		param.parent = this.bootParam.parent;
 		MonoSingleton<SceneManager>.instance.SwapCurrentScene(SceneId.SkillDetail, param);
 	}
