@@ -118,10 +118,4 @@ public class CharacterDetailBuyBlank : MonoBehaviour
 		resultLabel.text = Localization.Format(num > 1 ? "BOOK_CREATE_BUY_FORMAT_ANY" : "BOOK_CREATE_BUY_FORMAT",
 			Localization.Get(shortType == 1 ? "CMN_SKILL_BOOKLIZE_ITEM" : "CMN_ABILITY_BOOKLIZE_ITEM"), num);
 	}
-
-	// 結果の閉じるボタン
-	public void OnClickClose()
-	{
-		Hide();
-	}
 }

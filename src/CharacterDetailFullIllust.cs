@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The whole illustration of a character or accessory, laid over the detail screen; the screen sets
-/// texture and calls Show, a tap closes it.
+/// texture and calls Show.
 /// </summary>
 public class CharacterDetailFullIllust : MonoBehaviour
 {
@@ -11,11 +11,5 @@ public class CharacterDetailFullIllust : MonoBehaviour
 	public void Show()
 	{
 		gameObject.SetActive(true);
-	}
-
-	// タップで閉じる
-	public void Hide()
-	{
-		gameObject.SetActive(false);
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Asks before a colosseum battle starts: shows the tickets (and energy) held and the server's
-/// message, and closes with "yes" or "no".
+/// message; its yes button closes it with "yes".
 /// </summary>
 public class ColosseumBattleConfirm : UIPopup
 {
@@ -57,10 +57,5 @@ public class ColosseumBattleConfirm : UIPopup
 	public void OnPressYes()
 	{
 		Close("yes");
-	}
-
-	public void OnPressNo()
-	{
-		Close("no");
 	}
 }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// The data tables of the profile parts, keyed by number: the player table (icons and titles,
 /// with how each is acquired) and the frame table.
@@ -18,15 +16,13 @@ public static class DataTableManager
 
 	public class DataTable<T> where T : new()
 	{
-		private Dictionary<int, T> rows = new Dictionary<int, T>();
-
 		/// <summary>
-		/// The row for id; a number the table lacks gives an empty row.
+		/// The row for id. The first commit holds no rows for these tables, so every number gives
+		/// an empty row.
 		/// </summary>
 		public T GetData(int id)
 		{
-			T row;
-			return rows.TryGetValue(id, out row) ? row : new T();
+			return new T();
 		}
 	}
 

@@ -73,9 +73,4 @@ public class GachaStampPopup : MonoBehaviour
 			onExecute();
 		}
 	}
-
-	public void OnTapClose()
-	{
-		gameObject.SetActive(false);
-	}
 }

@@ -78,9 +78,4 @@ public class GuildHomeMemberList : MonoBehaviour
 		members.RemoveAll(m => m.uid == uid);
 		UpdateList();
 	}
-
-	public void OnClickClose()
-	{
-		gameObject.SetActive(false);
-	}
 }

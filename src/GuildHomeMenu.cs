@@ -1,14 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The guild menu, opened in place of the home top: it leads to disbanding the guild, and its
-/// return button brings the top back.
+/// The guild menu, opened in place of the home top: it leads to disbanding the guild.
 /// </summary>
 public class GuildHomeMenu : MonoBehaviour
 {
-	[SerializeField]
-	private GuildHomeTop guildHomeTop;
-
 	[SerializeField]
 	private GuildHomeBreakup breakup;
 
@@ -20,11 +16,5 @@ public class GuildHomeMenu : MonoBehaviour
 	public void OnClickBreakup()
 	{
 		breakup.Show();
-	}
-
-	public void OnClickReturn()
-	{
-		gameObject.SetActive(false);
-		guildHomeTop.gameObject.SetActive(true);
 	}
 }

@@ -345,16 +345,6 @@ public class PartyEditCharSelect : MonoBehaviour
 		}
 	}
 
-	public void OnTapBack()
-	{
-		if (page == PAGE.ACCESSORY)
-		{
-			SetPage(PAGE.CHARACTER);
-			return;
-		}
-		Hide();
-	}
-
 	void OnCloseConfirm(object obj)
 	{
 		// Only the confirmation's "ok" button sets the party; any other close goes back to the select.

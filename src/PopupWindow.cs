@@ -1,17 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// A simple popup window: Show opens it; the window's close button hides it again.
+/// A simple popup window: Show opens it.
 /// </summary>
 public class PopupWindow : MonoBehaviour {
 
 	/// <summary>Opens the window. The subclasses set their content first and pass null.</summary>
 	public virtual void Show(object param) {
 		gameObject.SetActive(true);
-	}
-
-	/// <summary>Closes the window (the close button's handler).</summary>
-	public void Hide() {
-		gameObject.SetActive(false);
 	}
 }

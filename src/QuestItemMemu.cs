@@ -50,11 +50,6 @@ public class QuestItemMemu : MonoBehaviour
 		Show(false);
 	}
 
-	public void Hide()
-	{
-		gameObject.SetActive(false);
-	}
-
 	/// <summary>
 	/// After each stop the list is drawn again.
 	/// </summary>

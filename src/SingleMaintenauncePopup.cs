@@ -59,9 +59,4 @@ public class SingleMaintenauncePopup : MonoBehaviour
 
 		gameObject.SetActive(true);
 	}
-
-	public void Hide()
-	{
-		gameObject.SetActive(false);
-	}
 }

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Guild member sort page: a guild sort key and an order. It edits one Result and hands it back
-/// through onClickSortMenu when OK is pressed.
+/// Guild member sort page: shows a guild sort key and an order of one Result.
 /// </summary>
 public class SortMenuGuildView : MonoBehaviour
 {
@@ -21,14 +20,12 @@ public class SortMenuGuildView : MonoBehaviour
 	[SerializeField]
 	private List<UIToggle> orderToggles = new List<UIToggle>();
 
-	private SortMenu.Result result;
-
 	#endregion
 
 	public void Show(SortMenu.Result initStatus)
 	{
 		// A null initStatus creates a fresh Result with the Result defaults (join date, descending).
-		this.result = (initStatus != null) ? initStatus : new SortMenu.Result(SortMenu.MODE.GUILD);
+		SortMenu.Result result = (initStatus != null) ? initStatus : new SortMenu.Result(SortMenu.MODE.GUILD);
 
 		// ギルドソート種別
 		foreach(UIToggle toggle in guildToggles)
@@ -53,41 +50,4 @@ public class SortMenuGuildView : MonoBehaviour
 
 		this.gameObject.SetActive(true);
 	}
-
-	// ソートの条件を取得
-	public SortMenu.Result GetResult()
-	{
-		return result;
-	}
-
-	#region Callbacks
-
-	/// <summary>
-	/// ギルドソート種別の設定
-	/// </summary>
-	public void OnClickGuildBtn(GameObject obj)
-	{
-		result.guildType = obj.GetComponent<SortMenuGuildButtonType>().type;
-	}
-
-	/// <summary>
-	/// ソート選択時のイベント
-	/// </summary>
-	public void OnClickSortOrder(GameObject obj)
-	{
-		result.orderType = obj.GetComponent<SortMenuOrderButtonType>().type;
-	}
-
-	/// <summary>
-	/// OKボタン押下時のイベント
-	/// </summary>
-	public void OnClickOk()
-	{
-		if(onClickSortMenu != null)
-		{
-			onClickSortMenu(GetResult());
-		}
-	}
-
-	#endregion
 }

@@ -112,18 +112,6 @@ public class SortMenuSkillView : MonoBehaviour
 
 	#endregion
 
-	#region Callbacks
-
-	/// <summary>
-	/// ソート選択時のイベント
-	/// </summary>
-	public void OnClickSkillBtn(GameObject obj)
-	{
-		result.skillType = obj.GetComponent<SortMenuSkillButtonType>().type;
-	}
-
-	#endregion
-
 	/// <summary>
 	/// OKボタン押下時のイベント
 	/// </summary>

@@ -8,21 +8,9 @@ namespace GuildBattle
 	/// </summary>
 	public class GuildBattleMiracleResult : UIPopup
 	{
-		private Action onFinish;
-
 		public void Show(Action onFinish)
 		{
-			this.onFinish = onFinish;
-			base.Show(null);
-		}
-
-		public void OnPressClose()
-		{
-			Close(null);
-			if (onFinish != null)
-			{
-				onFinish();
-			}
+			base.Show(param => onFinish());
 		}
 	}
 }

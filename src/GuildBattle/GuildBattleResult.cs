@@ -8,24 +8,17 @@ namespace GuildBattle
 	/// </summary>
 	public class GuildBattleResult : UIPopup
 	{
-		private Action onFinish;
-
 		public BattleExecute data { get; private set; }
 
 		public void Show(BattleExecute data, Action onFinish)
 		{
 			this.data = data;
-			this.onFinish = onFinish;
-			base.Show(null);
+			base.Show(param => onFinish());
 		}
 
 		public void OnPressClose()
 		{
 			Close(null);
-			if (onFinish != null)
-			{
-				onFinish();
-			}
 		}
 	}
 }

@@ -5,8 +5,8 @@ namespace GuildBattle
 {
 	/// <summary>
 	/// Chooses the party member who attacks (or chains) from one guild to another. Only members
-	/// whose cool time is over can be chosen; OK closes with "battle" or "chain" for the mode,
-	/// cancel with "cancel". selectPid is 0 until a member is chosen.
+	/// whose cool time is over can be chosen; OK closes with "battle" or "chain" for the mode.
+	/// selectPid is 0 until a member is chosen.
 	/// </summary>
 	public class GuildBattleSelect : UIPopup
 	{
@@ -84,12 +84,6 @@ namespace GuildBattle
 		public void OnPressOk()
 		{
 			Close(mode == MODE.BATTLE ? "battle" : "chain");
-		}
-
-		public void OnPressCancel()
-		{
-			selectPid = 0;
-			Close("cancel");
 		}
 	}
 }

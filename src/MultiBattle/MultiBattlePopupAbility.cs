@@ -20,9 +20,6 @@ namespace MultiBattle
 
 		public class Param
 		{
-			public Param()
-			{
-			}
 		}
 
 		private List<MultiBattleAbilityItem>	items = new List<MultiBattleAbilityItem>();

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace MultiBattle
 {
 	/// <summary>
-	/// Popup showing one message, such as a server's error text; it closes with an empty string.
+	/// Popup showing one message, such as a server's error text; it closes through Hide.
 	/// </summary>
 	public class MultiBattlePopupAlert : MultiBattlePopupBase
 	{
@@ -32,11 +32,6 @@ namespace MultiBattle
 			msgLabel.text = (bootParam != null) ? bootParam.msg : string.Empty;
 
 			Show(callback);
-		}
-
-		public void OnPressClose()
-		{
-			Close(string.Empty);
 		}
 	}
 }

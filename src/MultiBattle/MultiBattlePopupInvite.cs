@@ -16,9 +16,6 @@ namespace MultiBattle
 
 		public class Param
 		{
-			public Param()
-			{
-			}
 		}
 
 		protected override string url { get { return "multibattle/invite/"; } }

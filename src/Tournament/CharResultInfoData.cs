@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Tournament
 {
 	/// <summary>
@@ -14,19 +12,5 @@ namespace Tournament
 		public int next_level;
 		public long next_exp;
 		public long next_exp_max;
-
-		public CharResultInfoData(IDictionary<string, object> data)
-		{
-			if (data == null) return;
-
-			object wk;
-			if (data.TryGetValue("max_level", out wk)) max_level = int.Parse(wk.ToString());
-			if (data.TryGetValue("before_lv", out wk)) prev_level = int.Parse(wk.ToString());
-			if (data.TryGetValue("before_exp", out wk)) prev_exp = long.Parse(wk.ToString());
-			if (data.TryGetValue("before_exp_max", out wk)) prev_exp_max = long.Parse(wk.ToString());
-			if (data.TryGetValue("after_lv", out wk)) next_level = int.Parse(wk.ToString());
-			if (data.TryGetValue("after_exp", out wk)) next_exp = long.Parse(wk.ToString());
-			if (data.TryGetValue("after_exp_max", out wk)) next_exp_max = long.Parse(wk.ToString());
-		}
 	}
 }

@@ -26,8 +26,6 @@ namespace Tournament
 
 		private TournamentData tdata;
 
-		private Callback onPartyEdit;
-
 		private void Awake()
 		{
 			foreach (TournamentPanel panel in panels)
@@ -105,11 +103,10 @@ namespace Tournament
 		}
 
 		/// <summary>
-		/// Opens the party edit for the tournament; onFinished is kept for when it is done.
+		/// Opens the party edit for the tournament.
 		/// </summary>
 		public void TournamentPartyEdit(Callback onFinished = null, AreaData area = null)
 		{
-			onPartyEdit = onFinished;
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.PartyEdit, null);
 		}
 	}

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Tournament
 {
 	/// <summary>
@@ -18,23 +16,6 @@ namespace Tournament
 		public int get_pt;
 		public int total_pt;
 		public int rank;
-
-		public TournamentInfoData(IDictionary<string, object> data)
-		{
-			if (data == null) return;
-
-			object wk;
-			if (data.TryGetValue("area_name", out wk)) area_name = wk.ToString();
-			if (data.TryGetValue("type", out wk)) type = (ENTRYTYPE)int.Parse(wk.ToString());
-			if (data.TryGetValue("res", out wk)) res = (RESULTTYPE)int.Parse(wk.ToString());
-			if (data.TryGetValue("result_pt", out wk)) result_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("live_pt", out wk)) live_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("hp_pt", out wk)) hp_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("turn_pt", out wk)) turn_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("get_pt", out wk)) get_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("total_pt", out wk)) total_pt = int.Parse(wk.ToString());
-			if (data.TryGetValue("rank", out wk)) rank = int.Parse(wk.ToString());
-		}
 
 		/// <summary>
 		/// The name of the round the battle belonged to.

@@ -21,13 +21,11 @@ namespace GameServer
 	public class Server : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
-		readonly string dataDir;
+		readonly string dataDir = Path.Combine(AppContext.BaseDirectory, "data");
 		readonly Thread thread;
 
 		/// <summary>This listener's address, with a trailing slash: the game's domain.</summary>
 		public string Url { get; }
-		/// <summary>Where the asset host's bundles are: the version check's "asset".</summary>
-		public string AssetUrl { get { return Url + "assets/"; } }
 		/// <summary>Replies set by a test, by URL, used in place of the data file.</summary>
 		public readonly Dictionary<string, Dictionary<string, object>> Replies = new Dictionary<string, Dictionary<string, object>>();
 		/// <summary>Each protocol request: URL (without the session) and its params.</summary>
@@ -35,9 +33,8 @@ namespace GameServer
 		/// <summary>Told of each protocol request: URL and the status answered.</summary>
 		public event Action<string, string> Answered;
 
-		public Server(string dataDir = null)
+		public Server()
 		{
-			this.dataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
 			int port = FreePort();
 			Url = "http://127.0.0.1:" + port + "/";
 			listener.Prefixes.Add(Url);
@@ -80,11 +77,9 @@ namespace GameServer
 		void Handle(HttpListenerContext ctx)
 		{
 			string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
-			byte[] body;
-			if (path.StartsWith("assets/")) body = Asset(path.Substring("assets/".Length));
-			else if (path.StartsWith("img/")) body = BlankPng;
-			else body = Protocol(path, ctx.Request);
-			if (body == null) { ctx.Response.StatusCode = 404; return; }
+			byte[] body = path.StartsWith("assets/") ? Asset(path.Substring("assets/".Length))
+				: path.StartsWith("img/") ? BlankPng
+				: Protocol(path, ctx.Request);
 			ctx.Response.OutputStream.Write(body, 0, body.Length);
 		}
 

@@ -11,7 +11,6 @@ using System.Text.Json;
 public class JSONObject
 {
 	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
-	public delegate void FieldNotFound(string name);
 
 	public Type type = Type.NULL;
 	public List<JSONObject> list;
@@ -45,7 +44,6 @@ public class JSONObject
 	public JSONObject this[int index]
 	{
 		get { return list != null && index >= 0 && index < list.Count ? list[index] : null; }
-		set { if (list != null && index >= 0 && index < list.Count) list[index] = value; }
 	}
 
 	void Parse(string text)
@@ -88,17 +86,10 @@ public class JSONObject
 		}
 	}
 
-	/// <summary>Adds a field to an object (a NULL object becomes an object).</summary>
+	/// <summary>Adds a field to an object.</summary>
 	public void AddField(string name, JSONObject obj)
 	{
 		if (obj == null) return;
-		if (type != Type.OBJECT)
-		{
-			keys = keys ?? new List<string>();
-			if (type == Type.ARRAY) for (int k = 0; k < list.Count; k++) keys.Add(k.ToString(CultureInfo.InvariantCulture));
-			else list = list ?? new List<JSONObject>();
-			type = Type.OBJECT;
-		}
 		keys.Add(name);
 		list.Add(obj);
 	}
@@ -108,17 +99,13 @@ public class JSONObject
 	public JSONObject GetField(string name) { return HasField(name) ? list[keys.IndexOf(name)] : null; }
 
 	/// <summary>Reads a field into <paramref name="field"/>: a string's text, or a number's or bool's JSON
-	/// text; false (and <paramref name="fail"/> told) when the field is missing.</summary>
-	public bool GetField(ref string field, string name, FieldNotFound fail = null)
+	/// text; false when the field is missing.</summary>
+	public bool GetField(ref string field, string name)
 	{
 		var o = GetField(name);
-		if (o != null && o.type != Type.NULL && o.type != Type.OBJECT && o.type != Type.ARRAY)
-		{
-			field = o.type == Type.STRING || o.type == Type.BAKED ? o.str : o.ToString();
-			return true;
-		}
-		fail?.Invoke(name);
-		return false;
+		if (o == null || o.type == Type.NULL || o.type == Type.OBJECT || o.type == Type.ARRAY) return false;
+		field = o.type == Type.STRING ? o.str : o.ToString();
+		return true;
 	}
 
 	/// <summary>Compact JSON text.</summary>
@@ -129,7 +116,6 @@ public class JSONObject
 		switch (type)
 		{
 			case Type.STRING: sb.Append('"').Append(str).Append('"'); break;
-			case Type.BAKED: sb.Append(str); break;
 			case Type.NUMBER:
 				if (useInt) sb.Append(i.ToString(CultureInfo.InvariantCulture));
 				else if (float.IsNaN(n) || float.IsInfinity(n)) sb.Append("null");

@@ -1,5 +1,4 @@
 // Stand-in for MiniJSON (outside code): Json.Deserialize/Serialize via System.Text.Json.
-using System.Collections.Generic;
 using JsonStandIn;
 
 namespace MiniJSON
@@ -10,7 +9,7 @@ namespace MiniJSON
 		/// null for malformed text.</summary>
 		public static object Deserialize(string json)
 		{
-			return JsonText.Parse(json, () => new Dictionary<string, object>(), () => new List<object>(), JsonText.LongOrDouble);
+			return JsonText.Parse(json);
 		}
 		public static string Serialize(object obj) { return JsonText.Write(obj); }
 	}

@@ -1,14 +1,13 @@
 // Stand-in for SimpleJSON (outside code): JSON.Parse into a JSONNode tree via System.Text.Json.
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 using JsonStandIn;
 
 namespace SimpleJSON
 {
 	/// <summary>Parses into JSONClass (objects), JSONArray and JSONData (values, whose Value is their text); a missing
-	/// key or index gives null; null, empty or malformed text gives null.</summary>
+	/// key gives null; null, empty or malformed text gives null.</summary>
 	public static class JSON
 	{
 		public static JSONNode Parse(string aJSON)
@@ -30,9 +29,6 @@ namespace SimpleJSON
 		public virtual void Add(string aKey, JSONNode aItem) { }
 		public void Add(JSONNode aItem) { Add("", aItem); }
 
-		public override string ToString() { var sb = new StringBuilder(); Write(sb); return sb.ToString(); }
-		internal virtual void Write(StringBuilder sb) { sb.Append("null"); }
-
 		internal static JSONNode From(JsonElement e)
 		{
 			switch (e.ValueKind)
@@ -46,10 +42,10 @@ namespace SimpleJSON
 					foreach (var x in e.EnumerateArray()) a.Add(From(x));
 					return a;
 				case JsonValueKind.String: return new JSONData(e.GetString());
-				case JsonValueKind.Number: return new JSONData(e.GetRawText()) { quoted = false };
-				case JsonValueKind.True: return new JSONData("true") { quoted = false };
-				case JsonValueKind.False: return new JSONData("false") { quoted = false };
-				default: return new JSONData("null") { quoted = false };
+				case JsonValueKind.Number: return new JSONData(e.GetRawText());
+				case JsonValueKind.True: return new JSONData("true");
+				case JsonValueKind.False: return new JSONData("false");
+				default: return new JSONData("null");
 			}
 		}
 	}
@@ -59,12 +55,6 @@ namespace SimpleJSON
 		readonly List<JSONNode> list = new List<JSONNode>();
 		public override IEnumerable<JSONNode> Children { get { return list.ToArray(); } }
 		public override void Add(string aKey, JSONNode aItem) { list.Add(aItem); }
-		internal override void Write(StringBuilder sb)
-		{
-			sb.Append('[');
-			for (int i = 0; i < list.Count; i++) { if (i > 0) sb.Append(','); if (list[i] is null) sb.Append("null"); else list[i].Write(sb); }
-			sb.Append(']');
-		}
 	}
 
 	public class JSONClass : JSONNode
@@ -76,34 +66,20 @@ namespace SimpleJSON
 			get { int i = IndexOf(aKey); return i < 0 ? null : items[i].Value; }
 		}
 		public IEnumerable<string> Keys { get { return items.Select(p => p.Key).ToArray(); } }
-		public override IEnumerable<JSONNode> Children { get { return items.Select(p => p.Value).ToArray(); } }
+		/// <summary>A key given again replaces its value, as JSON's last duplicate wins.</summary>
 		public override void Add(string aKey, JSONNode aItem)
 		{
-			int i = aKey == null ? -1 : IndexOf(aKey);
-			var pair = new KeyValuePair<string, JSONNode>(aKey ?? System.Guid.NewGuid().ToString(), aItem);
+			int i = IndexOf(aKey);
+			var pair = new KeyValuePair<string, JSONNode>(aKey, aItem);
 			if (i >= 0) items[i] = pair; else items.Add(pair);
-		}
-		internal override void Write(StringBuilder sb)
-		{
-			sb.Append('{');
-			for (int i = 0; i < items.Count; i++)
-			{
-				if (i > 0) sb.Append(',');
-				JsonText.Quote(sb, items[i].Key);
-				sb.Append(':');
-				if (items[i].Value is null) sb.Append("null"); else items[i].Value.Write(sb);
-			}
-			sb.Append('}');
 		}
 	}
 
 	/// <summary>A value: its text (a number's digits, "true"/"false", "null" or the string itself).</summary>
 	public class JSONData : JSONNode
 	{
-		string value;
-		internal bool quoted = true;
+		readonly string value;
 		public JSONData(string aData) { value = aData; }
 		public override string Value { get { return value; } }
-		internal override void Write(StringBuilder sb) { if (quoted) JsonText.Quote(sb, value ?? ""); else sb.Append(value); }
 	}
 }

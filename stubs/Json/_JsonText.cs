@@ -1,4 +1,4 @@
-// Part of the JSON stand-ins (stubs/Json): reading and writing JSON text with System.Text.Json for MiniJSON and SimpleJSON.
+// Part of the JSON stand-ins (stubs/Json): reading JSON text with System.Text.Json for MiniJSON and SimpleJSON, and writing it for MiniJSON.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,39 +12,37 @@ namespace JsonStandIn
 	{
 		internal static readonly JsonDocumentOptions Options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
-		/// <summary>Parses <paramref name="json"/>; null for null, empty or malformed text.</summary>
-		internal static object Parse(string json, Func<IDictionary> newMap, Func<IList> newList, Func<JsonElement, object> number)
+		/// <summary>Parses <paramref name="json"/> into Dictionary&lt;string, object&gt;, List&lt;object&gt;, long (integers
+		/// that fit), double, string, bool or null; null for null, empty or malformed text.</summary>
+		internal static object Parse(string json)
 		{
 			if (string.IsNullOrWhiteSpace(json)) return null;
 			try
 			{
-				using (var doc = JsonDocument.Parse(json, Options)) return Convert(doc.RootElement, newMap, newList, number);
+				using (var doc = JsonDocument.Parse(json, Options)) return Convert(doc.RootElement);
 			}
 			catch (JsonException) { return null; }
 		}
 
-		static object Convert(JsonElement e, Func<IDictionary> newMap, Func<IList> newList, Func<JsonElement, object> number)
+		static object Convert(JsonElement e)
 		{
 			switch (e.ValueKind)
 			{
 				case JsonValueKind.Object:
-					var m = newMap();
-					foreach (var p in e.EnumerateObject()) m[p.Name] = Convert(p.Value, newMap, newList, number);
+					var m = new Dictionary<string, object>();
+					foreach (var p in e.EnumerateObject()) m[p.Name] = Convert(p.Value);
 					return m;
 				case JsonValueKind.Array:
-					var l = newList();
-					foreach (var x in e.EnumerateArray()) l.Add(Convert(x, newMap, newList, number));
+					var l = new List<object>();
+					foreach (var x in e.EnumerateArray()) l.Add(Convert(x));
 					return l;
-				case JsonValueKind.Number: return number(e);
+				case JsonValueKind.Number: return e.TryGetInt64(out var n) ? (object)n : e.GetDouble();
 				case JsonValueKind.String: return e.GetString();
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
 				default: return null;
 			}
 		}
-
-		/// <summary>long for an integer that fits, else double.</summary>
-		internal static object LongOrDouble(JsonElement e) { return e.TryGetInt64(out var l) ? (object)l : e.GetDouble(); }
 
 		/// <summary>Compact JSON of maps, lists, strings, numbers, bools and null (other objects as their text).</summary>
 		internal static string Write(object o)

@@ -6,13 +6,8 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace = false;
 
-	public Vector3 value
-	{
-		get { return worldSpace ? transform.position : transform.localPosition; }
-		set { if (worldSpace) transform.position = value; else transform.localPosition = value; }
-	}
+	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 }
@@ -39,15 +34,6 @@ public class TweenAlpha : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-	{
-		var comp = Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
-		comp.to = alpha;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }
 
 public class TweenScale : UITweener

@@ -7,7 +7,7 @@ public class UIAtlas : MonoBehaviour
 {
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 
-	public List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value ?? new List<UISpriteData>(); } }
+	public List<UISpriteData> spriteList { get { return mSprites; } }
 
 	/// <summary>The sprite of that name, or null.</summary>
 	public UISpriteData GetSprite(string name)

@@ -8,18 +8,14 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
 		public GameObject current;
 		public GameObject pressed;
 	}
 
 	static readonly List<UICamera> list = new List<UICamera>();
 
-	public static UICamera current;
 	public static Camera currentCamera;
 	public static MouseOrTouch currentTouch;
-	/// <summary>-1 the mouse's left button, 0.. touches, -100 none.</summary>
-	public static int currentTouchID = -100;
 	public static Vector2 lastEventPosition;
 	public static Vector2 lastTouchPosition;
 	/// <summary>Gets the events that hit no object.</summary>
@@ -42,10 +38,8 @@ public class UICamera : MonoBehaviour
 	{
 		if (go == null) go = fallThrough;
 		if (go == null) return;
-		current = list.Count > 0 ? list[0] : null;
-		var cam = current != null ? current.GetComponents<Camera>() : null;
+		var cam = list.Count > 0 ? list[0].GetComponents<Camera>() : null;
 		currentCamera = cam != null && cam.Length > 0 ? cam[0] : Object.FindObjectOfType<Camera>();
-		currentTouchID = -1;
 		currentTouch = new MouseOrTouch { pos = lastTouchPosition, current = go, pressed = go };
 		lastEventPosition = lastTouchPosition;
 		hoveredObject = go;
@@ -54,7 +48,5 @@ public class UICamera : MonoBehaviour
 		Notify(go, "OnClick", null);
 		hoveredObject = null;
 		currentTouch = null;
-		currentTouchID = -100;
-		current = null;
 	}
 }

@@ -8,7 +8,6 @@ public class UIDragDropItem : MonoBehaviour
 	public bool interactable = true;
 
 	protected Transform mTrans;
-	protected bool mPressed = false;
 	protected bool mDragging = false;
 
 	protected virtual void Awake() { mTrans = transform; }
@@ -17,7 +16,6 @@ public class UIDragDropItem : MonoBehaviour
 	protected virtual void OnPress(bool isPressed)
 	{
 		if (!interactable) return;
-		mPressed = isPressed;
 		if (!isPressed && mDragging) StopDragging(UICamera.hoveredObject);
 	}
 

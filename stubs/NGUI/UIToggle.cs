@@ -11,10 +11,9 @@ public class UIToggle : MonoBehaviour
 	public static UIToggle current;
 
 	public int group = 0;
-	public UIWidget activeSprite;
 	public bool startsActive = false;
+	/// <summary>Kept: there is no check mark here to tween.</summary>
 	public bool instantTween = false;
-	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	bool mIsActive = true;
@@ -33,7 +32,7 @@ public class UIToggle : MonoBehaviour
 		set
 		{
 			if (!mStarted) startsActive = value;
-			else if (group == 0 || value || optionCanBeNone) Set(value);
+			else if (group == 0 || value) Set(value);
 		}
 	}
 
@@ -45,10 +44,7 @@ public class UIToggle : MonoBehaviour
 		if (mStarted) return;
 		mIsActive = !startsActive;
 		mStarted = true;
-		bool instant = instantTween;
-		instantTween = true;
 		Set(startsActive);
-		instantTween = instant;
 	}
 
 	void OnClick()
@@ -63,7 +59,6 @@ public class UIToggle : MonoBehaviour
 		{
 			mIsActive = state;
 			startsActive = state;
-			if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
 			return;
 		}
 		if (mIsActive == state) return;
@@ -71,11 +66,6 @@ public class UIToggle : MonoBehaviour
 			foreach (var other in list.ToArray())
 				if (other != this && other != null && other.group == group) other.Set(false);
 		mIsActive = state;
-		if (activeSprite != null)
-		{
-			if (instantTween || !activeSprite.gameObject.activeInHierarchy) activeSprite.alpha = state ? 1f : 0f;
-			else TweenAlpha.Begin(activeSprite.gameObject, 0.15f, state ? 1f : 0f);
-		}
 		if (notify && current == null)
 		{
 			current = this;

@@ -19,7 +19,6 @@ public abstract class UITweener : MonoBehaviour
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
-	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted = false;
@@ -132,26 +131,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
-
-	/// <summary>Gets the tween of that type on the object (adding one) and starts it from the beginning.</summary>
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = NGUITools.Get<T>(go);
-		if (comp != null && comp.tweenGroup != 0)
-		{
-			comp = null;
-			foreach (var c in go.GetComponents<T>()) if (c.tweenGroup == 0) { comp = c; break; }
-		}
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.duration = duration;
-		comp.mFactor = 0f;
-		comp.mAmountPerDelta = Mathf.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
-		comp.animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
-		comp.enabled = true;
-		return comp;
-	}
 
 	public virtual void SetStartToCurrentValue() { }
 	public virtual void SetEndToCurrentValue() { }

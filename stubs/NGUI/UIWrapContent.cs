@@ -11,11 +11,9 @@ public class UIWrapContent : MonoBehaviour
 	public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
 
 	public int itemSize = 100;
-	public bool cullContent = true;
 	/// <summary>The real indices allowed; equal = no limit.</summary>
 	public int minIndex = 0;
 	public int maxIndex = 0;
-	public bool hideInactive = false;
 	public OnInitializeItem onInitializeItem;
 
 	protected Transform mTrans;
@@ -57,11 +55,7 @@ public class UIWrapContent : MonoBehaviour
 	List<Transform> Children()
 	{
 		var list = new List<Transform>();
-		for (int i = 0; i < mTrans.childCount; i++)
-		{
-			var t = mTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeInHierarchy) list.Add(t);
-		}
+		for (int i = 0; i < mTrans.childCount; i++) list.Add(mTrans.GetChild(i));
 		return list;
 	}
 

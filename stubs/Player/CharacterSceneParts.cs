@@ -53,7 +53,7 @@ namespace Player
 			prefab.transform.SetParent(scroll.transform.root, false);
 			var container = prefab.GetComponent<TContainer>() ?? prefab.AddComponent<TContainer>();
 			var list = icons(container);
-			for (int i = list.Count; i < RowIcons; i++) list.Add(Part<TIcon>(container, "icon" + i));
+			for (int i = 0; i < RowIcons; i++) list.Add(Part<TIcon>(container, "icon" + i));
 			return list;
 		}
 
@@ -62,7 +62,7 @@ namespace Player
 		{
 			var frame = prefab.GetComponent<CompositionCharItemFrame>() ?? prefab.AddComponent<CompositionCharItemFrame>();
 			Engine.Fill(frame);
-			for (int i = frame.items.Count; i < RowSkills; i++) frame.items.Add(Part<CompositionSkills>(frame, "skill" + i));
+			for (int i = 0; i < RowSkills; i++) frame.items.Add(Part<CompositionSkills>(frame, "skill" + i));
 		}
 
 		static void Items<T>(Component owner, string field, params string[] names) where T : Component

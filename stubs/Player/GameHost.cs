@@ -44,10 +44,10 @@ namespace Player
 		/// <summary>Told of each scene change.</summary>
 		public event Action<SceneId> SceneChanged;
 
-		public GameHost(string dataPath = null)
+		public GameHost()
 		{
 			statics = statics ?? Statics();
-			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-player-" + Guid.NewGuid().ToString("N"));
+			DataPath = Path.Combine(Path.GetTempPath(), "game-player-" + Guid.NewGuid().ToString("N"));
 			Application.persistentDataPath = DataPath;
 			Server = new GameServer.Server();
 			PlayerPrefs.SetString(SystemSetting.DomainKey, Server.Url);
@@ -58,24 +58,19 @@ namespace Player
 		/// <summary>Builds the boot scene: the managers, then Boot with its SceneRoot.</summary>
 		public void Boot()
 		{
-			foreach (var name in Managers)
-			{
-				var type = typeof(SceneRoot).Assembly.GetType(name);
-				if (type != null) Build(name, type);
-			}
+			foreach (var name in Managers) Build(name, typeof(SceneRoot).Assembly.GetType(name));
 			BuildScene("Boot", SceneId.None, typeof(Boot));
 			Step();
 		}
 
 		/// <summary>A scene object as its scene file would hold it: inactive while it is put
 		/// together, its serialized fields filled with blank children, then woken.</summary>
-		static GameObject Build(string name, params Type[] components)
+		static void Build(string name, Type component)
 		{
 			var go = Engine.CreatePlaceholder(name, true);
 			go.SetActive(false);
-			foreach (var t in components) Engine.Fill(go.AddComponent(t));
+			Engine.Fill(go.AddComponent(component));
 			go.SetActive(true);
-			return go;
 		}
 
 		static void BuildScene(string name, SceneId id, Type controller)
@@ -124,13 +119,10 @@ namespace Player
 
 		public SceneId CurrentScene { get { return SceneManager.instance.CurrentSceneId; } }
 
-		/// <summary>The active object named (or at the path), or null.</summary>
-		public static GameObject Find(string name) { return GameObject.Find(name); }
-
 		/// <summary>What NGUI sends to the object tapped.</summary>
 		public void Tap(string name)
 		{
-			var go = Find(name) ?? throw new ArgumentException("no active object " + name);
+			var go = GameObject.Find(name) ?? throw new ArgumentException("no active object " + name);
 			UICamera.Tap(go);
 		}
 
@@ -165,8 +157,8 @@ namespace Player
 		{
 			if (t == typeof(string)) return s;
 			// A button passing itself: the object of that name, or a blank one standing for the button.
-			if (t == typeof(GameObject)) return Find(s) ?? Stand(s);
-			if (typeof(Component).IsAssignableFrom(t) || t.IsInterface) return (Find(s) ?? Stand(s)).GetComponent(t);
+			if (t == typeof(GameObject)) return GameObject.Find(s) ?? Stand(s);
+			if (typeof(Component).IsAssignableFrom(t) || t.IsInterface) return (GameObject.Find(s) ?? Stand(s)).GetComponent(t);
 			if (t.IsEnum) return Enum.Parse(t, s);
 			return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
 		}

@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using static Player.SceneParts;
 
 namespace Player
 {
@@ -26,9 +27,8 @@ namespace Player
 			{ "abilis", "skillFrame" }, { "skills", "skillFrame" },
 		};
 
-		/// <summary>Adds the parts of scene <paramref name="name"/> under its root. Added before the
-		/// controller wakes, the Awakes ready them as with the scene file's; added after, they are
-		/// readied here as those Awakes do.</summary>
+		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before the controller
+		/// wakes (the Awakes ready them, as with the scene file's).</summary>
 		public static void Add(string name, GameObject root)
 		{
 			switch (name)
@@ -61,7 +61,6 @@ namespace Player
 					var selector = (PartyBnSelector)Get(c, "partyBnSelector");
 					var item = ((GameObject)Get(selector, "battalionPrefab")).GetComponent<PartyBnSelectorItem>();
 					var parties = (IList)Get(item, "parties");
-					if (parties.Count > 0) break;
 					for (int i = 0; i < PartyBnData.MAX_PN_PARTY_NUM; i++)
 					{
 						var party = Child(item.transform, "Party" + (i + 1)).AddComponent<PartyBnSelectorItemParty>();
@@ -91,7 +90,6 @@ namespace Player
 		/// infos and the confirmation's icons.</summary>
 		static void CharSelect(PartyEditCharSelect select)
 		{
-			if (((IList)Get((PartyDragIcon)Get(select, "dragCharacter"), "dropTarget")).Count > 0) return;
 			var charPage = (GameObject)Get(select, "charPage");
 			var accsPage = (GameObject)Get(select, "accsPage");
 			Slots<PartyDropCharacter>((PartyDragIcon)Get(select, "dragCharacter"), charPage, "char");
@@ -125,21 +123,13 @@ namespace Player
 		static void Slots<T>(PartyDragIcon drag, GameObject page, string prefix) where T : PartyDropIcon
 		{
 			var targets = (IList)Get(drag, "dropTarget");
-			if (targets.Count > 0) return;
-			for (int i = 0; i < Members; i++)
-			{
-				var slot = Child(page.transform, prefix + (i + 1)).AddComponent<T>();
-				targets.Add(slot);
-				// The drag icon's Awake hands its slots their owner.
-				if (drag.gameObject.activeInHierarchy) slot.owner = drag;
-			}
+			for (int i = 0; i < Members; i++) targets.Add(Child(page.transform, prefix + (i + 1)).AddComponent<T>());
 		}
 
 		/// <summary>An icon panel prefab of the member select's lists, holding one page of icons.</summary>
 		static void Panel<T>(GameObject prefab) where T : Component
 		{
 			var panel = prefab.GetComponent<IconDragPanel>();
-			if (panel.icons.Count > 0) return;
 			for (int i = 0; i < ListIcons; i++)
 			{
 				var icon = Child(panel.transform, "icon" + (i + 1));
@@ -153,7 +143,6 @@ namespace Player
 		{
 			var abilis = (IList)Get(panel, "abiliItems");
 			var skills = (IList)Get(panel, "skillItems");
-			if (abilis.Count > 0) return;
 			for (int i = 0; i < 2; i++) abilis.Add(Child(panel.transform, "abili" + (i + 1)).AddComponent<PartyEditSkillPanelItem>());
 			for (int i = 0; i < 3; i++) skills.Add(Child(panel.transform, "skill" + (i + 1)).AddComponent<PartyEditSkillPanelItem>());
 		}
@@ -163,7 +152,6 @@ namespace Player
 		static void Items(Component owner, string list, int n)
 		{
 			var items = (IList)Get(owner, list);
-			if (items.Count > 0) return;
 			var type = items.GetType().GetGenericArguments()[0];
 			for (int i = 0; i < n; i++)
 			{
@@ -199,16 +187,6 @@ namespace Player
 			var go = Engine.CreatePlaceholder(name, true);
 			go.transform.SetParent(parent, false);
 			return go;
-		}
-
-		static object Get(object obj, string field)
-		{
-			for (var t = obj.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(obj);
-			}
-			throw new ArgumentException("no field " + field + " on " + obj.GetType().Name);
 		}
 	}
 }

@@ -25,8 +25,7 @@ namespace Player
 				{
 					var area = root.GetComponent<EventQuestArea>();
 					var popup = Get(area, "unlockConfirmPopup");
-					var made = (Component)Get(popup, "topPopup");
-					if (made != null && made != area.startPopup) Object.DestroyImmediate(made.gameObject);
+					Object.DestroyImmediate(((Component)Get(popup, "topPopup")).gameObject);
 					Set(popup, "topPopup", area.startPopup);
 					break;
 				}

@@ -4,8 +4,8 @@
 // the message room's chat list, the name of the profile's guild popup OK button, and the guild
 // entry screen's popups side by side in its popup layer.
 using System;
-using System.Reflection;
 using UnityEngine;
+using static Player.SceneParts;
 
 namespace Player
 {
@@ -40,19 +40,20 @@ namespace Player
 
 		static void Friend(global::Friend friend)
 		{
-			if (friend == null || friend.transform.Find("ListView") != null) return;
 			for (int i = 0; i < FriendTabs.Length; i++)
 			{
 				var (name, type) = FriendTabs[i];
-				var view = (FriendView)Part(friend, name + "View", type, false, v => ((FriendView)v).parent = friend);
-				var tab = (UIToggle)Part(friend, name + "Tab", typeof(UIToggle), true, t => { ((UIToggle)t).group = 1; ((UIToggle)t).startsActive = i == 0; });
+				var view = (FriendView)Part(friend, name + "View", type, v => ((FriendView)v).parent = friend);
+				view.gameObject.SetActive(false);
+				var tab = Part<UIToggle>(friend, name + "Tab", t => { t.group = 1; t.startsActive = i == 0; });
 				var onChange = new EventDelegate(friend, "OnTabChange");
 				onChange.parameters[0].obj = tab;
 				onChange.parameters[1].obj = view;
 				tab.onChange.Add(onChange);
 			}
 			// The expand button (shown on the list and request tabs) opens the limit popup.
-			var popup = (FriendExtentionPopup)Part(friend, "ExtentionPopup", typeof(FriendExtentionPopup), false, p => ((FriendExtentionPopup)p).parent = friend);
+			var popup = Part<FriendExtentionPopup>(friend, "ExtentionPopup", p => p.parent = friend);
+			popup.gameObject.SetActive(false);
 			popup.Bg.SetActive(false);
 			var button = friend.extentionBtn.AddComponent<UIButton>();
 			button.onClick.Add(new EventDelegate(popup, "Show"));
@@ -77,28 +78,7 @@ namespace Player
 		public static void ChatRows(object chatPopup)
 		{
 			var container = (Component)Get(chatPopup, "container");
-			if (container.transform.childCount > 0) return;
-			for (int i = 0; i < ChatRowCount; i++) Part(container, "Row" + i.ToString("00"), typeof(MessageItem), true, null);
-		}
-
-		/// <summary>A scene object under parent carrying that component: the values given are set first,
-		/// then its other serialized fields are filled as the scene builder fills them.</summary>
-		static Component Part(Component parent, string name, Type type, bool active, Action<Component> set)
-		{
-			// Not a placeholder, so that the component is filled only after the values are set.
-			var go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.SetParent(parent.transform, false);
-			var c = go.AddComponent(type);
-			set?.Invoke(c);
-			Engine.Fill(c);
-			go.SetActive(active);
-			return c;
-		}
-
-		static object Get(object obj, string field)
-		{
-			return obj.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(obj);
+			for (int i = 0; i < ChatRowCount; i++) Part<MessageItem>(container, "Row" + i.ToString("00"));
 		}
 	}
 }

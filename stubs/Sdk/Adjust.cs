@@ -92,7 +92,6 @@ namespace com.adjust.sdk
 		public JSONNode this[string aKey] { get { return Wrap(node[aKey]); } }
 		public string Value { get { return node.Value; } }
 		public JSONClass AsObject { get { return this as JSONClass; } }
-		public override string ToString() { return node.ToString(); }
 	}
 
 	public class JSONClass : JSONNode

@@ -28,28 +28,18 @@ namespace SocketIO
 	public class SocketIOComponent : MonoBehaviour
 	{
 		public string url = "ws://127.0.0.1:4567/socket.io/?EIO=4&transport=websocket";
-		public bool autoConnect;
-		public int reconnectDelay = 5;
-		public float ackExpirationTime = 1800f;
-		public float pingInterval = 25f;
-		public float pingTimeout = 60f;
 
-		public string sid { get; private set; }
 		public bool IsConnected { get { return connected; } }
 
 		bool connected;
-		static int nextSid = 1;
 		readonly Dictionary<string, List<Action<SocketIOEvent>>> handlers = new Dictionary<string, List<Action<SocketIOEvent>>>();
 		readonly List<(int frame, Action a)> queue = new List<(int, Action)>();
 		readonly Dictionary<string, string> joinedUid = new Dictionary<string, string>();
-
-		public void Start() { if (autoConnect) Connect(); }
 
 		public void Connect()
 		{
 			if (connected) return;
 			connected = true;
-			sid = "sid" + nextSid++;
 			Deliver(new SocketIOEvent("open"));
 			Deliver(new SocketIOEvent("connect"));
 		}

@@ -28,13 +28,11 @@ namespace Spine
 	public class TrackEntry
 	{
 		public Animation animation;
-		public TrackEntry next, previous;
+		public TrackEntry next;
 		public bool loop;
-		public float delay, time, endTime, timeScale = 1, mixDuration, mixTime;
+		public float delay, time, endTime, timeScale = 1;
 		/// <summary>The track time at the end of the last update; below 0 before the first.</summary>
 		public float lastTime = -1;
-		internal int trackIndex;
-		internal AnimationState state;
 
 		public event AnimationState.StartEndDelegate Start, End;
 		public event AnimationState.EventDelegate Event;
@@ -59,7 +57,7 @@ namespace Spine
 	/// passed, Complete when the end time is reached (each loop end for a looping entry, with the loop count),
 	/// then starts the queued entry whose delay has passed (End, then Start). A finished non-looping entry
 	/// with nothing queued stays current until the next Update, which clears the track (End).
-	/// Mix durations are kept but not cross-faded: every entry's Complete fires before the next one starts.
+	/// Nothing is cross-faded: every entry's Complete fires before the next one starts.
 	/// Every callback fires on the entry first, then on the state.
 	/// </summary>
 	public class AnimationState
@@ -92,7 +90,7 @@ namespace Spine
 		public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
 		{
 			if (animation == null) throw new ArgumentNullException(nameof(animation));
-			var entry = NewEntry(trackIndex, animation, loop);
+			var entry = NewEntry(animation, loop);
 			SetCurrent(trackIndex, entry);
 			return entry;
 		}
@@ -100,7 +98,7 @@ namespace Spine
 		public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
 		{
 			if (animation == null) throw new ArgumentNullException(nameof(animation));
-			var entry = NewEntry(trackIndex, animation, loop);
+			var entry = NewEntry(animation, loop);
 			var last = GetCurrent(trackIndex);
 			if (last == null)
 			{
@@ -109,20 +107,14 @@ namespace Spine
 			}
 			while (last.next != null) last = last.next;
 			last.next = entry;
-			entry.previous = last;
 			if (delay <= 0) delay += last.endTime;
 			entry.delay = delay;
 			return entry;
 		}
 
-		TrackEntry NewEntry(int trackIndex, Animation animation, bool loop)
+		static TrackEntry NewEntry(Animation animation, bool loop)
 		{
-			var last = GetCurrent(trackIndex);
-			return new TrackEntry
-			{
-				animation = animation, loop = loop, endTime = animation.duration, trackIndex = trackIndex, state = this,
-				mixDuration = last == null ? 0 : data.GetMix(last.animation, animation)
-			};
+			return new TrackEntry { animation = animation, loop = loop, endTime = animation.duration };
 		}
 
 		void SetCurrent(int index, TrackEntry entry)
@@ -173,7 +165,6 @@ namespace Spine
 				if (n != null && now - n.delay >= 0)
 				{
 					float over = now - n.delay;
-					n.previous = null;
 					SetCurrent(i, n);
 					if (tracks[i] == n) { n.time = over; n.lastTime = -1; }
 				}
@@ -226,9 +217,6 @@ namespace Spine
 			Complete?.Invoke(this, i, count);
 			return tracks[i] == e;
 		}
-
-		/// <summary>Poses the skeleton: the stand-in keeps the setup pose.</summary>
-		public void Apply(Skeleton skeleton) { }
 
 		/// <summary>The names of the current animations, ", "-separated; "<none>" when no track plays.</summary>
 		public override string ToString()

@@ -1,39 +1,23 @@
 // Stand-in for spine-unity's SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset and AtlasAsset (outside code): animations timed in the frame loop, no mesh.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
 namespace Spine.Unity
 {
-	/// <summary>Atlas text and the materials of its pages.</summary>
+	/// <summary>Atlas text and the materials of its pages (kept; nothing is drawn).</summary>
 	public class AtlasAsset : ScriptableObject
 	{
 		public TextAsset atlasFile;
 		public Material[] materials = new Material[0];
-		Atlas atlas;
-
-		/// <summary>The atlas read from atlasFile (null without one); page i gets materials[i] as its renderer object.</summary>
-		public Atlas GetAtlas()
-		{
-			if (atlasFile == null) return null;
-			if (atlas != null) return atlas;
-			atlas = new Atlas(new StringReader(atlasFile.text ?? ""), "", null);
-			for (int i = 0; i < atlas.Pages.Count && materials != null && i < materials.Length; i++) atlas.Pages[i].rendererObject = materials[i];
-			return atlas;
-		}
 	}
 
-	/// <summary>Skeleton JSON, its atlases, scale and the default mix durations.</summary>
+	/// <summary>Skeleton JSON, its atlases and scale (the atlases and scale kept; nothing is drawn).</summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
 		public AtlasAsset[] atlasAssets = new AtlasAsset[0];
 		public TextAsset skeletonJSON;
 		public float scale = 0.01f;
-		public string[] fromAnimation = new string[0];
-		public string[] toAnimation = new string[0];
-		public float[] duration = new float[0];
-		public float defaultMix;
 		SkeletonData skeletonData;
 		AnimationStateData stateData;
 
@@ -50,21 +34,10 @@ namespace Spine.Unity
 				return null;
 			}
 			if (skeletonData != null) return skeletonData;
-			var atlases = new List<Atlas>();
-			if (atlasAssets != null) foreach (var a in atlasAssets) { var atlas = a == null ? null : a.GetAtlas(); if (atlas != null) atlases.Add(atlas); }
-			var json = new SkeletonJson(atlases.ToArray()) { Scale = scale };
-			skeletonData = json.ReadSkeletonData(new StringReader(skeletonJSON.text ?? ""));
+			skeletonData = new SkeletonJson().ReadSkeletonData(new StringReader(skeletonJSON.text ?? ""));
 			if (string.IsNullOrEmpty(skeletonData.name)) skeletonData.name = name;
-			FillStateData();
+			stateData = new AnimationStateData(skeletonData);
 			return skeletonData;
-		}
-
-		void FillStateData()
-		{
-			stateData = new AnimationStateData(skeletonData) { DefaultMix = defaultMix };
-			if (fromAnimation == null || toAnimation == null || duration == null) return;
-			for (int i = 0; i < fromAnimation.Length && i < toAnimation.Length && i < duration.Length; i++)
-				if (!string.IsNullOrEmpty(fromAnimation[i]) && !string.IsNullOrEmpty(toAnimation[i])) stateData.SetMix(fromAnimation[i], toAnimation[i], duration[i]);
 		}
 
 		public AnimationStateData GetAnimationStateData()
@@ -75,21 +48,13 @@ namespace Spine.Unity
 		}
 	}
 
-	public delegate void UpdateBonesDelegate(SkeletonRenderer skeletonRenderer);
-
 	/// <summary>Holds the Skeleton of its data asset; valid once Initialize built it. Comes with a MeshRenderer, as in spine-unity.</summary>
 	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonRenderer : MonoBehaviour
 	{
 		public SkeletonDataAsset skeletonDataAsset;
-		public string initialSkinName = "default";
-		public bool initialFlipX, initialFlipY;
-		public bool calculateNormals, calculateTangents, immutableTriangles, logErrors;
-		public float zSpacing;
 		[NonSerialized] public bool valid;
 		[NonSerialized] public Skeleton skeleton;
-
-		public event Action<SkeletonRenderer> OnRebuild;
 
 		public virtual void Awake() { Initialize(false); }
 		/// <summary>Rebuilds the skeleton from the data asset (the spine-unity 2.x name of Initialize(true)).</summary>
@@ -101,20 +66,11 @@ namespace Spine.Unity
 			if (valid && !overwrite) return;
 			valid = false;
 			skeleton = null;
-			if (skeletonDataAsset == null)
-			{
-				if (logErrors) Debug.LogError("Missing SkeletonData asset.", this);
-				return;
-			}
-			var data = skeletonDataAsset.GetSkeletonData(false);
+			var data = skeletonDataAsset == null ? null : skeletonDataAsset.GetSkeletonData(false);
 			if (data == null) return;
 			valid = true;
-			skeleton = new Skeleton(data) { flipX = initialFlipX, flipY = initialFlipY };
-			if (!string.IsNullOrEmpty(initialSkinName) && initialSkinName != "default" && data.FindSkin(initialSkinName) != null) skeleton.SetSkin(initialSkinName);
-			OnRebuild?.Invoke(this);
+			skeleton = new Skeleton(data);
 		}
-
-		public virtual void LateUpdate() { }
 	}
 
 	/// <summary>A SkeletonRenderer whose AnimationState runs each frame by Time.deltaTime * timeScale.</summary>
@@ -124,8 +80,6 @@ namespace Spine.Unity
 		public float timeScale = 1;
 		public bool loop;
 		[SerializeField] string _animationName;
-
-		public event UpdateBonesDelegate UpdateLocal, UpdateWorld, UpdateComplete;
 
 		/// <summary>The animation on track 0 (null when none); setting it plays it with <c>loop</c>, null clears track 0.</summary>
 		public string AnimationName
@@ -159,18 +113,10 @@ namespace Spine.Unity
 		/// <summary>Runs each frame: advances by Time.deltaTime (spine-unity's Update(float) is left out, as the
 		/// engine stand-in would pick that overload for the frame's Update).</summary>
 		public virtual void Update() { Advance(Time.deltaTime); }
-		/// <summary>Advances skeleton and state by <paramref name="deltaTime"/> * timeScale and fires the update events.</summary>
+		/// <summary>Advances the state by <paramref name="deltaTime"/> * timeScale.</summary>
 		public void Advance(float deltaTime)
 		{
-			if (!valid) return;
-			deltaTime *= timeScale;
-			skeleton.Update(deltaTime);
-			state.Update(deltaTime);
-			state.Apply(skeleton);
-			UpdateLocal?.Invoke(this);
-			skeleton.UpdateWorldTransform();
-			if (UpdateWorld != null) { UpdateWorld(this); skeleton.UpdateWorldTransform(); }
-			UpdateComplete?.Invoke(this);
+			if (valid) state.Update(deltaTime * timeScale);
 		}
 	}
 }

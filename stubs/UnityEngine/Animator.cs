@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Animator (Unity engine): keeps its parameters and the state last
-// played; there is no controller, so nothing moves on its own.
+// Stand-in for UnityEngine.Animator (Unity engine): keeps its parameters; there is no
+// controller, so nothing moves on its own and Play has nothing to play.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,10 +9,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
 		public float speed { get; set; } = 1f;
-		/// <summary>The state last given to Play, its layer and normalized time (stand-in only).</summary>
-		internal string playedState;
-		internal int playedLayer;
-		internal float playedTime;
 
 		T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
@@ -20,10 +16,7 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public int GetInteger(string name) { return Get<int>(name); }
 
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			playedState = stateName; playedLayer = layer; playedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-		}
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
 		/// <summary>There is no controller and so no motion to play: the current state counts as played to its end (normalizedTime 1).</summary>
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(1f); }

@@ -40,7 +40,7 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type)) return Engine.CreatePlaceholder(name, false).GetComponent(type);
 			if (type == typeof(TextAsset)) return new TextAsset("") { name = name };
 			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(1, 1) { name = name };
-			if (type == typeof(AudioClip)) return new AudioClip(name, 0f);
+			if (type == typeof(AudioClip)) return new AudioClip(name);
 			if (type == typeof(Material)) return new Material((Shader)null) { name = name };
 			if (type == typeof(Shader)) return Shader.Find(name);
 			if (type == typeof(Sprite)) { var s = Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)); s.name = name; return s; }

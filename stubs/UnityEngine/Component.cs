@@ -51,11 +51,11 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
-			var routine = Messages.Call(this, methodName, value, true) as IEnumerator;
-			return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
+			var routine = Messages.Call(this, methodName, value) as IEnumerator;
+			return routine == null ? null : Engine.StartCoroutine(this, routine);
 		}
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal object wait;
 		internal float waitStart;
 		internal int waitFrame;

@@ -1,5 +1,6 @@
 // Part of the engine stand-in: runs the answers of platform services (billing, the Android
-// bridge's messages) on a later frame, as they arrive in Unity, from a hidden runner object.
+// bridge's messages) and UniRx's NextFrame on a later frame, as they arrive in Unity, from a
+// hidden runner object.
 using System;
 using System.Collections.Generic;
 

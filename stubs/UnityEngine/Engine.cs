@@ -99,7 +99,7 @@ namespace UnityEngine
 					if (b.started || !b.awoken || !Runs(b)) continue;
 					b.started = true;
 					more = true;
-					if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine, null);
+					if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine);
 				}
 			}
 		}
@@ -228,12 +228,12 @@ namespace UnityEngine
 			{
 				if (i.time > Time.time || !invokes.Contains(i)) continue;
 				if (i.repeat > 0) i.time += i.repeat; else invokes.Remove(i);
-				if (!i.owner.destroyed) Messages.Call(i.owner, i.method, null, true);
+				if (!i.owner.destroyed) Messages.Call(i.owner, i.method, null);
 			}
 		}
 
 		// ---- coroutines ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -241,7 +241,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(co);
 			Advance(co);
 			return co;
@@ -290,7 +290,7 @@ namespace UnityEngine
 					return;
 				}
 				var w = c.routine.Current;
-				if (w is IEnumerator nested) w = StartCoroutine(c.owner, nested, null);
+				if (w is IEnumerator nested) w = StartCoroutine(c.owner, nested);
 				c.wait = w;
 				c.waitStart = Time.time;
 				c.waitFrame = Time.frameCount;

@@ -127,7 +127,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!activeInHierarchy) return;
-			if (!Messages.Send(this, methodName, value, true) && options == SendMessageOptions.RequireReceiver)
+			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -135,7 +135,7 @@ namespace UnityEngine
 			if (!activeInHierarchy) return;
 			bool any = false;
 			foreach (var g in Subtree(false).ToList())
-				if (g.activeInHierarchy) any |= Messages.Send(g, methodName, value, true);
+				if (g.activeInHierarchy) any |= Messages.Send(g, methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
@@ -143,7 +143,7 @@ namespace UnityEngine
 		{
 			bool any = false;
 			for (var t = transform; t != null; t = t.parent)
-				if (t.gameObject.activeInHierarchy) any |= Messages.Send(t.gameObject, methodName, value, true);
+				if (t.gameObject.activeInHierarchy) any |= Messages.Send(t.gameObject, methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}

@@ -26,13 +26,13 @@ namespace UnityEngine
 			return cache[(type, name, withValue)] = best;
 		}
 
-		/// <summary>Calls the method; exceptions are logged, as Unity does. Returns its result.</summary>
-		public static object Call(Component target, string name, object value, bool logErrors)
+		/// <summary>Calls the method (a missing one is logged); exceptions are logged, as Unity does. Returns its result.</summary>
+		public static object Call(Component target, string name, object value)
 		{
 			var m = Find(target.GetType(), name, value != null);
 			if (m == null)
 			{
-				if (logErrors) Debug.LogError("Method " + name + " not found on " + target.GetType().Name);
+				Debug.LogError("Method " + name + " not found on " + target.GetType().Name);
 				return null;
 			}
 			return Invoke(target, m, value);
@@ -55,7 +55,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Sends to every script on the object. True when one had the method.</summary>
-		public static bool Send(GameObject go, string name, object value, bool anyAccess)
+		public static bool Send(GameObject go, string name, object value)
 		{
 			bool any = false;
 			foreach (var c in go.components.ToArray())

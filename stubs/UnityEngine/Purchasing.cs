@@ -15,28 +15,21 @@ namespace UnityEngine.Purchasing
 
 	public class ProductDefinition
 	{
-		public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId ?? id; this.type = type; }
+		internal ProductDefinition(string id) { this.id = id; }
 		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
-		public ProductType type { get; private set; }
+		/// <summary>The store's ID: the product's own ID.</summary>
+		public string storeSpecificId { get { return id; } }
 	}
 
 	public class ProductMetadata
 	{
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-		{
-			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
-		}
-		public string localizedPriceString { get; private set; }
-		public string localizedTitle { get; private set; }
-		public string localizedDescription { get; private set; }
-		public string isoCurrencyCode { get; private set; }
+		internal ProductMetadata(decimal localizedPrice) { this.localizedPrice = localizedPrice; }
 		public decimal localizedPrice { get; private set; }
 	}
 
 	public class Product
 	{
-		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata("\u00a5120", definition.id, "", "JPY", 120m); availableToPurchase = true; }
+		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(120m); availableToPurchase = true; }
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get; private set; }
@@ -89,7 +82,7 @@ namespace UnityEngine.Purchasing
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
 			definitions.RemoveWhere(d => d.id == id);
-			definitions.Add(new ProductDefinition(id, id, type));
+			definitions.Add(new ProductDefinition(id));
 			return this;
 		}
 	}

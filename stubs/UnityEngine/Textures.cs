@@ -69,18 +69,16 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture { }
 
+	/// <summary>A sprite knows its texture; nothing is drawn.</summary>
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 		Sprite() { }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
 		{
 			if (texture == null) return null;
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			return new Sprite { texture = texture };
 		}
 	}
 }

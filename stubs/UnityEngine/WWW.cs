@@ -109,7 +109,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>A silent clip named after the file.</summary>
-		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip(FileName(), 0f); }
+		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip(FileName()); }
 
 		string FileName()
 		{

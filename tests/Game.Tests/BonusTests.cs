@@ -25,15 +25,7 @@ namespace Game.Tests
 		static Host LogInWith(string key, object value)
 		{
 			var host = new Host();
-			var home = Util.Data("home/");
-			home[key] = value;
-			host.Server.Replies["home/"] = home;
-			host.Game.Boot();
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
-			host.Game.Tap("Title");
-			host.Game.Wait(0.5f);
-			host.Game.Tap("Title");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MyPage));
+			Util.LogIn(host, Util.Map((key, value)));
 			return host;
 		}
 

@@ -220,9 +220,11 @@ namespace Game.Tests
 			Assert.False(((Commons.LongTap)Get(unlock, "button")).isEnabled);
 		}
 
-		static Host OpenSale()
+		/// <summary>The sale, with the card/cardsell/ reply given, if one is.</summary>
+		static Host OpenSale(Dictionary<string, object> sell = null)
 		{
 			var host = LogIn();
+			if (sell != null) host.Server.Replies["card/cardsell/"] = sell;
 			host.Game.Call("Footer", "OnPressParty");
 			Open(host, SceneId.Party);
 			host.Game.Call("Party", "OnClickCharacterDisposal");
@@ -287,17 +289,12 @@ namespace Game.Tests
 		[Fact]
 		public void QuickSelectPicksTheWeakestUnlockedCharactersOfTheRarity()
 		{
-			using var host = LogIn();
-			host.Server.Replies["card/cardsell/"] = new Dictionary<string, object> {
+			using var host = OpenSale(new Dictionary<string, object> {
 				{ "chars", new object[] {
 					Card("n1", 1001, 10, 5, 0, 100), Card("n2", 1002, 10, 3, 0, 90), Card("n3", 1003, 10, 1, 1, 80), Card("r1", 1003, 30, 1, 0, 500),
 				} },
 				{ "maxcards", 100 },
-			};
-			host.Game.Call("Footer", "OnPressParty");
-			Open(host, SceneId.Party);
-			host.Game.Call("Party", "OnClickCharacterDisposal");
-			Open(host, SceneId.CharacterDisposal);
+			});
 			var disposal = Find<CharacterDisposal>();
 			var filter = (List<UIToggle>)Get(disposal, "selectFilter");
 			filter.First(t => t.name == "N").value = true;
@@ -318,14 +315,9 @@ namespace Game.Tests
 		[Fact]
 		public void RareCharactersNeedTheCheckBeforeTheSale()
 		{
-			using var host = LogIn();
-			host.Server.Replies["card/cardsell/"] = new Dictionary<string, object> {
+			using var host = OpenSale(new Dictionary<string, object> {
 				{ "chars", new object[] { Card("n1", 1001, 10, 5, 0, 100), Card("r1", 1003, 30, 1, 0, 500) } },
-			};
-			host.Game.Call("Footer", "OnPressParty");
-			Open(host, SceneId.Party);
-			host.Game.Call("Party", "OnClickCharacterDisposal");
-			Open(host, SceneId.CharacterDisposal);
+			});
 			Icon("r1").OnTap();
 			var disposal = Find<CharacterDisposal>();
 			disposal.OnClickSell();

@@ -12,25 +12,22 @@ namespace Game.Tests
 		/// <summary>Logs in and opens the colosseum from My Page's rookie ranking panel; top changes the colosseum/top/ reply.</summary>
 		static Host Open(System.Action<Dictionary<string, object>> top = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
-				if (top != null)
-				{
-					var reply = Data("colosseum/top/");
-					top(reply);
-					host.Server.Replies["colosseum/top/"] = reply;
-				}
+				Top(host, top);
 				host.LogIn();
 				host.Game.Call("MyPageRookieRanking", "OnClickColosseum");
 				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && !SceneManager.instance.isLoadingActive), "errors: " + string.Join("\n", host.Errors));
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
+		}
+
+		/// <summary>The colosseum/top/ reply changed by top (if given).</summary>
+		static void Top(Host host, System.Action<Dictionary<string, object>> top)
+		{
+			if (top == null) return;
+			var reply = Data("colosseum/top/");
+			top(reply);
+			host.Server.Replies["colosseum/top/"] = reply;
 		}
 
 		[Fact]
@@ -182,29 +179,14 @@ namespace Game.Tests
 		/// <summary>The event colosseum (shinou), opened from My Page's event button.</summary>
 		static Host OpenShinou(System.Action<Dictionary<string, object>> top = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
-				var home = Data("home/");
-				home["shinou_info"] = new Dictionary<string, object> { { "status", 1 }, { "evid", 7 }, { "evtype", 5 }, { "evsubtype", "12" } };
-				host.Server.Replies["home/"] = home;
-				if (top != null)
-				{
-					var reply = Data("colosseum/top/");
-					top(reply);
-					host.Server.Replies["colosseum/top/"] = reply;
-				}
-				host.LogIn();
+				Top(host, top);
+				LogIn(host, Map(("shinou_info", Map(("status", 1), ("evid", 7), ("evtype", 5), ("evsubtype", "12")))));
 				new GameObject("Shinou");
 				host.Game.Call("MyPage", "OnPressMenu", "Shinou");
 				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && !SceneManager.instance.isLoadingActive), "errors: " + string.Join("\n", host.Errors));
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
 		}
 
 		[Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Player;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Util;
@@ -14,8 +13,7 @@ namespace Game.Tests
 		[Fact]
 		public void HeaderShowsTheCurrenciesAndStaminaOfTheReply()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			var header = SceneManager.instance.GetHeader();
 			Assert.Equal("1,500", header._coin.text);
 			Assert.Equal("32,000", header._gran.text);
@@ -46,8 +44,7 @@ namespace Game.Tests
 		[Fact]
 		public void FooterOpensEachMenu()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			var expected = new[] {
 				("OnPressQuest", SceneId.Quest), ("OnPressBattle", SceneId.BattleTop), ("OnPressParty", SceneId.Party),
 				("OnPressShop", SceneId.Shop), ("OnPressGacha", SceneId.Gacha), ("OnPressHome", SceneId.MyPage),
@@ -64,8 +61,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoadingIsShownWhileTheReviewIsSentAndHiddenOnTheReply()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
 			var home = Data("home/");
@@ -107,8 +103,7 @@ namespace Game.Tests
 		[Fact]
 		public void SceneMusicIsLoadedAndPlayedUnlessTheTitleSwitchesSoundOff()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			// The quest scene's file names its music (Quest): back on it, the music is loaded and played.
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
@@ -121,7 +116,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
 			host.Game.Call("Alert", "OnPressHome");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
-			GameHost.Find("Title/soundToggle").GetComponent<UIToggle>().value = false;
+			GameObject.Find("Title/soundToggle").GetComponent<UIToggle>().value = false;
 			host.Game.Call("Title", "OnPressSound");
 			host.Game.Wait(1.5f);
 			Assert.False(SoundManager.enableSound);
@@ -161,8 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelpOpensTheWebViewOnTheUrlTheServerGives()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			var logs = new List<string>();
 			Action<LogType, string> log = (t, s) => logs.Add(s);
 			Engine.Logged += log;
@@ -178,7 +172,7 @@ namespace Game.Tests
 				Assert.Equal(23, sent["urlid"]);
 				Assert.Equal("Help", Label("CommonWebView/titleLabel"));
 				Assert.Contains(host.Server.Url + "web/help/index.html", logs.Select(l => l.Replace("WebView ", "")));
-				Assert.NotNull(GameHost.Find("CommonWebView/main"));
+				Assert.NotNull(GameObject.Find("CommonWebView/main"));
 
 				host.Game.Call("CommonWebView", "OnClickCancel");
 				Assert.True(host.WaitFor(() => !SceneManager.instance.sceneIds.Contains(SceneId.CommonWebView)));
@@ -189,8 +183,7 @@ namespace Game.Tests
 		[Fact]
 		public void APageTheServerMarksExternalOpensInTheBrowserAndClosesTheWebView()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			var logs = new List<string>();
 			Action<LogType, string> log = (t, s) => logs.Add(s);
 			Engine.Logged += log;
@@ -220,13 +213,10 @@ namespace Game.Tests
 		public void DebugSpineListsTheServersSkeletonsAndLoadsOne()
 		{
 			using var host = new Host();
-			var home = Data("home/");
-			home["debug"] = 1;
-			host.Server.Replies["home/"] = home;
-			host.LogIn();
+			LogIn(host, Map(("debug", 1)));
 			UnityEngine.Object.FindObjectOfType<MypageSubMenu>().OnPressDebugMenu(new GameObject("SpineDebug"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.DebugSpine));
-			Assert.True(host.WaitFor(() => GameHost.Find("DebugSpine/main") != null));
+			Assert.True(host.WaitFor(() => GameObject.Find("DebugSpine/main") != null));
 			Assert.Contains("debug/storyspine/", host.Urls);
 			Assert.False(SceneManager.instance.isLoadingActive);
 			var debug = UnityEngine.Object.FindObjectOfType<DebugSpine>();

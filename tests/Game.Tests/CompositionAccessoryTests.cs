@@ -64,9 +64,9 @@ namespace Game.Tests
 		public void TooLittleGranLeavesTheEnhanceButtonOff()
 		{
 			using var host = Util.LogIn();
-			var confirm = GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data/composition/equip/confirm.json"))
-				.Replace("\"price\": 800", "\"price\": 40000")).RootElement);
-			host.Server.Replies["composition/equip/confirm/"] = (Dictionary<string, object>)confirm;
+			var confirm = Util.Data("composition/equip/confirm/");
+			((Dictionary<string, object>)confirm["info"])["price"] = 40000;
+			host.Server.Replies["composition/equip/confirm/"] = confirm;
 			Fusion.OpenForEquipment(host, "e201", Composition.AWAKE.OFF);
 			ChooseMaterials(host, "e203");
 			Util.Find<CompositionRareConfirmPopup>().OnPressYes();

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -37,13 +36,19 @@ namespace Game.Tests
 			UnityEngine.Object.FindObjectsOfType<AccessoryIcon>().First(i => i.data != null && i.data.eid == eid).OnTap();
 		}
 
-		/// <summary>Enhance: base c103, materials c104 and c105, through the checks to the pay type choice.</summary>
-		internal static void ToPayChoice(Host host, bool evolve = true)
+		/// <summary>Enhance: base c103 chosen, its materials to choose.</summary>
+		internal static void ToMaterials(Host host)
 		{
 			Open(host, "OnClickComposition");
 			Wait<CompositionBaseSelect>(host);
 			Chara("c103");
 			Wait<CompositionMaterialSelect>(host);
+		}
+
+		/// <summary>Enhance: base c103, materials c104 and c105, through the checks to the pay type choice.</summary>
+		internal static void ToPayChoice(Host host, bool evolve = true)
+		{
+			ToMaterials(host);
 			Chara("c104");
 			Chara("c105");
 			Find<CompositionMaterialSelect>().OnClickDone();
@@ -184,8 +189,10 @@ namespace Game.Tests
 		public void NoSkillThatCanEvolveAsksNothing()
 		{
 			using var host = Util.LogIn();
-			var confirm = GameServer.Server.FromJson(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "data/composition/confirm.json")).Replace("[0, 30]", "[0, 0]")).RootElement);
-			host.Server.Replies["composition/confirm/"] = (Dictionary<string, object>)confirm;
+			var confirm = Util.Data("composition/confirm/");
+			var skills = (object[])((Dictionary<string, object>)confirm["info"])["base_skills"];
+			((Dictionary<string, object>)skills[1])["rate_list"] = new object[] { 0, 0 };
+			host.Server.Replies["composition/confirm/"] = confirm;
 			Fusion.ToPayChoice(host);
 			Assert.DoesNotContain("composition/recalculation/", host.Urls);
 			Assert.Equal("3,500", Util.Label("Composition/main/CompositionConfirm/granPrice"));
@@ -195,10 +202,7 @@ namespace Game.Tests
 		public void PartyAndLockedCharactersAreNotMaterials()
 		{
 			using var host = Util.LogIn();
-			Fusion.Open(host, "OnClickComposition");
-			Util.Wait<CompositionBaseSelect>(host);
-			Fusion.Chara("c103");
-			Util.Wait<CompositionMaterialSelect>(host);
+			Fusion.ToMaterials(host);
 			Fusion.Chara("c101");
 			Fusion.Chara("c106");
 			Assert.Equal("0", Util.Label("Composition/main/CompositionMaterialSelect/getExp"));
@@ -213,10 +217,7 @@ namespace Game.Tests
 		{
 			using var host = Util.LogIn();
 			host.Server.Replies["composition/check/"] = new Dictionary<string, object> { { "status", 1 }, { "message", "Aria is a rare material." } };
-			Fusion.Open(host, "OnClickComposition");
-			Util.Wait<CompositionBaseSelect>(host);
-			Fusion.Chara("c103");
-			Util.Wait<CompositionMaterialSelect>(host);
+			Fusion.ToMaterials(host);
 			Fusion.Chara("c105");
 			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
@@ -228,10 +229,7 @@ namespace Game.Tests
 		public void SkillBooksAsMaterialsAreSentByTheirSkill()
 		{
 			using var host = Util.LogIn();
-			Fusion.Open(host, "OnClickComposition");
-			Util.Wait<CompositionBaseSelect>(host);
-			Fusion.Chara("c103");
-			Util.Wait<CompositionMaterialSelect>(host);
+			Fusion.ToMaterials(host);
 			Util.Find<CompositionMaterialSelect>().OnChangeType(Util.Button("book"));
 			host.Game.Wait(0.5f);
 			var book = UnityEngine.Object.FindObjectsOfType<CompositionBook>().Single(b => b.data != null && b.data.skillid == 2001);
@@ -337,8 +335,8 @@ namespace Game.Tests
 		{
 			using var host = Util.LogIn();
 			var top = Util.Data("composition/");
-			((Dictionary<string, object>)top)["skillsetflg"] = 1;
-			host.Server.Replies["composition/"] = (Dictionary<string, object>)top;
+			top["skillsetflg"] = 1;
+			host.Server.Replies["composition/"] = top;
 			Fusion.Open(host, "OnClickComposition");
 			Util.Wait<CompositionResult>(host);
 			Assert.Contains("composition/result/", host.Urls);

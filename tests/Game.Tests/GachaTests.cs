@@ -14,8 +14,7 @@ namespace Game.Tests
 	{
 		static Host OpenGacha()
 		{
-			var host = new Host();
-			host.LogIn();
+			var host = LogIn();
 			host.Game.Call("Footer", "OnPressGacha");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Gacha && ((GameObject)Get(Object.FindObjectOfType<Gacha>(), "main")).activeSelf));
 			return host;

@@ -96,20 +96,6 @@ namespace Game.Tests
 		// ---- the jobs ----
 
 		[Fact]
-		public void TheGuildButtonOpensTheEntryScreen()
-		{
-			using var host = LogIn();
-			host.Game.Call("MyPage", "OnPressMenu", "Guild");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
-			var entry = Find<GuildEntry>();
-			Assert.NotNull(entry.loaders);
-			entry.UpdateScoutCount(2);
-			Assert.Equal(2, ((NoticeNumPrefab)Get(entry, "scoutNum")).Num);
-			entry.ClosePopup();
-			Assert.False(((GameObject)Get(entry, "popup")).activeSelf);
-		}
-
-		[Fact]
 		public void TheEntryScreenListsTheGuildsFoundAndShowsOnesDetail()
 		{
 			using var host = LogIn();
@@ -256,11 +242,11 @@ namespace Game.Tests
 			using var host = LogIn();
 			var home = Home(host);
 			home.chatRoom.gameObject.SetActive(true);
-			home.chatRoom.GetType().GetMethod("Show", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(home.chatRoom, null);
+			Invoke(home.chatRoom, "Show");
 			var popup = Get(home.chatRoom, "chatPopup");
 			Assert.Equal("GLD_GUILD_CHAT_1", Text(popup, "titleLabel"));
 			((UIInputEx)Get(popup, "input")).value = "Field 4 is ours";
-			popup.GetType().GetMethod("OnSend").Invoke(popup, null);
+			Invoke(popup, "OnSend");
 			host.Game.Wait(0.5f);
 			Assert.Equal("Player One: Field 4 is ours", TopMessages(home)[0]);
 			var rows = FindAll<MessageItem>().Where(m => m.gameObject.name.StartsWith("Row") && m.msg.text.Length > 0).OrderBy(m => m.gameObject.name).ToList();

@@ -13,7 +13,7 @@ namespace Game.Tests
 	/// <summary>Boots the game as the Player does, on the server stand-in and a temporary data folder.</summary>
 	public sealed class Host : IDisposable
 	{
-		public readonly GameHost Game = new GameHost(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		public readonly GameHost Game = new GameHost();
 		public readonly List<string> Errors = new List<string>();
 
 		public Host()

@@ -11,8 +11,7 @@ namespace Game.Tests
 		/// <summary>Logs in and opens the link field from My Page's panel.</summary>
 		static Host Open(Dictionary<string, object> top = null)
 		{
-			var host = new Host();
-			Util.LogIn(host);
+			var host = Util.LogIn();
 			if (top != null) host.Server.Replies["linkfield/top/"] = top;
 			host.Game.Call("MyPageLinkField", "OnClickEntryButton");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildLinkField));
@@ -41,13 +40,6 @@ namespace Game.Tests
 			host.Game.Wait(0.5f);
 			host.Game.Call("LinkFieldBattleConfirm", "OnClickDone");
 			host.Game.Wait(1);
-		}
-
-		[Fact]
-		public void InSessionTheTopAlsoFetchesTheEntryData()
-		{
-			using var host = Open();
-			Assert.Equal(new[] { "linkfield/top/", "linkfield/entry/" }, host.Urls.Where(u => u.StartsWith("linkfield/")));
 		}
 
 		[Fact]
@@ -125,6 +117,8 @@ namespace Game.Tests
 		public void MemberSettingShowsTheRolesAndSendsTheEditedOnes()
 		{
 			using var host = Open();
+			// In session the top also fetches the entry data.
+			Assert.Equal(new[] { "linkfield/top/", "linkfield/entry/" }, host.Urls.Where(u => u.StartsWith("linkfield/")));
 			host.Game.Call("LinkFieldFirstView", "OnTapMemberSettingButton");
 			host.Game.Wait(1);
 			Assert.Contains("linkfield/member/", host.Urls);

@@ -9,10 +9,12 @@ namespace Game.Tests
 	/// <summary>The lucky bag (MysteryBag): its boxes (shop/luckybox/) and buying one (shop/luckybox/exec/).</summary>
 	public class LuckyBagTests
 	{
-		/// <summary>My Page's lucky bag button (a menu button named "MysteryBag") opens the bag the home reply names.</summary>
-		static Host OpenBag()
+		/// <summary>My Page's lucky bag button (a menu button named "MysteryBag") opens the bag the home reply names
+		/// (with the shop/luckybox/ reply given, if one is).</summary>
+		static Host OpenBag(Dictionary<string, object> bag = null)
 		{
 			var host = new Host();
+			if (bag != null) host.Server.Replies["shop/luckybox/"] = bag;
 			host.LogIn();
 			new GameObject("MysteryBag");
 			host.Game.Call("MyPage", "OnPressMenu", "MysteryBag");
@@ -53,12 +55,7 @@ namespace Game.Tests
 		[Fact]
 		public void BagCostingMoreThanTheCoinsHeldCantBeConfirmed()
 		{
-			using var host = new Host();
-			host.Server.Replies["shop/luckybox/"] = new Dictionary<string, object> { { "name", "Royal Bag" }, { "cost_num", 5000 }, { "box_list", new object[] { new Dictionary<string, object> { { "itemid", 102 }, { "name", "Gold Box" }, { "count", 1 }, { "limit", 1 } } } } };
-			host.LogIn();
-			new GameObject("MysteryBag");
-			host.Game.Call("MyPage", "OnPressMenu", "MysteryBag");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MysteryBag && ((GameObject)Get(Object.FindObjectOfType<MysteryBag>(), "main")).activeSelf));
+			using var host = OpenBag(new Dictionary<string, object> { { "name", "Royal Bag" }, { "cost_num", 5000 }, { "box_list", new object[] { new Dictionary<string, object> { { "itemid", 102 }, { "name", "Gold Box" }, { "count", 1 }, { "limit", 1 } } } } });
 			var bag = Object.FindObjectOfType<MysteryBag>();
 			bag.OnPressPurchase();
 			Assert.Equal("-3,500", ((UILabel)Get(bag, "confirmAfterCoin")).text);
@@ -71,8 +68,7 @@ namespace Game.Tests
 		[Fact]
 		public void BagWhoseBoxesAreAllGoneCantBeBought()
 		{
-			using var host = new Host();
-			host.Server.Replies["shop/luckybox/"] = new Dictionary<string, object>
+			using var host = OpenBag(new Dictionary<string, object>
 			{
 				{ "name", "Spring Lucky Bag" }, { "cost_num", 300 },
 				{ "box_list", new object[]
@@ -80,11 +76,7 @@ namespace Game.Tests
 						new Dictionary<string, object> { { "itemid", 102 }, { "name", "Gold Box" }, { "count", 0 }, { "limit", 3 } },
 						new Dictionary<string, object> { { "itemid", 101 }, { "name", "Silver Box" }, { "count", 0 }, { "limit", 5 } },
 					} },
-			};
-			host.LogIn();
-			new GameObject("MysteryBag");
-			host.Game.Call("MyPage", "OnPressMenu", "MysteryBag");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MysteryBag && ((GameObject)Get(Object.FindObjectOfType<MysteryBag>(), "main")).activeSelf));
+			});
 			var bag = Object.FindObjectOfType<MysteryBag>();
 			Assert.False(((Commons.LongTap)Get(bag, "purchaseButton")).isEnabled);
 			Assert.Equal(new[] { "Gold Box (0/3)", "Silver Box (0/5)" }, Titles());

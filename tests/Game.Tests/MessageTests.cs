@@ -26,7 +26,7 @@ namespace Game.Tests
 		{
 			var popup = Popup(room);
 			((UIInputEx)Get(popup, "input")).value = text;
-			popup.GetType().GetMethod("OnSend").Invoke(popup, null);
+			Invoke(popup, "OnSend");
 			host.Game.Wait(0.5f);
 		}
 

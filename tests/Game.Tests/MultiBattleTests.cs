@@ -162,8 +162,7 @@ namespace Game.Tests
 		[Fact]
 		public void InvitationFromMyPageJoinsThatRoom()
 		{
-			using var host = new Host();
-			Util.LogIn(host);
+			using var host = Util.LogIn();
 			host.Game.Call("Header", "OnPressMultiAlert");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
 			host.Game.Wait(1);

@@ -9,9 +9,9 @@ namespace Game.Tests
 	/// <summary>My Page: what the home/ reply shows, the banners, the messages, the menus and the hand-over.</summary>
 	public class MyPageTests
 	{
-		static MyPage LogIn(Host host)
+		static MyPage LogIn(Host host, Dictionary<string, object> home = null)
 		{
-			host.LogIn();
+			Util.LogIn(host, home);
 			return Util.Find<MyPage>();
 		}
 
@@ -52,10 +52,7 @@ namespace Game.Tests
 		public void OneBannerLeavesNothingToPage()
 		{
 			using var host = new Host();
-			var home = Util.Data("home/");
-			home["banners"] = new object[] { new Dictionary<string, object> { { "url", "img/banner/home_1.png" } } };
-			host.Server.Replies["home/"] = home;
-			var page = LogIn(host);
+			var page = LogIn(host, Map(("banners", new object[] { Map(("url", "img/banner/home_1.png")) })));
 			Assert.False(page._bannerControl.activeSelf);
 		}
 
@@ -63,10 +60,7 @@ namespace Game.Tests
 		public void GuildApplicationsShowAMarkInsteadOfTheUnreadCount()
 		{
 			using var host = new Host();
-			var home = Util.Data("home/");
-			home["applycnt"] = 1;
-			host.Server.Replies["home/"] = home;
-			var page = LogIn(host);
+			var page = LogIn(host, Map(("applycnt", 1)));
 			Assert.Equal("!", ((UILabel)Util.Get(Field<NoticeNumPrefab>(page, "guildNoticeNumPrefab"), "_label")).text);
 		}
 

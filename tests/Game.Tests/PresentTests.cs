@@ -251,8 +251,7 @@ namespace Game.Tests
 		[Fact]
 		public void ACodeIsTypedConfirmedAndSent()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			var page = Util.Find<MyPage>();
 			var serial = Open(host, page);
 			var ok = (Commons.LongTap)Util.Get(serial, "okButton");
@@ -277,8 +276,7 @@ namespace Game.Tests
 		[Fact]
 		public void AShortCodeCanNotBeSentExtraDigitsAreIgnoredAndADeclinedCodeIsNotSent()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			var serial = Open(host, Util.Find<MyPage>());
 			var ok = (Commons.LongTap)Util.Get(serial, "okButton");
 			Type(serial, "1 2 3");

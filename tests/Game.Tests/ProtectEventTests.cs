@@ -10,8 +10,7 @@ namespace Game.Tests
 	{
 		static Host OpenHistory()
 		{
-			var host = new Host();
-			Util.LogIn(host);
+			var host = Util.LogIn();
 			host.Game.Call("MypageProtectEventInfo", "OnPressShowHistory");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ProtectHistory));
 			host.Game.Wait(1);
@@ -94,8 +93,7 @@ namespace Game.Tests
 		[Fact]
 		public void ResultPopupRunsTheCallbackItWasGivenOnClose()
 		{
-			using var host = new Host();
-			Util.LogIn(host);
+			using var host = Util.LogIn();
 			int called = 0;
 			var param = typeof(ProtectResultPopup).GetNestedType("BootParam", System.Reflection.BindingFlags.NonPublic)
 				.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)[0]

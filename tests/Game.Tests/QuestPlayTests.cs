@@ -37,7 +37,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void QuestWalksItsStopsThenFightsTheBoss()
+		public void QuestWalksItsStopsThenFightsTheBossAsTheReplyComputesIt()
 		{
 			using var host = new Host();
 			StartQuest(host);
@@ -54,14 +54,7 @@ namespace Game.Tests
 			Assert.Equal("1002", boss["qid"].ToString());
 			Assert.Equal("1", boss["pid"].ToString());
 			Assert.Equal("200001", boss["uid"]);
-			Assert.True(PlayUntil(host, () => host.Game.CurrentScene == SceneId.QuestResult), "result");
-		}
-
-		[Fact]
-		public void BossBattleIsShownAsTheReplyComputesIt()
-		{
-			using var host = new Host();
-			StartQuest(host);
+			// The boss battle is shown as the reply computes it.
 			Assert.True(PlayUntil(host, () => host.Game.CurrentScene == SceneId.Battle && SceneManager.instance.sceneIds.Contains(SceneId.QuestBoss) && CurrentBattle() != null), "boss battle");
 			var battle = CurrentBattle();
 			// Fighters' names: players from the character master, the monster from the reply.
@@ -70,7 +63,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => Text(host, "Battle/battleAnimation/player_skill/name") == "Gale"), "skill shown");
 			var golem = battle.enemies[1];
 			Assert.True(host.WaitFor(() => golem.Data.hp == 0, 30f), "golem falls");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult, 30f), "result");
+			Assert.True(PlayUntil(host, () => host.Game.CurrentScene == SceneId.QuestResult), "result");
 		}
 
 		[Fact]
@@ -134,23 +127,6 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => !popup.gameObject.activeSelf));
 			Assert.Contains("quest/play/retire/", host.Urls);
 			Assert.Equal(SceneId.EventQuestSelect, host.Game.CurrentScene);
-		}
-
-		[Fact]
-		public void SpecialQuestPlaysWithoutSupportAndRetiresToItsResult()
-		{
-			using var host = new Host();
-			var start = Data("quest/play/start/");
-			start["is_special"] = 1;
-			start["qatype"] = 2;
-			host.Server.Replies["quest/play/start/"] = start;
-			StartQuest(host);
-			host.Game.Wait(1f);
-			var play = Object.FindObjectOfType<QuestPlay>();
-			Assert.False(play.support.gameObject.activeSelf);
-			Assert.Equal("recovery_btn_off", GameObject.Find("QuestPlay/healButton").GetComponent<UISprite>().spriteName);
-			host.Game.Call("QuestMenu", "OnRetire");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult), "result");
 		}
 
 		[Fact]

@@ -122,7 +122,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SpecialQuestRetiredShowsHowFarItGot()
+		public void SpecialQuestPlaysWithoutSupportAndRetiredShowsHowFarItGot()
 		{
 			using var host = new Host();
 			var start = Data("quest/play/start/");
@@ -131,6 +131,8 @@ namespace Game.Tests
 			host.Server.Replies["quest/play/start/"] = start;
 			QuestPlayTests.StartQuest(host);
 			host.Game.Wait(1f);
+			Assert.False(Find<QuestPlay>().support.gameObject.activeSelf);
+			Assert.Equal("recovery_btn_off", GameObject.Find("QuestPlay/healButton").GetComponent<UISprite>().spriteName);
 			host.Game.Call("QuestMenu", "OnRetire");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult && Find<QuestResultSpecialLastView>() != null), "result");
 			Assert.Equal("Wind Plains", Text(host, "QuestResult/specialLastView/reachedAreaName"));

@@ -12,10 +12,7 @@ namespace Game.Tests
 		/// <summary>My Page with a protect event (its banner leads to the event quests), then its "go to quest" button.</summary>
 		internal static void OpenEventQuests(Host host)
 		{
-			var home = Data("home/");
-			home["protect"] = new Dictionary<string, object> { { "bname", "Goblin Raid" }, { "mhp", 1000 }, { "chp", 400 }, { "remain", 3600 }, { "numbering", 1 } };
-			host.Server.Replies["home/"] = home;
-			host.LogIn();
+			LogIn(host, Map(("protect", Map(("bname", "Goblin Raid"), ("mhp", 1000), ("chp", 400), ("remain", 3600), ("numbering", 1)))));
 			host.Game.Call("MypageProtectEventInfo", "OnPressGoToQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect && Page<EventQuestTopPopup>("startPopup").GetComponentsInChildren<EventQuestItem>().Length > 0), "EventQuestSelect");
 		}
@@ -254,10 +251,7 @@ namespace Game.Tests
 		public void ComebackQuestOpensOnItsArea()
 		{
 			using var host = new Host();
-			var home = Data("home/");
-			home["comeback_quest"] = new Dictionary<string, object> { { "qcid", 2 }, { "qaid", 201 } };
-			host.Server.Replies["home/"] = home;
-			host.LogIn();
+			LogIn(host, Map(("comeback_quest", Map(("qcid", 2), ("qaid", 201)))));
 			host.Game.Call("MyPageComebackQuestPopup", "OnClickGotoQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuest && GameObject.Find("EventQuest/questPopup") != null), "quest list");
 			var rows = GameObject.Find("EventQuest/questPopup").GetComponentsInChildren<QuestSelectItem>();
@@ -267,8 +261,7 @@ namespace Game.Tests
 		[Fact]
 		public void QuestTopListsTheChapters()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			host.Game.Call("Footer", "OnPressQuest");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
 			Assert.True(host.WaitFor(() => Object.FindObjectOfType<QuestChapterInfo>() != null), "chapters");
@@ -367,8 +360,7 @@ namespace Game.Tests
 		[Fact]
 		public void AreaAndQuestOfTheBootParamAreChosenAtOnce()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = LogIn();
 			// As a share event's battle sends its player back to the quest's area.
 			SceneManager.instance.ChangeScene(SceneId.QuestArea, new QuestData.QuestAreaBootParam(1, 102, 1011));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestArea && Object.FindObjectOfType<QuestSupportUser>() != null), "support users");

@@ -12,18 +12,11 @@ namespace Game.Tests
 	{
 		static Host LogIn(System.Action<Host> before = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
 				before?.Invoke(host);
 				host.LogIn();
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
 		}
 
 		static void Loaded(Host host, string url, int count = 1)
@@ -40,7 +33,7 @@ namespace Game.Tests
 		/// <summary>A tap on a pager arrow, which tells the popup which arrow it is.</summary>
 		static void Arrow(RankingPopup popup, Component arrow)
 		{
-			typeof(RankingPopup).GetMethod("OnPressArrow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(popup, new object[] { arrow.gameObject });
+			Invoke(popup, "OnPressArrow", arrow.gameObject);
 		}
 
 		/// <summary>My Page's ranking menu button.</summary>
@@ -167,12 +160,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnEventRankingOpensOnItsEventAndItsRewardPage()
 		{
-			using var host = LogIn(h =>
-			{
-				var home = Data("home/");
-				home["shinou_info"] = new Dictionary<string, object> { { "status", 1 }, { "evid", 7 }, { "evtype", 5 }, { "evsubtype", "12" } };
-				h.Server.Replies["home/"] = home;
-			});
+			using var host = Start(h => Util.LogIn(h, Map(("shinou_info", Map(("status", 1), ("evid", 7), ("evtype", 5), ("evsubtype", "12"))))));
 			new GameObject("Shinou");
 			host.Game.Call("MyPage", "OnPressMenu", "Shinou");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && !SceneManager.instance.isLoadingActive));

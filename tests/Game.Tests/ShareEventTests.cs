@@ -11,8 +11,7 @@ namespace Game.Tests
 		/// <summary>Logs in and opens the event from My Page's share event panel.</summary>
 		static Host Open()
 		{
-			var host = new Host();
-			Util.LogIn(host);
+			var host = Util.LogIn();
 			host.Game.Call("MyPageShareEventInfo", "OnPressShareEvent");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShareEvent));
 			host.Game.Wait(1);

@@ -10,8 +10,7 @@ namespace Game.Tests
 		[Fact]
 		public void MasterDataIsLoadedAtLogin()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			var data = DataManager.instance;
 			Assert.True(data.isInitialized);
 			Assert.Equal("Aria", data.GetCharacter(1001).name);
@@ -26,8 +25,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoaderLoadsTwoBundlesAndFiresOnLoadOnce()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			var loader = new GameObject("loader").AddComponent<AssetBundleLoader>();
 			int loaded = 0;
 			EventDelegate.Set(loader.onLoad, () => loaded++);
@@ -44,8 +42,7 @@ namespace Game.Tests
 		[Fact]
 		public void LevelsAndNgWordsFollowTheMasterData()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			var data = DataManager.instance;
 			// charalevel holds thresholds 0, 100, 250, 450, 700.
 			Assert.Equal(2, data.GetNearestCharaLevel(180).level);

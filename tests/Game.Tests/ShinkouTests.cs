@@ -13,8 +13,7 @@ namespace Game.Tests
 		/// <summary>Logs in and opens the companion top from My Page; top changes the shinkou/ reply.</summary>
 		static Host Open(System.Action<Dictionary<string, object>> top = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
 				if (top != null)
 				{
@@ -25,13 +24,7 @@ namespace Game.Tests
 				host.LogIn();
 				host.Game.Call("MyPage", "OnPressShinkou", "Shinkou");
 				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Shinkou && Find<ShinkouTop>() != null && !SceneManager.instance.isLoadingActive), "errors: " + string.Join("\n", host.Errors));
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
 		}
 
 		static ShinkouTop Top { get { return Find<ShinkouTop>(); } }

@@ -11,13 +11,6 @@ namespace Game.Tests
 	/// shop (shop/event/, shop/event/trade/).</summary>
 	public class ShopTests
 	{
-		static Host LogIn()
-		{
-			var host = new Host();
-			host.LogIn();
-			return host;
-		}
-
 		static Host OpenShop(ShopData.SHOPTYPE type)
 		{
 			var host = LogIn();
@@ -254,16 +247,14 @@ namespace Game.Tests
 			banners[0].OnClickEventBanner();
 			var items = ((UIScrollView)Get(shop, "itemScrollView")).GetComponentsInChildren<Component>().Where(c => c.GetType().Name == "ShopMultiCostLineupItem").ToList();
 			Assert.Equal(new[] { "Aria", "Stamina Potion" }, items.Select(i => Text(i, "productNameLabel")));
-			// A potion costs 5 Gold Keys: 48 held and 8 left in stock allow 8.
 			host.Game.Call("ShopMultiCostLineupItem", "OnTapExchangeButton");
 			var confirm = Get(shop, "confirmPopup");
-			var plus = confirm.GetType().GetMethod("OnDownPlus");
 			var aria = (ShopData.LineupItem)Get(items[0], "data");
 			Assert.Equal("501", aria.shopId);
 			// Aria needs 30 Gold Keys and 2 tickets: one of each kind held allows only 1.
-			for (int i = 0; i < 3; i++) plus.Invoke(confirm, null);
+			for (int i = 0; i < 3; i++) Invoke(confirm, "OnDownPlus");
 			Assert.Equal(1, aria.itemCount);
-			confirm.GetType().GetMethod("OnClickYes").Invoke(confirm, null);
+			Invoke(confirm, "OnClickYes");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("shop/event/trade/")));
 			var sent = host.Request("shop/event/trade/");
 			Assert.Equal(8, sent["shop_type"]);

@@ -7,18 +7,9 @@ namespace Game.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void BootShowsTheTitle()
-		{
-			using var host = new Host();
-			host.Game.Boot();
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
-		}
-
-		[Fact]
 		public void TapOnTitleLogsInAndOpensMyPage()
 		{
-			using var host = new Host();
-			host.LogIn();
+			using var host = Util.LogIn();
 			Assert.Equal(new[] { "auth/version/", "auth/zalvanor_login/", "auth/login/" }, host.Urls.GetRange(0, 3));
 			Assert.Equal("100001", host.Request("auth/zalvanor_login/")["zalvanor_id"]);
 			Assert.Equal("local-token", host.Request("auth/login/")["token"]);

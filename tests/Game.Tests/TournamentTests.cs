@@ -14,8 +14,7 @@ namespace Game.Tests
 		/// top reply the one of a tournament already entered.</summary>
 		static Host Open(bool home = false, System.Action<Host> before = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
 				if (home) host.Server.Replies["tournament/top/"] = Data("tournament/entry/");
 				before?.Invoke(host);
@@ -23,13 +22,7 @@ namespace Game.Tests
 				host.Game.Call("SceneManager", "ChangeScene", "Tournament", "5");
 				Loaded(host, "tournament/top/");
 				Assert.Equal(SceneId.Tournament, host.Game.CurrentScene);
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
 		}
 
 		static void Loaded(Host host, string url, int count = 1)
@@ -88,10 +81,7 @@ namespace Game.Tests
 		public void ARefusedEntryTellsTheReasonAndStays()
 		{
 			using var host = Open(before: h => h.Server.Replies["tournament/entry/"] = new Dictionary<string, object> { { "view_type", 0 }, { "ng_reason", "Level 20 or above" } });
-			At<UIScrollablePopupList>(Entry, "popupList").value = "West Hills";
-			Entry.OnPressEntry();
-			At<EntyConfirm>(Entry, "confirmPopup").OnPressYes();
-			Loaded(host, "tournament/entry/");
+			EnterWestHills(host);
 			Assert.NotNull(Entry);
 			Assert.Equal("Level 20 or above", At<UILabel>(Entry, "entryRejectPopup", "enrtyQualificationLabel").text);
 			Assert.True(At<GameObject>(Entry, "entryRejectPopup", "popupBase").activeSelf);

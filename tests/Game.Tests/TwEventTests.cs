@@ -13,29 +13,19 @@ namespace Game.Tests
 		/// <summary>Logs in, the server's UTC offset being this machine's, and opens the event from My Page.</summary>
 		static Host Open(Action<Dictionary<string, object>> top = null)
 		{
-			var host = new Host();
-			try
+			return Start(host =>
 			{
-				var home = Data("home/");
-				var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
-				home["utc_offset"] = offset.Hours + ":" + offset.Minutes;
-				host.Server.Replies["home/"] = home;
 				if (top != null)
 				{
 					var reply = Data("copsmelled/top/", host);
 					top(reply);
 					host.Server.Replies["copsmelled/top/"] = reply;
 				}
-				host.LogIn();
+				var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+				LogIn(host, Map(("utc_offset", offset.Hours + ":" + offset.Minutes)));
 				host.Game.Call("MyPage", "OnPressTwEvent");
 				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.TwEvent && !SceneManager.instance.isLoadingActive && Find<TwEventIcon>() != null), "errors: " + string.Join("\n", host.Errors));
-			}
-			catch
-			{
-				host.Dispose();
-				throw;
-			}
-			return host;
+			});
 		}
 
 		static TwEvent Event { get { return Find<TwEvent>(); } }

@@ -4,12 +4,7 @@ using UnityEngine;
 
 public class Gesture
 {
-	public int fingerIndex;
-	public int touchCount;
-	public Vector2 position;
-	public Vector2 deltaPosition;
 	public float deltaPinch;
-	public GameObject pickedObject;
 }
 
 public class EasyTouch : MonoBehaviour

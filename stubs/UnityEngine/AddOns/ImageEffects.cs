@@ -4,18 +4,10 @@ using UnityEngine;
 
 namespace UnityStandardAssets.ImageEffects
 {
-	public class PostEffectsBase : MonoBehaviour { }
+	public class MotionBlur : MonoBehaviour { }
 
-	public class MotionBlur : PostEffectsBase
+	public class DepthOfFieldDeprecated : MonoBehaviour
 	{
-		public float blurAmount = 0.8f;
-		public bool extraBlur = false;
-	}
-
-	public class DepthOfFieldDeprecated : PostEffectsBase
-	{
-		public float focalZDistance = 0f;
 		public float focalSize = 0.0025f;
-		public Transform objectFocus = null;
 	}
 }
