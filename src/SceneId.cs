@@ -106,4 +106,7 @@ public enum SceneId
 	TutorialNickname,
 	TwEvent,
 	WeeklyBonus,
+	FreeBattle,
+	GuildHome,
+	GuildBattle,
 }

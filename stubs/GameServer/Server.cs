@@ -30,8 +30,8 @@ namespace GameServer
 		public readonly Dictionary<string, Dictionary<string, object>> Replies = new Dictionary<string, Dictionary<string, object>>();
 		/// <summary>Each protocol request: URL (without the session) and its params.</summary>
 		public readonly List<(string url, Dictionary<string, object> param)> Requests = new List<(string, Dictionary<string, object>)>();
-		/// <summary>Told of each protocol request: URL and the status answered.</summary>
-		public event Action<string, string> Answered;
+		/// <summary>Told of each protocol request: URL, its params and the status answered.</summary>
+		public event Action<string, Dictionary<string, object>, string> Answered;
 
 		public Server()
 		{
@@ -99,7 +99,7 @@ namespace GameServer
 			if (!(reply.TryGetValue("header", out var h) && h is Dictionary<string, object> header))
 				reply["header"] = header = new Dictionary<string, object>();
 			if (!header.ContainsKey("status")) header["status"] = "0";
-			Answered?.Invoke(url, header["status"].ToString());
+			Answered?.Invoke(url, param, header["status"].ToString());
 			return new MsgPack.ObjectPacker().Pack(reply);
 		}
 

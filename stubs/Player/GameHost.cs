@@ -108,6 +108,8 @@ namespace Player
 			if (sm && sm.CurrentSceneId != lastScene)
 			{
 				lastScene = sm.CurrentSceneId;
+				foreach (var go in standIns) UnityEngine.Object.Destroy(go);
+				standIns.Clear();
 				SceneChanged?.Invoke(lastScene);
 			}
 		}
@@ -137,14 +139,11 @@ namespace Player
 			var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length) ?? throw new ArgumentException("no " + component + "." + method + " with " + args.Length + " arguments");
 			var values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-			try { return m.Invoke(target, values); }
-			finally
-			{
-				foreach (var go in standIns) UnityEngine.Object.Destroy(go);
-				standIns.Clear();
-			}
+			return m.Invoke(target, values);
 		}
 
+		/// <summary>The blank buttons passed by Call: a popup may keep the button pressed until the
+		/// server answers, so they stay until the next scene change.</summary>
 		static readonly List<GameObject> standIns = new List<GameObject>();
 		static GameObject Stand(string name)
 		{
@@ -178,6 +177,7 @@ namespace Player
 		{
 			Engine.Reset();
 			Engine.SceneBuilder = null;
+			standIns.Clear();
 			Server.Dispose();
 			foreach (var (field, value, items) in statics)
 			{

@@ -12,7 +12,7 @@ namespace Player
 		{
 			Engine.Logged += (type, text) => Console.WriteLine(type == LogType.Log ? "log: " + text : type.ToString().ToLowerInvariant() + ": " + text);
 			using var host = new GameHost();
-			host.Server.Answered += (url, status) => Console.WriteLine("request " + url + " -> status " + status);
+			host.Server.Answered += (url, param, status) => Console.WriteLine("request " + url + " -> status " + status + " " + Params(param));
 			host.SceneChanged += id => Console.WriteLine("scene: " + id);
 			host.Boot();
 			host.Wait(1f);
@@ -39,6 +39,12 @@ namespace Player
 				catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
 			}
 			return 0;
+		}
+
+		/// <summary>The params the game sent, as JSON (without the protocol's own _header_).</summary>
+		static string Params(System.Collections.Generic.Dictionary<string, object> param)
+		{
+			return System.Text.Json.JsonSerializer.Serialize(param.Where(p => p.Key != "_header_").ToDictionary(p => p.Key, p => p.Value));
 		}
 	}
 }
