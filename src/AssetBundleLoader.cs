@@ -43,12 +43,12 @@ public class AssetBundleLoader : MonoBehaviour
 		names.Clear();
 	}
 
-	public Coroutine Load(bool unloadWithScene = true)
+	public Coroutine Load(bool isRequiredLoad = true)
 	{
-		return StartCoroutine(CoLoad(unloadWithScene));
+		return StartCoroutine(CoLoad(isRequiredLoad));
 	}
 
-	private IEnumerator CoLoad(bool unloadWithScene)
+	private IEnumerator CoLoad(bool isRequiredLoad)
 	{
 		// Loading takes at least a frame, as in Unity: onLoad never fires inside Load.
 		yield return null;
@@ -79,7 +79,7 @@ public class AssetBundleLoader : MonoBehaviour
 			AssetBundle bundle = AssetBundle.LoadFromMemory(manager.GetCache(name) ?? www.bytes);
 			bundle.name = name;
 			bundles[name] = bundle;
-			if (unloadWithScene && scene != null) manager.Regist(scene.sceneId, bundle);
+			if (isRequiredLoad && scene != null) manager.Regist(scene.sceneId, bundle);
 			if (Progress != null) Progress(name, 1f);
 		}
 		foreach (WWW www in downloads.Values) www.Dispose();

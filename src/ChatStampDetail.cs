@@ -43,7 +43,7 @@ class ChatStampDetail : MonoBehaviour {
 		// The boot parameter must be a BootParam; the stamp's atlas decides what the loader
 		// fetches.
 		this.master = MonoSingleton<DataManager>.instance.GetChatStamp( param.mid );
-		this.stampUtil = new Commons.ChatStampUtility( loader, new int[] { int.Parse(master.atlas) } );
+		this.stampUtil = new Commons.ChatStampUtility( loader, new int[] { master.atlas } );
 
 		// Shows the panel only after the asset bundle loads; the handler clears itself so a later
 		// load does not run it twice.

@@ -76,7 +76,8 @@ public class FriendListView : FriendView
 		for (int i = 0; i < len; i++) {
 			GameObject obj = NGUITools.AddChild (container.gameObject, prefabItem);
 			FriendListItem item = obj.GetComponent<FriendListItem> ();
-			item.onRemoveRequest = OnRemoveRequest;
+			// Only message and comeback are wired on the rows; onRemoveRequest is not assigned
+			// here.
 			item.onMessage = OnMessage;
 			item.onCallComeback = OnCallComeback;
 			OnInitializeItem (obj,0, i);

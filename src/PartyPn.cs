@@ -145,7 +145,7 @@ public class PartyPn : MonoBehaviour
 		// together, and OnLoadAsset runs once they are ready.
 		partySelector.AddAssets(loader, psData, selectPid - 1);
 		EventDelegate.Set(loader.onLoad, OnLoadAsset);
-		loader.Load(true);	// 指定されたローダーでのアセット読込を開始
+		loader.Load(isRequiredLoad: true);	// 指定されたローダーでのアセット読込を開始
 	}
 
 	public void OnLoadAsset()

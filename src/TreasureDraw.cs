@@ -77,6 +77,7 @@ public class TreasureDraw : MonoBehaviour
 		loader.Clear();
 		activeView.OnReceiveResponse(loader, data);
 		loader.Add("common_bg/common_bg_18");
+		// OnLoadAsset is expected to run once this load completes.
 		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load(true);
 	}

@@ -71,7 +71,7 @@ namespace Commons {
 				InitializeSprite(sprite);
 				return false;
 			}
-			int atlas = int.Parse(MonoSingleton<DataManager>.instance.GetChatStamp(mid).atlas);
+			int atlas = MonoSingleton<DataManager>.instance.GetChatStamp(mid).atlas;
 			// Atlas ids of 0 or below mean no sprite can be shown.
 			if(atlas > 0) {
 				UIAtlas uiAtals = null;

@@ -54,7 +54,7 @@ namespace LinkField
                 // it.
                 if (this.topData.nextBattleTimeOnDevice < DateTime.UtcNow)
                 {
-                    this.topData.SettingNextBattleTime(60, true);
+                    this.topData.SettingNextBattleTime();
                 }
                 firstView.AddAsset(loader, this.topData);
                 // Clears its own handler when it runs, so each load fires it once. data is still

@@ -65,7 +65,7 @@ namespace LinkField
 		/// The default false clears any earlier waiting-for-cron state whenever the time is reset
 		/// without that flag.
 		/// </summary>
-		internal void SettingNextBattleTime( long toNextBattleSecond, bool isWaitingToFinishCron = false ) 
+		internal void SettingNextBattleTime( long toNextBattleSecond = 0, bool isWaitingToFinishCron = false ) 
 		{
 			this.isWaitingToFinishCron = isWaitingToFinishCron;
 			nextBattleTimeOnDevice = DateTime.UtcNow + TimeSpan.FromSeconds( toNextBattleSecond );

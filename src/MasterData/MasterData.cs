@@ -303,14 +303,14 @@ namespace MasterData
 	{
 		public long mid;
 		public string name;
-		public string atlas;
+		public int atlas;
 		public int height;
 
 		public override void Init(IDictionary<string, object> data)
 		{
 			mid = Long(data, "mid");
 			name = Str(data, "name");
-			atlas = Str(data, "atlas");
+			atlas = Int(data, "atlas");
 			height = Int(data, "height");
 		}
 	}

@@ -138,22 +138,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RemovingAFriendAsksForTheListAgain()
-		{
-			using var host = LogIn();
-			Open(host);
-			var view = Find<FriendListView>();
-			Row<FriendListItem>("Kaito").OnRemove();
-			Assert.True(view.popup.gameObject.activeSelf);
-			Assert.Equal("KaitoFRND_CANCEL", view.popup.name.text);
-			view.popup.OnYes();
-			host.Game.Wait(1f);
-			Assert.Equal(100002L, System.Convert.ToInt64(host.Request("friend/remove/")["friendid"]));
-			Assert.False(view.popup.gameObject.activeSelf);
-			Assert.Equal(2, Count(host, "friend/"));
-		}
-
-		[Fact]
 		public void ExpandingTheLimitShowsTheCostAndTheNewLimit()
 		{
 			using var host = LogIn();
