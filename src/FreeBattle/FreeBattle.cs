@@ -29,6 +29,14 @@ namespace FreeBattle
 			}
 		}
 
+		/// <summary>
+		/// The home panel opens first; its "reload" requests the top.
+		/// </summary>
+		public void OnStartScene(object param)
+		{
+			SetContent(null, BattlePanel.CONTENT.HOME, "reload");
+		}
+
 		public void RequestFreeBattle(ProtocolService.ProtocolServiceBase.OnRecieveResponse callback)
 		{
 			ProtocolService.DefaultService service = new ProtocolService.DefaultService();
