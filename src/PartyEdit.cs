@@ -449,6 +449,12 @@ public class PartyEdit : PopupParentInterface {
 
 	public void OnClickReturn()
 	{
+		// Opened over another screen (the tournament's party setup), it closes back to that screen.
+		if (SceneManager.instance.sceneIds.IndexOf(SceneId.PartyEdit) > 0)
+		{
+			SceneManager.instance.RemoveScene(SceneId.PartyEdit);
+			return;
+		}
 		SceneManager.instance.ChangeScene(SceneId.Party);
 	}
 

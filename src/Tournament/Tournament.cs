@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -103,11 +104,25 @@ namespace Tournament
 		}
 
 		/// <summary>
-		/// Opens the party edit for the tournament.
+		/// Opens the party edit over the tournament; onFinished runs once it has closed (the entry
+		/// sends itself again then).
 		/// </summary>
 		public void TournamentPartyEdit(Callback onFinished = null, AreaData area = null)
 		{
-			MonoSingleton<SceneManager>.instance.AddScene(SceneId.PartyEdit, null);
+			StartCoroutine(CoPartyEdit(onFinished));
+		}
+
+		private IEnumerator CoPartyEdit(Callback onFinished)
+		{
+			yield return MonoSingleton<SceneManager>.instance.AddScene(SceneId.PartyEdit, null);
+			while (MonoSingleton<SceneManager>.instance.sceneIds.Contains(SceneId.PartyEdit))
+			{
+				yield return null;
+			}
+			if (onFinished != null)
+			{
+				onFinished();
+			}
 		}
 	}
 }

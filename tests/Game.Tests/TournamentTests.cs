@@ -88,12 +88,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnEntryWaitsForAPartyWhenTheServerAsksForOne()
+		public void AnEntryAskedForAPartyIsSentAgainOnceThePartyEditCloses()
 		{
 			using var host = Open(before: h => h.Server.Replies["tournament/entry/"] = new Dictionary<string, object> { { "partysetup", 1 } });
 			EnterWestHills(host);
-			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.PartyEdit)));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.PartyEdit));
+			host.Game.Wait(1);
 			Assert.NotNull(Entry);
+			Assert.Equal(1, Count(host, "tournament/entry/"));
+			host.Server.Replies["tournament/entry/"] = Data("tournament/entry/");
+			host.Game.Call("PartyEdit", "OnClickReturn");
+			Loaded(host, "tournament/entry/", 2);
+			var sent = host.Request("tournament/entry/");
+			Assert.Equal(new object[] { "2", "1" }, new[] { sent["aid"], sent["partysetup"] });
+			Assert.Equal(SceneId.Tournament, host.Game.CurrentScene);
+			Assert.NotNull(Home);
+		}
+
+		[Fact]
+		public void TheHomesPartyEditReturnsToTheTournamentAndSendsNothing()
+		{
+			using var host = Open(home: true);
+			Home.OnTapPartyEdit();
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.PartyEdit));
+			host.Game.Wait(1);
+			host.Game.Call("PartyEdit", "OnClickReturn");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Tournament));
+			host.Game.Wait(1);
+			Assert.DoesNotContain("tournament/entry/", host.Urls);
+			Assert.NotNull(Home);
 		}
 
 		[Fact]
