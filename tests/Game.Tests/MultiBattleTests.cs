@@ -8,14 +8,12 @@ namespace Game.Tests
 	/// <summary>The multi battle: rooms, joining, party, ready, the battle and its result, popups and invitations.</summary>
 	public class MultiBattleTests
 	{
-		/// <summary>Logs in (the debug menu shown) and opens the multi battle from My Page's debug menu.</summary>
+		/// <summary>Logs in and opens the multi battle from the battle tab.</summary>
 		static Host Open()
 		{
-			var host = new Host();
-			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
-			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("MultiBattle"));
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
-			host.Game.Wait(1);
+			var host = BattleTopTests.Open();
+			host.Game.Call("BattleTop", "OnPressMultiBattle");
+			Util.Open(host, SceneId.MultiBattle);
 			return host;
 		}
 
@@ -171,6 +169,25 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/room/entry/")));
 			Assert.Equal(((int)MultiBattlePanel.CONTENT.BATTLEREADY).ToString(), host.Request("multibattle/")["cont"]);
 			Assert.Equal("7004", host.Request("multibattle/room/entry/")["roomid"]);
+		}
+
+		[Fact]
+		public void HistoryPopupListsThePlayersFoughtBeside()
+		{
+			using var host = Open();
+			Panel<MultiBattleHome>().OnPressButton(Util.Button("history"));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattlePopup));
+			host.Game.Wait(0.5f);
+			Assert.Contains("multibattle/history/", host.Urls);
+			Assert.Equal(new[] { "Sora", "Aoi" }, Util.Texts(host, "itemPrefab(Clone)/nameLabel"));
+			Assert.Equal(new[] { "Dawn Riders", "GLD_NOT_BELONG" }, Util.Texts(host, "itemPrefab(Clone)/gnameLabel"));
+			Assert.Equal(new[] { "45FRND_LASTPLAY_MINITES", "1FRND_LASTPLAY_DAYS" }, Util.Texts(host, "itemPrefab(Clone)/timeLabel"));
+			// A friend already is offered no request.
+			var rows = UnityEngine.Object.FindObjectsOfType<MultiBattleHistoryItem>();
+			Assert.Equal(new[] { false, true }, rows.Select(r => Util.At<Commons.LongTap>(r, "friendButton").isEnabled));
+			rows.Last().OnClickFriend();
+			Assert.True(host.WaitFor(() => host.Urls.Contains("friend/appreq/")));
+			Assert.Equal("100010", host.Request("friend/appreq/")["friendid"]);
 		}
 
 		[Fact]
