@@ -42,6 +42,13 @@ namespace Player
 				case "QuestResult":
 					QuestResult(root.GetComponent<global::QuestResult>());
 					break;
+				case "Battle":
+				{
+					// The skip animation tells the battle when it has played.
+					var battle = (BattleAnimation)Get(root.GetComponent<Battle>(), "battleAnimation");
+					EventDelegate.Add(battle.skipAnimation.onFinished, battle.OnSkipAnimFinished);
+					break;
+				}
 			}
 		}
 
