@@ -88,15 +88,6 @@ public class EventQuestArea : MonoBehaviour
 		helpButton.SetId (isSpecialQuest ? HelpButton.HelpId.Elemental : HelpButton.HelpId.Event);
 		unlockItemGroup.SetActive (!isSpecialQuest);
 		questPopup.Init (isSpecialQuest, loader);
-		// The pages in the order the scene links them: areas, quests, then support users and party.
-		startPopup.next = questPopup;
-		questPopup.prev = startPopup;
-		if (!isSpecialQuest) {
-			questPopup.next = supportPopup;
-		}
-		supportPopup.prev = questPopup;
-		supportPopup.next = decidePartyPopup;
-		decidePartyPopup.prev = supportPopup;
 
 		// フッター参照時にしか描画出来ないため
 		MonoSingleton<SceneManager>.instance.GetFooter ().SetActiveButton (Footer.TYPE.QUEST);

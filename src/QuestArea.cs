@@ -6,7 +6,7 @@ using UnityEngine;
 /// with its qcid, one mark each, with the navi. A tap on an area lists its quests, a quest then
 /// lists the support users, a user then the chapter's parties; the party chosen starts the quest
 /// as the event quests do (quest/area/lastcheck/, then QuestPlay). An area and quest in the boot
-/// param are chosen at once.
+/// param are chosen at once. The return button goes back to the chapters.
 /// </summary>
 public class QuestArea : MonoBehaviour
 {
@@ -162,6 +162,14 @@ public class QuestArea : MonoBehaviour
 		currentArea.selectedUser = user.data;
 		partySelector.gameObject.SetActive(true);
 		partySelector.Init(loaders.iconAsset, chapter, currentArea);
+	}
+
+	/// <summary>
+	/// The return button: back to the chapters.
+	/// </summary>
+	public void OnClickReturn()
+	{
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Quest);
 	}
 
 	/// <summary>

@@ -1,8 +1,10 @@
 // The start (not the game): what the scene files of the quest scenes hold that the scene builder
 // cannot tell from the controllers' fields – the quest scene's music, the event quest screen's
-// unlock popup pointing at the screen's own area list (not a blank one of its own), the area
-// screen's party pages in their scroll view with their toggles, and the result's card rows,
-// opened-content rows and the bar tweens' callbacks.
+// unlock popup pointing at the screen's own area list (not a blank one of its own), its lock
+// terms inside the lock info, its pages and their links (with the special quests' battalion
+// page), the area screen's party pages in their scroll view with their toggles, the result's card
+// rows, opened-content rows and the bar tweens' callbacks, and the battle's skip animation's
+// callback.
 using System.Collections;
 using System.Linq;
 using UnityEngine;
@@ -27,6 +29,11 @@ namespace Player
 					var popup = Get(area, "unlockConfirmPopup");
 					Object.DestroyImmediate(((Component)Get(popup, "topPopup")).gameObject);
 					Set(popup, "topPopup", area.startPopup);
+					// The lock terms are shown inside the lock info, hidden until a locked row is tapped.
+					var lockInfo = (GameObject)Get(area, "lockInfo");
+					((Component)Get(area, "lockInfoDetail")).transform.SetParent(lockInfo.transform, false);
+					lockInfo.SetActive(false);
+					EventQuestPages(area);
 					break;
 				}
 				case "QuestArea":
@@ -50,6 +57,35 @@ namespace Player
 					break;
 				}
 			}
+		}
+
+		/// <summary>The pages as the scene links them: areas, quests, then the support users and the
+		/// party of an event quest, or the battalion of a special quest (its page with one row per
+		/// party of a battalion, hidden until shown).</summary>
+		static void EventQuestPages(EventQuestArea area)
+		{
+			var quests = (PopupEventQuestSelect)Get(area, "questPopup");
+			var support = (PopupEventQuestSupportSelect)Get(area, "supportPopup");
+			var party = (PopupEventQuestConfirm)Get(area, "decidePartyPopup");
+			var special = Part<PopupSpecialQuestConfirm>(area, "specialPopup", p =>
+			{
+				p.parent = area;
+				p.prev = quests;
+				// Each page slides in with its tween.
+				p.gameObject.AddComponent<TweenPosition>();
+			});
+			var battalion = ((GameObject)Get(Get(special, "selector"), "battalionPrefab")).GetComponent<PartyBnSelectorItem>();
+			var parties = (IList)Get(battalion, "parties");
+			for (int i = 0; i < PartyBnData.MAX_PN_PARTY_NUM; i++) parties.Add(Part<PartyBnSelectorItemParty>(battalion, "Party" + (i + 1)));
+			((GameObject)Get(special, "noticePopup")).SetActive(false);
+			special.gameObject.SetActive(false);
+			area.startPopup.next = quests;
+			quests.prev = area.startPopup;
+			Set(quests, "nextWhenEvent", support);
+			Set(quests, "nextWhenSpecial", special);
+			support.prev = quests;
+			support.next = party;
+			party.prev = support;
 		}
 
 		/// <summary>The rank-up popup hidden until it plays; the five card rows under the player's

@@ -162,17 +162,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void QuestLeftAtALostBossIsResumedWithoutAskingTheBossAgain()
+		public void SkippedBattleEnds()
+		{
+			using var host = new Host();
+			StartQuest(host);
+			Assert.True(PlayUntil(host, () => host.Game.CurrentScene == SceneId.Battle && CurrentBattle() != null && CurrentBattle().actions.Count > 0), "battle");
+			host.Game.Call("BattleAnimation", "OnBattleExit");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPlay, 15f), "battle over");
+		}
+
+		[Fact]
+		public void AutoModePlaysTheQuestThroughWithoutATap()
+		{
+			using var host = new Host();
+			StartQuest(host);
+			host.Game.Call("QuestPlay", "OnTapAutoButton");
+			Assert.Equal("STOP", Text(host, "QuestPlay/autoButtonLabel"));
+			// The boss battle skips to its end at once (autoSkip).
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult, 60f), "result");
+			Assert.Contains("quest/play/boss/", host.Urls);
+		}
+
+		/// <summary>A boss lost and left: waiting for the retry goes to the result; in auto mode the battle
+		/// is continued (BattleContinue) and skipped through first.</summary>
+		[Theory]
+		[InlineData(1)]
+		[InlineData(2)]
+		public void QuestLeftAtALostBossIsResumedWithoutAskingTheBossAgain(int retryStatus)
 		{
 			using var host = new Host();
 			var restart = Data("quest/play/restart/");
-			// Every stop was passed (evno past the three stops) and the boss was lost; the retry is waiting.
+			// Every stop was passed (evno past the three stops) and the boss was lost.
 			((Dictionary<string, object>)restart["quest_info"])["evno"] = 5;
-			restart["retry_info"] = new Dictionary<string, object> { { "retrystatus", 1 }, { "battalion", new Dictionary<string, object> { { "b_pid", 1 }, { "a_pid", 1 } } } };
+			restart["retry_info"] = new Dictionary<string, object> { { "retrystatus", retryStatus }, { "battalion", new Dictionary<string, object> { { "b_pid", 1 }, { "a_pid", 1 } } } };
 			host.Server.Replies["quest/play/restart/"] = restart;
 			QuestTests.OpenEventQuests(host);
+			var scenes = new List<SceneId>();
+			host.Game.SceneChanged += scenes.Add;
 			host.Game.Call("QuestRestartConfirmPopup", "OnClickRestart");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult, 20f), "result");
+			Assert.Equal(retryStatus == 2, scenes.Contains(SceneId.Battle));
 			Assert.Contains("quest/play/restart/", host.Urls);
 			Assert.DoesNotContain("quest/play/next/", host.Urls);
 			Assert.DoesNotContain("quest/play/boss/", host.Urls);

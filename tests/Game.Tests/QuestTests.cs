@@ -115,7 +115,10 @@ namespace Game.Tests
 			host.Game.Wait(0.5f);
 			Assert.False(Page<PopupEventQuestSupportSelect>("supportPopup").gameObject.activeSelf && Page<PopupEventQuestSupportSelect>("supportPopup").transform.localPosition.x == 0);
 			Assert.Null(Page<PopupEventQuestConfirm>("questPopup").GetComponentInParent<EventQuestArea>().GetAreaData().selectedQuest);
-			Assert.Equal("Clear Goblin Camp", Text(host, "EventQuestSelect/lockInfoDetail"));
+			Assert.Equal("Clear Goblin Camp", Text(host, "EventQuestSelect/lockInfo/lockInfoDetail"));
+			// A tap elsewhere hides the terms.
+			locked.OnClickOther();
+			Assert.Null(Text(host, "lockInfoDetail"));
 		}
 
 		[Fact]
@@ -130,7 +133,7 @@ namespace Game.Tests
 			Assert.True(areas[2].lockMask.activeSelf);
 			Assert.False(areas[2].GetComponent<BoxCollider>().enabled);
 			areas[2].OnDownLock();
-			Assert.Equal("Clear Storm Peak\nRank 20 or above", Text(host, "EventQuestSelect/lockInfoDetail").Replace("\r", ""));
+			Assert.Equal("Clear Storm Peak\nRank 20 or above", Text(host, "EventQuestSelect/lockInfo/lockInfoDetail").Replace("\r", ""));
 		}
 
 		/// <summary>Slime Meadow costs more quest points than are left: the recovery opens.</summary>
@@ -256,6 +259,43 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuest && GameObject.Find("EventQuest/questPopup") != null), "quest list");
 			var rows = GameObject.Find("EventQuest/questPopup").GetComponentsInChildren<QuestSelectItem>();
 			Assert.Equal(new[] { "Windy Ridge" }, rows.Select(r => r.Data.name));
+		}
+
+		[Fact]
+		public void SpecialQuestIsChosenFromTheSpecialListWithABattalion()
+		{
+			using var host = LogIn();
+			// As the end of a special quest sends its player to the special quests.
+			SceneManager.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = true });
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect && Areas().Length > 0), "special areas");
+			Assert.Equal("1", host.Request("quest/eventarea/")["special"]);
+			Areas()[0].OnTap();
+			host.Game.Wait(0.5f);
+			Assert.Equal(new[] { "Flame Trial", "Ember Trial" }, Quests().Select(r => r.Data.name));
+			// A special quest that cannot be played today is not chosen.
+			Tap(Quests()[1]);
+			host.Game.Wait(0.5f);
+			Assert.Null(Find<PopupSpecialQuestConfirm>());
+			Tap(Quests()[0]);
+			host.Game.Wait(0.5f);
+			// The battalions instead of support users and a party.
+			Assert.Equal(new[] { "First Legion", "PARTY_BATTALION_FORMAT" }, Texts(host, "partyBnName"));
+			host.Game.Call("PopupSpecialQuestConfirm", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPlay && host.Urls.Contains("quest/play/start/")), "QuestPlay");
+			var start = host.Request("quest/play/start/");
+			Assert.Equal("4001", start["qid"].ToString());
+			Assert.Equal("1", start["pgid"].ToString());
+			Assert.Equal("0", start["uid"]);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
+		public void AreaScreenReturnsToTheChapters()
+		{
+			using var host = new Host();
+			OpenArea(host);
+			host.Game.Call("QuestArea", "OnClickReturn");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest && Object.FindObjectOfType<QuestChapterInfo>() != null), "chapters");
 		}
 
 		[Fact]
