@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Gacha top scene: the draws on offer ("gacha/"), one GachaListItem each, the stamp card a
-/// draw's sheet opens, and the result of a draw.
+/// draw's sheet opens, the confirmation a draw may ask for, and the result of a draw.
 /// </summary>
 public class Gacha : MonoBehaviour
 {
@@ -23,6 +23,8 @@ public class Gacha : MonoBehaviour
 	private GachaStamp stamp;
 	[SerializeField]
 	private GachaResult result;
+	[SerializeField]
+	private ConfirmPopup confirmPopup;
 
 	private GachaData.GachaTopData topData;
 	private List<GachaListItem> items = new List<GachaListItem>();
@@ -33,6 +35,7 @@ public class Gacha : MonoBehaviour
 		main.gameObject.SetActive(false);
 		loaders = new BonusData.Loaders(loader);
 		result.onFinished = OnFinishedResult;
+		confirmPopup.Hide();
 	}
 
 	public void OnStartScene(object param)
@@ -79,10 +82,24 @@ public class Gacha : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A draw button's table: sends the draw, then shows the cards and bonus of the reply. The reply's
-	/// "player" updates the player's currencies (ApplicationManager).
+	/// A draw button's table: a gacha that asks for it ("preconfirm") is confirmed first.
 	/// </summary>
 	private void OnExecute(GachaData.GachaTable data)
+	{
+		if (data.gacha.isPreConfirm)
+		{
+			confirmPopup.onClickYes = () => { Execute(data); return true; };
+			confirmPopup.Show();
+			return;
+		}
+		Execute(data);
+	}
+
+	/// <summary>
+	/// Sends the draw, then shows the cards and bonus of the reply. The reply's "player" updates the
+	/// player's currencies (ApplicationManager).
+	/// </summary>
+	private void Execute(GachaData.GachaTable data)
 	{
 		// The first commit names no URL for the draw: "gacha/exec/", as shop/luckybox/exec/.
 		ProtocolService.DefaultService request = new ProtocolService.DefaultService();

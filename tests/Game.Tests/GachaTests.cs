@@ -130,7 +130,15 @@ namespace Game.Tests
 			var reply = Data("gacha/exec/");
 			((Dictionary<string, object>)reply["param"]).Remove("addbonus");
 			host.Server.Replies["gacha/exec/"] = reply;
+			// The premium gacha asks first: "no" sends nothing, "yes" the draw.
 			TapDraw(Items()[0], "multi");
+			var confirm = WaitFind<ConfirmPopup>(host);
+			confirm.OnClickNo();
+			host.Game.Wait(0.5f);
+			Assert.DoesNotContain("gacha/exec/", host.Urls);
+			TapDraw(Items()[0], "multi");
+			host.Game.Call("ConfirmPopup", "OnClickYes");
+			Assert.False(confirm.gameObject.activeSelf);
 			var result = Result();
 			Assert.True(host.WaitFor(() => result.gameObject.activeSelf));
 			var sent = host.Request("gacha/exec/");
@@ -158,6 +166,7 @@ namespace Game.Tests
 			// Not enough coins: the server answers the draw with an error status.
 			host.Server.Replies["gacha/exec/"] = Map(("header", Map(("status", "1"), ("errorcode", "E3001"), ("errordesc", "Not enough coins."))));
 			TapDraw(Items()[0], "single");
+			host.Game.Call("ConfirmPopup", "OnClickYes");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
 			Assert.True(host.WaitFor(() => Label("Alert/errorDescLabel") == "Not enough coins."));
 			Assert.False(Result().gameObject.activeSelf);
