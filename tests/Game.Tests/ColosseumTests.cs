@@ -91,8 +91,12 @@ namespace Game.Tests
 			Assert.Equal("100002", battle["uid"]);
 			Assert.Equal("2", battle["pid"]);
 			Assert.Equal("1", battle["mainpid"]);
-			// The reply holds no battle to play: the colosseum top opens again.
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && host.Urls.Count(u => u == "colosseum/top/") == 2));
+			// The reply's battle plays against the opponent's characters (named from the master), then the colosseum top opens again.
+			BattleAnimation shown = null;
+			Assert.True(host.WaitFor(() => (shown = Object.FindObjectsOfType<BattleAnimation>().FirstOrDefault(b => b.enemies.Count > 0)) != null), "battle");
+			Assert.Equal(new[] { "Bram", "Aria" }, shown.enemies.Values.Select(c => c.Data.name));
+			Assert.Equal("Kaito", Label("Battle/battleAnimation/enemyName"));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && host.Urls.Count(u => u == "colosseum/top/") == 2, 30f));
 		}
 
 		[Fact]
