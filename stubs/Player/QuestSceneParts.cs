@@ -2,7 +2,7 @@
 // cannot tell from the controllers' fields – the quest scene's music, the event quest screen's
 // unlock popup pointing at the screen's own area list (not a blank one of its own), its lock
 // terms inside the lock info, its pages and their links (with the special quests' battalion
-// page), the area screen's party pages in their scroll view with their toggles, the result's card
+// page), the quest field's party slots with the support's, the area screen's party pages in their scroll view with their toggles, the result's card
 // rows, opened-content rows and the bar tweens' callbacks, and the battle's skip animation's
 // callback.
 using System.Collections;
@@ -46,6 +46,15 @@ namespace Player
 					selector.partyToggles = Enumerable.Range(0, 5).Select(i => Part<UIToggle>(selector, i.ToString(), t => t.gameObject.AddComponent<BoxCollider>())).ToList();
 					break;
 				}
+				case "QuestPlay":
+				{
+					// The party's five slots and the support's, in the party row, each an icon that can be dragged.
+					var play = root.GetComponent<QuestPlay>();
+					for (int i = 0; i < 5; i++) play.chars.Add(Part<QuestPlayChar>(play.party.transform, "char" + i, Draggable));
+					play.support.transform.SetParent(play.party.transform, false);
+					Draggable(play.support);
+					break;
+				}
 				case "QuestResult":
 					QuestResult(root.GetComponent<global::QuestResult>());
 					break;
@@ -57,6 +66,13 @@ namespace Player
 					break;
 				}
 			}
+		}
+
+		/// <summary>A slot whose icon can be dragged: it draws in a panel of its own.</summary>
+		static void Draggable(Component slot)
+		{
+			slot.gameObject.AddComponent<UIPanel>();
+			slot.gameObject.AddComponent<DragDropIcon>();
 		}
 
 		/// <summary>The pages as the scene links them: areas, quests, then the support users and the

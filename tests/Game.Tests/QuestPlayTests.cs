@@ -41,11 +41,11 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			StartQuest(host);
-			Assert.Equal("Cyra", Text(host, "QuestPlay/support/icon/name"));
+			Assert.Equal("Cyra", Text(host, "QuestPlay/party/support/icon/name"));
 			Assert.Equal("Goblin Camp", Text(host, "QuestPlay/menu/questDetail/questName"));
 			// One outcome asked per stop (battle, treasure, battle), each with the party order.
 			Assert.True(PlayUntil(host, () => host.Urls.Count(u => u == "quest/play/next/") == 3), "third stop");
-			Assert.True(host.Request("quest/play/next/").ContainsKey("cids"));
+			Assert.Equal(new object[] { "c-1", "c-2", "0", "0", "0", "c-200001" }, (object[])host.Request("quest/play/next/")["cids"]);
 			// Three outcomes of 250 gran each.
 			Assert.True(PlayUntil(host, () => Text(host, "QuestPlay/gran") == "32,750"), "gran");
 			Assert.True(PlayUntil(host, () => host.Urls.Contains("quest/play/boss/")), "boss");
