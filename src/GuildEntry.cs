@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The guild entry screen (for a player without a guild): it opens on the search popup with the
-/// guilds the server offers. Its popups load through the shared loader and build their rows from
+/// The guild entry screen: it asks the server for the player's guild state; a player in a guild
+/// goes on to the guild home with that reply, one without sees the search popup with the guilds
+/// the server offers. Its popups load through the shared loader and build their rows from
 /// guildPrefab; the scout count badge shows how many guilds have scouted the player.
 /// </summary>
 public class GuildEntry : MonoBehaviour
@@ -34,11 +35,36 @@ public class GuildEntry : MonoBehaviour
 	public void OnStartScene(object param)
 	{
 		ProtocolService.DefaultService service = new ProtocolService.DefaultService();
+		service.url = "guild/";
+		service.onRecieveResponse += OnReceiveEntry;
+		service.isLoading = false;
+		ProtocolManager.Request(service);
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
+	}
+
+	/// <summary>
+	/// A nonzero "status" means the player is in a guild: the reply is the guild home's start param.
+	/// </summary>
+	public void OnReceiveEntry(ProtocolService.ProtocolServiceBase service)
+	{
+		IDictionary<string, object> param = service.responseObject.param;
+		object value;
+		if (param.TryGetValue("status", out value) && int.Parse(value.ToString()) != 0)
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildHome, param);
+			return;
+		}
+		UpdateScoutCount(new GuildData.GuildEntryData(param).scoutCount);
+		RequestSearch();
+	}
+
+	private void RequestSearch()
+	{
+		ProtocolService.DefaultService service = new ProtocolService.DefaultService();
 		service.url = "guild/search/";
 		service.onRecieveResponse += OnReceiveSearch;
 		service.isLoading = false;
 		ProtocolManager.Request(service);
-		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
 	}
 
 	public void OnReceiveSearch(ProtocolService.ProtocolServiceBase service)

@@ -9,45 +9,22 @@ using static Game.Tests.Util;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The guild: the entry screen My Page opens (its guild search, a guild's detail, applying to it),
-	/// the guild actions of another player's profile (invite, approve, remove, bookmark), and the
-	/// guild home with its members, chat and disbanding.
-	/// No SceneId names the guild home, and no line of the game opens it, so it is built here as its
-	/// scene file would hold it and started with the guild info it reads.
+	/// The guild: the entry screen My Page opens (the player's guild state; for one without a guild its
+	/// search, a guild's detail, applying to it), the guild actions of another player's profile
+	/// (invite, approve, remove, bookmark), and the guild home a guild member goes on to, with its
+	/// members, chat, events, tournament rewards and disbanding.
 	/// </summary>
 	public class GuildTests
 	{
-		/// <summary>The guild home's start param: a guild (status 1) with its info and members.</summary>
-		static Dictionary<string, object> HomeParam()
-		{
-			return Map(("status", 1), ("event", 1), ("guildinfo", Map(
-				("gid", "501"),
-				("members", new object[]
-				{
-					Map(("uid", "100001"), ("name", "Player One"), ("role", 1), ("mid", 1003), ("attr", 3), ("rare", 4)),
-					Map(("uid", "100002"), ("name", "Kaito"), ("role", 2), ("mid", 1002), ("attr", 2), ("rare", 2)),
-				}),
-				("leaved", new object[] { Map(("uid", "100011"), ("name", "Ken"), ("mid", 1001), ("attr", 1), ("rare", 3)) }),
-				("mystamps", new object[] { 1, 2 }),
-				("atlases", new object[] { 1 }))));
-		}
+		/// <summary>The guild state of a player without a guild, scouted by two guilds.</summary>
+		static Dictionary<string, object> NoGuild() { return Map(("status", 0), ("scoutcnt", 2)); }
 
-		/// <summary>The guild home with its three latest-message rows and its chat rows, started.</summary>
+		/// <summary>The guild home My Page's guild button leads a guild member to, once its chat log is shown.</summary>
 		static GuildHome Home(Host host)
 		{
-			var go = Engine.CreatePlaceholder("GuildHome", true);
-			go.SetActive(false);
-			var home = go.AddComponent<GuildHome>();
-			home.topMessages = Enumerable.Range(0, 3).Select(i =>
-			{
-				var row = new GameObject("TopMessage" + i).AddComponent<GuildHomeTopMessage>();
-				row.transform.SetParent(go.transform, false);
-				Engine.Fill(row);
-				return row;
-			}).ToList();
-			SocialSceneParts.ChatRows(Get(home.chatRoom, "chatPopup"));
-			go.SetActive(true);
-			home.OnStartScene(HomeParam());
+			host.Game.Call("MyPage", "OnPressMenu", "Guild");
+			Open(host, SceneId.GuildHome);
+			var home = Find<GuildHome>();
 			Assert.True(host.WaitFor(() => ((GameObject)Get(home, "main")).activeSelf), "guild home; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(0.5f);
 			return home;
@@ -71,9 +48,11 @@ namespace Game.Tests
 
 		static PopupMessageDialog Dialog(PopupGuildConfirm popup) { return (PopupMessageDialog)Get(popup, "msgDialog"); }
 
-		/// <summary>The entry screen My Page's guild button opens, once its search rows are built.</summary>
+		/// <summary>The entry screen My Page's guild button opens for a player without a guild, once its
+		/// search rows are built.</summary>
 		static GuildEntry Entry(Host host)
 		{
+			host.Server.Replies["guild/"] = NoGuild();
 			host.Game.Call("MyPage", "OnPressMenu", "Guild");
 			Open(host, SceneId.GuildEntry);
 			return Find<GuildEntry>();
@@ -99,8 +78,9 @@ namespace Game.Tests
 		public void TheEntryScreenListsTheGuildsFoundAndShowsOnesDetail()
 		{
 			using var host = LogIn();
-			Entry(host);
-			Assert.Contains("guild/search/", host.Urls);
+			var entry = Entry(host);
+			Assert.Equal(new[] { "guild/", "guild/search/" }, host.Urls.Where(u => u.StartsWith("guild/")));
+			Assert.Equal("2", Text(Get(entry, "scoutNum"), "_label"));
 			Assert.Equal(new[] { "Dawn Lancers", "Quiet Harbor", "Iron Wolves" }, SearchRows());
 			var detail = TapGuild("Quiet Harbor");
 			Assert.Empty(SearchRows());
@@ -213,10 +193,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GuildHomeShowsTheLatestChatNewestFirst()
+		public void AGuildMemberGoesOnToTheGuildHomeWithTheLatestChatNewestFirst()
 		{
 			using var host = LogIn();
 			var home = Home(host);
+			Assert.DoesNotContain("guild/search/", host.Urls);
 			Assert.Equal("501", host.Request("guild/chatlog/")["gid"]);
 			// The one who left keeps a name; the player's own words come first.
 			Assert.Equal(new[] { "Player One: On my way.", "Kaito: Let's take field 4!", "Ken: Good luck, everyone." }, TopMessages(home));
@@ -241,8 +222,7 @@ namespace Game.Tests
 		{
 			using var host = LogIn();
 			var home = Home(host);
-			home.chatRoom.gameObject.SetActive(true);
-			Invoke(home.chatRoom, "Show");
+			host.Game.Tap("ChatButton");
 			var popup = Get(home.chatRoom, "chatPopup");
 			Assert.Equal("GLD_GUILD_CHAT_1", Text(popup, "titleLabel"));
 			((UIInputEx)Get(popup, "input")).value = "Field 4 is ours";
@@ -268,8 +248,44 @@ namespace Game.Tests
 			Assert.Contains("guild/delete/", host.Urls);
 			var dialog = (GuildMessageDialog)Get(breakup, "msgDialog");
 			Assert.Equal("GLD_BROKE_UP", dialog.labelMessage.text);
+			host.Server.Replies["guild/"] = NoGuild();
 			dialog.OnTapOk();
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+			Open(host, SceneId.GuildEntry);
+			Assert.Contains("guild/search/", host.Urls);
+		}
+
+		[Fact]
+		public void TheEventListShowsTheGuildsEventsAndOneOpensItsScene()
+		{
+			using var host = LogIn();
+			var home = Home(host);
+			home.OnClickEventButton();
+			host.Game.Wait(1f);
+			Assert.Contains("guild/event/", host.Urls);
+			Assert.False(((GameObject)Get(home, "topContents")).activeSelf);
+			var rows = FindAll<GuildEventItem>();
+			Assert.Equal(new[] { "51", "31", "11", "21" }, rows.Select(r => At<string>(r, "_data", "eventId")));
+			// The last row has no bottom line; an event that is not open shows its button greyed.
+			Assert.Equal(new[] { true, true, true, false }, rows.Select(r => ((GameObject)Get(r, "bottomLine")).activeSelf));
+			Assert.False(((Commons.LongTap)Get(rows[3], "eventBtn")).isEnabled);
+			rows[1].OnTapEvent();
+			Open(host, SceneId.ShareEvent);
+		}
+
+		[Fact]
+		public void TheTournamentRewardsAreShownAndReceived()
+		{
+			using var host = LogIn();
+			var home = Home(host);
+			var popup = (GuildTournamentRewardsPopup)Get(home, "tournamentRewardPopup");
+			Assert.True(popup.gameObject.activeSelf);
+			var row = Find<GuildTournamentRankerPrefab>();
+			Assert.Equal("Kaito", Text(row, "rankerName"));
+			Assert.Equal("Wins 12", Text(row, "rankerPoint"));
+			popup.OnClickReceiveButton();
+			host.Game.Wait(1f);
+			Assert.Contains("guild/tournamentreward/", host.Urls);
+			Assert.Equal("5 Stamina Potions were sent to your present box.", At<UILabel>(popup, "recievedPopup", "resultLabel").text);
 		}
 
 		// ---- the rules they rest on ----
@@ -334,6 +350,7 @@ namespace Game.Tests
 		{
 			using var host = LogIn();
 			host.Server.Replies["guild/approval/"] = Map(("status", 3));
+			host.Server.Replies["guild/"] = NoGuild();
 			var popup = GuildPopup(host, "Mina");
 			popup.OnClickOk();
 			host.Game.Wait(1f);
@@ -347,8 +364,10 @@ namespace Game.Tests
 			using var host = LogIn();
 			var home = Home(host);
 			host.Server.Replies["guild/member/"] = Map(("status", 1));
+			host.Server.Replies["guild/"] = NoGuild();
 			home.OnClickGuildMember();
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildEntry));
+			Open(host, SceneId.GuildEntry);
+			Assert.Equal(3, SearchRows().Count);
 		}
 
 		[Fact]
