@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace GuildBattle
 {
 	/// <summary>
@@ -12,5 +14,30 @@ namespace GuildBattle
 		public int num;
 		public MasterData.Item master;
 		public UseItem item;
+
+		public ItemInfo(IDictionary<string, object> data)
+		{
+			object obj;
+			if (data.TryGetValue("category", out obj))
+			{
+				category = (BonusData.ITEMCATEGORY)int.Parse(obj.ToString());
+			}
+			if (data.TryGetValue("type", out obj))
+			{
+				type = int.Parse(obj.ToString());
+			}
+			if (data.TryGetValue("mid", out obj))
+			{
+				mid = int.Parse(obj.ToString());
+			}
+			if (data.TryGetValue("num", out obj))
+			{
+				num = int.Parse(obj.ToString());
+			}
+			if (category == BonusData.ITEMCATEGORY.ITEM)
+			{
+				master = MonoSingleton<DataManager>.instance.getItemData(mid);
+			}
+		}
 	}
 }

@@ -11,44 +11,27 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The guild battle screen: entry, the status it polls, the log, battles and chains against
-	/// another guild, and the results. No SceneId names it and no line of the game opens it, so it is
-	/// built here as its scene file would hold it (five guild emblems named 0 to 4, the party's three
-	/// icons, the member choice's icons) and started as a scene is.
+	/// another guild, the results, and its popups (the own guild's effects, the members, the items).
+	/// It is opened as a guild member reaches it: My Page's guild button, the guild home's event list,
+	/// and the guild battle's event row.
 	/// </summary>
 	public class GuildBattleTests
 	{
+		static void Enter(Host host)
+		{
+			host.Game.Call("MyPage", "OnPressMenu", "Guild");
+			Assert.True(host.WaitFor(() => Find<GuildHome>() != null && ((GameObject)Get(Find<GuildHome>(), "main")).activeSelf), "guild home; errors: " + string.Join("\n", host.Errors));
+			Find<GuildHome>().OnClickEventButton();
+			Assert.True(host.WaitFor(() => Find<GuildEventItem>() != null));
+			Find<GuildEventItem>().OnTapEvent();
+		}
+
 		static Screen Open(Host host)
 		{
-			var go = Engine.CreatePlaceholder("GuildBattle", true);
-			go.SetActive(false);
-			var screen = go.AddComponent<Screen>();
-			var guilds = (List<GuildIcon>)Get(screen, "guilds");
-			for (int i = 0; i < 5; i++)
-			{
-				var icon = new GameObject(i.ToString()).AddComponent<GuildIcon>();
-				icon.transform.SetParent(go.transform, false);
-				icon.homeType = i == 0 ? GuildIcon.TYPE.PLAYER : GuildIcon.TYPE.ENEMY;
-				Engine.Fill(icon);
-				guilds.Add(icon);
-			}
-			var party = (List<Screen.CharaIconInfo>)Get(screen, "charIcons");
-			for (int i = 0; i < 3; i++)
-			{
-				var slot = new Screen.CharaIconInfo { icon = Part<PlainCharacterIcon>(screen, "Chara" + i), slider = Part<UISlider>(screen, "Slider" + i), battle = new GameObject("Battle" + i) };
-				slot.slider.gameObject.SetActive(false);
-				slot.battle.SetActive(false);
-				party.Add(slot);
-			}
-			var select = (GuildBattleSelect)Get(screen, "selectPopup");
-			var icons = (List<PlainCharacterIcon>)Get(select, "icons");
-			for (int i = 0; i < 3; i++) icons.Add(Part<PlainCharacterIcon>(select, "Icon" + i));
-			select.gameObject.SetActive(false);
-			((GuildBattleConfirm)Get(screen, "confirmPopup")).gameObject.SetActive(false);
-			go.SetActive(true);
-			screen.OnStartScene(new object());
-			Assert.True(host.WaitFor(() => ((GameObject)Get(screen, "mainPanel")).activeSelf), "guild battle; errors: " + string.Join("\n", host.Errors));
+			Enter(host);
+			Assert.True(host.WaitFor(() => Find<Screen>() != null && ((GameObject)Get(Find<Screen>(), "mainPanel")).activeSelf), "guild battle; errors: " + string.Join("\n", host.Errors));
 			host.Game.Wait(0.2f);
-			return screen;
+			return Find<Screen>();
 		}
 
 		static GuildIcon Icon(Screen screen, int i) { return ((List<GuildIcon>)Get(screen, "guilds"))[i]; }
@@ -161,7 +144,66 @@ namespace Game.Tests
 			Assert.Equal(0, chain.data.rcode);
 		}
 
+		[Fact]
+		public void AnEffectChosenInTheGuildsDetailIsStarted()
+		{
+			using var host = LogIn();
+			var screen = Open(host);
+			screen.OnPressGuildIcon(Icon(screen, 0));
+			var detail = (GuildBattleDetail)Get(screen, "deailPopup");
+			Assert.Equal("Dawn Riders", Text(detail, "nameLabel"));
+			var rows = FindAll<MiracleItem>();
+			Assert.Equal(new[] { "Blessing of Dawn", "Iron Wall", "Starfall" }, rows.Select(r => Text(r, "nameLabel")));
+			Assert.Equal(new[] { "100", "100", "0" }, ((List<UILabel>)Get(rows[1], "mpLabel")).Select(l => l.text));
+			rows[0].OnPressButton();
+			host.Game.Wait(0.5f);
+			Assert.Equal("1", host.Request("guildbattle/effect/start/")["efid"]);
+			Assert.False(detail.gameObject.activeSelf);
+			Assert.True(((GuildBattleMiracleResult)Get(screen, "miraclePopup")).gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheMembersPopupListsTheGuildsMembers()
+		{
+			using var host = LogIn();
+			var screen = Open(host);
+			screen.OnPressButton(Button("member"));
+			host.Game.Wait(0.5f);
+			var rows = FindAll<MemberItem>();
+			Assert.Equal(new[] { "Player One", "Kaito", "Aoi" }, rows.Select(r => Text(r, "nameLabel")));
+			Assert.Equal("580pt", Text(rows[1], "pointLabel"));
+			// Aoi has not entered the battle.
+			Assert.Equal(new[] { false, false, true }, rows.Select(r => ((GameObject)Get(r, "maskPanel")).activeSelf));
+		}
+
+		[Fact]
+		public void TheItemPopupShowsTheUsableItems()
+		{
+			using var host = LogIn();
+			var screen = Open(host);
+			screen.OnPressButton(Button("item"));
+			host.Game.Wait(0.5f);
+			var items = FindAll<UseItem>();
+			Assert.Equal(new[] { "Stamina Potion", "Gold Key" }, items.Select(i => Text(i, "name")));
+			// An item out of stock stays listed, its button off.
+			Assert.Equal(new[] { true, false }, items.Select(i => ((Commons.LongTap)Get(i, "button")).isEnabled));
+		}
+
 		// ---- the rules they rest on ----
+
+		[Fact]
+		public void AnEffectTheGuildCannotPayForIsNotStarted()
+		{
+			using var host = LogIn();
+			var screen = Open(host);
+			screen.OnPressGuildIcon(Icon(screen, 0));
+			var starfall = FindAll<MiracleItem>()[2];
+			Assert.True(starfall.disable);
+			starfall.OnPressButton();
+			host.Game.Wait(0.5f);
+			Assert.DoesNotContain("guildbattle/effect/start/", host.Urls);
+			Assert.True(((GuildBattleDetail)Get(screen, "deailPopup")).gameObject.activeSelf);
+		}
 
 		[Fact]
 		public void AMemberStillCoolingDownCannotBeSent()
@@ -178,9 +220,7 @@ namespace Game.Tests
 		{
 			using var host = LogIn();
 			host.Server.Replies["guildbattle/entry/"] = Map(("rcode", 1));
-			var go = Engine.CreatePlaceholder("GuildBattle", true);
-			var screen = go.AddComponent<Screen>();
-			screen.OnStartScene(new object());
+			Enter(host);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.GuildBattleFinish));
 		}
 
