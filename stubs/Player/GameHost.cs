@@ -97,7 +97,19 @@ namespace Player
 			var types = typeof(SceneRoot).Assembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
 			var type = types.FirstOrDefault(t => t.FullName == cls) ?? types.FirstOrDefault(t => t.Name == cls);
 			if (type == null) Debug.LogWarning("scene " + name + " has no controller in the build");
+			// A class holding only a BootParam (or names) is no controller: nothing of it starts the scene.
+			else if (!Starts(type)) Debug.LogWarning("scene " + name + " has no controller in the build (" + type.Name + " holds nothing that starts it)");
 			BuildScene(name, id, type);
+		}
+
+		/// <summary>Whether the class has what starts a scene's controller: the OnStartScene that SceneManager
+		/// sends, or the Awake/Start/OnEnable that the engine calls.</summary>
+		static bool Starts(Type type)
+		{
+			for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var m in new[] { "OnStartScene", "Awake", "Start", "OnEnable" })
+					if (t.GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null) return true;
+			return false;
 		}
 
 		/// <summary>Runs one frame and tells of a scene change.</summary>
