@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Item detail screen (SceneId.ItemDetail). Callers open it with the item's master id.
+/// Item detail screen (SceneId.ItemDetail). Callers open it with the item's master id; it shows the
+/// item's picture, name and description from the master, as the quest point recovery shows an item.
 /// </summary>
 public class ItemDetail : MonoBehaviour
 {
@@ -21,5 +22,41 @@ public class ItemDetail : MonoBehaviour
 		public BootParam(string mid, bool announce = false) : this(int.Parse(mid), announce)
 		{
 		}
+	}
+
+	[SerializeField]
+	private AssetBundleLoader loader;
+	[SerializeField]
+	private UITexture itemIllust;
+	[SerializeField]
+	private UILabel itemName;
+	[SerializeField]
+	private UILabel itemDesc;
+
+	private BootParam bootParam;
+
+	public void OnStartScene(object param)
+	{
+		this.bootParam = param as BootParam;
+		this.loader.Add("item_illust/" + this.bootParam.mid);
+		EventDelegate.Set(this.loader.onLoad, this.OnLoadAsset);
+		this.loader.Load();
+	}
+
+	public void OnLoadAsset()
+	{
+		MasterData.Item item = MonoSingleton<DataManager>.instance.getItemData(this.bootParam.mid);
+		this.itemIllust.mainTexture = this.loader.LoadObject("item_illust/" + this.bootParam.mid, "N.png") as Texture2D;
+		// An announced reward set (the copsmelled event's set_id) has no item master: only its picture shows.
+		if (item != null)
+		{
+			this.itemName.text = item.name;
+			this.itemDesc.text = item.desc;
+		}
+	}
+
+	public void OnClickClose()
+	{
+		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.ItemDetail);
 	}
 }

@@ -139,7 +139,8 @@ namespace Game.Tests
 			host.Game.Call("Alert", "OnPressRetry");
 			Assert.True(SceneManager.instance.isLoadingActive);
 			Assert.True(host.WaitFor(() => !SceneManager.instance.isLoadingActive));
-			Assert.Equal(2, host.Urls.Count(u => u == "announce/url/"));
+			// The news after the login, the help page and its retry.
+			Assert.Equal(3, host.Urls.Count(u => u == "announce/url/"));
 			Assert.Equal("Help", Label("CommonWebView/titleLabel"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.CommonWebView));
 		}
