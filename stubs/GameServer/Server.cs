@@ -3,9 +3,14 @@
 // params in data/<url>.json plus header {status: "0"}, or an empty param map where no file
 // exists. "{server}" in a data file stands for this listener's address, "{param.<name>}" for the
 // request's param of that name (a reply that echoes it, e.g. a mode); data/<url>@<name>=<value>.json,
-// where it exists, answers a request whose param <name> is <value>. The asset host serves
-// assets/<bundle> as a JSON map of the files in data/assets/<bundle>/ (asset name -> text), an
-// empty map for a bundle it lacks, and assets/filelist.json listing the bundles it has.
+// where it exists, answers a request whose param <name> is <value> (or, for an array param, holds
+// <value>). data/<url>@after=<other>.json (<other> a URL with '.' for '/') holds fields added to the
+// reply to the first request to <url> after each request to <other>, a map's fields to the reply's
+// map (e.g. the first home/ after a login). In a reply, an array ["{each.<name>}", {<item>: <entry>,
+// ...}] stands for the map's entries for the items of the request's array param <name>, in its
+// order (a reply that lists what was sent). The asset host serves assets/<bundle> as a JSON map of
+// the files in data/assets/<bundle>/ (asset name -> text), an empty map for a bundle it lacks, and
+// assets/filelist.json listing the bundles it has.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +28,10 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly string dataDir = Path.Combine(AppContext.BaseDirectory, "data");
 		readonly Thread thread;
+		/// <summary>The data/&lt;url&gt;@after=&lt;other&gt;.json files, by &lt;other&gt;.</summary>
+		readonly ILookup<string, string> after;
+		/// <summary>The @after files armed for the next request to a URL (without its trailing slash).</summary>
+		readonly Dictionary<string, string> armed = new Dictionary<string, string>();
 
 		/// <summary>This listener's address, with a trailing slash: the game's domain.</summary>
 		public string Url { get; }
@@ -39,6 +48,8 @@ namespace GameServer
 			Url = "http://127.0.0.1:" + port + "/";
 			listener.Prefixes.Add(Url);
 			listener.Start();
+			after = (Directory.Exists(dataDir) ? Directory.GetFiles(dataDir, "*@after=*.json", SearchOption.AllDirectories) : new string[0])
+				.ToLookup(f => Path.GetFileNameWithoutExtension(f).Split("@after=")[1].Replace('.', '/'));
 			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
 			thread.Start();
 		}
@@ -90,12 +101,21 @@ namespace GameServer
 			var param = input.Length == 0 ? new Dictionary<string, object>()
 				: (Dictionary<string, object>)new MsgPack.ObjectPacker().Unpack(typeof(Dictionary<string, object>), input.ToArray());
 			Dictionary<string, object> reply;
+			string once;
 			lock (Requests)
 			{
 				Requests.Add((url, param));
 				reply = Replies.TryGetValue(url, out var set) ? set : null;
+				string key = url.TrimEnd('/');
+				armed.Remove(key, out once);
+				foreach (var file in after[key])
+					armed[Path.GetRelativePath(dataDir, file).Replace('\\', '/').Split("@after=")[0]] = file;
 			}
-			reply = reply ?? ReadData(DataFile(url, param), param) ?? new Dictionary<string, object>();
+			if (reply == null)
+			{
+				reply = ReadData(DataFile(url, param), param) ?? new Dictionary<string, object>();
+				if (once != null) Add(reply, ReadData(once, param));
+			}
 			if (!(reply.TryGetValue("header", out var h) && h is Dictionary<string, object> header))
 				reply["header"] = header = new Dictionary<string, object>();
 			if (!header.ContainsKey("status")) header["status"] = "0";
@@ -103,25 +123,55 @@ namespace GameServer
 			return new MsgPack.ObjectPacker().Pack(reply);
 		}
 
-		/// <summary>data/&lt;url&gt;@&lt;name&gt;=&lt;value&gt;.json where a param of the request picks such a variant
-		/// (a reply that differs by mode, e.g. cid "0" for an equipment), else data/&lt;url&gt;.json.</summary>
+		/// <summary>Adds the fields to the reply; a map adds its fields to the reply's map of that name.</summary>
+		static void Add(Dictionary<string, object> reply, Dictionary<string, object> fields)
+		{
+			foreach (var field in fields)
+				if (field.Value is Dictionary<string, object> map && reply.TryGetValue(field.Key, out var had) && had is Dictionary<string, object> into) Add(into, map);
+				else reply[field.Key] = field.Value;
+		}
+
+		/// <summary>data/&lt;url&gt;@&lt;name&gt;=&lt;value&gt;.json where a param of the request (or an item of an
+		/// array param) picks such a variant (a reply that differs by mode, e.g. cid "0" for an
+		/// equipment), else data/&lt;url&gt;.json.</summary>
 		string DataFile(string url, Dictionary<string, object> param)
 		{
 			string file = Path.Combine(dataDir, url.TrimEnd('/'));
 			foreach (var p in param)
-			{
-				string variant = file + "@" + p.Key + "=" + Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture) + ".json";
-				if (File.Exists(variant)) return variant;
-			}
+				foreach (var value in p.Value is object[] items ? items : new[] { p.Value })
+				{
+					string variant = file + "@" + p.Key + "=" + Text(value) + ".json";
+					if (File.Exists(variant)) return variant;
+				}
 			return file + ".json";
 		}
+
+		static string Text(object value) { return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
 
 		Dictionary<string, object> ReadData(string file, Dictionary<string, object> param)
 		{
 			if (!File.Exists(file)) return null;
 			var text = File.ReadAllText(file).Replace("{server}", Url);
-			foreach (var p in param) text = text.Replace("{param." + p.Key + "}", Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture));
-			return (Dictionary<string, object>)FromJson(JsonDocument.Parse(text).RootElement);
+			foreach (var p in param) text = text.Replace("{param." + p.Key + "}", Text(p.Value));
+			return (Dictionary<string, object>)Each(FromJson(JsonDocument.Parse(text).RootElement), param);
+		}
+
+		/// <summary>The value with each ["{each.&lt;name&gt;}", map] in it replaced by the map's entries for
+		/// the items of the request's array param &lt;name&gt; (items the map lacks are left out).</summary>
+		public static object Each(object value, Dictionary<string, object> param)
+		{
+			if (value is Dictionary<string, object> map)
+			{
+				foreach (var key in map.Keys.ToList()) map[key] = Each(map[key], param);
+				return map;
+			}
+			if (!(value is object[] array)) return value;
+			if (array.Length == 2 && array[0] is string each && each.StartsWith("{each.") && array[1] is Dictionary<string, object> entries)
+			{
+				var items = param.TryGetValue(each.Substring(6).TrimEnd('}'), out var sent) && sent is object[] list ? list : new object[0];
+				return items.Select(Text).Where(entries.ContainsKey).Select(i => entries[i]).ToArray();
+			}
+			return array.Select(v => Each(v, param)).ToArray();
 		}
 
 		/// <summary>A JSON value as the game reads replies: maps, object[] arrays, int/long/double, string, bool.</summary>
