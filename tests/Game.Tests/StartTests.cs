@@ -12,7 +12,7 @@ namespace Game.Tests
 			using var host = Util.LogIn();
 			Assert.Equal(new[] { "auth/version/", "auth/zalvanor_login/", "auth/login/" }, host.Urls.GetRange(0, 3));
 			Assert.Equal("100001", host.Request("auth/zalvanor_login/")["zalvanor_id"]);
-			Assert.Equal("local-token", host.Request("auth/login/")["token"]);
+			Assert.Equal("local-key", host.Request("auth/login/")["token"]);
 			Assert.True(ProtocolManager.instance.isLoggedIn);
 			Assert.Equal("Player One", DataManager.instance.GetUserName());
 			Assert.Contains("home/", host.Urls);

@@ -71,22 +71,37 @@ namespace Game.Tests
 			Assert.Contains("Application.OpenURL " + host.Server.Url + "report/?uid=100001", logs);
 		}
 
+		/// <summary>Signs in with an account the server does not know: the title asks whether to skip the tutorial.</summary>
+		static Title SignInAsNew(Host host)
+		{
+			var title = BootToTitle(host);
+			host.Game.Call("DataManager", "OnZalvanorLogin", "200001,new-key");
+			host.Game.Tap("Title");
+			host.Game.Wait(1f);
+			Assert.Equal("200001", host.Request("auth/zalvanor_login/")["zalvanor_id"]);
+			Assert.True(((GameObject)Util.Get(title, "skipConfirmDialog")).activeSelf);
+			Assert.False(DataManager.instance.isNewAccount);
+			Assert.DoesNotContain("auth/login/", host.Urls);
+			return title;
+		}
+
 		/// <summary>A new account that skips the tutorial: the title asks for a name over itself.</summary>
 		static TutorialNickname OpenNameEntry(Host host)
 		{
-			host.Server.Replies["auth/zalvanor_login/"] = new Dictionary<string, object> { { "acc", "100001" }, { "token", "local-token" }, { "is_new_account", 1 } };
-			var login = Util.Data("auth/login/");
-			login["tutorial"] = 1;
-			host.Server.Replies["auth/login/"] = login;
-			BootToTitle(host);
-			host.Game.Tap("Title");
-			host.Game.Wait(0.5f);
-			host.Game.Tap("Title");
-			host.Game.Wait(1f);
-			Util.Find<Title>().OnSkipConfirm(Util.Button("OKBtn"));
+			SignInAsNew(host).OnSkipConfirm(Util.Button("OKBtn"));
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.TutorialNickname)));
 			host.Game.Wait(0.5f);
 			return Util.Find<TutorialNickname>();
+		}
+
+		[Fact]
+		public void NewAccountThatDoesNotSkipGoesToTheTutorial()
+		{
+			using var host = new Host();
+			SignInAsNew(host).OnSkipConfirm(Util.Button("CancelBtn"));
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Tutorial));
+			Assert.Equal("200001", host.Request("auth/login/")["acc"]);
+			Assert.Equal(Tutorial.PHASE.PHASE_1, ProtocolManager.instance.tutorial);
 		}
 
 		static void Enter(TutorialNickname entry, string name)
