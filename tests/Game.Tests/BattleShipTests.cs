@@ -7,11 +7,10 @@ namespace Game.Tests
 	/// <summary>The battleship event: top, entry, party battle, ranking and result.</summary>
 	public class BattleShipTests
 	{
-		/// <summary>Logs in (the debug menu shown) and opens the event from My Page's debug menu.</summary>
+		/// <summary>Logs in (the server's debug flag shows the debug menu) and opens the event from My Page's debug menu.</summary>
 		static Host Open(Dictionary<string, object> top = null)
 		{
-			var host = new Host();
-			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			var host = Util.LogIn();
 			if (top != null) host.Server.Replies["battleship/top/"] = top;
 			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("BattleShip"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.BattleShip));

@@ -95,6 +95,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDaysFirstLoginOpensTheSpecialBonusWhichHandsOnToTheWeeklyOne()
+		{
+			using var host = new Host();
+			host.LogIn(bonuses: true);
+			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.SpecialLoginBonus), 3f));
+			Assert.DoesNotContain(SceneId.WeeklyBonus, SceneManager.instance.sceneIds);
+			// What the special bonus screen's close calls.
+			Util.Invoke(Util.Find<MyPage>(), "OnOpenWeeklyBonus");
+			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.WeeklyBonus), 3f));
+			Assert.Equal(1, Util.List(Util.Get(Util.Find<MyPage>(), "loginBonusDatas")).Count);
+		}
+
+		[Fact]
 		public void CampaignPresentIsClaimedOnceAfterTheLogin()
 		{
 			using var host = new Host();

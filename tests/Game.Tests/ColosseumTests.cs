@@ -190,6 +190,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheEventButtonEntersFirstThenOpensTheEvent()
+		{
+			using var host = LogIn();
+			Assert.Equal("MYPG_SHINOU_ENTRY", Label("MyPage/shinouButtonLabel"));
+			new GameObject("Shinou");
+			host.Game.Call("MyPage", "OnPressMenu", "Shinou");
+			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/event/entry/") && !SceneManager.instance.isLoadingActive));
+			Assert.Equal(12, host.Request("colosseum/event/entry/")["evid"]);
+			Assert.Equal("MYPG_SHINOU_ENTRIED", Text(Find<MyPage>(), "entryConfirmMessage"));
+			Assert.Equal("CMN_SHINOU", Label("MyPage/shinouButtonLabel"));
+			host.Game.Call("MyPage", "OnPressMenu", "Shinou");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum));
+			Assert.Equal(ColosseumData.MODE.SHINOU, Colosseum.bootParam.mode);
+			Assert.Equal(12, Colosseum.bootParam.eventID);
+		}
+
+		[Fact]
 		public void TheEventColosseumShowsTheEventAndItsTopPlayerToChallenge()
 		{
 			using var host = OpenShinou();

@@ -47,9 +47,13 @@ namespace Game.Tests
 			return condition();
 		}
 
-		/// <summary>Boots, signs in and logs in: the game shows My Page.</summary>
-		public void LogIn()
+		/// <summary>Boots, signs in and logs in: the game shows My Page. The first home/ after a login
+		/// carries the day's login bonuses; unless asked for (or the test sets home/'s reply), that one
+		/// is answered with the plain data file.</summary>
+		public void LogIn(bool bonuses = false)
 		{
+			bool plain = !bonuses && !Server.Replies.ContainsKey("home/");
+			if (plain) Server.Replies["home/"] = Util.Data("home/");
 			Game.Boot();
 			Assert.True(WaitFor(() => Game.CurrentScene == SceneId.Title), "Title");
 			Game.Tap("Title");
@@ -57,6 +61,7 @@ namespace Game.Tests
 			Game.Tap("Title");
 			Assert.True(WaitFor(() => Game.CurrentScene == SceneId.MyPage), "MyPage; errors: " + string.Join("\n", Errors));
 			Game.Wait(1f);
+			if (plain) Server.Replies.Remove("home/");
 		}
 
 		public void Dispose()

@@ -8,11 +8,10 @@ namespace Game.Tests
 	/// <summary>The multi battle: rooms, joining, party, ready, the battle and its result, popups and invitations.</summary>
 	public class MultiBattleTests
 	{
-		/// <summary>Logs in (the debug menu shown) and opens the multi battle from My Page's debug menu.</summary>
+		/// <summary>Logs in (the server's debug flag shows the debug menu) and opens the multi battle from My Page's debug menu.</summary>
 		static Host Open()
 		{
-			var host = new Host();
-			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			var host = Util.LogIn();
 			UnityEngine.Object.FindObjectOfType<MyPage>()._submenu.OnPressDebugMenu(Util.Button("MultiBattle"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.MultiBattle));
 			host.Game.Wait(1);
@@ -98,6 +97,10 @@ namespace Game.Tests
 		public void ReadyIsSentOnceAndThenLocked()
 		{
 			using var host = Join();
+			// The owner has not started the matching yet: the room still waits.
+			var waiting = Util.Data("multibattle/ready/");
+			((Dictionary<string, object>)waiting["status"])["roomsts"] = 0;
+			host.Server.Replies["multibattle/ready/"] = waiting;
 			Panel<MultiBattleBattleReady>().OnPressButton(Util.Button("ready"));
 			host.Game.Wait(1);
 			Assert.Equal("7001", host.Request("multibattle/ready/")["roomid"]);

@@ -54,8 +54,7 @@ namespace Game.Tests
 		/// <summary>My Page opened again (not from the title) with a protect result waiting shows it.</summary>
 		static Host ShowResult(Dictionary<string, object> result = null)
 		{
-			var host = new Host();
-			Util.LogIn(host, new Dictionary<string, object> { { "debug", 1 } });
+			var host = Util.LogIn();
 			var home = Util.Data("home/");
 			home["protect_result"] = 1;
 			host.Server.Replies["home/"] = home;
