@@ -221,7 +221,6 @@ namespace Game.Tests
 		{
 			using var host = LogIn();
 			Open(host);
-			host.Server.Replies["friend/search/"] = Map(("friendmax", 50), ("searchresults", new object[0]));
 			var view = Search(host, "NOSUCH");
 			Assert.True(view.search.activeSelf);
 			Assert.False(view.friendApp.activeSelf);

@@ -33,7 +33,6 @@ namespace Game.Tests
 		public void AbilityBookListsTheAbilities()
 		{
 			using var host = LogIn();
-			host.Server.Replies["book/skill/"] = new Dictionary<string, object> { { "ids", new object[] { 3001 } } };
 			Find<MypageSubMenu>().OnPressBookMenu(Button("AbilityBook"));
 			Open(host, SceneId.SkillBook);
 			Assert.Equal(2, host.Request("book/skill/")["type"]);

@@ -141,7 +141,7 @@ namespace Game.Tests
 			Tab(host, 2);
 			var items = Rows<ShopLineupItem>();
 			Assert.Equal(2, items.Count);
-			// Item 402 has reached its limit: a tap does nothing.
+			// Item 602 has reached its limit: a tap does nothing.
 			items[1].OnTapBuyButton();
 			Assert.Null(At<GameObject>(Event, "m_CurrentPopup"));
 			items[0].OnTapBuyButton();
@@ -151,9 +151,12 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Urls.Contains("shop/trade/") && !SceneManager.instance.isLoadingActive));
 			var sent = host.Request("shop/trade/");
 			Assert.Equal(2, sent["shop_type"]);
-			Assert.Equal("401", sent["shop_id"]);
+			Assert.Equal("601", sent["shop_id"]);
 			Assert.Equal(30, sent["trade_price"]);
 			Assert.True(At<ShopResultPopup>(Event, "m_ResultPopup").gameObject.activeSelf);
+			// The page is rebuilt with the event shop's lineup of the reply: one more of item 601 bought.
+			var lineup = At<List<ShopData.LineupItem>>(Event, "m_LineupData");
+			Assert.Equal(new[] { ("601", 2), ("602", 1) }, lineup.Select(i => (i.shopId, i.tradeCount)));
 		}
 	}
 }
