@@ -125,6 +125,7 @@ namespace Game.Tests
 			Util.Wait<CompositionResult>(host);
 			var exec = host.Request("composition/execute/");
 			Assert.Equal("c103", exec["cid"]);
+			Assert.Equal("c105,c104", Util.Strings(exec["materials"]));
 			Assert.Equal(new object[] { "3000", "650", "4", "0" }, new[] { exec["price"], exec["exp"], exec["next"], exec["type"] });
 			Assert.Equal("Lv.4/", Util.Label("Composition/main/CompositionResult/lv"));
 			Assert.Equal("(+1)", Util.Label("Composition/main/CompositionResult/upLv"));
@@ -182,14 +183,15 @@ namespace Game.Tests
 			var recalc = host.Request("composition/recalculation/");
 			Assert.Equal("2003", Util.Strings(recalc["evoskids"]));
 			Assert.Equal("1,0", Util.Strings(recalc["skchks"]));
-			Assert.Equal("c104,c105", Util.Strings(recalc["materials"]));
+			// The materials of the confirm's reply, which lists them as they were sent.
+			Assert.Equal("c105,c104", Util.Strings(recalc["materials"]));
 		}
 
 		[Fact]
 		public void NoSkillThatCanEvolveAsksNothing()
 		{
 			using var host = Util.LogIn();
-			var confirm = Util.Data("composition/confirm/");
+			var confirm = Util.Data("composition/confirm/", sent: Util.Map(("materials", new object[] { "c104", "c105" })));
 			var skills = (object[])((Dictionary<string, object>)confirm["info"])["base_skills"];
 			((Dictionary<string, object>)skills[1])["rate_list"] = new object[] { 0, 0 };
 			host.Server.Replies["composition/confirm/"] = confirm;
@@ -245,6 +247,14 @@ namespace Game.Tests
 			var confirm = host.Request("composition/confirm/");
 			Assert.Equal("2001,2001", Util.Strings(confirm["skillids"]));
 			Assert.False(confirm.ContainsKey("materials"));
+			// The fusion runs with the books of the confirm's reply.
+			Util.Find<CompositionSkillEvolutionCheckPopup>().OnPressButton(Util.Button("yes"));
+			Util.Wait<CompositionConfirm>(host);
+			Util.Find<CompositionConfirm>().OnClickGran();
+			Util.Wait<CompositionSkillConfirm>(host);
+			Util.Find<CompositionSkillConfirm>().OnClickExec();
+			Assert.True(host.WaitFor(() => host.Urls.Contains("composition/execute/")));
+			Assert.Equal("2001,2001", Util.Strings(host.Request("composition/execute/")["skillids"]));
 		}
 
 		[Fact]
@@ -354,13 +364,14 @@ namespace Game.Tests
 			Fusion.Chara("c103");
 			Util.Wait<CompositionMaterialSelect>(host);
 			Assert.Equal("c103", host.Request("composition/awake/select/")["cid"]);
+			Fusion.Chara("c105");
 			Fusion.Chara("c107");
 			Util.Find<CompositionMaterialSelect>().OnClickDone();
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain("composition/check/", host.Urls);
 			Util.Find<CompositionRareConfirmPopup>().OnPressYes();
 			Util.Wait<CompositionAwakeConfirm>(host);
-			Assert.Equal("c107", Util.Strings(host.Request("composition/awake/confirm/")["materials"]));
+			Assert.Equal("c107,c105", Util.Strings(host.Request("composition/awake/confirm/")["materials"]));
 			Assert.Equal("5,000", Util.Label("Composition/main/CompositionAwakeConfirm/need_gran"));
 			Assert.True(Util.Find<CompositionAwakeConfirm>().execButton.isEnabled);
 			Util.Find<CompositionAwakeConfirm>().OnClickExec();
@@ -368,6 +379,7 @@ namespace Game.Tests
 			Util.Wait<CompositionResult>(host);
 			var exec = host.Request("composition/awake/execute/");
 			Assert.Equal("5000", exec["price"]);
+			Assert.Equal("c107,c105", Util.Strings(exec["materials"]));
 			Assert.False(exec.ContainsKey("exp"));
 			Assert.Equal("70", Util.Label("Composition/main/CompositionResult/maxLv"));
 			Assert.Equal("CMPS_CONTINUE_AWAKE", Util.Label("Composition/main/CompositionResult/nextLabel"));
