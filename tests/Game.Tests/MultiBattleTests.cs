@@ -96,6 +96,10 @@ namespace Game.Tests
 		public void ReadyIsSentOnceAndThenLocked()
 		{
 			using var host = Join();
+			// The owner has not started the matching yet: the room still waits.
+			var waiting = Util.Data("multibattle/ready/");
+			((Dictionary<string, object>)waiting["status"])["roomsts"] = 0;
+			host.Server.Replies["multibattle/ready/"] = waiting;
 			Panel<MultiBattleBattleReady>().OnPressButton(Util.Button("ready"));
 			host.Game.Wait(1);
 			Assert.Equal("7001", host.Request("multibattle/ready/")["roomid"]);
