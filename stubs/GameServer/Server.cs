@@ -133,11 +133,12 @@ namespace GameServer
 
 		/// <summary>data/&lt;url&gt;@&lt;name&gt;=&lt;value&gt;.json where a param of the request (or an item of an
 		/// array param) picks such a variant (a reply that differs by mode, e.g. cid "0" for an
-		/// equipment), else data/&lt;url&gt;.json.</summary>
+		/// equipment), else data/&lt;url&gt;.json. The params are tried from the last sent, so a flag the
+		/// game adds to a second try (e.g. a tournament entry's partysetup) picks before the first's.</summary>
 		string DataFile(string url, Dictionary<string, object> param)
 		{
 			string file = Path.Combine(dataDir, url.TrimEnd('/'));
-			foreach (var p in param)
+			foreach (var p in param.Reverse())
 				foreach (var value in p.Value is object[] items ? items : new[] { p.Value })
 				{
 					string variant = file + "@" + p.Key + "=" + Text(value) + ".json";

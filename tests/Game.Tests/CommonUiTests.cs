@@ -201,10 +201,11 @@ namespace Game.Tests
 				Assert.False(SceneManager.instance.isLoadingActive);
 
 				// A help button without a page opens nothing.
+				int asked = Count(host, "announce/url/");
 				help.helpID = HelpButton.HelpId.NONE;
 				help.OnTap();
 				host.Game.Wait(1f);
-				Assert.Single(host.Urls, u => u == "announce/url/");
+				Assert.Equal(asked, Count(host, "announce/url/"));
 			}
 			finally { Engine.Logged -= log; }
 		}
