@@ -1,9 +1,10 @@
 // The start (not the game): what the scene files of the guild home and the guild battle hold that
 // the scene builder cannot tell from the controllers' fields – the home's three latest-message rows,
-// its chat list rows and its chat button (wired to the home and to the chat room), its popups hidden
-// until opened; the battle's five guild emblems (named 0 to 4, the first this player's own), the
-// party's three icon slots, the member choice's icons, the item buttons, and the rows of the effect
-// and member lists with their cost labels and icons.
+// its chat list rows and its chat button (wired to the home and to the chat room), the menu's
+// applicant list (the home's member list), its popups hidden until opened; the battle's five guild
+// emblems (named 0 to 4, the first this player's own), the party's three icon slots, the member
+// choice's icons, the item buttons, and the rows of the effect and member lists with their cost
+// labels and icons.
 using System.Collections.Generic;
 using System.Linq;
 using GuildBattle;
@@ -34,6 +35,9 @@ namespace Player
 			var memberList = (Component)Get(home, "memberList");
 			var menu = (Component)Get(home, "guildHomeMenu");
 			var breakup = (Component)Get(menu, "breakup");
+			// The menu's applicant list is the home's member list.
+			Object.DestroyImmediate(((Component)Get(menu, "memberList")).gameObject);
+			Set(menu, "memberList", memberList);
 			var approval = (Component)Get(memberList, "approvalConfirm");
 			var rewards = Get(home, "tournamentRewardPopup");
 			foreach (var c in new[] { memberList, menu, breakup, approval, (Component)Get(breakup, "msgDialog"), (Component)Get(approval, "msgDialog"), (Component)Get(home, "eventView"), (Component)rewards })

@@ -236,6 +236,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnApplicantApprovedFromTheGuildMenuLeavesTheList()
+		{
+			using var host = LogIn();
+			var home = Home(host);
+			home.OnClickGuildMenu();
+			host.Game.Call("GuildHomeMenu", "OnClickApplicant");
+			host.Game.Wait(1f);
+			Assert.Equal("1", host.Request("guild/member/")["type"].ToString());
+			var list = Find<GuildHomeMemberList>();
+			var rows = new System.Func<Guild.GuildMemberUserInfo[]>(() => FindAll<Guild.GuildMemberUserInfo>());
+			Assert.Equal(new[] { "Rin", "Mei" }, rows().Select(r => Text(r, "nameLabel")));
+			list.OnClickMember(rows()[0]);
+			var approval = (GuildHomeApprovalConfirm)Get(list, "approvalConfirm");
+			approval.OnClickOk();
+			host.Game.Wait(1f);
+			Assert.Equal("100012", host.Request("guild/approval/")["uid"]);
+			Assert.Equal("RinGLD_MEMBER_JOINED", ((GuildMessageDialog)Get(approval, "msgDialog")).labelMessage.text);
+			approval.OnClickDialogOk();
+			host.Game.Wait(0.1f);
+			Assert.Equal(new[] { "Mei" }, rows().Select(r => Text(r, "nameLabel")));
+		}
+
+		[Fact]
 		public void DisbandingTheGuildGoesToTheEntryScreen()
 		{
 			using var host = LogIn();
