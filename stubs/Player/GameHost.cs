@@ -64,12 +64,13 @@ namespace Player
 		}
 
 		/// <summary>A scene object as its scene file would hold it: inactive while it is put
-		/// together, its serialized fields filled with blank children, then woken.</summary>
+		/// together, its serialized fields filled with blank children and its parts added, then woken.</summary>
 		static void Build(string name, Type component)
 		{
 			var go = Engine.CreatePlaceholder(name, true);
 			go.SetActive(false);
 			Engine.Fill(go.AddComponent(component));
+			BootSceneParts.Add(name, go);
 			go.SetActive(true);
 		}
 

@@ -1,4 +1,4 @@
-// The start (not the game): what the scene files of the home area (present box, login and weekly
+// The start (not the game): what the scene files of the home area (My Page, present box, login and weekly
 // bonus, story, game data search, config, serial code, name entry, item list) hold that the scene
 // builder cannot tell from the controllers' fields – the entries of lists wired in the editor, the
 // values set there, the callbacks wired there, and loaders that sit on the screen rather than under
@@ -12,11 +12,15 @@ namespace Player
 {
 	public static class HomeSceneParts
 	{
+		/// <summary>The toggle group of My Page's party pager.</summary>
+		const int PartyGroup = 21;
+
 		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before the controller wakes.</summary>
 		public static void Add(string name, GameObject root)
 		{
 			switch (name)
 			{
+				case "MyPage": MyPage(root.GetComponent<global::MyPage>()); break;
 				case "Present": Present(root.GetComponent<global::Present>()); break;
 				case "LoginBonus": LoginBonus(root.GetComponent<global::LoginBonus>()); break;
 				case "WeeklyBonus": WeeklyBonus(root.GetComponent<global::WeeklyBonus>()); break;
@@ -26,6 +30,40 @@ namespace Player
 				case "Serial": Serial(root.GetComponent<SerialSubscribe>()); break;
 				case "TutorialNickname": Nickname(root.GetComponent<TutorialNickname>()); break;
 				case "ItemList": ItemList(root.GetComponent<global::ItemList>()); break;
+			}
+		}
+
+		/// <summary>The party's characters (as many as a party holds), each telling My Page of a tap and sharing
+		/// one menu that a fade ends; the mask (hidden until a character is chosen) that a tap deselects with; the party pager's items and toggles,
+		/// each named by its party's index, a toggle's tap centering its item. The pager sits on the main
+		/// panel, so that it first centers once the reply has built the party.</summary>
+		static void MyPage(global::MyPage page)
+		{
+			var menu = Part<MypageMenu>(page, "charaMenu");
+			EventDelegate.Add(menu.alpha.onFinished, menu.OnAnimationEnd);
+			menu.gameObject.SetActive(false);
+			for (int i = 0; i < PartyBnData.MAX_PN_PARTYMEMBER_NUM; i++)
+			{
+				var chara = Part<MypageCharacter>(page._chara.transform, "Chara" + (i + 1), c => { c.mypage = page; c.menu = menu; });
+				page.characters.Add(new global::MyPage.CharaInfo { index = i, chara = chara });
+			}
+			// The chosen character's data is on its info panel, hidden until a character is chosen.
+			page._chardata.transform.SetParent(page._charInfo.transform, false);
+			page._charInfo.SetActive(false);
+			var mask = Part<MypageMask>(page, "mask", m => m._parent = page);
+			mask.gameObject.SetActive(false);
+			Share(page, "_mask", mask.gameObject);
+			var party = page._partydata;
+			party.transform.SetParent(((GameObject)Get(page, "main")).transform, false);
+			var toggles = Part<Transform>(party, "toggles");
+			for (int i = 0; i < PartyBnData.MAX_PN_PARTY_NUM; i++)
+			{
+				party._partyitems.Add(Part<MypageInfoPartyItem>(party._child, i.ToString()));
+				var toggle = Part<UIToggle>(toggles, i.ToString(), t => t.group = PartyGroup);
+				var onClick = new EventDelegate(party, "OnClick");
+				onClick.parameters[0].obj = toggle.gameObject;
+				toggle.gameObject.AddComponent<UIButton>().onClick.Add(onClick);
+				party._partytoggles.Add(toggle);
 			}
 		}
 

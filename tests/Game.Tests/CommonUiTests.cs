@@ -42,20 +42,48 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FooterOpensEachMenu()
+		public void FooterOpensEachMenuAndMarksTheScreenShown()
 		{
 			using var host = LogIn();
+			var footer = SceneManager.instance.GetFooter();
+			Assert.True(footer.buttons[(int)Footer.TYPE.HOME].value);
 			var expected = new[] {
-				("OnPressQuest", SceneId.Quest), ("OnPressBattle", SceneId.BattleTop), ("OnPressParty", SceneId.Party),
-				("OnPressShop", SceneId.Shop), ("OnPressGacha", SceneId.Gacha), ("OnPressHome", SceneId.MyPage),
+				("QuestButton", SceneId.Quest), ("BattleButton", SceneId.BattleTop), ("PartyButton", SceneId.Party),
+				("ShopButton", SceneId.Shop), ("GachaButton", SceneId.Gacha), ("HomeButton", SceneId.MyPage),
 			};
-			foreach (var (method, scene) in expected)
+			foreach (var (button, scene) in expected)
 			{
-				host.Game.Call("Footer", method);
-				Assert.True(host.WaitFor(() => host.Game.CurrentScene == scene), method);
+				host.Game.Tap(button);
+				Assert.True(host.WaitFor(() => host.Game.CurrentScene == scene), button);
 				host.Game.Wait(0.5f);
 			}
-			Assert.Equal(Footer.TYPE.HOME, SceneManager.instance.GetFooter().lastTapType);
+			Assert.Equal(Footer.TYPE.HOME, footer.lastTapType);
+			host.Game.Call("Footer", "OnPressQuest");
+			Open(host, SceneId.Quest);
+			Assert.Equal(new[] { false, true, false, false, false, false }, footer.buttons.Select(b => b.value));
+		}
+
+		[Fact]
+		public void ALoadingFadedOutIsHiddenAtTheEndOfTheFade()
+		{
+			using var host = LogIn();
+			SceneManager.instance.ShowLoading(false, Loading.TYPE.REVOLVER, 0.4f);
+			Assert.True(Shown("SceneManager/loading/REVOLVER"));
+			var revolver = GameObject.Find("SceneManager/loading/REVOLVER");
+			SceneManager.instance.HideLoading(0.4f);
+			Assert.True(SceneManager.instance.isLoadingActive);
+			host.Game.Wait(0.5f);
+			Assert.False(SceneManager.instance.isLoadingActive);
+			Assert.False(revolver.activeSelf);
+		}
+
+		[Fact]
+		public void TheSoundEffectsOfTheBootSceneAndThosePreloadedAtLoginAreRegistered()
+		{
+			using var host = LogIn();
+			Assert.True(SoundManager.instance.ExistSE("79"));
+			Assert.True(SoundManager.instance.ExistSE("90"));
+			Assert.False(SoundManager.instance.ExistSE("102"));
 		}
 
 		[Fact]

@@ -32,6 +32,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePartysCharactersStandOnMyPageAndATappedOneOpensItsDetail()
+		{
+			using var host = new Host();
+			var page = LogIn(host);
+			Assert.Equal(new[] { true, true, false, false, false }, page.characters.Select(c => c.chara.gameObject.activeSelf));
+			Assert.Equal(1002, page.characters[1].chara.data.mid);
+			Assert.Equal(new[] { "1520", "-", "-" }, page._partydata._partyitems.Select(i => i._bpt.text));
+
+			host.Game.Tap("Chara2");
+			Assert.Equal("Bram", Label("charInfo/chardata/name"));
+			host.Game.Tap("mask");
+			Assert.Null(Label("charInfo/chardata/name"));
+			host.Game.Tap("Chara1");
+			page.OnPressDetail();
+			Open(host, SceneId.CharacterDetail);
+			Assert.Equal("c101", host.Request("card/carddetail/")["cid"]);
+		}
+
+		[Fact]
+		public void ThePartyPagerShowsThePartyOfTheTappedToggle()
+		{
+			using var host = new Host();
+			var page = LogIn(host);
+			host.Game.Tap("toggles/1");
+			Assert.Equal("NONAMEPARTY2", page._partydata._name.text);
+			Assert.All(page.characters, c => Assert.False(c.chara.gameObject.activeSelf));
+			Assert.True(page._partydata._partytoggles[1].value);
+			host.Game.Tap("toggles/0");
+			Assert.Equal("Dawn Squad", page._partydata._name.text);
+			Assert.True(page.characters[0].chara.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void BannerButtonsPageThroughTheStrip()
 		{
 			using var host = new Host();
