@@ -14,6 +14,8 @@ namespace Player
 	{
 		/// <summary>The toggle group of My Page's party pager.</summary>
 		const int PartyGroup = 21;
+		/// <summary>The toggle group of the present box's tabs.</summary>
+		const int PresentTabGroup = 22;
 
 		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before the controller wakes.</summary>
 		public static void Add(string name, GameObject root)
@@ -67,8 +69,10 @@ namespace Player
 			}
 		}
 
-		/// <summary>Two tabs: the gifts to receive (present/) and the history (present/history/); the
-		/// popup telling of gifts that did not fit has its three labels.</summary>
+		/// <summary>Two tabs: the gifts to receive (present/) and the history (present/history/), each with its
+		/// toggle, whose tap shows it; the sort popup is the sort menu, with its sort, order and filter
+		/// toggles (in the groups it asks for), the filters telling it of a change; the popup telling of
+		/// gifts that did not fit has its three labels.</summary>
 		static void Present(global::Present present)
 		{
 			var sortMenu = Part<PresentSortMenu>(present, "SortMenu", m => Set(m, "presentRoot", present));
@@ -77,11 +81,50 @@ namespace Player
 				Part<PresentScrollView>(present, "ReceiveTab", t => { Set(t, "processRoot", present); Set(t, "_sortMenu", sortMenu); Set(t, "protocolUrl", "present/"); Set(t, "receiveName", "presents"); Set(t, "panelMode", PresentItem.MODE.RECEIVE); Set(t, "_sortType", PresentSortMenu.TYPE.TIMELIMIT); }),
 				Part<PresentScrollView>(present, "HistoryTab", t => { Set(t, "processRoot", present); Set(t, "_sortMenu", sortMenu); Set(t, "protocolUrl", "present/history/"); Set(t, "receiveName", "histories"); Set(t, "panelMode", PresentItem.MODE.HISTORY); Set(t, "_sortType", PresentSortMenu.TYPE.TIMELIMIT); }),
 			};
-			// Each tab's rows and their scroll content are on its scroll view.
-			foreach (var t in tabs) Set(t, "viewContent", ((UIScrollView)Get(t, "view")).GetComponent<UIScrollContent>());
+			foreach (var t in tabs)
+			{
+				// Each tab's rows and their scroll content are on its scroll view.
+				Share(t, "viewContent", ((UIScrollView)Get(t, "view")).GetComponent<UIScrollContent>());
+				var toggle = Part<UIToggle>(present, t.name.Replace("Tab", "Toggle"), g => { g.group = PresentTabGroup; g.startsActive = t == tabs[0]; });
+				var onClick = new EventDelegate(present, "OnChangeValue");
+				onClick.parameters[0].obj = t;
+				onClick.parameters[1].obj = toggle;
+				toggle.gameObject.AddComponent<UIButton>().onClick.Add(onClick);
+			}
 			Set(present, "viewList", tabs);
+
+			var sorts = new List<PresentSortButtonType>();
+			foreach (var type in new[] { PresentSortMenu.TYPE.TIMELIMIT, PresentSortMenu.TYPE.RARE })
+				sorts.Add(Part<PresentSortButtonType>(sortMenu, "Sort" + type, b => { b.type = type; b.toggle = Toggle(b, 2); }));
+			Set(sortMenu, "sortBtns", sorts);
+			Set(sortMenu, "defaultSortToggle", sorts[0].toggle);
+			Set(sortMenu, "raritySortButton", sorts[1]);
+			foreach (PresentOrderType.ORDER order in System.Enum.GetValues(typeof(PresentOrderType.ORDER)))
+				((List<PresentOrderType>)Get(sortMenu, "orderBtns")).Add(Part<PresentOrderType>(sortMenu, "Order" + order, o => { Set(o, "_value", order); Set(o, "toggle", Toggle(o, 1)); }));
+			foreach (PresentFilterType.FILTER filter in System.Enum.GetValues(typeof(PresentFilterType.FILTER)))
+			{
+				if (filter == PresentFilterType.FILTER.NONE) continue;
+				((List<PresentFilterType>)Get(sortMenu, "filterBtns")).Add(Part<PresentFilterType>(sortMenu, "Filter" + filter, f =>
+				{
+					var toggle = Toggle(f, 3);
+					EventDelegate.Add(toggle.onChange, sortMenu.OnChangeFilter);
+					Set(f, "_value", filter);
+					Set(f, "toggle", toggle);
+				}));
+			}
+			sortMenu.gameObject.SetActive(false);
+			Share(present, "sortPopup", sortMenu.gameObject);
+
 			var limitHave = (GameObject)Get(present, "limitHavePopup");
 			foreach (var label in new[] { "OverflowItem", "OverflowCount", "PackDesc" }) Part<UILabel>(limitHave.transform, label);
+		}
+
+		/// <summary>A toggle of that group on the button's object.</summary>
+		static UIToggle Toggle(Component button, int group)
+		{
+			var toggle = button.gameObject.AddComponent<UIToggle>();
+			toggle.group = group;
+			return toggle;
 		}
 
 		/// <summary>The ten days of the calendar; the reward popup and the last panel start hidden.</summary>

@@ -200,7 +200,7 @@ namespace Game.Tests
 			using var host = new Host();
 			var present = Open(host);
 			var history = ((List<PresentScrollView>)Util.Get(present, "viewList"))[1];
-			present.OnChangeValue(history, Util.Part<UIToggle>(present, "HistoryToggle"));
+			host.Game.Tap("HistoryToggle");
 			host.Game.Wait(1f);
 			Assert.Contains("present/history/", host.Urls);
 			Assert.Same(history, present.ActiveTabView);
@@ -208,6 +208,48 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Gold Key", "Coin" }, Rows(present).Select(r => r.data.name));
 			Assert.All(Rows(present), r => Assert.False(((Commons.LongTap)Util.Get(r, "_button")).gameObject.activeSelf));
 			Assert.Equal(Localization.Format("PRESENT_RECEIVED_FORMAT", "2026-12-02 10:00"), ((UILabel)Util.Get(Rows(present)[0], "_date")).text);
+		}
+
+		[Fact]
+		public void BackOnTheFirstTabItsGiftsShowAgain()
+		{
+			using var host = new Host();
+			var present = Open(host);
+			host.Game.Tap("HistoryToggle");
+			host.Game.Wait(1f);
+			host.Game.Tap("ReceiveToggle");
+			Assert.Equal("ReceiveTab", present.ActiveTabView.name);
+			Assert.True(present.ActiveTabView.gameObject.activeSelf);
+			Assert.Equal(4, Rows(present).Count);
+		}
+
+		[Fact]
+		public void TheSortMenuAppliesTheSortOrderAndFilterChosen()
+		{
+			using var host = new Host();
+			var present = Open(host);
+			present.OpenSortPopup();
+			host.Game.Wait(0.5f);
+			host.Game.Tap("FilterACCESSORY");
+			host.Game.Tap("SortRARE");
+			host.Game.Tap("OrderASCENDING");
+			host.Game.Call("PresentSortMenu", "OnClickOk");
+			Assert.False(Util.Shown("Present/SortMenu"));
+			Assert.Equal((PresentSortMenu.TYPE.RARE, PresentOrderType.ORDER.ASCENDING, PresentFilterType.FILTER.ACCESSORY), (present.ActiveTabView.SortType, present.ActiveTabView.SortOrder, present.ActiveTabView.SortFilter));
+			Assert.Equal(new[] { "Silver Ring" }, Rows(present).Where(r => r.gameObject.activeSelf).Select(r => r.data.name));
+		}
+
+		[Fact]
+		public void FilteringItemsTurnsTheRaritySortOff()
+		{
+			using var host = new Host();
+			var present = Open(host);
+			present.OpenSortPopup();
+			host.Game.Wait(0.5f);
+			host.Game.Tap("SortRARE");
+			host.Game.Tap("FilterITEM");
+			Assert.True(GameObject.Find("SortTIMELIMIT").GetComponent<UIToggle>().value);
+			Assert.False(GameObject.Find("SortRARE").GetComponent<PresentSortButtonType>().collider.enabled);
 		}
 
 		[Fact]
