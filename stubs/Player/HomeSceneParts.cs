@@ -1,8 +1,8 @@
-// The start (not the game): what the scene files of the home area (My Page, present box, login and weekly
-// bonus, story, game data search, config, serial code, name entry, item list) hold that the scene
-// builder cannot tell from the controllers' fields – the entries of lists wired in the editor, the
-// values set there, the callbacks wired there, and loaders that sit on the screen rather than under
-// the popup that uses them.
+// The start (not the game): what the scene files of the home area (title, My Page, present box,
+// login and weekly bonus, story, game data search, config, serial code, name entry, item list) hold
+// that the scene builder cannot tell from the controllers' fields – the entries of lists wired in the
+// editor, the values set there, the callbacks wired there, and loaders that sit on the screen rather
+// than under the popup that uses them.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -29,6 +29,11 @@ namespace Player
 				case "Story": Story(root.GetComponent<global::Story>()); break;
 				case "SearchGameData": SearchGameData(root.GetComponent<global::SearchGameData.SearchGameData>()); break;
 				case "ConfigMenu": Config(root.GetComponent<ConfigMenu>()); break;
+				case "Title":
+					// The title's sound switch: a tap turns it over and saves it.
+					var title = root.GetComponent<global::Title>();
+					((UIToggle)Get(title, "soundToggle")).gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(title, "OnPressSound"));
+					break;
 				case "Serial": Serial(root.GetComponent<SerialSubscribe>()); break;
 				case "TutorialNickname": Nickname(root.GetComponent<TutorialNickname>()); break;
 				case "ItemList": ItemList(root.GetComponent<global::ItemList>()); break;
@@ -182,13 +187,30 @@ namespace Player
 			Set(row, "accsIcons", Enumerable.Range(0, 5).Select(i => Part<AccessoryIconBase>(row, "Accs" + i)).ToList());
 		}
 
-		/// <summary>The toggles and volume bars, each named by its config type.</summary>
+		/// <summary>The sound toggles and volume bars, each named by its config type (under Sound and Volume), a
+		/// change of each telling the popup, and a changed setting telling the menu; the notification toggle,
+		/// named by its type, read on closing.</summary>
 		static void Config(ConfigMenu menu)
 		{
 			var popup = (ConfigPopup)Get(menu, "configPopup");
-			Set(popup, "soundToggles", new[] { "1", "2", "3", "4" }.Select(n => Part<UIToggle>(popup, n)).ToList());
-			Set(popup, "volumeBar", new[] { "1", "2", "3" }.Select(n => Part<UIScrollBar>(popup, n)).ToList());
+			var sound = Part<Transform>(popup, "Sound");
+			var toggles = new[] { "1", "2", "3", "4" }.Select(n => Part<UIToggle>(sound, n)).ToList();
+			foreach (var toggle in toggles) Tell(toggle.onChange, popup, "OnValueChange", toggle);
+			Set(popup, "soundToggles", toggles);
+			var volume = Part<Transform>(popup, "Volume");
+			var bars = new[] { "1", "2", "3" }.Select(n => Part<UIScrollBar>(volume, n)).ToList();
+			foreach (var bar in bars) Tell(bar.onChange, popup, "OnVolumeChange", bar);
+			Set(popup, "volumeBar", bars);
 			Set(popup, "notifyToggles", new List<UIToggle> { Part<UIToggle>(Part<Transform>(popup, "Notify"), "1") });
+			((List<EventDelegate>)Get(popup, "onChange")).Add(new EventDelegate(menu.OnConfigDataChange));
+		}
+
+		/// <summary>A delegate calling the target's method with the widget that changed.</summary>
+		static void Tell(List<EventDelegate> list, MonoBehaviour target, string method, Component widget)
+		{
+			var call = new EventDelegate(target, method);
+			call.parameters[0].obj = widget;
+			list.Add(call);
 		}
 
 		/// <summary>The player list's loader is on the screen itself, which stays active while the popup is hidden.</summary>

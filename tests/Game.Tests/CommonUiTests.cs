@@ -144,8 +144,7 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Alert));
 			host.Game.Call("Alert", "OnPressHome");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title));
-			GameObject.Find("Title/soundToggle").GetComponent<UIToggle>().value = false;
-			host.Game.Call("Title", "OnPressSound");
+			host.Game.Tap("Title/soundToggle");
 			host.Game.Wait(1.5f);
 			Assert.False(SoundManager.enableSound);
 			Assert.Equal(0, PlayerPrefs.GetInt("ConfigMenu:Sound:4", 1));

@@ -24,12 +24,6 @@ namespace Game.Tests
 			return ((List<UIToggle>)Util.Get(popup, list)).First(t => t.name == type);
 		}
 
-		static void Switch(ConfigPopup popup, UIToggle toggle, bool on)
-		{
-			toggle.value = on;
-			popup.OnValueChange(toggle);
-		}
-
 		[Fact]
 		public void SettingsAreShownSavedAndSent()
 		{
@@ -41,7 +35,8 @@ namespace Game.Tests
 			Assert.True(notice.value);
 			Assert.True(bgm.value);
 
-			Switch(popup, bgm, false);
+			host.Game.Tap("Sound/1");
+			Assert.False(bgm.value);
 			notice.value = false;
 			popup.OnPressClose();
 			Assert.True(host.WaitFor(() => !SceneManager.instance.sceneIds.Contains(SceneId.ConfigMenu), 3f));
@@ -61,7 +56,6 @@ namespace Game.Tests
 			var popup = Open(host);
 			var bar = ((List<UIScrollBar>)Util.Get(popup, "volumeBar")).First(b => b.name == "1");
 			bar.value = 0.5f;
-			popup.OnVolumeChange(bar);
 			Assert.Equal(0.3f, SoundManager.instance.BGMVolume, 3);
 			Assert.Equal(1f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
 			popup.OnPressClose();
@@ -75,8 +69,9 @@ namespace Game.Tests
 			using var host = new Host();
 			var popup = Open(host);
 			var noticeLabel = (UILabel)Util.Get(popup, "noticeLabel");
-			Switch(popup, Toggle(popup, "soundToggles", "4"), false);
+			host.Game.Tap("Sound/4");
 			Assert.True(noticeLabel.gameObject.activeSelf);
+			Assert.False(SoundManager.enableSound);
 			popup.OnPressClose();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Title, 3f));
 			Assert.False(SoundManager.enableSound);
