@@ -1,8 +1,8 @@
-// The start (not the game): what the scene files of the friend and message scenes hold that the
-// scene builder cannot tell from the controllers' fields – the friend screen's four tab views with
-// the tabs wired to Friend.OnTabChange and its limit popup behind the expand button, the rows of
-// the message room's chat list, the name of the profile's guild popup OK button, and the guild
-// entry screen's popups side by side in its popup layer.
+// The start (not the game): what the scene files of the friend, invitation and chat scenes hold that
+// the scene builder cannot tell from the controllers' fields – the friend screen's four tab views with
+// the tabs wired to Friend.OnTabChange and its limit popup behind the expand button, the invitation's
+// reward boxes, the rows of each chat list and the chat popups' send buttons, the name of the
+// profile's guild popup OK button, and the guild entry screen's popups side by side in its popup layer.
 using System;
 using UnityEngine;
 using static Player.SceneParts;
@@ -22,19 +22,33 @@ namespace Player
 
 		/// <summary>Rows of a chat list (the scene's row objects, reused as the list scrolls).</summary>
 		const int ChatRowCount = 8;
+		/// <summary>The rewards of the friend invitation, one box each.</summary>
+		const int RewardBoxes = 5;
+		/// <summary>The chat popup of the message room and the guild chats (internal to the game).</summary>
+		static readonly Type ChatPopup = typeof(global::MessageRoom).Assembly.GetType("Commons.ChatRoomPopupPrefab");
 
-		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before its start.</summary>
+		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before its start; a chat list's
+		/// parts wherever one is.</summary>
 		public static void Add(string name, GameObject root)
 		{
 			switch (name)
 			{
 				case "Friend": Friend(root.GetComponent<global::Friend>()); break;
-				case "MessageRoom": ChatRows(Get(root.GetComponent<global::MessageRoom>(), "chatPopup")); break;
+				case "FriendInvitation": Entries(root.GetComponent<global::FriendInvitation>(), "rewardBoxes", "Box", RewardBoxes); break;
 				case "GuildEntry": GuildEntry(root.GetComponent<global::GuildEntry>()); break;
 				case "CharacterProfile":
 					// The guild popup's OK button, whose name the profile checks when the popup closes.
 					((Component)Get(Get(root.GetComponent<CharacterProfile>(), "guildConfirmPopup"), "btnOk")).gameObject.name = "OkBtn";
 					break;
+			}
+			// The chat lists' rows (the message room's, the link field's guild chat and its log), and each chat
+			// popup's send button, which sends what is typed.
+			foreach (var chat in root.GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				if (chat is LinkField.LinkFieldChatView) ChatRows(chat);
+				if (chat.GetType() != ChatPopup) continue;
+				ChatRows(chat);
+				((Commons.LongTap)Get(chat, "sendButton")).onTap.Add(new EventDelegate(chat, "OnSend"));
 			}
 		}
 
@@ -74,7 +88,7 @@ namespace Player
 			popup.SetActive(false);
 		}
 
-		/// <summary>The row objects under a chat popup's list (Commons.ChatRoomPopupPrefab).</summary>
+		/// <summary>The row objects under a chat list (a chat popup's, Commons.ChatRoomPopupPrefab, or the link field's chat view).</summary>
 		public static void ChatRows(object chatPopup)
 		{
 			var container = (Component)Get(chatPopup, "container");

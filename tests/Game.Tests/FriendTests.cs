@@ -209,6 +209,9 @@ namespace Game.Tests
 			Assert.Contains("invitation/", host.Urls);
 			Assert.Equal("Invite 3 more friends to get every reward.", Text(screen, "remainLabel"));
 			Assert.NotNull(((UITexture)Get(screen, "bannerTexture")).mainTexture);
+			// Three friends still to invite: the last three of the five reward boxes stay closed.
+			Assert.Equal(new[] { false, false, true, true, true }, Enumerable.Range(1, 5).Select(i => Shown("Box" + i + "/closeSprite")));
+			Assert.Equal(new[] { true, true, false, false, false }, Enumerable.Range(1, 5).Select(i => Shown("Box" + i + "/openSprite")));
 			screen.OnClose();
 			host.Game.Wait(1f);
 			Assert.DoesNotContain(SceneId.FriendInvitation, SceneManager.instance.sceneIds);

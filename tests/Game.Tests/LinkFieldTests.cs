@@ -49,6 +49,8 @@ namespace Game.Tests
 			Assert.Contains("linkfield/party/", host.Urls);
 			Assert.Contains("guild/chatlog/", host.Urls);
 			Assert.Equal(501L, System.Convert.ToInt64(host.Request("guild/chatlog/")["gid"]));
+			// The guild chat shows the log's messages by the guild's members.
+			Assert.Equal(new[] { "Let's take field 4!", "On my way." }, Util.Labels("chatView/container/Row01/msg").Concat(Util.Labels("chatView/container/Row02/msg")));
 			Assert.Equal("2", Util.Label("ticketNumLabel"));
 			Assert.Equal(25, Util.FindAll<LinkFieldGridChildPrefab>("gridItemPrefab(Clone)").Length);
 			// Open cells can be attacked; defeated, spark and NPC cells cannot.

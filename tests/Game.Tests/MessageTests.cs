@@ -26,7 +26,7 @@ namespace Game.Tests
 		{
 			var popup = Popup(room);
 			((UIInputEx)Get(popup, "input")).value = text;
-			Invoke(popup, "OnSend");
+			host.Game.Tap("chatPopup/sendButton");
 			host.Game.Wait(0.5f);
 		}
 
@@ -80,6 +80,16 @@ namespace Game.Tests
 			Assert.Equal(string.Empty, ((UIInputEx)Get(Popup(room), "input")).value);
 			// Own words are marked as the player's.
 			Assert.Equal("guild_bg_message_name_player", FindAll<MessageItem>().First(m => m.gameObject.name == "Row03").bg.spriteName);
+		}
+
+		[Fact]
+		public void NothingIsSentWhileTheInputIsEmpty()
+		{
+			using var host = LogIn();
+			var room = OpenRoom(host);
+			Say(host, room, "");
+			Assert.Equal(3, ((List<MessageRoomData.MessageData>)Get(Get(room, "msglist"), "messages")).Count);
+			Assert.False(((Commons.LongTap)Get(Popup(room), "sendButton")).enabled);
 		}
 
 		[Fact]
