@@ -150,6 +150,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheListAndThePresentsOpenAgainOnceClosed()
+		{
+			using var host = Open();
+			Top.OnTapListButton();
+			Wait(host, "shinkou/", 2);
+			At<ShinkouSelectPopup>(Top, "selectPopup").OnPressClose();
+			host.Game.Wait(0.5f);
+			Top.OnTapListButton();
+			Wait(host, "shinkou/", 3);
+			Assert.True(At<ShinkouSelectPopup>(Top, "selectPopup").gameObject.activeSelf);
+
+			Top.OnPressPresent();
+			Wait(host, "shinkou/present/", 1);
+			At<ShinkouPresentPopup>(Top, "presentPopup").OnPressClose();
+			host.Game.Wait(0.5f);
+			Top.OnPressPresent();
+			Wait(host, "shinkou/present/", 2);
+			Assert.True(At<ShinkouPresentPopup>(Top, "presentPopup").gameObject.activeSelf);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
 		public void WithoutPresentsTheButtonExplainsThem()
 		{
 			using var host = Open(top => top["present_num"] = 0);
