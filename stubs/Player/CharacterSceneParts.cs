@@ -35,6 +35,27 @@ namespace Player
 				Items<UIToggle>(list, "toggles", "1", "2", "3");
 				ListRow((GameObject)Get(list, "listPrefab"));
 			}
+			// The character detail's tabs show the screen's skill popup (its buttons tell the screen; hidden
+			// until shown, as is the books popup); the skill tab, the books popup and the accessory's skill
+			// tab have their plates.
+			foreach (var detail in root.GetComponentsInChildren<CharacterDetail>(true))
+			{
+				Share(detail.viewBase, "skillInfo", detail.skillInfo);
+				Share(detail.viewSkill, "skillDetailInfo", detail.skillInfo);
+				detail.skillInfo.gameObject.SetActive(false);
+				SkillPlates(detail.viewSkill);
+			}
+			foreach (var booklize in root.GetComponentsInChildren<CharacterDetailMultiBooklize>(true))
+			{
+				SkillPlates(booklize);
+				// It loads while hidden: its loader is on the scene.
+				var loader = (Component)Get(booklize, "loader");
+				loader.name = "booklizeLoader";
+				loader.transform.SetParent(root.transform, false);
+				booklize.gameObject.SetActive(false);
+			}
+			foreach (var panel in root.GetComponentsInChildren<AcceDetailSkillPanel>(true))
+				Items<CharacterDetailBaseSkillPlate>(panel, "plates", "skill1", "skill2", "skill3");
 			foreach (var disposal in root.GetComponentsInChildren<CharacterDisposal>(true))
 			{
 				ListRow(disposal.listPrefab);
@@ -63,6 +84,16 @@ namespace Player
 			var frame = prefab.GetComponent<CompositionCharItemFrame>() ?? prefab.AddComponent<CompositionCharItemFrame>();
 			Engine.Fill(frame);
 			for (int i = 0; i < RowSkills; i++) frame.items.Add(Part<CompositionSkills>(frame, "skill" + i));
+		}
+
+		/// <summary>A skill list's plates: three skills and three abilities, their selection bar and used band
+		/// off.</summary>
+		static void SkillPlates(Component owner)
+		{
+			Items<CharacterDetailSkillPlate>(owner, "skills", "skill1", "skill2", "skill3");
+			Items<CharacterDetailSkillPlate>(owner, "abilis", "abili1", "abili2", "abili3");
+			foreach (var plate in owner.GetComponentsInChildren<CharacterDetailSkillPlate>(true))
+				foreach (var mark in new[] { "selected", "disable" }) ((GameObject)Get(plate, mark)).SetActive(false);
 		}
 
 		static void Items<T>(Component owner, string field, params string[] names) where T : Component

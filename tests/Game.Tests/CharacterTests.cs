@@ -150,6 +150,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASkillOfTheSkillTabOpensThePopupWhoseBookButtonOpensTheSkillBook()
+		{
+			using var host = OpenDetail();
+			Assert.Equal("Gale", Label("viewSkill/skill1/nameLabel"));
+			Assert.Equal("Dawn Slash", Label("viewSkill/skill2/nameLabel"));
+			Assert.Equal("Quick Step", Label("viewSkill/abili1/nameLabel"));
+			host.Game.Call("CharacterDetailSkillPlate", "OnTap");
+			Assert.Equal("Gale", Label("CharacterDetail/skillInfo/nameLabel"));
+			host.Game.Call("CharacterDetailSkillInfo", "OnClickBookButton");
+			Open(host, SceneId.SkillDetail);
+			Assert.Equal(2003L, System.Convert.ToInt64(host.Request("book/skill/detail/")["id"]));
+			Assert.DoesNotContain(SceneId.CharacterDetail, SceneManager.instance.sceneIds);
+		}
+
+		[Fact]
+		public void TheChosenSkillsAreTurnedIntoBooksButNotAnAbilityInUse()
+		{
+			using var host = OpenDetail();
+			host.Game.Call("CharacterDetailViewSkill", "OnTapBooklizeButton");
+			host.Game.Wait(1f);
+			var booklize = Find<CharacterDetailMultiBooklize>();
+			var skills = (List<CharacterDetailSkillPlate>)Get(booklize, "skills");
+			var abilis = (List<CharacterDetailSkillPlate>)Get(booklize, "abilis");
+			skills[1].OnTap();
+			abilis[0].OnTap();
+			Assert.Equal("2", Text(booklize, "nextSkillItem"));
+			Assert.Equal("2", Text(booklize, "nextAbilityItem"));
+			booklize.OnExecute();
+			host.Game.Wait(1f);
+			Assert.Equal("2001", Strings(host.Request("card/booklize/some/precheck/")["skillids"]));
+		}
+
+		[Fact]
 		public void AbilityStockSetsTheChosenAbilitySlot()
 		{
 			using var host = OpenDetail();
