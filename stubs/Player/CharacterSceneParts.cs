@@ -1,8 +1,9 @@
 // The start (not the game): what the scene files and prefabs of the character area (character and
-// accessory lists, the sale, the ability stock) hold that the scene builder cannot tell from the
-// controllers' fields – the icons of an icon row prefab, a list row's skill plates, the ability
-// items, the filter toggles named by what they filter, and the confirmation two views share.
-// Each scene that holds these screens gets them.
+// accessory lists, the sale, the ability stock, the character detail, the sort menu) hold that the
+// scene builder cannot tell from the controllers' fields – the icons of an icon row prefab, a list
+// row's skill plates, the ability items, the filter toggles named by what they filter, the skill
+// plates and popup of the detail's tabs, the sort pages' toggles, and the confirmation two views
+// share. Each scene that holds these screens gets them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +18,14 @@ namespace Player
 		const int RowIcons = 5;
 		/// <summary>Abilities and skills a list row shows.</summary>
 		const int RowSkills = 6;
+		/// <summary>The keys the character and accessory lists sort by.</summary>
+		static readonly SortMenu.TYPE[] SortKeys =
+		{
+			SortMenu.TYPE.RARE, SortMenu.TYPE.LEVEL, SortMenu.TYPE.HP, SortMenu.TYPE.OFFENSE, SortMenu.TYPE.DEFENSE,
+			SortMenu.TYPE.AGILITY, SortMenu.TYPE.AWAKE, SortMenu.TYPE.CREATED, SortMenu.TYPE.NAME,
+		};
+		/// <summary>The toggle groups of a sort page's keys and orders.</summary>
+		const int SortGroup = 23, OrderGroup = 24;
 
 		/// <summary>Adds the parts of the character screens under the scene's root, before the controller wakes.</summary>
 		public static void Add(string name, GameObject root)
@@ -56,6 +65,15 @@ namespace Player
 			}
 			foreach (var panel in root.GetComponentsInChildren<AcceDetailSkillPanel>(true))
 				Items<CharacterDetailBaseSkillPlate>(panel, "plates", "skill1", "skill2", "skill3");
+			// The sort menu's pages of a sort key and an order: a toggle of each key and each order, a tap
+			// choosing it.
+			foreach (var view in root.GetComponentsInChildren<SortMenuSortView>(true))
+			{
+				foreach (var type in SortKeys)
+					Choice<SortMenuButtonType>(view, "sortToggles", "Sort" + type, SortGroup, b => b.type = type, "OnClickSortMenu");
+				foreach (SortMenu.ORDER_TYPE order in Enum.GetValues(typeof(SortMenu.ORDER_TYPE)))
+					Choice<SortMenuOrderButtonType>(view, "orderToggles", "Order" + order, OrderGroup, b => b.type = order, "OnClickSortOrder");
+			}
 			foreach (var disposal in root.GetComponentsInChildren<CharacterDisposal>(true))
 			{
 				ListRow(disposal.listPrefab);
@@ -84,6 +102,17 @@ namespace Player
 			var frame = prefab.GetComponent<CompositionCharItemFrame>() ?? prefab.AddComponent<CompositionCharItemFrame>();
 			Engine.Fill(frame);
 			for (int i = 0; i < RowSkills; i++) frame.items.Add(Part<CompositionSkills>(frame, "skill" + i));
+		}
+
+		/// <summary>A toggle of the group, carrying its choice, whose tap passes it to the page's method.</summary>
+		static void Choice<T>(SortMenuSortView view, string list, string name, int group, Action<T> set, string method) where T : Component
+		{
+			var toggle = Part<UIToggle>(view, name, t => t.group = group);
+			set(toggle.gameObject.AddComponent<T>());
+			var onClick = new EventDelegate(view, method);
+			onClick.parameters[0].obj = toggle.gameObject;
+			toggle.gameObject.AddComponent<UIButton>().onClick.Add(onClick);
+			((List<UIToggle>)Get(view, list)).Add(toggle);
 		}
 
 		/// <summary>A skill list's plates: three skills and three abilities, their selection bar and used band

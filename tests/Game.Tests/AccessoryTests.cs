@@ -44,8 +44,12 @@ namespace Game.Tests
 		{
 			using var host = OpenList();
 			var list = Find<AcceList>();
-			list.OnSelectedSort(new SortMenu.Result(SortMenu.MODE.EQUIPMENT) { sortType = SortMenu.TYPE.HP, orderType = SortMenu.ORDER_TYPE.ASC });
-			host.Game.Wait(0.2f);
+			host.Game.Call("AcceList", "OnClickSortMenu");
+			Open(host, SceneId.SortMenu);
+			host.Game.Tap("SortHP");
+			host.Game.Tap("OrderASC");
+			Find<SortMenuEquipmentView>().OnClickOk();
+			host.Game.Wait(0.5f);
 			Assert.Equal(new[] { "e2", "e3", "e1" }, Shown());
 			Assert.Equal("CMN_HP 80", Icon("e2").data.sortDispParam);
 			// LEVEL falls back to the sort shown before.

@@ -45,10 +45,9 @@ namespace Game.Tests
 			using var host = OpenList();
 			host.Game.Call("CharacterList", "OnClickSortMenu");
 			Open(host, SceneId.SortMenu);
-			var view = Find<SortMenuCharView>();
-			view.OnClickSortMenu(SortButton(SortMenu.TYPE.LEVEL));
-			view.OnClickSortOrder(OrderButton(SortMenu.ORDER_TYPE.ASC));
-			view.OnClickOk();
+			host.Game.Tap("SortLEVEL");
+			host.Game.Tap("OrderASC");
+			Find<SortMenuCharView>().OnClickOk();
 			host.Game.Wait(1f);
 			Assert.DoesNotContain(SceneId.SortMenu, SceneManager.instance.sceneIds);
 			Assert.Equal(new[] { "c2", "c1", "c3" }, ShownCids());
@@ -63,9 +62,8 @@ namespace Game.Tests
 			using var host = OpenList();
 			host.Game.Call("CharacterList", "OnClickSortMenu");
 			Open(host, SceneId.SortMenu);
-			var view = Find<SortMenuCharView>();
-			view.OnClickSortMenu(SortButton(SortMenu.TYPE.OFFENSE));
-			view.OnClickOk();
+			host.Game.Tap("SortOFFENSE");
+			Find<SortMenuCharView>().OnClickOk();
 			host.Game.Wait(1f);
 			Assert.Equal(new[] { "c3", "c1", "c2" }, ShownCids());
 			Assert.Equal("CMN_ATK 520", Icon("c3").data.sortDispParam);
