@@ -1,8 +1,9 @@
 // The start (not the game): what the scene files and prefabs of the shop and gacha area (shop top,
-// gacha list, result and detail, treasure draw) hold that the scene builder cannot tell from the
-// controllers' fields – the shop top's buttons, each set to its shop, the gacha list item's draw
-// buttons, their layouts and taps, the stamp slots, the result's card and bonus slots, the detail
-// rows' icons, the rate rows, the winners and the ticket slots.
+// event shop, gacha list, result and detail, treasure draw) hold that the scene builder cannot tell
+// from the controllers' fields – the shop top's buttons, each set to its shop, the event shop's cost
+// and currency slots, the gacha list item's draw buttons, their layouts and taps, the stamp slots,
+// the result's card and bonus slots, the detail rows' icons, the rate rows, the winners and the
+// ticket slots.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,23 +13,34 @@ namespace Player
 {
 	public static class ShopSceneParts
 	{
+		/// <summary>The shops the top has a button for.</summary>
+		static readonly ShopData.SHOPTYPE[] TopShops =
+		{
+			ShopData.SHOPTYPE.COIN, ShopData.SHOPTYPE.ITEM, ShopData.SHOPTYPE.GEM, ShopData.SHOPTYPE.MAGIC_ORE,
+			ShopData.SHOPTYPE.MEDAL, ShopData.SHOPTYPE.PIECE, ShopData.SHOPTYPE.PACK, ShopData.SHOPTYPE.EVENT,
+		};
+		/// <summary>The costs an event shop item shows, and the event currencies held.</summary>
+		const int EventCosts = 3;
+
 		/// <summary>Adds the parts of scene <paramref name="name"/> under its root, before the controller wakes.</summary>
 		public static void Add(string name, GameObject root)
 		{
 			switch (name)
 			{
 				case "Shop": Shop(root.GetComponent<global::Shop.Shop>()); break;
+				case "ShopEvent": ShopEvent(root.GetComponent<global::Shop.ShopEvent>()); break;
 				case "Gacha": Gacha(root.GetComponent<global::Gacha>()); break;
 				case "GachaDetail": GachaDetail(root.GetComponent<global::GachaDetail>()); break;
 				case "TreasureDraw": TreasureDraw(root.GetComponent<global::TreasureDraw>()); break;
 			}
 		}
 
-		/// <summary>The shop top's buttons, one per shop (named Shop + its type), each with the LongTap it listens to.</summary>
+		/// <summary>The shop top's buttons, one per shop that shop/top/ reports (named Shop + its type), each with
+		/// the LongTap it listens to; the pack shop's is the pack button, with its sprite and animation.</summary>
 		static void Shop(global::Shop.Shop shop)
 		{
 			var buttons = (List<GotoShopButton>)Get(shop, "gotoButtons");
-			foreach (var type in new[] { ShopData.SHOPTYPE.COIN, ShopData.SHOPTYPE.ITEM, ShopData.SHOPTYPE.GEM, ShopData.SHOPTYPE.EVENT })
+			foreach (var type in TopShops)
 			{
 				var go = new GameObject("Shop" + type);
 				go.transform.SetParent(shop.transform, false);
@@ -37,7 +49,21 @@ namespace Player
 				Set(button, "shopType", type);
 				Engine.Fill(button);
 				buttons.Add(button);
+				if (type != ShopData.SHOPTYPE.PACK) continue;
+				go.AddComponent<UISprite>();
+				go.AddComponent<Commons.AnimationButton>();
+				Share(shop, "packButton", go);
 			}
+		}
+
+		/// <summary>The event shop: the lineup row prefab's cost slots, the confirmation's cost rows and the held
+		/// currencies, three each.</summary>
+		static void ShopEvent(global::Shop.ShopEvent shop)
+		{
+			var row = ((GameObject)Get(shop, "itemPrefab")).AddComponent(typeof(global::Shop.ShopEvent).Assembly.GetType("Shop.ShopMultiCostLineupItem"));
+			Entries(row, "costs", "Cost", EventCosts);
+			Entries((Component)Get(shop, "confirmPopup"), "costList", "Cost", EventCosts);
+			Entries((Component)Get(shop, "currencyViewer"), "currencies", "Currency", EventCosts);
 		}
 
 		/// <summary>The list item prefab's draw buttons: a layout for single + multi, one for a ticket,

@@ -46,6 +46,37 @@ namespace Game.Tests
 			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.ITEM], "saleMark")).activeSelf);
 			Assert.False(buttons[ShopData.SHOPTYPE.GEM].isLocked);
 			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.GEM], "announceMark")).activeSelf);
+			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.MEDAL], "saleMark")).activeSelf);
+			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.PACK], "newMark")).activeSelf);
+			Assert.False(((GameObject)Get(buttons[ShopData.SHOPTYPE.MAGIC_ORE], "saleMark")).activeSelf);
+		}
+
+		[Fact]
+		public void TheOreMedalPieceAndPackShopsOpenTheirLineups()
+		{
+			using var host = OpenShop(ShopData.SHOPTYPE.MAGIC_ORE);
+			foreach (var type in new[] { ShopData.SHOPTYPE.MEDAL, ShopData.SHOPTYPE.PIECE, ShopData.SHOPTYPE.PACK })
+			{
+				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShopBasic && Shown<ShopBase>()));
+				host.Game.Call("Footer", "OnPressShop");
+				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Shop && Shown<Shop.Shop>()));
+				host.Game.Tap("Shop/Shop" + type);
+			}
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShopBasic && Shown<ShopBase>()));
+			Assert.Equal(new[] { 4, 5, 6, 7 }, host.Server.Requests.Where(r => r.url == "shop/").Select(r => System.Convert.ToInt32(r.param["shop_type"])));
+		}
+
+		[Fact]
+		public void APackShopLockedOnTheDeviceTakesNoTap()
+		{
+			using var host = LogIn();
+			SystemSetting.instance.m_bPackShopLock = true;
+			host.Game.Call("Footer", "OnPressShop");
+			Assert.True(host.WaitFor(() => Shown<Shop.Shop>()));
+			host.Game.Tap("Shop/ShopPACK");
+			host.Game.Wait(1f);
+			Assert.Equal(SceneId.Shop, host.Game.CurrentScene);
+			Assert.True(((GameObject)Get(Object.FindObjectOfType<Shop.Shop>(), "packLock")).activeSelf);
 		}
 
 		[Fact]
@@ -247,7 +278,14 @@ namespace Game.Tests
 			banners[0].OnClickEventBanner();
 			var items = ((UIScrollView)Get(shop, "itemScrollView")).GetComponentsInChildren<Component>().Where(c => c.GetType().Name == "ShopMultiCostLineupItem").ToList();
 			Assert.Equal(new[] { "Aria", "Stamina Potion" }, items.Select(i => Text(i, "productNameLabel")));
-			host.Game.Call("ShopMultiCostLineupItem", "OnTapExchangeButton");
+			// Each row shows its prices, and the held event currencies are shown.
+			Assert.Equal(new[] { "30", "2" }, Labels("itemPrefab(Clone)/Cost1/priceLabel").Take(1).Concat(Labels("itemPrefab(Clone)/Cost2/priceLabel")));
+			Assert.Equal(new[] { "48", "3" }, Labels("currencyViewer/Currency1/numLabel").Concat(Labels("currencyViewer/Currency2/numLabel")));
+			Assert.False(Util.Shown("currencyViewer/Currency3"));
+			// The first is the row prefab's.
+			host.Game.Call("ShopMultiCostLineupItem[2]", "OnTapExchangeButton");
+			var costs = Get(Get(shop, "confirmPopup"), "costList");
+			Assert.Equal(new[] { true, true, false }, List(costs).Select(c => ((GameObject)Get(c, "baseObject")).activeSelf));
 			var confirm = Get(shop, "confirmPopup");
 			var aria = (ShopData.LineupItem)Get(items[0], "data");
 			Assert.Equal("501", aria.shopId);
