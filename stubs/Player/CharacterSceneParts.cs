@@ -80,7 +80,7 @@ namespace Player
 				Items<UIToggle>(disposal, "toggles", "1", "2", "3");
 				Items<UIToggle>(disposal, "selectFilter", "N", "HN", "R");
 				// The accessory view shares the sale's confirmation popup.
-				Set(Get(disposal, "accesoryView"), "confirmPopup", Get(disposal, "confirmPopup"));
+				Share(Get(disposal, "accesoryView"), "confirmPopup", (Component)Get(disposal, "confirmPopup"));
 			}
 		}
 

@@ -148,7 +148,7 @@ namespace Player
 			var revolver = (WeeklyBonusRevolver)Get(bonus, "revolver");
 			revolver.items = Enumerable.Range(0, 8).Select(i => Part<SlotItem>(revolver, "Slot" + i, s => s.tween = Part<TweenScale>(s, "tween"))).ToList();
 			// The loader is on the screen itself, which stays active while the revolver is hidden.
-			revolver.loader = Part<AssetBundleLoader>(bonus, "loader");
+			Share(revolver, "loader", Part<AssetBundleLoader>(bonus, "loader"));
 			revolver.bonusPopup.gameObject.SetActive(false);
 			var wipeIn = revolver.wipeLights.gameObject.AddComponent<TweenScale>();
 			EventDelegate.Add(wipeIn.onFinished, revolver.OnWipeLightsFinished);
@@ -217,7 +217,7 @@ namespace Player
 		static void ItemList(global::ItemList list)
 		{
 			var select = (ItemSelectUserPopup)Get(Get(list, "giftPopup"), "selectPopup");
-			Set(select, "loader", Part<AssetBundleLoader>(list, "userListLoader"));
+			Share(select, "loader", Part<AssetBundleLoader>(list, "userListLoader"));
 		}
 
 		/// <summary>The warning's tween tells the entry when it ends.</summary>

@@ -110,7 +110,8 @@ namespace Game.Tests
 			var view = Find<AccessoryDisposal>();
 			Assert.Equal(300, (int)Get(view, "getGran"));
 			view.OnClickSell();
-			((CharacterDisposalConfirmPopup)Get(view, "confirmPopup")).OnPressYes();
+			// The sale's confirmation, the one popup of its kind.
+			host.Game.Call("CharacterDisposalConfirmPopup", "OnPressYes");
 			host.Game.Wait(1f);
 			var request = host.Request("equipment/sell/");
 			Assert.Equal(new[] { "e1", "e3" }, ((object[])request["eid_list"]).Cast<Dictionary<string, object>>().Select(d => (string)d["id"]).OrderBy(x => x).ToArray());
