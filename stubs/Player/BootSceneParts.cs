@@ -1,7 +1,8 @@
 // The start (not the game): what the boot scene file holds for its managers that the scene builder
-// cannot tell from their fields – the UI root the header and footer sit on, the footer's buttons in the order of Footer.TYPE, each wired to
-// its screen, the loading overlay's indicators in the order of Loading.TYPE with the revolver's
-// panels and its fade wired to its end, and the sound effects the sound manager holds or preloads.
+// cannot tell from their fields – the UI root the header and footer sit on, the footer's buttons in
+// the order of Footer.TYPE, each wired to its screen, the loading overlay's indicators in the order
+// of Loading.TYPE with the revolver's panels and its fade wired to its end, and the sound effects the
+// sound manager holds or preloads.
 using System.Linq;
 using UnityEngine;
 using static Player.SceneParts;

@@ -40,10 +40,11 @@ namespace Player
 			}
 		}
 
-		/// <summary>The party's characters (as many as a party holds), each telling My Page of a tap and sharing
-		/// one menu that a fade ends; the mask (hidden until a character is chosen) that a tap deselects with; the party pager's items and toggles,
-		/// each named by its party's index, a toggle's tap centering its item. The pager sits on the main
-		/// panel, so that it first centers once the reply has built the party.</summary>
+		/// <summary>The party's characters (as many as a party holds), each telling My Page of a tap and
+		/// sharing one menu that a fade ends; the mask (hidden until a character is chosen) that a tap
+		/// deselects with; the party pager's items and toggles, each named by its party's index, a toggle's
+		/// tap centering its item. The pager sits on the main panel, so that it first centers once the
+		/// reply has built the party.</summary>
 		static void MyPage(global::MyPage page)
 		{
 			var menu = Part<MypageMenu>(page, "charaMenu");

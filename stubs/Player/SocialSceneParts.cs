@@ -88,7 +88,8 @@ namespace Player
 			popup.SetActive(false);
 		}
 
-		/// <summary>The row objects under a chat list (a chat popup's, Commons.ChatRoomPopupPrefab, or the link field's chat view).</summary>
+		/// <summary>The row objects under a chat list (a chat popup's, Commons.ChatRoomPopupPrefab, or the link
+		/// field's chat view).</summary>
 		public static void ChatRows(object chatPopup)
 		{
 			var container = (Component)Get(chatPopup, "container");
