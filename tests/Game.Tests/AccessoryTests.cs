@@ -44,8 +44,12 @@ namespace Game.Tests
 		{
 			using var host = OpenList();
 			var list = Find<AcceList>();
-			list.OnSelectedSort(new SortMenu.Result(SortMenu.MODE.EQUIPMENT) { sortType = SortMenu.TYPE.HP, orderType = SortMenu.ORDER_TYPE.ASC });
-			host.Game.Wait(0.2f);
+			host.Game.Call("AcceList", "OnClickSortMenu");
+			Open(host, SceneId.SortMenu);
+			host.Game.Tap("SortHP");
+			host.Game.Tap("OrderASC");
+			Find<SortMenuEquipmentView>().OnClickOk();
+			host.Game.Wait(0.5f);
 			Assert.Equal(new[] { "e2", "e3", "e1" }, Shown());
 			Assert.Equal("CMN_HP 80", Icon("e2").data.sortDispParam);
 			// LEVEL falls back to the sort shown before.
@@ -53,6 +57,20 @@ namespace Game.Tests
 			host.Game.Wait(0.2f);
 			Assert.Equal(new[] { "e2", "e3", "e1" }, Shown());
 			Assert.Equal("CMN_HP/MYPG_ASC_ORDER", Label("AcceList/sortButtonLabel"));
+		}
+
+		[Fact]
+		public void TheSkillTabListsTheSkillsThatComeWithTheAccessory()
+		{
+			using var host = OpenList();
+			// The master data names no accessory skill: Guard Up comes with the Silver Ring here.
+			((Dictionary<long, MasterData.Skill>)Get(DataManager.instance, "skill_master"))[2002].acceMid = 7001;
+			Icon("e1").OnTap();
+			Open(host, SceneId.AcceDetail);
+			host.Game.Call("AcceDetail", "OnChangeView", "SwSkill");
+			Assert.Equal(new[] { "Guard Up" }, Labels("viewSkill/skill1/nameLabel").Concat(Labels("viewSkill/skill2/nameLabel")));
+			host.Game.Call("CharacterDetailBaseSkillPlate", "OnTap");
+			Assert.Equal("Guard Up", Label("viewSkill/skillInfo/nameLabel"));
 		}
 
 		[Fact]
@@ -92,7 +110,8 @@ namespace Game.Tests
 			var view = Find<AccessoryDisposal>();
 			Assert.Equal(300, (int)Get(view, "getGran"));
 			view.OnClickSell();
-			((CharacterDisposalConfirmPopup)Get(view, "confirmPopup")).OnPressYes();
+			// The sale's confirmation, the one popup of its kind.
+			host.Game.Call("CharacterDisposalConfirmPopup", "OnPressYes");
 			host.Game.Wait(1f);
 			var request = host.Request("equipment/sell/");
 			Assert.Equal(new[] { "e1", "e3" }, ((object[])request["eid_list"]).Cast<Dictionary<string, object>>().Select(d => (string)d["id"]).OrderBy(x => x).ToArray());

@@ -45,10 +45,9 @@ namespace Game.Tests
 			using var host = OpenList();
 			host.Game.Call("CharacterList", "OnClickSortMenu");
 			Open(host, SceneId.SortMenu);
-			var view = Find<SortMenuCharView>();
-			view.OnClickSortMenu(SortButton(SortMenu.TYPE.LEVEL));
-			view.OnClickSortOrder(OrderButton(SortMenu.ORDER_TYPE.ASC));
-			view.OnClickOk();
+			host.Game.Tap("SortLEVEL");
+			host.Game.Tap("OrderASC");
+			Find<SortMenuCharView>().OnClickOk();
 			host.Game.Wait(1f);
 			Assert.DoesNotContain(SceneId.SortMenu, SceneManager.instance.sceneIds);
 			Assert.Equal(new[] { "c2", "c1", "c3" }, ShownCids());
@@ -63,9 +62,8 @@ namespace Game.Tests
 			using var host = OpenList();
 			host.Game.Call("CharacterList", "OnClickSortMenu");
 			Open(host, SceneId.SortMenu);
-			var view = Find<SortMenuCharView>();
-			view.OnClickSortMenu(SortButton(SortMenu.TYPE.OFFENSE));
-			view.OnClickOk();
+			host.Game.Tap("SortOFFENSE");
+			Find<SortMenuCharView>().OnClickOk();
 			host.Game.Wait(1f);
 			Assert.Equal(new[] { "c3", "c1", "c2" }, ShownCids());
 			Assert.Equal("CMN_ATK 520", Icon("c3").data.sortDispParam);
@@ -147,6 +145,39 @@ namespace Game.Tests
 			host.Game.Call("CharacterDetail", "OnClickCancel");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.CharacterList));
 			Assert.DoesNotContain("card/cardlock/", host.Urls);
+		}
+
+		[Fact]
+		public void ASkillOfTheSkillTabOpensThePopupWhoseBookButtonOpensTheSkillBook()
+		{
+			using var host = OpenDetail();
+			Assert.Equal("Gale", Label("viewSkill/skill1/nameLabel"));
+			Assert.Equal("Dawn Slash", Label("viewSkill/skill2/nameLabel"));
+			Assert.Equal("Quick Step", Label("viewSkill/abili1/nameLabel"));
+			host.Game.Call("CharacterDetailSkillPlate", "OnTap");
+			Assert.Equal("Gale", Label("CharacterDetail/skillInfo/nameLabel"));
+			host.Game.Call("CharacterDetailSkillInfo", "OnClickBookButton");
+			Open(host, SceneId.SkillDetail);
+			Assert.Equal(2003L, System.Convert.ToInt64(host.Request("book/skill/detail/")["id"]));
+			Assert.DoesNotContain(SceneId.CharacterDetail, SceneManager.instance.sceneIds);
+		}
+
+		[Fact]
+		public void TheChosenSkillsAreTurnedIntoBooksButNotAnAbilityInUse()
+		{
+			using var host = OpenDetail();
+			host.Game.Call("CharacterDetailViewSkill", "OnTapBooklizeButton");
+			host.Game.Wait(1f);
+			var booklize = Find<CharacterDetailMultiBooklize>();
+			var skills = (List<CharacterDetailSkillPlate>)Get(booklize, "skills");
+			var abilis = (List<CharacterDetailSkillPlate>)Get(booklize, "abilis");
+			skills[1].OnTap();
+			abilis[0].OnTap();
+			Assert.Equal("2", Text(booklize, "nextSkillItem"));
+			Assert.Equal("2", Text(booklize, "nextAbilityItem"));
+			booklize.OnExecute();
+			host.Game.Wait(1f);
+			Assert.Equal("2001", Strings(host.Request("card/booklize/some/precheck/")["skillids"]));
 		}
 
 		[Fact]
