@@ -38,7 +38,7 @@ namespace Player
 			});
 			// The shown character's Spine is its navi's Spine.
 			var chara = (global::Shinkou.SelectChara)Get(top, "selectChara");
-			Set(chara, "chara", Get(chara.naviChara, "chara"));
+			Share(chara, "chara", (UnityEngine.Object)Get(chara.naviChara, "chara"));
 			Set(shinkou, "topPanel", top);
 		}
 

@@ -36,8 +36,7 @@ namespace Player
 			var menu = (Component)Get(home, "guildHomeMenu");
 			var breakup = (Component)Get(menu, "breakup");
 			// The menu's applicant list is the home's member list.
-			Object.DestroyImmediate(((Component)Get(menu, "memberList")).gameObject);
-			Set(menu, "memberList", memberList);
+			Share(menu, "memberList", memberList);
 			var approval = (Component)Get(memberList, "approvalConfirm");
 			var rewards = Get(home, "tournamentRewardPopup");
 			foreach (var c in new[] { memberList, menu, breakup, approval, (Component)Get(breakup, "msgDialog"), (Component)Get(approval, "msgDialog"), (Component)Get(home, "eventView"), (Component)rewards })

@@ -63,14 +63,12 @@ namespace Game.Tests
 		public void TheSkillTabListsTheSkillsThatComeWithTheAccessory()
 		{
 			using var host = OpenList();
-			// The master data names no accessory skill: Guard Up comes with the Silver Ring here.
-			((Dictionary<long, MasterData.Skill>)Get(DataManager.instance, "skill_master"))[2002].acceMid = 7001;
 			Icon("e1").OnTap();
 			Open(host, SceneId.AcceDetail);
 			host.Game.Call("AcceDetail", "OnChangeView", "SwSkill");
-			Assert.Equal(new[] { "Guard Up" }, Labels("viewSkill/skill1/nameLabel").Concat(Labels("viewSkill/skill2/nameLabel")));
+			Assert.Equal(new[] { "Iron Skin" }, Labels("viewSkill/skill1/nameLabel").Concat(Labels("viewSkill/skill2/nameLabel")));
 			host.Game.Call("CharacterDetailBaseSkillPlate", "OnTap");
-			Assert.Equal("Guard Up", Label("viewSkill/skillInfo/nameLabel"));
+			Assert.Equal("Iron Skin", Label("viewSkill/skillInfo/nameLabel"));
 		}
 
 		[Fact]

@@ -24,8 +24,8 @@ namespace Game.Tests
 			Open(host, SceneId.SkillBook);
 			Assert.Equal(1, host.Request("book/skill/")["type"]);
 			Assert.Equal("CMN_SKILL", Label("SkillBook/titleLabel"));
-			Assert.Equal("3/3", Label("SkillBook/numCount"));
-			Assert.Equal(new[] { "Gale", "Dawn Slash", "Guard Up" }, Plates());
+			Assert.Equal("3/4", Label("SkillBook/numCount"));
+			Assert.Equal(new[] { "Gale", "Dawn Slash", "Guard Up", "Iron Skin" }, Plates());
 			Assert.Empty(host.Errors);
 		}
 
@@ -107,7 +107,7 @@ namespace Game.Tests
 			view.OnClickOk();
 			host.Game.Wait(0.5f);
 			Assert.DoesNotContain(SceneId.SortMenu, SceneManager.instance.sceneIds);
-			Assert.Equal(new[] { "Guard Up", "Dawn Slash", "Gale" }, Plates());
+			Assert.Equal(new[] { "Guard Up", "Iron Skin", "Dawn Slash", "Gale" }, Plates());
 			Assert.Equal("SORT_SKILL_FILTER_FORMAT", Label("SkillBook/sortButtonLabel"));
 		}
 
