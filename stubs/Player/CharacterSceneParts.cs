@@ -2,8 +2,8 @@
 // accessory lists, the sale, the ability stock, the character detail, the sort menu) hold that the
 // scene builder cannot tell from the controllers' fields – the icons of an icon row prefab, a list
 // row's skill plates, the ability items, the filter toggles named by what they filter, the skill
-// plates and popup of the detail's tabs, the sort pages' toggles, and the confirmation two views
-// share. Each scene that holds these screens gets them.
+// plates and popup of the detail's tabs, the sort pages' toggles, the confirmation two views share,
+// and the title screen's popups its list popups open. Each scene that holds these screens gets them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -81,6 +81,15 @@ namespace Player
 				Items<UIToggle>(disposal, "selectFilter", "N", "HN", "R");
 				// The accessory view shares the sale's confirmation popup.
 				Share(Get(disposal, "accesoryView"), "confirmPopup", (Component)Get(disposal, "confirmPopup"));
+			}
+			// The title screen's list and select popups open the screen's own shop, confirmation and list.
+			foreach (var screen in root.GetComponentsInChildren<CharacterTitle>(true))
+			{
+				var list = (PopupTitleList)Get(screen, "titleList");
+				var select = (PopupTitleSelect)Get(screen, "titleSelect");
+				foreach (var popup in new[] { list, select })
+					foreach (var field in new[] { "titleShop", "titleConfirm" }) Share(popup, field, (Component)Get(screen, field));
+				Share(select, "titleList", list);
 			}
 		}
 

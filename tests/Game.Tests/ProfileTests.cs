@@ -199,7 +199,8 @@ namespace Game.Tests
 			title.OnPressTitleSelect(Button("back"));
 			Item("of the Wind").onItemTap(Item("of the Wind"));
 			title.OnPressTitleSubmit();
-			((PopupTitleConfirm)Get(title, "titleConfirm")).OnPressButton(Button("yes"));
+			// The Player's call reaches the screen's confirmation, not a blank one of the list popups.
+			host.Game.Call("PopupTitleConfirm", "OnPressButton", "yes");
 			host.Game.Wait(1f);
 			var request = host.Request("home/title/select/");
 			Assert.Equal("2", request["front"]);
