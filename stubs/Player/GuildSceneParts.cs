@@ -1,10 +1,10 @@
 // The start (not the game): what the scene files of the guild home and the guild battle hold that
 // the scene builder cannot tell from the controllers' fields – the home's three latest-message rows,
 // its chat list rows and its chat button (wired to the home and to the chat room), the menu's
-// applicant list (the home's member list), its popups hidden until opened; the battle's five guild
-// emblems (named 0 to 4, the first this player's own), the party's three icon slots, the member
-// choice's icons, the item buttons, and the rows of the effect and member lists with their cost
-// labels and icons.
+// applicant list (the home's member list), its popups hidden until opened (those that hide their
+// opener placed beside it); the battle's five guild emblems (named 0 to 4, the first this player's
+// own), the party's three icon slots, the member choice's icons, the item buttons, and the rows of
+// the effect and member lists with their cost labels and icons.
 using System.Collections.Generic;
 using System.Linq;
 using GuildBattle;
@@ -39,6 +39,9 @@ namespace Player
 			Share(menu, "memberList", memberList);
 			var approval = (Component)Get(memberList, "approvalConfirm");
 			var rewards = Get(home, "tournamentRewardPopup");
+			// The popups that hide their opener (the list, the approval, the breakup) sit beside it.
+			foreach (var c in new[] { approval, (Component)Get(breakup, "msgDialog"), (Component)Get(approval, "msgDialog") })
+				c.transform.SetParent(home.transform, false);
 			foreach (var c in new[] { memberList, menu, breakup, approval, (Component)Get(breakup, "msgDialog"), (Component)Get(approval, "msgDialog"), (Component)Get(home, "eventView"), (Component)rewards })
 				c.gameObject.SetActive(false);
 			((GameObject)Get(Get(rewards, "recievedPopup"), "popupBase")).SetActive(false);

@@ -249,10 +249,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Rin", "Mei" }, rows().Select(r => Text(r, "nameLabel")));
 			list.OnClickMember(rows()[0]);
 			var approval = (GuildHomeApprovalConfirm)Get(list, "approvalConfirm");
+			Assert.True(approval.gameObject.activeInHierarchy);
 			approval.OnClickOk();
 			host.Game.Wait(1f);
 			Assert.Equal("100012", host.Request("guild/approval/")["uid"]);
-			Assert.Equal("RinGLD_MEMBER_JOINED", ((GuildMessageDialog)Get(approval, "msgDialog")).labelMessage.text);
+			var dialog = (GuildMessageDialog)Get(approval, "msgDialog");
+			Assert.True(dialog.gameObject.activeInHierarchy);
+			Assert.Equal("RinGLD_MEMBER_JOINED", dialog.labelMessage.text);
 			approval.OnClickDialogOk();
 			host.Game.Wait(0.1f);
 			Assert.Equal(new[] { "Mei" }, rows().Select(r => Text(r, "nameLabel")));
