@@ -56,12 +56,13 @@ namespace UnityEngine
 			RunDestroys();
 		}
 
-		/// <summary>Destroys every object and clears the loop, so a new game can boot (tests). Objects made
-		/// while it runs (a singleton an OnDestroy asks for again) go too.</summary>
+		/// <summary>Destroys every object and clears the loop, so a new game can boot (tests). The roots go
+		/// newest first, so that the scenes go before the boot scene's managers their OnDestroy may use.
+		/// Objects made while it runs (a singleton an OnDestroy asks for again) go too.</summary>
 		public static void Reset()
 		{
 			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)
-				foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+				foreach (var g in objects.ToArray().Reverse()) if (g.transform.parent == null) DestroyNow(g);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); sceneLoads.Clear();
 			Time.Reset();
 		}
