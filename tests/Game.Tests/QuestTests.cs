@@ -264,9 +264,13 @@ namespace Game.Tests
 		[Fact]
 		public void SpecialQuestIsChosenFromTheSpecialListWithABattalion()
 		{
-			using var host = LogIn();
-			// As the end of a special quest sends its player to the special quests.
-			SceneManager.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = true });
+			using var host = new Host();
+			OpenEventQuests(host);
+			// The quest left in the middle is a special one: given up, its result goes back to the special quests.
+			host.Game.Call("QuestRestartConfirmPopup", "OnClickRestart");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPlay && GameObject.Find("QuestPlay/main") != null), "QuestPlay");
+			host.Game.Call("QuestPlay", "OnRetire");
+			WaitFind<QuestResultSpecialLastView>(host).OnClickDone();
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.EventQuestSelect && Areas().Length > 0), "special areas");
 			Assert.Equal("1", host.Request("quest/eventarea/")["special"]);
 			Areas()[0].OnTap();
