@@ -33,6 +33,9 @@ namespace Player
 					// The title's sound switch: a tap turns it over and saves it.
 					var title = root.GetComponent<global::Title>();
 					((UIToggle)Get(title, "soundToggle")).gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(title, "OnPressSound"));
+					// Its skip dialogs are hidden until a new account opens them.
+					((GameObject)Get(title, "skipConfirmDialog")).SetActive(false);
+					((GameObject)Get(title, "tutorialSkipConfirm")).SetActive(false);
 					break;
 				case "Serial": Serial(root.GetComponent<SerialSubscribe>()); break;
 				case "TutorialNickname": Nickname(root.GetComponent<TutorialNickname>()); break;
