@@ -8,9 +8,10 @@
 // reply to the first request to <url> after each request to <other>, a map's fields to the reply's
 // map (e.g. the first home/ after a login). In a reply, an array ["{each.<name>}", {<item>: <entry>,
 // ...}] stands for the map's entries for the items of the request's array param <name>, in its
-// order (a reply that lists what was sent). The asset host serves assets/<bundle> as a JSON map of
-// the files in data/assets/<bundle>/ (asset name -> text), an empty map for a bundle it lacks, and
-// assets/filelist.json listing the bundles it has.
+// order (a reply that lists what was sent), and ["{one.<name>}", {<value>: <entry>, ...}] for the
+// entry of the value of the request's param <name> (e.g. the support user picked). The asset host
+// serves assets/<bundle> as a JSON map of the files in data/assets/<bundle>/ (asset name -> text),
+// an empty map for a bundle it lacks, and assets/filelist.json listing the bundles it has.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,7 +159,8 @@ namespace GameServer
 		}
 
 		/// <summary>The value with each ["{each.&lt;name&gt;}", map] in it replaced by the map's entries for
-		/// the items of the request's array param &lt;name&gt; (items the map lacks are left out).</summary>
+		/// the items of the request's array param &lt;name&gt; (items the map lacks are left out), and each
+		/// ["{one.&lt;name&gt;}", map] by the map's entry for the value of param &lt;name&gt; (null if none).</summary>
 		public static object Each(object value, Dictionary<string, object> param)
 		{
 			if (value is Dictionary<string, object> map)
@@ -172,6 +174,8 @@ namespace GameServer
 				var items = param.TryGetValue(each.Substring(6).TrimEnd('}'), out var sent) && sent is object[] list ? list : new object[0];
 				return items.Select(Text).Where(entries.ContainsKey).Select(i => entries[i]).ToArray();
 			}
+			if (array.Length == 2 && array[0] is string one && one.StartsWith("{one.") && array[1] is Dictionary<string, object> choices)
+				return param.TryGetValue(one.Substring(5).TrimEnd('}'), out var picked) && choices.TryGetValue(Text(picked), out var entry) ? entry : null;
 			return array.Select(v => Each(v, param)).ToArray();
 		}
 

@@ -27,8 +27,7 @@ namespace Player
 				{
 					var area = root.GetComponent<EventQuestArea>();
 					var popup = Get(area, "unlockConfirmPopup");
-					Object.DestroyImmediate(((Component)Get(popup, "topPopup")).gameObject);
-					Set(popup, "topPopup", area.startPopup);
+					Share(popup, "topPopup", area.startPopup);
 					// The lock terms are shown inside the lock info, hidden until a locked row is tapped.
 					var lockInfo = (GameObject)Get(area, "lockInfo");
 					((Component)Get(area, "lockInfoDetail")).transform.SetParent(lockInfo.transform, false);

@@ -9,6 +9,9 @@ namespace Game.Tests
 	/// <summary>Playing a quest: the stops on the field, the battles BattleData computes and BattleAnimation shows, the boss, retire and restart.</summary>
 	public class QuestPlayTests
 	{
+		/// <summary>The params of a quest's start and boss that pick the support user (the first, Lina), for a copy of their replies.</summary>
+		internal static readonly Dictionary<string, object> Support = Map(("uid", "200001"));
+
 		/// <summary>Event quest "Goblin Camp" with the first support user and the first party: the field shows.</summary>
 		internal static void StartQuest(Host host)
 		{
@@ -133,12 +136,12 @@ namespace Game.Tests
 		public void SecondBossFollowsWhenTheReplySaysSo()
 		{
 			using var host = new Host();
-			var first = Data("quest/play/boss/");
+			var first = Data("quest/play/boss/", sent: Support);
 			first["next"] = 1;
 			host.Server.Replies["quest/play/boss/"] = first;
 			StartQuest(host);
 			Assert.True(PlayUntil(host, () => host.Urls.Contains("quest/play/boss/")), "boss");
-			host.Server.Replies["quest/play/boss/"] = Data("quest/play/boss/");
+			host.Server.Replies["quest/play/boss/"] = Data("quest/play/boss/", sent: Support);
 			Assert.True(host.WaitFor(() => host.Urls.Count(u => u == "quest/play/boss/") == 2, 30f), "second boss");
 			Assert.Equal("1002", host.Request("quest/play/boss/")["qid"].ToString());
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestResult, 30f), "result");
@@ -148,7 +151,7 @@ namespace Game.Tests
 		public void BattleKeepsAtMostFiveFightersASide()
 		{
 			using var host = new Host();
-			var boss = Data("quest/play/boss/");
+			var boss = Data("quest/play/boss/", sent: Support);
 			var battle = (Dictionary<string, object>)boss["battle"];
 			var golem = (Dictionary<string, object>)((object[])battle["enemies"])[0];
 			battle["enemies"] = Enumerable.Range(1, 6).Select(i => (object)new Dictionary<string, object>(golem) { ["index"] = i }).ToArray();

@@ -67,7 +67,7 @@ namespace Game.Tests
 		public void EventQuestResultAsksTheSupportUserAsFriendThenGoesBackToTheEventQuests()
 		{
 			using var host = new Host();
-			var boss = Data("quest/play/boss/");
+			var boss = Data("quest/play/boss/", sent: QuestPlayTests.Support);
 			var clear = (Dictionary<string, object>)boss["clear_info"];
 			clear["user"] = ((object[])Data("quest/eventarea/")["users"])[1];
 			host.Server.Replies["quest/play/boss/"] = boss;
@@ -96,7 +96,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			// The boss lost without a retry: the reply holds no clear data, so the result goes straight back.
-			var boss = Data("quest/play/boss/");
+			var boss = Data("quest/play/boss/", sent: QuestPlayTests.Support);
 			boss["next"] = 2;
 			boss.Remove("clear_info");
 			host.Server.Replies["quest/play/boss/"] = boss;
@@ -111,7 +111,7 @@ namespace Game.Tests
 		{
 			using var host = new Host();
 			// No boss at the end of this leg: a break result over the field, then the next leg is asked for.
-			var start = Data("quest/play/start/");
+			var start = Data("quest/play/start/", sent: QuestPlayTests.Support);
 			start["bossflg"] = 0;
 			host.Server.Replies["quest/play/start/"] = start;
 			QuestPlayTests.StartQuest(host);
@@ -125,7 +125,7 @@ namespace Game.Tests
 		public void SpecialQuestPlaysWithoutSupportAndRetiredShowsHowFarItGot()
 		{
 			using var host = new Host();
-			var start = Data("quest/play/start/");
+			var start = Data("quest/play/start/", sent: QuestPlayTests.Support);
 			start["is_special"] = 1;
 			start["qatype"] = 2;
 			host.Server.Replies["quest/play/start/"] = start;
