@@ -104,17 +104,19 @@ namespace Player
 		}
 
 		/// <summary>The rank-up popup hidden until it plays; the five card rows under the player's
-		/// experience, each bar's tween telling its row (or the view) that it ended; the three rows of
+		/// experience, each bar's tween idle until played and telling its row (or the view) that it ended; the three rows of
 		/// contents the chapter clear opened, hidden until shown.</summary>
 		static void QuestResult(global::QuestResult result)
 		{
 			var user = (QuestResultUserView)Get(result, "userView");
 			((Component)Get(user, "rankupPopup")).gameObject.SetActive(false);
+			user.rewardInfo.slider.enabled = false;
 			EventDelegate.Add(user.rewardInfo.slider.onFinished, user.OnRankExpProgressFinished);
 			var rows = (System.Collections.Generic.List<QuestResultExpItem>)Get(user, "expItems");
 			for (int i = 0; i < 5; i++)
 			{
 				var row = Part<QuestResultExpItem>(user, "expItem" + i);
+				row.slider.enabled = row.friendSlider.enabled = false;
 				EventDelegate.Add(row.slider.onFinished, row.OnProgressFinished);
 				EventDelegate.Add(row.friendSlider.onFinished, row.OnFriendProgressFinished);
 				rows.Add(row);

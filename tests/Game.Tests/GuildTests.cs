@@ -274,7 +274,7 @@ namespace Game.Tests
 			Assert.Contains("guild/delete/", host.Urls);
 			var dialog = (GuildMessageDialog)Get(breakup, "msgDialog");
 			Assert.Equal("GLD_BROKE_UP", dialog.labelMessage.text);
-			host.Server.Replies["guild/"] = NoGuild();
+			// The first guild/ after the disband answers a player without a guild.
 			dialog.OnTapOk();
 			Open(host, SceneId.GuildEntry);
 			Assert.Contains("guild/search/", host.Urls);

@@ -92,6 +92,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ResumedSpecialQuestBeatsItsBossWithoutSupportThenGoesBackToTheSpecialQuests()
+		{
+			using var host = new Host();
+			QuestTests.OpenEventQuests(host);
+			host.Game.Call("QuestRestartConfirmPopup", "OnClickRestart");
+			Assert.True(QuestPlayTests.PlayUntil(host, () => host.Game.CurrentScene == SceneId.QuestResult && Find<QuestResultUserView>() != null), "result; errors: " + string.Join("\n", host.Errors));
+			Assert.Equal("0", host.Request("quest/play/boss/")["uid"]);
+			PassTheRankUp(host);
+			Assert.True(Shown("QuestResult/userView/NoSupportLabel"));
+			Assert.False(Shown("QuestResult/userView/supportData"));
+			// The first card gains experience but no level: its bar ends at level 30.
+			host.Game.Wait(2f);
+			Assert.Equal("30", Text(host, "QuestResult/userView/expItem0/levelLabel"));
+			host.Game.Call("QuestResultUserView", "OnClickDone");
+			Assert.True(host.WaitFor(() => Count(host, "quest/eventarea/") == 2), "special quests");
+			Assert.Equal("1", host.Request("quest/eventarea/")["special"]);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
 		public void LostBossGoesStraightBack()
 		{
 			using var host = new Host();
