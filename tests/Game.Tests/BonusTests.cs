@@ -101,8 +101,7 @@ namespace Game.Tests
 			host.LogIn(bonuses: true);
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.SpecialLoginBonus), 3f));
 			Assert.DoesNotContain(SceneId.WeeklyBonus, SceneManager.instance.sceneIds);
-			// What the special bonus screen's close calls.
-			Util.Invoke(Util.Find<MyPage>(), "OnOpenWeeklyBonus");
+			host.Game.Call("SpecialLoginBonus", "OnClickClose");
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.WeeklyBonus), 3f));
 			Assert.Equal(1, Util.List(Util.Get(Util.Find<MyPage>(), "loginBonusDatas")).Count);
 		}
