@@ -377,7 +377,7 @@ public class AccessoryDisposal : PopupParentInterface
 			SaveSortParam();
 
 			foreach(AccessoryIcon acc in scrollIcon.GetComponentsInChildren<AccessoryIcon>()){
-				if(!string.IsNullOrEmpty(acc.data.sortDispParam)){
+				if(acc.data!=null && !string.IsNullOrEmpty(acc.data.sortDispParam)){
 					acc.SetSecondName(acc.data.sortDispParam);
 				}
 			}
