@@ -154,9 +154,16 @@ public class AccessoryIconBase : MonoBehaviour, IconInterface
 		}
 		else {
 			MasterData.Equipment master = MonoSingleton<DataManager>.instance.GetEquipment(data.mid);
-			// Returns early when no master is found, leaving the sprites from earlier data on
-			// screen.
-			if (master == null) return;
+			// Returns early when no master is found, after hiding the parts shown for earlier data.
+			if (master == null) {
+				_accessory.gameObject.SetActive(false);
+				_awake.gameObject.SetActive(false);
+				EnableFlashIcon(false);
+				isflashframe = false;
+				_lock.gameObject.SetActive(false);
+				_iconStatus.gameObject.SetActive(false);
+				return;
+			}
 			if (_data.mid != 0 ) {
 				_accessory.gameObject.SetActive(true);
 			}
