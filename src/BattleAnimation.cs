@@ -383,6 +383,7 @@ public class BattleAnimation : MonoBehaviour
 		groundBaseScale = 1f;
 		groundImageScale = 1f;
 		skip_index = 0;
+		action_index = 0;
 
 		pauseAnim = false;
 		foreach(UIToggle t in pauseToggle)
@@ -727,6 +728,7 @@ public class BattleAnimation : MonoBehaviour
 		// front; on a tie the acting character goes on top.
 		if(a.position.y < b.position.y) return 1;
 		if(a.position.y > b.position.y) return -1;
+		if(a == b) return 0;
 		if(a == _current) return 1;
 		if(b == _current) return -1;
 		return 0;
