@@ -1235,13 +1235,6 @@ public class BattleCharacter : MonoBehaviour
 		// If the motion cannot start, the completion callback fires at once so the caller still
 		// moves on.
 		var entry = SetMotion( CHRANIM.TRANS_IN, false, evt, cmp);
-		if (entry == null)
-		{
-			if (cmp != null)
-			{
-				cmp( this, ANIMTYPE.CHARACTER, param );
-			}
-		}
 
 		return true;
 	}
