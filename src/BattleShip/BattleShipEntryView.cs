@@ -81,6 +81,8 @@ namespace BattleShip
                 if (beforeSecond == second)
                 {
                     descLabel.text = Localization.Get("BTLSHP_IN_SESSION");
+                    timeViewer.gameObject.SetActive(false);
+                    descViewer.gameObject.SetActive(true);
                     isTimeShowing = false;
                     return;
                 }
