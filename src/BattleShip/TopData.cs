@@ -87,8 +87,8 @@ namespace BattleShip
             }
             if (data.TryGetValue("area", out temp))
             {
-                // areaList is not cleared first, so each Reload appends the areas again and they
-                // can repeat.
+                // areaList is cleared first, so each Reload replaces the areas with the new ones.
+                areaList.Clear();
                 areaList.AddRange((temp as object[]).Select((p) => new AreaData(p as IDictionary<string, object>)));
             }
         }
