@@ -75,7 +75,7 @@ namespace BookData
 
 		public Skill(int id = 0)
 		{
-
+			this.id		= id;
 		}
 		/// <summary>
 		/// A missing id falls back to skill 1. The master skill lookup's result is read without a
