@@ -58,7 +58,7 @@ public enum CHRANIM
     /// <summary>
     /// アリアループ
     /// </summary>
-    [CharaAnimAttribute("aim_loop")]
+    [CharaAnimAttribute("aria_loop")]
     ARIA_LOOP,
 
     /// <summary>
