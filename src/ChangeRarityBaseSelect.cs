@@ -578,10 +578,10 @@ public class ChangeRarityBaseSelect : PopupParentInterface
             // Newly created rows are filled at once as rows 0..num-1. The wrap content only calls
             // back for rows as they are repositioned.
             this.OnInitializeItem(container.gameObject, 0, i);
-            // Only the first row built during a tutorial is kept, and it is kept across rebuilds.
-            // GetCharIcon reads from it, so it must not be called before a list has been built in
-            // tutorial mode.
-            if (MonoSingleton<ProtocolManager>.instance.isTutorial && this.firstContainer == null)
+            // During a tutorial the first row of each build is kept, replacing the one from any
+            // earlier build. GetCharIcon reads from it, so it must not be called before a list has
+            // been built in tutorial mode.
+            if (MonoSingleton<ProtocolManager>.instance.isTutorial && i == 0)
                 this.firstContainer = container;
         }
         this.variableContent.SortBasedOnScrollMovement();
