@@ -122,7 +122,7 @@ public class CharacterDisposal : PopupParentInterface
 
 		// Every selection is cleared first, so pressing a rarity filter replaces the current
 		// selection instead of adding to it.
-		foreach (CompositionData.Char c in itemData) {
+		foreach (CompositionData.Char c in listData.charList) {
 			c.select = 0;
 		}
 		// Disabled entries are skipped, so locked or otherwise busy characters are never
