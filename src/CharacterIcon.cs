@@ -71,13 +71,15 @@ public class CharacterIcon : MonoBehaviour, IconInterface
         }
 
         /// <summary>
-        /// fav and miko are not copied, so UpdateState on a copy can give PARTY or NONE where the
-        /// source gave FAVCHAR or MIKO.
+        /// fav and miko are copied along with party, so UpdateState on a copy gives the same status
+        /// as on the source.
         /// </summary>
         public Data(CharacterIcon.Data src)
             : base(src)
         {
             this.party = src.party;
+            this.fav = src.fav;
+            this.miko = src.miko;
             this.sortDispParam = src.sortDispParam;
             this.joinParty = src.joinParty;
         }
