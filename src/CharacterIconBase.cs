@@ -253,11 +253,17 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 
 		if (_data == null) {
 			_charInfo.SetActive(false);
+			_lock.gameObject.SetActive(false);
+			_iconStatus.gameObject.SetActive(false);
+			_awake.gameObject.SetActive(false);
 			_attrFrame.spriteName = "frame_book_non";
 			return;
 		}
 
 		if (data.system) {
+			_lock.gameObject.SetActive(false);
+			_iconStatus.gameObject.SetActive(false);
+			_awake.gameObject.SetActive(false);
 			_attrFrame.spriteName = "chara_icon110_blank";
 			return;
 		}
@@ -343,7 +349,7 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 		}
 
 		// With _useDeco false, the lock, status and disable overlays keep whatever state they had
-		// before, because Init never resets them.
+		// before, because Init resets them only for null or system data.
 		if (_useDeco) {
 			_lock.gameObject.SetActive(data.flock == 0 ? false : true);
 			SetStatus(data.status, data.joinParty);
