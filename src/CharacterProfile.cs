@@ -580,9 +580,9 @@ public class CharacterProfile : MonoBehaviour
 			Alert.cautionDesc = Localization.Get("FRND_CANCELED_REGISTER");
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.Alert);
 			HideRemoveConfirmPopup();
-			// After removal the state is set to type 1 with status 0, which still shows the
-			// release label.
-			friend_type = 1;
+			// After removal the state is reset to type 0 with status 0, which shows the
+			// request label.
+			friend_type = 0;
 			friend_status = 0;
 			changeFriendBtn();
 		};
