@@ -233,6 +233,7 @@ public class ColosseumResultClassup : MonoBehaviour
 			this.classNamePlate.spriteName = string.Format("rank_{0}", afterGroupName);
 			this.towerSprite.spriteName = string.Format("colosseum_{0}_00", afterGroupName);
 			this.currentFloor.gameObject.SetActive(false);
+			this.classupFloor.gameObject.SetActive(true);
 			this.singleText.text = nextTowerName;
 			this.uiTween.PlayForward();
 			break;
