@@ -109,6 +109,10 @@ public class ColosseumShinouClassup : MonoBehaviour
 	
 	private void OnComplete(Spine.AnimationState state, int trackIndex, int loopCount)
 	{
+		if (!enableNextTap)
+		{
+			return;
+		}
 		// Cleared first so that a tap after completion cannot call onFinished a second time.
 		enableNextTap = false;
 		if (onFinished != null)
