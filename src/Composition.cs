@@ -928,7 +928,7 @@ public class Composition : MonoBehaviour
 
 						// param holds the success body only when the response has a param entry;
 						// without one it is still null at this point.
-						if (param.TryGetValue("message", out objValue))
+						if (param != null && param.TryGetValue("message", out objValue))
 						{
 							msg = objValue.ToString();
 						}
@@ -1147,6 +1147,7 @@ public class Composition : MonoBehaviour
 		SceneManager.instance.HideLoading(0, false);
 
 		main.gameObject.SetActive(true);
+		maskPanel.gameObject.SetActive(false);
 
 		// 背景
 		if (bgTexture.mainTexture == null)
