@@ -117,8 +117,8 @@ public class CompositionAction : CompositionContents
 		
 		direct._material_cards.Clear();
 		List<CharacterIcon.Data> materials;
-		// Book materials come from confirmData.books, but the count below always uses
-		// confirmData.materials.
+		// Book materials come from confirmData.books, and the count below uses the list built
+		// here.
 		if (matType == Composition.MATTYPE.BOOK)
 			materials = confirmData.books.Cast<CharacterIcon.Data>().ToList();
 		else
@@ -134,7 +134,7 @@ public class CompositionAction : CompositionContents
 			icon.enableCollider = false;
 			direct._material_cards.Add(icon.gameObject);
 		}
-		direct._materialCount = confirmData.materials.Count;
+		direct._materialCount = materials.Count;
 
 		
 		// The Spine model stays inactive until OnAnimationStart turns it on.
