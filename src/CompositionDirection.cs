@@ -282,8 +282,8 @@ public class CompositionDirection : MonoBehaviour {
 		for (int i = 0; i < data.skills.Count && i < skills.Count; i++) {
 			var info = data.skills [i];
 			skills [i].SetSkill (info);
-			// Slots below minSlot count as already open before the animation.
-			if (i < minSlot)
+			// Slots before the first newly opened slot count as already open before the animation.
+			if (i < minSlot - 1)
 				skills [i].Active ();
 			else
 				skills [i].Deactive ();
@@ -343,7 +343,7 @@ public class CompositionDirection : MonoBehaviour {
 	}
 	public void Start()
 	{
-		// Uses minSlot-1, a different bound from Play, which activates every index below minSlot.
+		// Uses minSlot-1, the same bound as Play, which activates every index below minSlot-1.
 		for (int i = 0; i < minSlot-1; i++)
 			skills [i].Active ();
 	}
