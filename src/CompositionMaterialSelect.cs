@@ -749,6 +749,7 @@ public class CompositionMaterialSelect : CompositionContents
         return (int) a.level != (int) b.level ? (int) a.level - (int) b.level : Math.Sign(b.id - a.id);
       }));
       int num = 0;
+      int awakeSum = (int) this.compData.baseAccsData.awake;
       using (List<CompositionData.Accessory>.Enumerator enumerator = list.GetEnumerator())
       {
         while (enumerator.MoveNext())
@@ -756,6 +757,9 @@ public class CompositionMaterialSelect : CompositionContents
           CompositionData.Accessory current = enumerator.Current;
           if (hashSet.Contains((int) current.rare))
           {
+            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + (int) current.awake + num + 1 > this.maxAwakeSelect)
+              continue;
+            awakeSum += (int) current.awake;
             // Matches are numbered from 1 in sorted order, and picking stops at maxSelect.
             current.select = num + 1;
             ++num;
@@ -800,6 +804,7 @@ public class CompositionMaterialSelect : CompositionContents
         return (int) a.level != (int) b.level ? (int) a.level - (int) b.level : Math.Sign(b.id - a.id);
       }));
       int num = 0;
+      int awakeSum = (int) this.compData.baseCharaData.awake;
       using (List<CompositionData.Char>.Enumerator enumerator = list.GetEnumerator())
       {
         while (enumerator.MoveNext())
@@ -807,6 +812,9 @@ public class CompositionMaterialSelect : CompositionContents
           CompositionData.Char current = enumerator.Current;
           if (hashSet.Contains((int) current.rare))
           {
+            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + (int) current.awake + num + 1 > this.maxAwakeSelect)
+              continue;
+            awakeSum += (int) current.awake;
             current.select = num + 1;
             ++num;
             if (num >= this.maxSelect)
