@@ -30,8 +30,8 @@ public class CompositionResult : CompositionContents
 		if (character != null && character.type == MasterData.Character.TYPE.NORMAL)
 		{
 			string arg = CommonAtlasSprite.AttrName(base.exeData.baseChara.attr);
-			// The second argument is true when rare has a fractional part.
-			string arg2 = CommonAtlasSprite.CharRarityName(base.exeData.baseChara.rare, base.exeData.baseChara.rare != (int)base.exeData.baseChara.rare);
+			// The second argument is true when the card's rarity differs from its master's.
+			string arg2 = CommonAtlasSprite.CharRarityName(base.exeData.baseChara.rare, base.exeData.baseChara.rare != character.rare);
 			return string.Format("detail_{0}_{1}", arg, arg2);
 		}
 		return null;
