@@ -354,7 +354,7 @@ public class CompositionResultSkillItem : MonoBehaviour {
     /// </summary>
     public void OnClickSelect()
     {
-        if(onClickThis != null)
+        if(onClickThis != null && _data != null)
         {
             onClickThis(_data.master);
         }
