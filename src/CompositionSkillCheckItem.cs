@@ -97,6 +97,8 @@ public class CompositionSkillCheckItem : MonoBehaviour
 		attrSprite.spriteName = CommonAtlasSprite.SkillAttrSpriteName(_data.attr);
 		rareLabel.text = MasterData.Skill.RareString(_data.rare);
 		nameLabel.text = _data.name;
+		checkBox.value = _data.check;
+		OnChangeValue();
 		
 		// In confirm mode the checkbox is hidden and the attribute icon is moved 20 units left
 		// into its place; the shift adds up if Init runs again on the same row.
