@@ -92,6 +92,10 @@ public class DataManager : MonoSingleton<DataManager>
 		}
 		set
 		{
+			if ( m_WasabiiID != value ) {
+				this._acc = null;
+				this._password = null;
+			}
 			m_WasabiiID = value;
 		}
 	}
