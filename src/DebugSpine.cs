@@ -190,6 +190,16 @@ public class DebugSpine : MonoBehaviour {
 			base(asset, name, pos, scale) {
 		}
 
+		public override void AddAsset(AssetBundleLoader loader) {
+			base.AddAsset(loader);
+
+			foreach (var c in SpineCutinInfo.chars) {
+				if (!sortedList.Contains(c) && MonoSingleton<AssetBundleManager>.instance.GetAssetBundleLength("cutin_char/" + c) != 0) {
+					loader.Add("cutin_char/" + c);
+				}
+			}
+		}
+
 		public override TrackEntry StartAnimation(AssetBundleLoader loader, SpineUtility spine, string anim, List<UIScrollablePopupList> optionLists) {
 			var char1    = optionLists[0].value;
 
