@@ -244,7 +244,7 @@ public class EventQuestArea : MonoBehaviour
 
 	public void OnClickReturn()
 	{
-		if (currentPopup == startPopup) {
+		if (currentPopup == null || currentPopup == startPopup) {
 			OnReturnQuestTop ();
 		} else {
 			// Going back slides the previous popup in from the left and the current one out to the
