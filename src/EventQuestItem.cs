@@ -99,13 +99,13 @@ public class EventQuestItem : MonoBehaviour {
 			}
 		}
 
-		// Once released, the mask is lifted unless area.isLock forces it back on below.
+		// Once released, the mask is lifted unless the area has ended or area.isLock forces it back on below.
 		if (! isReleased && area.releasedate != 0 ) {
 			if (releaseDate <= serverDate) {
-				lockMask.SetActive (false);
+				lockMask.SetActive (area.enddate != 0 && endDate < serverDate);
 				endDateLabelBg.gameObject.SetActive(! lockMask.activeSelf );
 				isReleased = true;
-				releaseDateLabel.text = string.Empty;
+				releaseDateLabel.text = (area.enddate != 0 && endDate < serverDate) ? Localization.Get ("EQUEST_FINISHED") : string.Empty;
 			} else {
 				System.TimeSpan span = releaseDate - serverDate;
 				
@@ -118,7 +118,7 @@ public class EventQuestItem : MonoBehaviour {
 				}
 			}
 		} else {
-			releaseDateLabel.text = string.Empty;
+			releaseDateLabel.text = (area.enddate != 0 && endDate < serverDate) ? Localization.Get ("EQUEST_FINISHED") : string.Empty;
 		}
 
 		if (area.isLock) {
