@@ -137,9 +137,10 @@ public class EventQuestPartySelector : MonoBehaviour
 			
 			currentParty = container;
 			
-			// The container index is overwritten with positionindex, which is also used to pick
-			// the toggle below.
-			currentParty.index = positionindex;
+			// Once the preselected party has been centered, positionindex follows the centered
+			// container so that next/prev step from it.
+			if( positionset )
+				positionindex = currentParty.index;
 
 			currentName.text = currentParty.GetName();
 			currentBpt.text = currentParty.GetBpt().ToString();
