@@ -76,9 +76,9 @@ public class FriendListView : FriendView
 		for (int i = 0; i < len; i++) {
 			GameObject obj = NGUITools.AddChild (container.gameObject, prefabItem);
 			FriendListItem item = obj.GetComponent<FriendListItem> ();
-			// Only message and comeback are wired on the rows; onRemoveRequest is not assigned
-			// here.
+			// Message, comeback and remove are wired on the rows.
 			item.onMessage = OnMessage;
+			item.onRemoveRequest = OnRemoveRequest;
 			item.onCallComeback = OnCallComeback;
 			OnInitializeItem (obj,0, i);
 		}
