@@ -123,6 +123,7 @@ public class GachaBillbord : MonoBehaviour
 	void UpdateMessage()
 	{
 		
+		CancelInvoke("OnTweenFinished");
 		float xsize = panel.width;
 		
 
