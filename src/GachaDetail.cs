@@ -181,9 +181,8 @@ public class GachaDetail : MonoBehaviour {
 	{
 		selectView.SetActive(true);
 		
-		// This reads selected.category before the null check below, so Select mode expects the
-		// response to carry a selected item.
-		string category = Localization.Get( detailData.selected.category == BonusData.ITEMCATEGORY.CARD ? "CMN_CHARACTER" : "CMN_ACCESSORY" );
+		// Without a selected item in the response the category label falls back to character.
+		string category = Localization.Get( detailData.selected == null || detailData.selected.category == BonusData.ITEMCATEGORY.CARD ? "CMN_CHARACTER" : "CMN_ACCESSORY" );
 		titleLabel.text			= Localization.Format( "GACHA_SELECT_CARD_FORMAT", category );
 		selectHeaderLabel.text	= Localization.Format( "GACHA_CHOOSING_CARD_FORMAT_2", category );
 		
