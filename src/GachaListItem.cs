@@ -205,7 +205,7 @@ public class GachaListItem : MonoBehaviour
 				switch(button.type) {
 				case GTYPE.Single: 
 					gt = buttonBits[GTYPE.Single]; 
-					if(data.bonusGacha != null) {
+					if(data.bonusGacha != null && gt != null) {
 						// For a bonus draw the shown price is replaced by the bonus price and the
 						// count text removed; this changes the shared table object.
 						gt.priceNow = data.bonusGacha.aftr;
@@ -214,7 +214,7 @@ public class GachaListItem : MonoBehaviour
 					break;
 				case GTYPE.Multi: 
 					gt = buttonBits[GTYPE.Multi]; 
-					if(data.bonusGacha != null) {
+					if(data.bonusGacha != null && gt != null) {
 						gt.priceNow = data.bonusGacha.aftr;
 						gt.popup_text = null;
 					}
