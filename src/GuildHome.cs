@@ -212,7 +212,11 @@ public partial class GuildHome : MonoBehaviour
 			}
 			float num = 0f;
 			// Positions build up from 0, with each SetupSize returning the offset for the next
-			// message. If "messages" is missing, messages keeps its earlier value.
+			// message. If "messages" is missing, messages keeps its earlier value, or starts empty.
+			if (messages == null)
+			{
+				messages = new List<MessageRoomData.MessageData>();
+			}
 			foreach (MessageRoomData.MessageData message in messages)
 			{
 				num = chatRoom.calcItem.SetupSize(message, num);
