@@ -31,11 +31,13 @@ public class ItemListData : MonoBehaviour {
             		// Type, sort, name, info and desc come from master data keyed by mid, not from
             		// the server dictionary.
             		var mitem       = DataManager.instance.getItemData(mid);
-            		type     = mitem.type;
-            		sort     = mitem.sort;
-            		name     = mitem.name;
-            		info     = mitem.info;
-            		desc     = mitem.desc;
+            		if(mitem != null){
+            			type     = mitem.type;
+            			sort     = mitem.sort;
+            			name     = mitem.name;
+            			info     = mitem.info;
+            			desc     = mitem.desc;
+            		}
             	}
 	            if(data.TryGetValue("num",out temp_vol)){
             		num      = int.Parse(temp_vol.ToString());
