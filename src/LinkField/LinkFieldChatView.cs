@@ -36,6 +36,7 @@ namespace LinkField
 
 		LinkFieldData data;
 		bool isPending;
+		string pendingText;
 		bool isSendedResetUnread;
 
 		internal bool isActivatedLogPopup { get { return chatLogPopup.gameObject.activeSelf; } }
@@ -92,7 +93,7 @@ namespace LinkField
 				if (isPending)
 				{
 					isPending = false;
-					OnSend();
+					OnSendActual( pendingText );
 				}
 			} );
 			chatManager.SetEventCallback( "g message", ( e ) =>
@@ -279,7 +280,7 @@ namespace LinkField
 			                        	input.value = string.Empty;
 			                        	chatLogPopup.ClearInput();
 			                        }
-			                        , () => { isPending = true; }
+			                        , () => { pendingText = text; isPending = true; }
 			                        );
 		}
 
