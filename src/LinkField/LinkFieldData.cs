@@ -222,7 +222,7 @@ namespace LinkField
 					stunSecond = int.Parse(tmp.ToString());
 					// Sets a new end time only when no stun end is pending. A repeated stun value
 					// therefore does not extend a running stun.
-					if ( stunSecond > 0 && recoverStunTime < DateTime.Now ) recoverStunTime = DateTime.UtcNow + TimeSpan.FromSeconds(stunSecond);
+					if ( stunSecond > 0 && recoverStunTime < DateTime.UtcNow ) recoverStunTime = DateTime.UtcNow + TimeSpan.FromSeconds(stunSecond);
 				}
 				if (data.TryGetValue("numenemy", out tmp)) numEnemy = int.Parse(tmp.ToString());
 				if (data.TryGetValue("maxenemy", out tmp)) maxEnemy = int.Parse(tmp.ToString());
