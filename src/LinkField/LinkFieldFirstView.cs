@@ -106,7 +106,7 @@ namespace LinkField
 			{
 				return false;
 			}
-			statusShowUI.UpdateNextBattleTimeLabel(data.relativeNextBattleTime);
+			if (string.IsNullOrEmpty(data.absoluteNextBattleTime)) statusShowUI.UpdateNextBattleTimeLabel(data.relativeNextBattleTime);
 			return data.nextBattleTimeOnDevice <= DateTime.UtcNow;
 		}
 
