@@ -296,6 +296,8 @@ namespace LinkField
 			}
 			else
 			{
+				ticketRecoverySecond = 0;
+
 				if (!ticketExistGroup.activeSelf)
 				{
 					ticketExistGroup.SetActive(true);
