@@ -169,7 +169,7 @@ public class Loading : MonoBehaviour
 		prevAngle = curAngle;
 		curTime = Time.time;
 		// Vertical drag turns the wheel: 200 units of y move it by half a turn.
-		curAngle = lastAngle - (float)Math.PI * vector.y / 200f;
+		curAngle = lastAngle - (float)Math.PI * (vector.y - lastTouchPos.y) / 200f;
 		UpdateItem(curAngle);
 	}
 
