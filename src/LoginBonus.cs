@@ -465,7 +465,10 @@ public class LoginBonus : MonoBehaviour
 		{
 			EventDelegate.Add(todayGetItem.scale.onFinished, delegate
 			{
-				toSkip = StartCoroutine(ShowGetPopup(todayGetItem.data));
+				if (_current < LoginBonusState.ITEM_POPUP)
+				{
+					toSkip = StartCoroutine(ShowGetPopup(todayGetItem.data));
+				}
 			});
 			todayGetItem.GetNow();
 		});
