@@ -354,16 +354,15 @@ namespace MultiBattle
 			int depth = 10;
 			int depth2 = 100;
 
-			// activePanel only holds panels whose result had both leaders set, added in the same
-			// order as results, so index i here lines up with results[i] only when no earlier
-			// result was skipped.
+			// activePanel only holds panels whose result had both leaders set, so each panel's
+			// result is found through its index in panels, which lines up with results.
 			for(int i = 0;i < activePanel.Count;i++)
 			{
 				ResultData data = null;
 
 				if(i < resultData.results.Count)
 				{
-					data = resultData.results[i];
+					data = resultData.results[panels.IndexOf(activePanel[i])];
 
 					if(data.user.leader == 0 || data.npc.leader == 0)	//自分 or 対戦相手がいない
 					{
@@ -534,9 +533,8 @@ namespace MultiBattle
 
 			for(int i = 0;i < activePanel.Count;i++)
 			{
-				// Reads results[i] straight, assuming active panels match the first results one to
-				// one.
-				ResultData data = resultData.results[i];
+				// Reads the result matching the panel's index in panels.
+				ResultData data = resultData.results[panels.IndexOf(activePanel[i])];
 
 				AudioClip voiceUser = null;
 				AudioClip voiceNpc = null;
@@ -734,7 +732,7 @@ namespace MultiBattle
 			{
 				// basescale.txt must hold a number float.Parse accepts; the zoom is kept between
 				// 0.5 and 4.
-				float zoom = Mathf.Clamp(float.Parse(basescale.text),0.5f,4.0f);
+				float zoom = Mathf.Clamp(float.Parse(basescale.text,System.Globalization.CultureInfo.InvariantCulture),0.5f,4.0f);
 
 				bgTexture.transform.localScale = new Vector3(zoom,zoom,1.0f);
 			}
