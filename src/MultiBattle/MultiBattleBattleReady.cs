@@ -343,6 +343,8 @@ namespace MultiBattle
             {
                 MultiBattlePopup.ShowAlert(roomInfo.err_info, OnCloseAlert);
             }
+            else
+                checkTime = Time.time + checkInterval;
         }
         void OnCloseSelectParty(object o)
         {   // ページャで選択したパーティ
