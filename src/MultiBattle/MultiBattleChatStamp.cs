@@ -66,7 +66,7 @@ namespace MultiBattle
 
 		private bool isShowListNow = false;
 
-		private IEnumerable<long> actualUseStampMids;
+		private IEnumerable<long> actualUseStampMids = Enumerable.Empty<long>();
 
 		private ChatStampUtility stampUtility;
 
