@@ -21,6 +21,7 @@ namespace MultiBattle
 
 				if (_data != null)
 				{
+					icon.gameObject.SetActive(true);
 					icon.Init(loaders, _data, false);
 					icon.AddOnTapToShowDetail(false);
 					// The count is prefixed by a localized mark, e.g. num 3 shows the mark
@@ -29,9 +30,9 @@ namespace MultiBattle
 				}
 				else
 				{
-					// Null data still resets the icon and clears the count, so reused items show
+					// Null data hides the icon and clears the count, so reused items show
 					// nothing stale.
-					icon.Init(loaders, null, false);
+					icon.gameObject.SetActive(false);
 					numLabel.text = string.Empty;
 				}
 			}
