@@ -74,6 +74,7 @@ public class MypageCharacter : MonoBehaviour
 			{
 				return;
 			}
+			CancelInvoke();
 			Spine.TrackEntry trackEntry;
 			if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
 			{
