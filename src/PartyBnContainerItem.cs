@@ -103,12 +103,12 @@ public class PartyBnContainerItem : MonoBehaviour
                 label.text = character != null ? Localization.Get("CMN_SLOT_COUNT") + string.Format(" [000000FF]{0}[-]", character.skslot) : string.Empty;
                 break;
             case STATUS_VIEWTYPE.NAME:
-                // These two cases use the master record, looked up by mid in setup, not the
+                // This case uses the master record, looked up by mid in setup, not the
                 // per-character values.
                 label.text = cmaster != null ? string.Format("[000000FF]{0}[-]", cmaster.name) : string.Empty;
                 break;
             case STATUS_VIEWTYPE.RARE:
-                label.text = cmaster != null ? string.Format("[000000FF]{0}[-]", cmaster.name) : string.Empty;
+                label.text = character != null ? string.Format("[000000FF]{0}[-]", CommonAtlasSprite.CharRarityName(character.rare)) : string.Empty;
                 break;
         }
     }
