@@ -60,9 +60,9 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 		// An empty header map makes the next request rebuild "version" and "platform" from the
 		// current settings.
 		requestHeader.Clear();
-		// Requests still running keep their coroutines, but OnFinishRequest dequeues, so an
-		// emptied queue can throw when they finish.
-		_waitQueue.Clear();
+		// Requests still running or waiting keep the queue they joined and finish in its order;
+		// the next request starts a new queue.
+		_waitQueue = new Queue<object>();
 		_requestList.Clear();
 
 		// 各マネージャのリセット.
@@ -714,9 +714,10 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 		object	taskKey = new object();
 		// The queue sends one request at a time: each coroutine waits until its own key is at the
 		// front, and OnFinishRequest removes the front key.
-		_waitQueue.Enqueue( taskKey );
+		Queue<object> waitQueue = _waitQueue;
+		waitQueue.Enqueue( taskKey );
 
-		while( _waitQueue.Peek() != taskKey ){
+		while( waitQueue.Peek() != taskKey ){
 			if( disableAllRequest ){
 				isAborted = true;
 				// An aborted request still holds a place in the queue and gets dequeued at the
@@ -724,8 +725,8 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 				break;
 			}
 			yield return null;
-			if( service.isCancel ){
-				OnFinishRequest( service );
+			if( service.isCancel && waitQueue.Peek() == taskKey ){
+				OnFinishRequest( service, waitQueue );
 				yield break;
 			}
 		}
@@ -781,7 +782,7 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 		if( !isAborted ){
 			yield return null;
 			if( service.isCancel ){
-				OnFinishRequest( service );
+				OnFinishRequest( service, waitQueue );
 				yield break;
 			}
 
@@ -822,7 +823,7 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 				}
 				yield return null;
 				if( service.isCancel ){
-					OnFinishRequest( service );
+					OnFinishRequest( service, waitQueue );
 					yield break;
 				}
 			}
@@ -881,13 +882,13 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 			catch( System.Exception e ){
 				// 例外発生時は終了メッセージを見せる
 				disableAllRequest = true;
-				OnFinishRequest( service );
+				OnFinishRequest( service, waitQueue );
 				// Dequeues before rethrowing so the wait queue keeps moving.
 				throw e;
 			}
 		}
 
-		OnFinishRequest( service );
+		OnFinishRequest( service, waitQueue );
 	}
 
 	public void IncRequestCounter( ProtocolService.ProtocolServiceBase service )
@@ -907,14 +908,14 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
 	/// <summary>
 	/// 通信終了.
 	/// </summary>
-	private void OnFinishRequest( ProtocolService.ProtocolServiceBase service )
+	private void OnFinishRequest( ProtocolService.ProtocolServiceBase service, Queue<object> waitQueue )
 	{
 		if( service.isLoading ){
 			MonoSingleton<SceneManager>.instance.HideLoading( 0f, false );
 		}
 		// This removes the front key, which belongs to this request only when it finishes in queue
 		// order.
-		_waitQueue.Dequeue();
+		waitQueue.Dequeue();
 	}
 
 	/// <summary>
