@@ -150,7 +150,7 @@ public class QuestAreaRecoveryQuestPointPopup : MonoBehaviour
                 MonoSingleton<ApplicationManager>.instance.gotoShopPopup.Show(string.Empty);
                 // After buying coins, refreshes the held count from player data and redraws the
                 // confirmation with it.
-                MonoSingleton<ApplicationManager>.instance.gotoShopPopup.onReloadStone = () => { this.selected.num = MonoSingleton<DataManager>.instance.playerData.coin; this.confirmToUse.Init(this.loaders, this.selected); };
+                MonoSingleton<ApplicationManager>.instance.gotoShopPopup.onReloadStone = () => { this.selected.num = MonoSingleton<DataManager>.instance.playerData.coin; this.selected.is_enable = this.selected.num >= coin_price; this.confirmToUse.Init(this.loaders, this.selected); };
             }
             else { 
                 Alert.cautionDesc = Localization.Get("QST_NOT_ENOUGH_ITEM");
