@@ -274,9 +274,11 @@ public class QuestBoss : MonoBehaviour
 		}
 		else if(this.playData.next == QuestData.RESULTTYPE.LOSE_CLEAR)
 		{
-			// Special quests that end in LOSE_CLEAR do not move on from here.
+			// Special quests that end in LOSE_CLEAR skip the result screen.
 			if(this.bootParam.qType != QuestData.QUESTTYPE.SPECIAL)
 				this.ShowResult();
+			else
+				this.OnFinishedResult();
 			}
 		else if(this.playData.next == QuestData.RESULTTYPE.BOSS)
 		{
