@@ -132,7 +132,7 @@ public class QuestPartySelector : MonoBehaviour
     {
         int pid = int.Parse(obj.name);
         if (0 <= pid && pid < questParties.Count)
-            centerOnChild.CenterOn(questParties[positionindex].gameObject.transform);
+            centerOnChild.CenterOn(questParties[pid].gameObject.transform);
     }
     
     public void OnCenter(GameObject obj)
@@ -141,7 +141,8 @@ public class QuestPartySelector : MonoBehaviour
         {
             var p = obj.GetComponent<QuestParty>();
             currentParty = p;
-            currentParty.index = positionindex;
+            if (positionset)
+                positionindex = currentParty.index;
 
             // Without data the labels and onChange are skipped, but the toggle is still set.
             if (currentParty.data != null)
