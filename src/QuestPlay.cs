@@ -191,7 +191,7 @@ public class QuestPlay  : MonoBehaviour
 		// The previous event (evno - 2) was a treasure stop whose drop is already in dropNum, so
 		// the counter starts one lower to let that box count up again once the resumed run shows
 		// it.
-		var back = (playData.questInfo != null && playData.events.Count > playData.questInfo.evno - 2 && playData.events[playData.questInfo.evno - 2].type == QuestData.EVENTTYPE.ITEM ? 1 : 0) ;
+		var back = (playData.questInfo != null && playData.questInfo.evno >= 2 && playData.events.Count > playData.questInfo.evno - 2 && playData.events[playData.questInfo.evno - 2].type == QuestData.EVENTTYPE.ITEM ? 1 : 0) ;
 		treasureBox.from = treasureBox.to = beforeDropNum - back;
 
 		_backGround.AddAsset(loader, playData.groundId);
