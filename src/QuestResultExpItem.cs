@@ -190,11 +190,11 @@ public class QuestResultExpItem : MonoBehaviour
 	{
         if (!this.UpdateProgress(this.slider))
 		{
-			if (this.friendInfo == null) return;
 			// The friend pass runs only if the friend data shows exp or level gain;
 			// SetProgressInfo then overwrites the main-bar fields with the friend values.
-			if (this.friendInfo.prev_exp < this.friendInfo.next_exp ||
-				this.friendInfo.prev_level < this.friendInfo.next_level)
+			if (this.friendInfo != null &&
+				(this.friendInfo.prev_exp < this.friendInfo.next_exp ||
+				this.friendInfo.prev_level < this.friendInfo.next_level))
 			{
             	this.SetProgressInfo(this.friendInfo, this.friendSlider);
 				OnFriendProgressFinished();
@@ -249,14 +249,13 @@ public class QuestResultExpItem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Jumps both bars to their final values. With no friendInfo it returns without touching
-	/// anything.
+	/// Jumps both bars to their final values. With no friendInfo only the character's own end
+	/// state is shown.
 	/// </summary>
 	public void Skip()
 	{
-		if (this.friendInfo == null) return;
 		// After a friend level-up the main bar is emptied and only the friend fill remains.
-		if (this.friendInfo.prev_level < this.friendInfo.next_level)
+		if (this.friendInfo != null && this.friendInfo.prev_level < this.friendInfo.next_level)
 		{
 			slider.value  = 0;
 			slider.enabled = false;
@@ -269,7 +268,7 @@ public class QuestResultExpItem : MonoBehaviour
 				this.nextExpLabel.text = Mathf.Clamp(this.friendInfo.next_exp_max - this.friendInfo.next_exp, 0, int.MaxValue).ToString();
 			}
 		}
-		else if (this.friendInfo.prev_exp < this.friendInfo.next_exp)
+		else if (this.friendInfo != null && this.friendInfo.prev_exp < this.friendInfo.next_exp)
 		{
 			slider.value = Mathf.Clamp01(this.info.next_exp_max != 0 ? this.info.next_exp/(float)this.info.next_exp_max : 0);
 			slider.enabled = false;
