@@ -26,6 +26,8 @@ public class QuestResultStampTween : MonoBehaviour
     {
         this.onFinished = callback;
 
+        this.sprite.gameObject.SetActive(true);
+
         this.alpha.enabled = true;
         if (isFirstStampTween == false)
         {
