@@ -373,6 +373,7 @@ public class QuestResultUserView : MonoBehaviour
 		{
 			rewardInfo.rankexp.gameObject.SetActive(true);
 			rewardInfo.rankexp.text = ((long)Mathf.Clamp(rewardInfo.next_exp_max - rewardInfo.next_exp, 0L, 2147483647L)).ToString();
+			onSkip = null;
 			Invoke("OnRankExpProgressEnd", 0.5f);
 			return;
 		}
