@@ -79,18 +79,25 @@ namespace Ranking
             var req = new ProtocolService.DefaultService();
             req.url = "ranking/category/top/";
             // 6 and 4 are the server category ids for personal and guild event rankings.
-            req.request.param.Add("category", (activeToggle == 0 ? 6 : 4).ToString());
+            int requestedToggle = activeToggle;
+            req.request.param.Add("category", (requestedToggle == 0 ? 6 : 4).ToString());
             req.onRecieveResponse += (ProtocolService.ProtocolServiceBase response) =>
             {
-                // The tab is read when the response arrives, so switching tabs mid-request stores
-                // the data under the new tab.
-                if (activeToggle == 0)
+                // The tab is captured when the request is sent, so switching tabs mid-request
+                // stores the data under the tab it was fetched for.
+                if (requestedToggle == 0)
                 {
                     p_categoryData = new CategoryData(AddSceneParam.EVENT_PERSONAL, response.responseObject.param);
                 }
                 else
                 {
                     g_categoryData = new CategoryData(AddSceneParam.EVENT_GUILD, response.responseObject.param);
+                }
+
+                // The tab changed while waiting; the newer tab's own reload builds the view.
+                if (requestedToggle != activeToggle)
+                {
+                    return;
                 }
 
                 // On the first response a boot parameter naming a specific event jumps straight to
