@@ -279,6 +279,7 @@ namespace SearchGameData {
                                       MasterData.Character ch = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(sk);
                                       if (ch == null) {
                                         Debug.LogError(sk.id + ":" + sk.name);
+                                        return null;
                                       }
                                       var data = new Dictionary<string, object>();
                                       data.Add("mid", ch.id.ToString());
@@ -290,6 +291,7 @@ namespace SearchGameData {
                                       charAsset.AddLoadMasterId(ch.id);
                                       return new CharacterIconBase.Data(data);
                                     })
+                                    .Where(ch => ch != null)
                                     .OrderByDescending(ch => ch.rare)
                                     .ThenBy(ch => ch.attr)
                                     .Select(ch => (object)ch));
@@ -303,6 +305,7 @@ namespace SearchGameData {
                                       MasterData.Character ch = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(ab);
                                       if (ch == null) {
                                         Debug.LogError(ab.id + ":" + ab.name);
+                                        return null;
                                       }
                                       var data = new Dictionary<string, object>();
                                       data.Add("mid", ch.id.ToString());
@@ -312,6 +315,7 @@ namespace SearchGameData {
                                       charAsset.AddLoadMasterId(ch.id);
                                       return new CharacterIconBase.Data(data);
                                     })
+                                    .Where(ch => ch != null)
                                     .OrderByDescending(ch => ch.rare)
                                     .ThenBy(ch => ch.attr)
                                     .Select(ch => (object)ch));
