@@ -74,9 +74,8 @@ namespace ShareEvent
 			}
 			
 			if (data.TryGetValue ("cpvoice", out o)) {
-				// Here loaders is dereferenced unchecked, so a response with cpvoice needs
-				// non-null loaders.
-				campaignVoice = new CampaignVoice((o as System.Collections.Generic.IDictionary<string, object>), loaders.loader);
+				// With null loaders, the voice data is built without a loader.
+				campaignVoice = new CampaignVoice((o as System.Collections.Generic.IDictionary<string, object>), loaders == null ? null : loaders.loader);
 			}
 		}
 	}
