@@ -23,6 +23,7 @@ namespace Shinkou
         {
             conditionLabel.text = info.condition;
             messageLabel.text = Localization.Format("SK_CONDITION_MSG_FORMAT", info.name);
+            base.Show(callback);
             gameObject.SetActive(true);
         }
         public void Hide()
