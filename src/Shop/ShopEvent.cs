@@ -309,7 +309,7 @@ namespace Shop
 
                         // Same selection rule as GoToTradeList, reapplied to the fresh lineup
                         // data.
-                        if (this.selectedEvid < 1)
+                        if (this.selectedEvid < 1 || ReferenceEquals(this.selectedData, this.lineupData))
                         {
                             this.selectedData = this.lineupData;
                             this.selectedEvid = this.eventShopData.eventBanners[0].evid;
