@@ -352,7 +352,7 @@ public class SoundManager : MonoSingleton<SoundManager>
 	}
 	public void RegistLoadedBGM(AssetBundleLoader loader, string id)
 	{
-	    var clip = bgmLoader.LoadObject(string.Format(BGM_PATH_FMT, id), "bgm") as AudioClip;
+	    var clip = loader.LoadObject(string.Format(BGM_PATH_FMT, id), "bgm") as AudioClip;
 		if(clip!=null){
 			RegistBGM(id, clip);
 		}
