@@ -44,6 +44,7 @@ public class StoryChar : MonoBehaviour {
 		// Characters start at sorting order 10 and up by index, which keeps them under the effect
 		// layer at 100 and the speaking order of 50.
 		charSpine.sortingOrder = index + 10;
+		defaultDepth = charSpine.sortingOrder;
 
 		name += ":" + data.assetName;
 	}
