@@ -135,16 +135,16 @@ namespace StoryData {
 			}
 
 			if( data.TryGetValue( "xpos", out obj ) ) {
-				x = ToFloat( obj.ToString() );
+				x = ToFloat( System.Convert.ToString( obj, System.Globalization.CultureInfo.InvariantCulture ) );
 			}
 
 			if( data.TryGetValue( "ypos", out obj ) ) {
-				y = ToFloat( obj.ToString() );
+				y = ToFloat( System.Convert.ToString( obj, System.Globalization.CultureInfo.InvariantCulture ) );
 			}
 			pos = new Vector2( x, y );
 
 			if( data.TryGetValue( "scale", out obj ) ) {
-				scale = ToFloat( obj.ToString() );
+				scale = ToFloat( System.Convert.ToString( obj, System.Globalization.CultureInfo.InvariantCulture ) );
 			}
 
 			if( data.TryGetValue( "anim", out obj ) ) {
@@ -157,7 +157,7 @@ namespace StoryData {
 			}
 
 			if( data.TryGetValue( "time", out obj ) ) {
-				time = ToFloat( obj.ToString() );
+				time = ToFloat( System.Convert.ToString( obj, System.Globalization.CultureInfo.InvariantCulture ) );
 			}
 			if( data.TryGetValue( "voice", out obj ) ) {
 				voice = obj.ToString();
@@ -216,12 +216,12 @@ namespace StoryData {
 
 		/// <summary>
 		/// An empty or missing string gives 0. Malformed text throws, and the parse follows the
-		/// current culture's number format.
+		/// invariant culture's number format.
 		/// </summary>
 		public float ToFloat( string data ) {
 			float ret = 0f;
 			if( string.IsNullOrEmpty( data ) == false ) {
-				ret = float.Parse( data );
+				ret = float.Parse( data, System.Globalization.CultureInfo.InvariantCulture );
 			}
 			return ret;
 		}
