@@ -105,6 +105,7 @@ public class StrengthMixed : MonoBehaviour
 
 	private System.Collections.Generic.List<GameObject> _skipObjectList;
 	private Coroutine _A_PartCoroutine;
+	private Coroutine _expGaugeCoroutine;
 	private bool _expSkipFlag = false;
 
 	// Finish callback
@@ -132,6 +133,11 @@ public class StrengthMixed : MonoBehaviour
 		_A_PartCoroutine = StartCoroutine(EmitAPart());
 	}
 
+	void OnDestroy()
+	{
+		StrengthMixedEffectEvent.__sendEventDelegate -= new StrengthMixedEffectEvent.SendEventDelegate(ReceiveEvent);
+	}
+
 	/// <summary>
 	/// Only the first call acts. It destroys the objects tracked in _skipObjectList, stops the A
 	/// part and jumps straight to A2.
@@ -153,6 +159,10 @@ public class StrengthMixed : MonoBehaviour
 		}
 		_skipObjectList = new System.Collections.Generic.List<GameObject>();
 		StopCoroutine(_A_PartCoroutine);
+		if(_expGaugeCoroutine != null)
+		{
+			StopCoroutine(_expGaugeCoroutine);
+		}
 		StartCoroutine(EmitA2Part());
 	}
 
@@ -203,9 +213,11 @@ public class StrengthMixed : MonoBehaviour
 		// エフェクト
 		EmitEffectPrefab(_extendRhombusPrefab, 2);
 
-		yield return StartCoroutine(EXPGuageEffect(_fromLevel, _toLevel, _fromExpPercent, _toExpPercent));
+		_expGaugeCoroutine = StartCoroutine(EXPGuageEffect(_fromLevel, _toLevel, _fromExpPercent, _toExpPercent));
+		yield return _expGaugeCoroutine;
 
 		// Not yielded. A2 is the same entry point SkipExpPart uses.
+		_expSkipFlag = true;
 		StartCoroutine(EmitA2Part());
 	}
 
