@@ -69,7 +69,7 @@ public class Title : MonoBehaviour
 	/// </summary>
 	private void OnRecieveLangCheck(ProtocolService.ProtocolServiceBase service) {
 		IDictionary<string, object> parameter = service.responseObject.param;
-		bool success = true;
+		bool success = false;
 		object value;
 		if (parameter.TryGetValue ("error", out value)) {
 			success = int.Parse (value.ToString ()) == 1;
