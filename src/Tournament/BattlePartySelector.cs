@@ -145,6 +145,10 @@ namespace Tournament
 			{
 				var party = obj.GetComponent<BattleParty>();
 				currentParty = party;
+				if(positionset)
+				{
+					positionindex = currentParty.index;
+				}
 
 				if(currentParty.data != null)
 				{
