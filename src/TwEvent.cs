@@ -219,8 +219,8 @@ public class TwEvent : MonoBehaviour {
 	private void onLoadAsset() {
 		initIconScrollView();
 
-		// The first tab in sort order opens by default; with no events, index 0 throws.
-		doEventPageRequest( 0 );
+		// The first tab in sort order opens by default; with no events, no tab is opened.
+		if( m_SortedEvent.Count > 0 ) { doEventPageRequest( 0 ); }
 
 		m_UIRoot.SetActive( true );
 		MonoSingleton< SceneManager >.instance.HideLoading( 0.0f, false );
