@@ -151,6 +151,11 @@ public class AccessoryIconBase : MonoBehaviour, IconInterface
 		isselect  = false;
 		if (_data == null) {
 			_accessory.gameObject.SetActive(false);
+			_awake.gameObject.SetActive(false);
+			EnableFlashIcon(false);
+			isflashframe = false;
+			_lock.gameObject.SetActive(false);
+			_iconStatus.gameObject.SetActive(false);
 		}
 		else {
 			MasterData.Equipment master = MonoSingleton<DataManager>.instance.GetEquipment(data.mid);

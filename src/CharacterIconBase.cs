@@ -269,9 +269,12 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 		}
 
 		var mst = MonoSingleton<DataManager>.instance.GetCharacter(data.mid);
-		// An unknown mid leaves only the reset state. The empty-book frame is set only when mid is
-		// 0.
+		// An unknown mid leaves only the reset state, with the marks of earlier data hidden. The
+		// empty-book frame is set only when mid is 0.
 		if (mst == null) {
+			_lock.gameObject.SetActive(false);
+			_iconStatus.gameObject.SetActive(false);
+			_awake.gameObject.SetActive(false);
 			// キャラ詳細では未所持キャラもここに入る（charaIDが付かないようになった）
             if (data.mid == 0) {
 				_attrFrame.spriteName = "frame_book_non";
