@@ -56,6 +56,7 @@ public partial class GuildHome : MonoBehaviour
 	private List<MessageRoomData.MessageData> messages;
 
 	private bool isPending;
+	private string pendingText;
 
 	private void Awake()
 	{
@@ -139,7 +140,7 @@ public partial class GuildHome : MonoBehaviour
 			if (isPending)
 			{
 				isPending = false;
-				chatRoom.OnSend();
+				OnSendActual(pendingText);
 			}
 		});
 		// The uid defaults to "0" so that long.Parse still succeeds when the field is absent.
@@ -314,6 +315,7 @@ public partial class GuildHome : MonoBehaviour
 			chatRoom.ClearInput();
 		}, delegate
 		{
+			pendingText = text;
 			isPending = true;
 		});
 	}

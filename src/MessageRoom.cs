@@ -30,6 +30,7 @@ public class MessageRoom : MonoBehaviour
 	private string cuid;
 
 	private bool isPending;
+	private string pendingText;
 
 	private void Awake()
 	{
@@ -72,7 +73,7 @@ public class MessageRoom : MonoBehaviour
 			if (this.isPending)
 			{
 				this.isPending = false;
-				this.chatPopup.OnSend();
+				this.OnSendActual(this.pendingText);
 			}
 		});
 		this.chatManager.SetEventCallback("p message", delegate(SocketIOEvent e)
@@ -160,6 +161,7 @@ public class MessageRoom : MonoBehaviour
 			this.chatPopup.ClearInput();
 		}, delegate
 		{
+			this.pendingText = text;
 			this.isPending = true;
 		});
 	}
