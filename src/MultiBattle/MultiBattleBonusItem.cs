@@ -23,12 +23,13 @@ namespace MultiBattle
 			{
 				return _data;
 			}
-			// Assigning null clears the icon and both labels, so a row can be reused blank.
+			// Assigning null hides the icon and clears both labels, so a row can be reused blank.
 			set
 			{
 				_data = value;
 				if (_data != null)
 				{
+					icon.gameObject.SetActive(true);
 					icon.Init(loaders, _data.bonus, false);
 					icon.AddOnTapToShowDetail(false);
 					descLabel.text = _data.title;
@@ -36,7 +37,7 @@ namespace MultiBattle
 				}
 				else
 				{
-					icon.Init(loaders, null, false);
+					icon.gameObject.SetActive(false);
 					descLabel.text = string.Empty;
 					numLabel.text = string.Empty;
 				}
