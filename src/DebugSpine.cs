@@ -409,7 +409,7 @@ public class DebugSpine : MonoBehaviour {
 			if (taex != null) {
 				try {
 					// A scale file that does not parse keeps the 1.0 set above.
-					spine.asset.baseScale = float.Parse(taex.text);
+					spine.asset.baseScale = float.Parse(taex.text, System.Globalization.CultureInfo.InvariantCulture);
 				} catch(Exception) {
 				}
 			}

@@ -57,7 +57,7 @@ public class StoryStageCamera : MonoBehaviour {
 		// Without a "value" argument the focus resets to 20, which also disables the effect below.
 		float focus = 20.0f;
 		if(cmd.args.ContainsKey("value")) {
-			focus = float.Parse (cmd.args ["value"]);
+			focus = float.Parse (cmd.args ["value"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		this.cameraFocus.focalSize = focus;
 		// Keeps the image effect off at 20 or above, so an unblurred scene costs no rendering.
@@ -77,13 +77,13 @@ public class StoryStageCamera : MonoBehaviour {
 		this.tweenCameraFocus.duration = cmd.time;
 		// オプション
 		if(cmd.args.ContainsKey("from")) {
-			this.tweenCameraFocus.from = float.Parse (cmd.args ["from"]);
+			this.tweenCameraFocus.from = float.Parse (cmd.args ["from"], System.Globalization.CultureInfo.InvariantCulture);
 			// Sets the tween's current value too, so the first frame starts from the given "from"
 			// rather than the last focal size.
 			this.tweenCameraFocus.value = this.tweenCameraFocus.from;
 		}
 		if(cmd.args.ContainsKey("to")) {
-			this.tweenCameraFocus.to = float.Parse (cmd.args ["to"]);
+			this.tweenCameraFocus.to = float.Parse (cmd.args ["to"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		EventDelegate.Set (this.tweenCameraFocus.onFinished, OnFinishedFade);
 		this.cameraFocus.enabled = true;
@@ -97,16 +97,16 @@ public class StoryStageCamera : MonoBehaviour {
 		// takes effect at its next finish.
 		this.randomFocus = new RandomFocusStatus();
 		if(cmd.args.ContainsKey("from")) {
-			this.randomFocus.from = float.Parse (cmd.args ["from"]);
+			this.randomFocus.from = float.Parse (cmd.args ["from"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if(cmd.args.ContainsKey("to")) {
-			this.randomFocus.to = float.Parse (cmd.args ["to"]);
+			this.randomFocus.to = float.Parse (cmd.args ["to"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if(cmd.args.ContainsKey("min")) {
-			this.randomFocus.minTime = float.Parse (cmd.args ["min"]);
+			this.randomFocus.minTime = float.Parse (cmd.args ["min"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if(cmd.args.ContainsKey("max")) {
-			this.randomFocus.maxTime = float.Parse (cmd.args ["max"]);
+			this.randomFocus.maxTime = float.Parse (cmd.args ["max"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		// 開始していなければスタート
 		if(!this.tweenCameraFocus.enabled) {
@@ -134,7 +134,7 @@ public class StoryStageCamera : MonoBehaviour {
 			this.tweenCameraFocus.to = 0.0f;
 		}
 		if (cmd.args.ContainsKey ("to")) {
-			this.tweenCameraFocus.to = float.Parse (cmd.args ["to"]);
+			this.tweenCameraFocus.to = float.Parse (cmd.args ["to"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		this.keepFade = false;
 		this.keepRange = Vector2.zero;
@@ -142,7 +142,7 @@ public class StoryStageCamera : MonoBehaviour {
 			// The "range" pair keeps the fade target in x and the range value in y; both stay zero
 			// when "range" is absent.
 			this.keepRange.x = this.tweenCameraFocus.to;
-			this.keepRange.y = float.Parse (cmd.args ["range"]);
+			this.keepRange.y = float.Parse (cmd.args ["range"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		this.tweenCameraFocus.duration = cmd.time;
 		this.tweenCameraFocus.onFinished.Clear ();
