@@ -44,8 +44,11 @@ namespace CompositionData {
         /// </summary>
         public SkillBookInfo(Skill master) {
             this.master = master;
-            // ConvertFromSkillToCard is dereferenced at once, so a skill with no card throws here.
-            this.mid = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(master).id;
+            // A skill with no card keeps mid at its default.
+            MasterData.Character card = MonoSingleton<DataManager>.instance.ConvertFromSkillToCard(master);
+            if (card != null) {
+                this.mid = card.id;
+            }
             this.skillid = master.id;
             this.name = master.name;
         }
