@@ -557,7 +557,7 @@ public class CompositionBaseSelect : CompositionContents
 
 			// 実質的に最初に生成したコンテナを保持しておく
 			if( MonoSingleton<ProtocolManager>.instance.isTutorial ) {
-				if( firstContainer == null ) {
+				if( i == 0 ) {
 					firstContainer = container;
 				}
 			}

@@ -1785,8 +1785,8 @@ public class CompositionMaterialSelect : CompositionContents
       container.ResetPosition();
       this.OnInitializeItem(container.gameObject, 0, index1);
       // During the tutorial, the first container created is kept so that GetSelectableCharIcon can
-      // point at a real icon. It is set once and not replaced on later rebuilds.
-      if (MonoSingleton<ProtocolManager>.instance.isTutorial && (UnityEngine.Object) this.firstContainer == (UnityEngine.Object) null)
+      // point at a real icon. Each rebuild replaces it with its own first container.
+      if (MonoSingleton<ProtocolManager>.instance.isTutorial && index1 == 0)
         this.firstContainer = container;
     }
     this.variableContent.SortBasedOnScrollMovement();
