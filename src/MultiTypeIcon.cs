@@ -106,7 +106,7 @@ public class MultiTypeIcon : MonoBehaviour {
 					break;
 				case BonusData.ITEMCATEGORY.ITEM:
 					var itemMaster = MonoSingleton<DataManager>.instance.getItemData(data.mid);
-					name.text = itemMaster.name;
+					name.text = itemMaster != null ? itemMaster.name : string.Empty;
 					break;
 				}
 			}
