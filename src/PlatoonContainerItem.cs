@@ -77,8 +77,7 @@ public class PlatoonContainerItem : MonoBehaviour
             case STATUS_VIEWTYPE.SPD: label.text = string.Format(Localization.Get("CMN_AGI") + " [000000FF]{0}[-]", character.agi); break;
             case STATUS_VIEWTYPE.SLOTNUM : label.text = string.Format(Localization.Get("CMN_SLOT_COUNT")+ " [000000FF]{0}[-]", character.skslot); break;
             case STATUS_VIEWTYPE.NAME: label.text = string.Format("[000000FF]{0}[-]", cmaster.name); break;
-		    // RARE shows the master name, the same text as NAME.
-		    case STATUS_VIEWTYPE.RARE: label.text = string.Format("[000000FF]{0}[-]", cmaster.name); break;
+		    case STATUS_VIEWTYPE.RARE: label.text = string.Format("[000000FF]{0}[-]", CommonAtlasSprite.CharRarityName(character.rare)); break;
         }
     }
 }
