@@ -338,6 +338,29 @@ namespace Game.Tests
 			Assert.Equal(190, (int)Get(disposal, "getGran"));
 		}
 
+		[Fact]
+		public void QuickSelectDropsTheChoicesTheAttributeFilterHides()
+		{
+			var cards = new[] { Card("n1", 1001, 10, 5, 0, 100), Card("n2", 1002, 10, 3, 0, 90), Card("n3", 1002, 10, 1, 0, 80) };
+			cards[0]["attr"] = 1;
+			cards[1]["attr"] = cards[2]["attr"] = 2;
+			using var host = OpenSale(new Dictionary<string, object> { { "chars", cards }, { "maxcards", 100 } });
+			var disposal = Find<CharacterDisposal>();
+			var n1 = Icon("n1").data;
+			Icon("n1").OnTap();
+			((List<UIToggle>)Get(disposal, "toggles")).First(t => t.name == "2").value = true;
+			disposal.OnValueChange();
+			host.Game.Wait(0.5f);
+			var filter = (List<UIToggle>)Get(disposal, "selectFilter");
+			filter.First(t => t.name == "N").value = true;
+			disposal.OnPressSelectFilter(filter[0].gameObject);
+			// The hidden n1 is no longer chosen: only the two shown, numbered 1 and 2.
+			Assert.Equal(0, n1.select);
+			Assert.Equal(1, Icon("n3").data.select);
+			Assert.Equal(2, Icon("n2").data.select);
+			Assert.Equal(170, (int)Get(disposal, "getGran"));
+		}
+
 		static Dictionary<string, object> Card(string cid, int mid, int rare, int level, int flock, int price)
 		{
 			return new Dictionary<string, object> { { "cid", cid }, { "id", int.Parse(cid.Substring(1)) }, { "mid", mid }, { "rare", rare }, { "level", level }, { "maxlevel", 40 }, { "flock", flock }, { "price", price } };

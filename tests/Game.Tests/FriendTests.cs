@@ -138,6 +138,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RemovingAFriendFromTheListAsksFirstAndAsksForTheListAgain()
+		{
+			using var host = LogIn();
+			Open(host);
+			var view = Find<FriendListView>();
+			Row<FriendListItem>("Mina").OnRemove();
+			Assert.Equal("MinaFRND_CANCEL", view.popup.name.text);
+			view.popup.OnYes();
+			host.Game.Wait(1f);
+			Assert.Equal(100003L, System.Convert.ToInt64(host.Request("friend/remove/")["friendid"]));
+			Assert.False(view.popup.gameObject.activeSelf);
+			Assert.Equal(2, Count(host, "friend/"));
+		}
+
+		[Fact]
 		public void ExpandingTheLimitShowsTheCostAndTheNewLimit()
 		{
 			using var host = LogIn();

@@ -171,6 +171,11 @@ namespace Game.Tests
 			host.Game.Wait(1f);
 			Assert.Equal("200002", host.Request("friend/remove/")["friendid"]);
 			Assert.Equal("FRND_CANCELED_REGISTER", Alert.cautionDesc);
+			// No longer a friend: the button offers a request again, and the next press sends one.
+			Assert.Equal("FRND_REQUEST", Label("CharacterProfile/friendBtnLabel"));
+			host.Game.Call("CharacterProfile", "OnPressFriend");
+			host.Game.Wait(1f);
+			Assert.Equal("200002", host.Request("friend/appreq/")["friendid"]);
 		}
 
 		static Host OpenTitles()
