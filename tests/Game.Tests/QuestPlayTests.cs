@@ -121,6 +121,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void QuestSuspendedBeforeItsFirstStopIsResumedFromTheStart()
+		{
+			using var host = new Host();
+			var restart = Data("quest/play/restart/");
+			((Dictionary<string, object>)restart["quest_info"])["evno"] = 1;
+			host.Server.Replies["quest/play/restart/"] = restart;
+			QuestTests.OpenEventQuests(host);
+			host.Game.Call("QuestRestartConfirmPopup", "OnClickRestart");
+			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.QuestPlay && GameObject.Find("QuestPlay/main") != null), "QuestPlay; errors: " + string.Join("\n", host.Errors));
+			// The walk goes on to the first stop.
+			Assert.True(PlayUntil(host, () => host.Urls.Contains("quest/play/next/")), "first stop");
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
 		public void SuspendedQuestCanBeGivenUp()
 		{
 			using var host = new Host();

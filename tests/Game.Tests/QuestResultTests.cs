@@ -102,8 +102,8 @@ namespace Game.Tests
 			PassTheRankUp(host);
 			Assert.True(Shown("QuestResult/userView/NoSupportLabel"));
 			Assert.False(Shown("QuestResult/userView/supportData"));
-			// The first card gains experience but no level: its bar ends at level 30.
-			host.Game.Wait(2f);
+			// The first card gains experience but no level: its bar ends at level 30, 140 of 300, and reports finished.
+			Assert.True(host.WaitFor(() => Text(host, "QuestResult/userView/expItem0/nextExpLabel") == "160"), "card bars finished");
 			Assert.Equal("30", Text(host, "QuestResult/userView/expItem0/levelLabel"));
 			host.Game.Call("QuestResultUserView", "OnClickDone");
 			Assert.True(host.WaitFor(() => Count(host, "quest/eventarea/") == 2), "special quests");
@@ -124,6 +124,24 @@ namespace Game.Tests
 			Assert.True(QuestPlayTests.PlayUntil(host, () => host.Urls.Contains("quest/play/boss/")), "boss");
 			Assert.True(host.WaitFor(() => host.Urls.Count(u => u == "quest/eventarea/") == 2, 30f), "back to the event quests");
 			Assert.Equal(SceneId.EventQuestSelect, host.Game.CurrentScene);
+		}
+
+		[Fact]
+		public void SpecialQuestLostAtItsBossGoesBackToTheSpecialQuests()
+		{
+			using var host = new Host();
+			// The special quest's boss lost without a retry and without a boss story: no result screen.
+			var boss = Data("quest/play/boss@qid=4001");
+			boss["next"] = 2;
+			boss.Remove("clear_info");
+			((Dictionary<string, object>)boss["battle"])["result"] = 0;
+			host.Server.Replies["quest/play/boss/"] = boss;
+			QuestTests.OpenEventQuests(host);
+			host.Game.Call("QuestRestartConfirmPopup", "OnClickRestart");
+			Assert.True(QuestPlayTests.PlayUntil(host, () => Count(host, "quest/eventarea/") == 2), "back to the special quests; errors: " + string.Join("\n", host.Errors));
+			Assert.Contains("quest/play/boss/", host.Urls);
+			Assert.Equal(SceneId.EventQuestSelect, host.Game.CurrentScene);
+			Assert.Equal("1", host.Request("quest/eventarea/")["special"]);
 		}
 
 		[Fact]

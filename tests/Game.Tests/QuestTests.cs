@@ -378,6 +378,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PartyToggleTappedChoosesThatPartyForTheQuest()
+		{
+			using var host = new Host();
+			ChooseInArea(host, 1, 0, 0);
+			Assert.Equal("Vanguard", Text(host, "QuestArea/partySelector/currentName"));
+			// The second party's toggle.
+			host.Game.Call("QuestPartySelector", "OnClickPartyToggle", "1");
+			host.Game.Wait(0.5f);
+			Assert.Equal("2800", Text(host, "QuestArea/partySelector/currentBpt"));
+			host.Game.Call("QuestArea", "OnClickDone");
+			Assert.True(host.WaitFor(() => host.Urls.Contains("quest/play/start/")), "start");
+			Assert.Equal("2", host.Request("quest/play/start/")["pid"].ToString());
+		}
+
+		[Fact]
 		public void LockedNormalQuestIsNotChosenAndQuestPointsShortOpenTheRecovery()
 		{
 			using var host = new Host();
