@@ -206,6 +206,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AChatLogWithNoMessagesStillShowsTheHomeAndJoinsTheChat()
+		{
+			using var host = LogIn();
+			host.Server.Replies["guild/chatlog/"] = Map();
+			var home = Home(host);
+			Assert.Empty(TopMessages(home));
+			Assert.True(Find<SocketIO.SocketIOComponent>().IsConnected);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
 		public void GuildMembersAreListedFromTheServer()
 		{
 			using var host = LogIn();

@@ -63,6 +63,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASetPhraseSentWhileTheChatIsDownIsSentOnReconnecting()
+		{
+			using var host = OpenField();
+			var chat = Util.Find<LinkFieldChatView>();
+			((UIInputEx)Util.Get(chat, "input")).value = "Half typed";
+			// The chat server drops the connection; the phrase's send fails and is kept for the reconnect.
+			Util.Find<SocketIO.SocketIOComponent>().Close();
+			host.Game.Wait(0.1f);
+			chat.OnClickSetPatternStr("Attack field 4!");
+			host.Game.Wait(0.5f);
+			var messages = Util.At<List<MessageRoomData.MessageData>>(chat, "chatLogPopup", "messages");
+			Assert.Equal(new[] { "On my way.", "Attack field 4!" }, messages.Skip(messages.Count - 2).Select(m => m.msg));
+		}
+
+		[Fact]
 		public void AttackingACellPlaysTheBattleAndShowsThePoints()
 		{
 			using var host = OpenField();

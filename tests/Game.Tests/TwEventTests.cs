@@ -11,7 +11,7 @@ namespace Game.Tests
 	public class TwEventTests
 	{
 		/// <summary>Logs in, the server's UTC offset being this machine's, and opens the event from My Page.</summary>
-		static Host Open(Action<Dictionary<string, object>> top = null)
+		static Host Open(Action<Dictionary<string, object>> top = null, bool tabs = true)
 		{
 			return Start(host =>
 			{
@@ -24,7 +24,7 @@ namespace Game.Tests
 				var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
 				LogIn(host, Map(("utc_offset", offset.Hours + ":" + offset.Minutes)));
 				host.Game.Call("MyPage", "OnPressTwEvent");
-				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.TwEvent && !SceneManager.instance.isLoadingActive && Find<TwEventIcon>() != null), "errors: " + string.Join("\n", host.Errors));
+				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.TwEvent && !SceneManager.instance.isLoadingActive && (!tabs || Find<TwEventIcon>() != null)), "errors: " + string.Join("\n", host.Errors));
 			});
 		}
 
@@ -59,6 +59,15 @@ namespace Game.Tests
 			// The progress is capped at each record's target; only a reached one can be claimed.
 			Assert.Equal(new[] { "100/100", "150/300" }, rows.Select(r => At<UILabel>(r, "m_PriceDesc").text));
 			Assert.Equal(new[] { true, false }, rows.Select(r => At<Commons.LongTap>(r, "m_EarnButton").enabled));
+			Assert.True(host.Errors.Count == 0, string.Join("\n", host.Errors));
+		}
+
+		[Fact]
+		public void ATopWithNoCurrentEventsShowsTheScreenWithNoTabs()
+		{
+			using var host = Open(top => top["events"] = new Dictionary<string, object>(), tabs: false);
+			Assert.True(At<GameObject>(Event, "m_UIRoot").activeSelf);
+			Assert.Empty(FindAll<TwEventIcon>());
 			Assert.True(host.Errors.Count == 0, string.Join("\n", host.Errors));
 		}
 
