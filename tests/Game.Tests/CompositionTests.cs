@@ -90,6 +90,8 @@ namespace Game.Tests
 			using var host = Util.LogIn();
 			Fusion.Open(host, "OnClickComposition");
 			Util.Wait<CompositionBaseSelect>(host);
+			// Loaded, the screen no longer masks the player's taps.
+			Assert.False(Util.Shown("Composition/maskPanel"));
 			Assert.Equal("5/100", Util.Label("Composition/main/CompositionBaseSelect/charCount"));
 			Fusion.Chara("c103");
 			Util.Wait<CompositionMaterialSelect>(host);
@@ -157,6 +159,22 @@ namespace Game.Tests
 			Util.Find<CompositionSkillConfirm>().OnClickExec();
 			host.Game.Wait(1);
 			Assert.Equal("CMPS_NOT_ENOUGH_GRAN", Util.Label("Composition/exeError/checkLabel"));
+			Assert.NotNull(Util.Find<CompositionSkillConfirm>());
+			Assert.Null(Util.Find<CompositionAction>());
+		}
+
+		[Fact]
+		public void ALimitThatCannotBreakKeepsTheConfirmAndHidesTheLoading()
+		{
+			using var host = Util.LogIn();
+			host.Server.Replies["composition/execute/"] = new Dictionary<string, object> { { "status", 4 } };
+			Fusion.ToPayChoice(host);
+			Util.Find<CompositionConfirm>().OnClickGran();
+			Util.Wait<CompositionSkillConfirm>(host);
+			Util.Find<CompositionSkillConfirm>().OnClickExec();
+			host.Game.Wait(1);
+			Assert.Contains("composition/execute/", host.Urls);
+			Assert.False(SceneManager.instance.isLoadingActive);
 			Assert.NotNull(Util.Find<CompositionSkillConfirm>());
 			Assert.Null(Util.Find<CompositionAction>());
 		}

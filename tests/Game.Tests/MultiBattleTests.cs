@@ -93,6 +93,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void JoiningWithNoStampsOwnedStillConnectsTheStampChat()
+		{
+			using var host = Open();
+			FindRooms(host);
+			var entry = Util.Data("multibattle/room/entry/");
+			((Dictionary<string, object>)entry["status"])["mystamps"] = new object[0];
+			host.Server.Replies["multibattle/room/entry/"] = entry;
+			UnityEngine.Object.FindObjectsOfType<MultiBattleRoomItem>().First().OnPressButton();
+			host.Game.Wait(1);
+			// The stamp bar is set up closed and the chat's socket joins the room.
+			var chat = Util.FindAll<UnityEngine.MonoBehaviour>().First(b => b.GetType().Name == "MultiBattleChatStamp");
+			Assert.Equal("stamp_btn_off", Util.At<UISprite>(chat, "showListButtonSprite").spriteName);
+			Assert.True(Util.At<SocketIO.SocketIOComponent>(chat, "chatManager", "socket").IsConnected);
+			Assert.Empty(host.Errors);
+		}
+
+		[Fact]
 		public void ReadyIsSentOnceAndThenLocked()
 		{
 			using var host = Join();
@@ -131,6 +148,9 @@ namespace Game.Tests
 			UnityEngine.Object.FindObjectsOfType<MultiBattleFriendItem>().Last().OnClickFriend();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("multibattle/invite/execute/")));
 			Assert.Equal("100004", host.Request("multibattle/invite/execute/")["target"]);
+			// The invite sent, the room's status is polled again after the interval (10 s).
+			int polls = Util.Count(host, "multibattle/room/status/");
+			Assert.True(host.WaitFor(() => Util.Count(host, "multibattle/room/status/") > polls, 12));
 		}
 
 		[Fact]
@@ -159,6 +179,20 @@ namespace Game.Tests
 			Panel<MultiBattleBattleResult>().OnPressButton(Util.Button("ok"));
 			Assert.True(host.WaitFor(() => Panel<MultiBattleHome>() != null));
 			Assert.Equal(2, host.Urls.Count(u => u == "multibattle/"));
+		}
+
+		[Fact]
+		public void BattleShowsEachPairEvenAfterAnEmptyPlace()
+		{
+			using var host = Join();
+			// The first place of the result is empty; the pairs after it both fight.
+			var result = Util.Data("multibattle/result/");
+			var results = (object[])((Dictionary<string, object>)result["result"])["results"];
+			((Dictionary<string, object>)result["result"])["results"] = new[] { results[2], results[0], results[1] };
+			host.Server.Replies["multibattle/result/"] = result;
+			host.Server.Replies["multibattle/room/status/"] = Status(2);
+			Assert.True(host.WaitFor(() => Panel<MultiBattleBattlePlay>() != null && Util.Texts(host, "playerLabel").Contains("Player One"), 40));
+			Assert.Equal(new[] { "Sora", "Player One" }, Util.Texts(host, "playerLabel"));
 		}
 
 		[Fact]
