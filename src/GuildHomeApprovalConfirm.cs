@@ -80,28 +80,26 @@ public class GuildHomeApprovalConfirm : MonoBehaviour
 		MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
 		IDictionary<string, object> param = service.responseObject.param;
 		object value;
-		int num = 0;
+		int status = 0;
 		if (param.TryGetValue("status", out value))
 		{
-			num = int.Parse(value.ToString());
+			status = int.Parse(value.ToString());
 		}
-		int num2 = -1;
+		int appStatus = -1;
 		if (param.TryGetValue("appstatus", out value))
 		{
-			num2 = int.Parse(value.ToString());
+			appStatus = int.Parse(value.ToString());
 		}
 		// A nonzero status means the acting user has left the guild, so OK goes to guild entry.
-		if (num != 0)
+		if (status != 0)
 		{
-			EventDelegate item = new EventDelegate(this, "OnClickDialogOkToEntry");
-			msgDialog.onOkBtn.Add(item);
+			msgDialog.onOkBtn.Add(new EventDelegate(this, "OnClickDialogOkToEntry"));
 			msgDialog.Init(Localization.Get("GLD_MEMBER_APPROVAL"), Localization.Get("GLD_IS_DROPPED"));
 		}
 		else
 		{
-			EventDelegate item2 = new EventDelegate(this, "OnClickDialogOk");
-			msgDialog.onOkBtn.Add(item2);
-			bool flag = false;
+			msgDialog.onOkBtn.Add(new EventDelegate(this, "OnClickDialogOk"));
+			bool isLocked = false;
 			// A locked guild shows the server's message in place of any per-status text.
 			if (param.TryGetValue("guildlock", out value))
 			{
@@ -109,15 +107,15 @@ public class GuildHomeApprovalConfirm : MonoBehaviour
 				if (lockStatus.locked)
 				{
 					msgDialog.Init(Localization.Get("GLD_MEMBER_APPROVAL"), lockStatus.message);
-					flag = true;
+					isLocked = true;
 				}
 			}
-			if (!flag)
+			if (!isLocked)
 			{
 				// A missing appstatus counts as -1 and shows the generic error. Results that
 				// settle the request (0, 2, 3, 4, 6) remove the applicant from the list; 1 and 5
 				// keep them listed.
-				switch (num2)
+				switch (appStatus)
 				{
 				case 0:
 					parent.RemoveMemberData(userId);
