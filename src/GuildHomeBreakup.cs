@@ -36,43 +36,41 @@ public class GuildHomeBreakup : MonoBehaviour
 		MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
 		IDictionary<string, object> param = service.responseObject.param;
 		object value;
-		int num = 0;
+		int status = 0;
 		if (param.TryGetValue("status", out value))
 		{
-			num = int.Parse(value.ToString());
+			status = int.Parse(value.ToString());
 		}
-		int num2 = -1;
+		int delStatus = -1;
 		if (param.TryGetValue("delstatus", out value))
 		{
-			num2 = int.Parse(value.ToString());
+			delStatus = int.Parse(value.ToString());
 		}
 		// A nonzero status means the player is already out of the guild, and the dialog says it
 		// was disbanded.
-		if (num != 0)
+		if (status != 0)
 		{
-			EventDelegate item = new EventDelegate(this, "OnClickDialogOkToEntry");
-			msgDialog.onOkBtn.Add(item);
+			msgDialog.onOkBtn.Add(new EventDelegate(this, "OnClickDialogOkToEntry"));
 			msgDialog.Init(Localization.Get("GLD_BREAKUP"), Localization.Get("GLD_BROKE_UP"));
 		}
 		else
 		{
-			EventDelegate item2 = new EventDelegate(this, "OnClickDialogOk");
-			msgDialog.onOkBtn.Add(item2);
-			bool flag = false;
+			msgDialog.onOkBtn.Add(new EventDelegate(this, "OnClickDialogOk"));
+			bool isLocked = false;
 			if (param.TryGetValue("guildlock", out value))
 			{
 				GuildData.LockStatus lockStatus = new GuildData.LockStatus(value as IDictionary<string, object>);
 				if (lockStatus.locked)
 				{
 					msgDialog.Init(Localization.Get("GLD_BREAKUP"), lockStatus.message);
-					flag = true;
+					isLocked = true;
 				}
 			}
-			if (!flag)
+			if (!isLocked)
 			{
 				// A missing delstatus counts as -1, which gives the generic error. Only 0 marks
 				// the guild deleted.
-				switch (num2)
+				switch (delStatus)
 				{
 				case 0:
 					delFlag = true;
