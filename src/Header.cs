@@ -67,12 +67,8 @@ public class Header : MonoBehaviour
 				_cover.gameObject.SetActive(false);
 			}
 			_level.text = value.level.ToString();
-			UILabel coin = _coin;
-			int num = value.coin;
-			coin.text = string.Format("{0:#,0}", num);
-			UILabel gran = _gran;
-			num = value.gran;
-			gran.text = string.Format("{0:#,0}", num);
+			_coin.text = string.Format("{0:#,0}", value.coin);
+			_gran.text = string.Format("{0:#,0}", value.gran);
 			_name.text = MonoSingleton<DataManager>.instance.GetUserName();
 			_title.text = TitleData.GetTitle(value.title1, value.title2).name;
 			// An expmax of zero or less shows a full bar instead of dividing by zero.
@@ -158,22 +154,22 @@ public class Header : MonoBehaviour
 		if (!(timeElapsed < 1f))
 		{
 			timeElapsed = 0f;
-			string text = CurrentTime();
-			if (_time.text != text)
+			string currentTime = CurrentTime();
+			if (_time.text != currentTime)
 			{
-				_time.text = text;
+				_time.text = currentTime;
 			}
 			if (rectime > DateTime.Now)
 			{
-				string text2 = Localization.Get("HEALTIME");
+				string healTimeLabel = Localization.Get("HEALTIME");
 				TimeSpan timeSpan = rectime - DateTime.Now;
 				if (0 < (int)timeSpan.TotalSeconds)
 				{
-					_remain.text = string.Format("{0} {1:00}:{2:00}:{3:00}", text2, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+					_remain.text = string.Format("{0} {1:00}:{2:00}:{3:00}", healTimeLabel, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
 					int qptmax = MonoSingleton<DataManager>.instance.playerData.qptmax;
 					// Fraction of the gauge already refilled, e.g. max 100, 90 s left at 60 s per
 					// point gives (100 - 1.5) / 100 = 0.985.
-					_questp.value = (float)(qptmax - timeSpan.TotalSeconds / (double)qpt_rec_sec) / (float)qptmax;
+					_questp.value = (float)(qptmax - timeSpan.TotalSeconds / qpt_rec_sec) / (float)qptmax;
 					// A partly recovered point is not counted, e.g. 90 s left gives 100 - 1 - 1 =
 					// 98.
 					_questpVal.text = (qptmax - (int)timeSpan.TotalSeconds / qpt_rec_sec - ((int)timeSpan.TotalSeconds % qpt_rec_sec != 0 ? 1 : 0)).ToString();
@@ -197,11 +193,11 @@ public class Header : MonoBehaviour
 			}
 			else if (MonoSingleton<DataManager>.instance.playerData != null && !MonoSingleton<ProtocolManager>.instance.isTutorial)
 			{
-				int qptmax2 = MonoSingleton<DataManager>.instance.playerData.qptmax;
+				int qptmax = MonoSingleton<DataManager>.instance.playerData.qptmax;
 				int qpt = MonoSingleton<DataManager>.instance.playerData.qpt;
 				// Once recovery is done the value shows at least the max, and more when the player
 				// holds over the max.
-				_questpVal.text = ((qpt <= qptmax2) ? qptmax2 : qpt).ToString();
+				_questpVal.text = ((qpt <= qptmax) ? qptmax : qpt).ToString();
 				_questp.value = 1f;
 				_remain.text = string.Empty;
 				UpdateColor();
@@ -211,11 +207,11 @@ public class Header : MonoBehaviour
 
 	private void UpdateColor(bool force = false)
 	{
-		bool flag = 1f <= _questp.value;
+		bool isFull = 1f <= _questp.value;
 		// Swaps sprite and color only when the full state flips, unless forced.
-		if (flag != lastUpdateIsFull || force)
+		if (isFull != lastUpdateIsFull || force)
 		{
-			if (flag)
+			if (isFull)
 			{
 				_questpBarSprite.spriteName = "header_frame_gauge_meter_yell";
 				_questpVal.color = colorFull;
@@ -225,15 +221,15 @@ public class Header : MonoBehaviour
 				_questpBarSprite.spriteName = "header_frame_gauge_meter_blue";
 				_questpVal.color = Color.white;
 			}
-			lastUpdateIsFull = flag;
+			lastUpdateIsFull = isFull;
 		}
 	}
 
 	public string CurrentTime()
 	{
 		// TimeOfDay formats as hh:mm:ss..., so the first two parts give hours and minutes.
-		string[] array = DateTime.Now.TimeOfDay.ToString().Split(':');
-		return array[0] + ":" + array[1];
+		string[] parts = DateTime.Now.TimeOfDay.ToString().Split(':');
+		return parts[0] + ":" + parts[1];
 	}
 
 	public void OnTapPlusBtn()
