@@ -164,12 +164,12 @@ public class Loading : MonoBehaviour
 
 	private void OnDrag(Vector2 delta)
 	{
-		Vector2 vector = base.transform.InverseTransformPoint(UICamera.currentCamera.ScreenToWorldPoint(UICamera.lastEventPosition));
+		Vector2 touchPos = base.transform.InverseTransformPoint(UICamera.currentCamera.ScreenToWorldPoint(UICamera.lastEventPosition));
 		prevTime = curTime;
 		prevAngle = curAngle;
 		curTime = Time.time;
 		// Vertical drag turns the wheel: 200 units of y move it by half a turn.
-		curAngle = lastAngle - (float)Math.PI * (vector.y - lastTouchPos.y) / 200f;
+		curAngle = lastAngle - (float)Math.PI * (touchPos.y - lastTouchPos.y) / 200f;
 		UpdateItem(curAngle);
 	}
 
@@ -281,8 +281,7 @@ public class Loading : MonoBehaviour
 			updateAngle = false;
 			alpha.enabled = false;
 			base.gameObject.SetActive(false);
-			GameObject[] array = items;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject gameObject in items)
 			{
 				gameObject.SetActive(false);
 			}
@@ -297,8 +296,7 @@ public class Loading : MonoBehaviour
 		{
 			base.gameObject.SetActive(false);
 			updateAngle = false;
-			GameObject[] array = items;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject gameObject in items)
 			{
 				gameObject.SetActive(false);
 			}
@@ -354,13 +352,13 @@ public class Loading : MonoBehaviour
 		{
 			if (scrollTime != 0f)
 			{
-				float num = Time.time - scrollStartTime;
-				if (num < scrollTime)
+				float elapsed = Time.time - scrollStartTime;
+				if (elapsed < scrollTime)
 				{
 					// Speed falls linearly from the fling speed to zero over scrollTime, then the
 					// idle spin takes over.
-					float d = Mathf.Lerp(revSpeed, 0f, num / scrollTime);
-					curAngle += Time.deltaTime * d;
+					float speed = Mathf.Lerp(revSpeed, 0f, elapsed / scrollTime);
+					curAngle += Time.deltaTime * speed;
 				}
 				else
 				{
@@ -378,18 +376,18 @@ public class Loading : MonoBehaviour
 	private void UpdateItem(float angle)
 	{
 		// Items are spaced evenly around the wheel, each offset from the previous by this step.
-		float num = PI2 / (float)revolvers.Count;
+		float step = PI2 / revolvers.Count;
 		for (int i = 0; i < revolvers.Count; i++)
 		{
-			UIPanel uIPanel = revolvers[i];
-			float num2 = Mathf.Sin(angle);
-			float num3 = Mathf.Cos(angle);
-			float x = num2 * 100f;
+			UIPanel revolver = revolvers[i];
+			float sin = Mathf.Sin(angle);
+			float cos = Mathf.Cos(angle);
+			float y = sin * 100f;
 			// Scale runs from 0.5 at the front (cos 1) to 1.0 at the back (cos -1).
-			float num4 = 0.75f + ((!(num3 > 0f)) ? Mathf.Lerp(0f, 0.25f, -num3) : (-Mathf.Lerp(0f, 0.25f, num3)));
-			uIPanel.transform.localPosition = new Vector3(0f, x, 0f);
-			uIPanel.transform.localScale = new Vector3(num4, num4, 1f);
-			angle += num;
+			float scale = 0.75f + ((!(cos > 0f)) ? Mathf.Lerp(0f, 0.25f, -cos) : (-Mathf.Lerp(0f, 0.25f, cos)));
+			revolver.transform.localPosition = new Vector3(0f, y, 0f);
+			revolver.transform.localScale = new Vector3(scale, scale, 1f);
+			angle += step;
 		}
 		// Sorting by scale gives larger panels a higher order, so they draw on top.
 		panels.Sort((UIPanel a, UIPanel b) => (int)((a.transform.localScale.x - b.transform.localScale.x) * 100f));
