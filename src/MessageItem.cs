@@ -39,33 +39,33 @@ public class MessageItem : MonoBehaviour
 		this.masterMark.SetActive(isMaster);
 		this.subMasterMark.SetActive(!isMaster && isSubmaster);
 		this.date.text = string.Empty;
-		DateTime value = DateTime.ParseExact(data.date, "yyyy-M-d H:m:s", null);
-		TimeSpan timeSpan = DateTime.Now - value;
-		TimeSpan timeSpan2 = TimeSpan.FromSeconds((double)((long)timeSpan.TotalSeconds));
-		if (timeSpan2.Days > 0)
+		DateTime sentAt = DateTime.ParseExact(data.date, "yyyy-M-d H:m:s", null);
+		TimeSpan elapsed = DateTime.Now - sentAt;
+		TimeSpan elapsedWhole = TimeSpan.FromSeconds((double)((long)elapsed.TotalSeconds));
+		if (elapsedWhole.Days > 0)
 		{
 			this.date.text = Localization.Format("GLD_SEND_DAYS_FORMAT", new object[]
 			{
-				timeSpan2.Days
+				elapsedWhole.Days
 			});
 		}
-		else if (timeSpan2.Hours > 0)
+		else if (elapsedWhole.Hours > 0)
 		{
 			this.date.text = Localization.Format("GLD_SEND_HOURS_FORMAT", new object[]
 			{
-				timeSpan2.Hours
+				elapsedWhole.Hours
 			});
 		}
 		else
 		{
-			int num = timeSpan2.Minutes;
-			if (num == 0)
+			int minutes = elapsedWhole.Minutes;
+			if (minutes == 0)
 			{
-				num = 1;
+				minutes = 1;
 			}
 			this.date.text = Localization.Format("GLD_SEND_MINITES_FORMAT", new object[]
 			{
-				num
+				minutes
 			});
 		}
 		if (chatStamp != null && chatStamp.TryToSetStampSprite(data.msg, this.stamp))
@@ -98,8 +98,8 @@ public class MessageItem : MonoBehaviour
 
 	public float SetupSize(MessageRoomData.MessageData data, float offset)
 	{
-		int num = ChatStampUtility.GetStampHeight(data.msg);
-		if (this.chatStamp != null && num > 0)
+		int stampHeight = ChatStampUtility.GetStampHeight(data.msg);
+		if (this.chatStamp != null && stampHeight > 0)
 		{
 			this.msg.text = string.Empty;
 		}
@@ -107,13 +107,13 @@ public class MessageItem : MonoBehaviour
 		{
 			this.msg.text = data.msg.Replace("[rn]", Environment.NewLine).Replace("\\\"", "\"").Replace("\\\\", "\\");
 		}
-		int num2 = Mathf.Max(num, this.msg.height) / 16 + ((num <= 0) ? 0 : 1);
-		int num3 = (num2 - 2) * 16;
-		if (num3 < 0)
+		int lineCount = Mathf.Max(stampHeight, this.msg.height) / 16 + ((stampHeight <= 0) ? 0 : 1);
+		int extraHeight = (lineCount - 2) * 16;
+		if (extraHeight < 0)
 		{
-			num3 = 0;
+			extraHeight = 0;
 		}
-		data.size = 100 + num3;
+		data.size = 100 + extraHeight;
 		data.pos = offset;
 		return offset - (float)data.size;
 	}
