@@ -47,11 +47,10 @@ public class MessageRoom : MonoBehaviour
 		}
 		this.chatManager.SetEventCallback("connect", delegate(SocketIOEvent e)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary["sessionid"] = MonoSingleton<ProtocolManager>.instance.GetSessionId();
-			dictionary["uid"] = this.uid;
-			dictionary["cuid"] = this.cuid;
-			Dictionary<string, string> args = dictionary;
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args["sessionid"] = MonoSingleton<ProtocolManager>.instance.GetSessionId();
+			args["uid"] = this.uid;
+			args["cuid"] = this.cuid;
 			if (MonoSingleton<SystemSetting>.instance.isUseChatAPI)
 			{
 				this.chatManager.Emit("p lconnected", args);
@@ -78,26 +77,26 @@ public class MessageRoom : MonoBehaviour
 		});
 		this.chatManager.SetEventCallback("p message", delegate(SocketIOEvent e)
 		{
-			string text = "0";
-			e.data.GetField(ref text, "uid");
-			string text2 = string.Empty;
-			e.data.GetField(ref text2, "text");
-			string text3 = string.Empty;
-			e.data.GetField(ref text3, "date");
+			string uidText = "0";
+			e.data.GetField(ref uidText, "uid");
+			string msgText = string.Empty;
+			e.data.GetField(ref msgText, "text");
+			string dateText = string.Empty;
+			e.data.GetField(ref dateText, "date");
 			MessageData messageData = new MessageData
 			{
-				uid = long.Parse(text),
-				msg = text2,
-				date = text3
+				uid = long.Parse(uidText),
+				msg = msgText,
+				date = dateText
 			};
-			if (MonoSingleton<DataManager>.instance.FindNGWord(text2))
+			if (MonoSingleton<DataManager>.instance.FindNGWord(msgText))
 			{
 				return;
 			}
 			if (this.msglist.messages != null && this.msglist.messages.Count > 0)
 			{
-				MessageData v = this.msglist.messages.Last<MessageData>();
-				this.chatPopup.calcItem.SetupSize(messageData, v.pos - (float)v.size);
+				MessageData lastMessage = this.msglist.messages.Last<MessageData>();
+				this.chatPopup.calcItem.SetupSize(messageData, lastMessage.pos - (float)lastMessage.size);
 				this.msglist.messages.Add(messageData);
 			}
 			else
@@ -129,10 +128,10 @@ public class MessageRoom : MonoBehaviour
 				{
 					this.loader.onLoad.Clear();
 					this.main.SetActive(true);
-					float num = 0f;
-					foreach (MessageData current in this.msglist.messages)
+					float offset = 0f;
+					foreach (MessageData message in this.msglist.messages)
 					{
-						num = this.chatPopup.calcItem.SetupSize(current, num);
+						offset = this.chatPopup.calcItem.SetupSize(message, offset);
 					}
 					this.chatPopup.messages = this.msglist.messages;
 					this.chatPopup.Init(ChatRoomPopupPrefab.CHATTYPE.PERSONAL, new UIWrapContent.OnInitializeItem(this.OnInitializeItem), new Action(this.OnClose));
@@ -175,18 +174,13 @@ public class MessageRoom : MonoBehaviour
 	{
 		if (this.chatPopup.messages != null && this.chatPopup.messages.Count > 0 && this.chatPopup.messages.Count > realIndex)
 		{
-			MessageItem component = go.GetComponent<MessageItem>();
+			MessageItem messageItem = go.GetComponent<MessageItem>();
 			MessageData messageData = this.chatPopup.messages[realIndex];
 			SendUser user = (messageData.uid != this.msglist.users[0].uid) ? this.msglist.users[1] : this.msglist.users[0];
-			CharacterIconBase.Data user2 = user;
-			string name = user.name;
-			CharacterIconAsset iconAsset = this.chatPopup.iconAsset;
-			MessageData data = messageData;
 			bool isSelf = messageData.uid.ToString() == this.uid;
 			bool isMaster = false;
 			bool isSubmaster = false;
-			ChatStampUtility chatStamp = this.chatPopup.chatStamp;
-			component.Init(user2, name, iconAsset, data, isSelf, isMaster, isSubmaster, chatStamp);
+			messageItem.Init(user, user.name, this.chatPopup.iconAsset, messageData, isSelf, isMaster, isSubmaster, this.chatPopup.chatStamp);
 		}
 	}
 }
