@@ -38,22 +38,22 @@ public class MyPageBgObjeSetting : MonoBehaviour
 
 				public ObjectData(IDictionary<string, object> data)
 				{
-					object value2;
-					if (data.TryGetValue("is_visible", out value2))
+					object value;
+					if (data.TryGetValue("is_visible", out value))
 					{
-						isVisible = int.Parse(value2.ToString()) == 1;
+						isVisible = int.Parse(value.ToString()) == 1;
 					}
-					if (data.TryGetValue("is_scaleble", out value2))
+					if (data.TryGetValue("is_scaleble", out value))
 					{
-						isScaleble = int.Parse(value2.ToString()) == 1;
+						isScaleble = int.Parse(value.ToString()) == 1;
 					}
-					if (data.TryGetValue("x", out value2))
+					if (data.TryGetValue("x", out value))
 					{
-						x = int.Parse(value2.ToString());
+						x = int.Parse(value.ToString());
 					}
-					if (data.TryGetValue("y", out value2))
+					if (data.TryGetValue("y", out value))
 					{
-						y = int.Parse(value2.ToString());
+						y = int.Parse(value.ToString());
 					}
 				}
 			}
@@ -74,54 +74,54 @@ public class MyPageBgObjeSetting : MonoBehaviour
 
 			public Data(IDictionary<string, object> data)
 			{
-				object value2;
+				object value;
 				// Both numbers default to 0, so missing keys give the path for atlas 0 in the
 				// plain home_bg folder.
-				int num = 0;
-				int num2 = 0;
-				if (data.TryGetValue("atlas_no", out value2))
+				int atlasNo = 0;
+				int collaboId = 0;
+				if (data.TryGetValue("atlas_no", out value))
 				{
-					num = int.Parse(value2.ToString());
+					atlasNo = int.Parse(value.ToString());
 				}
-				if (data.TryGetValue("collabo_id", out value2))
+				if (data.TryGetValue("collabo_id", out value))
 				{
-					num2 = int.Parse(value2.ToString());
+					collaboId = int.Parse(value.ToString());
 				}
 				// The plain format skips argument {0}, so the collabo id appears in the path only
 				// when it is positive. Example: atlas_no 3 with collabo_id 0 gives
 				// "home_bg/objatlas/3", and with collabo_id 12 it gives
 				// "collabo/12/home/bg/objatlas/3".
 				string format = "home_bg/objatlas/{1}";
-				if (num2 > 0)
+				if (collaboId > 0)
 				{
 					format = "collabo/{0}/home/bg/objatlas/{1}";
 				}
-				atlasAssetBundleName = string.Format(format, num2, num);
+				atlasAssetBundleName = string.Format(format, collaboId, atlasNo);
 				// A corner with no entry keeps a null ObjectData, and InitSingleSprite then hides
 				// that sprite.
-				if (data.TryGetValue("front_left", out value2))
+				if (data.TryGetValue("front_left", out value))
 				{
-					frontLeftData = new ObjectData(value2 as IDictionary<string, object>);
+					frontLeftData = new ObjectData(value as IDictionary<string, object>);
 				}
-				if (data.TryGetValue("front_right", out value2))
+				if (data.TryGetValue("front_right", out value))
 				{
-					frontRightData = new ObjectData(value2 as IDictionary<string, object>);
+					frontRightData = new ObjectData(value as IDictionary<string, object>);
 				}
-				if (data.TryGetValue("front_symmetry", out value2))
+				if (data.TryGetValue("front_symmetry", out value))
 				{
-					isFrontSymmetry = int.Parse(value2.ToString()) == 1;
+					isFrontSymmetry = int.Parse(value.ToString()) == 1;
 				}
-				if (data.TryGetValue("back_left", out value2))
+				if (data.TryGetValue("back_left", out value))
 				{
-					backLeftData = new ObjectData(value2 as IDictionary<string, object>);
+					backLeftData = new ObjectData(value as IDictionary<string, object>);
 				}
-				if (data.TryGetValue("back_right", out value2))
+				if (data.TryGetValue("back_right", out value))
 				{
-					backRightData = new ObjectData(value2 as IDictionary<string, object>);
+					backRightData = new ObjectData(value as IDictionary<string, object>);
 				}
-				if (data.TryGetValue("back_symmetry", out value2))
+				if (data.TryGetValue("back_symmetry", out value))
 				{
-					isBackSymmetry = int.Parse(value2.ToString()) == 1;
+					isBackSymmetry = int.Parse(value.ToString()) == 1;
 				}
 			}
 		}
@@ -175,10 +175,10 @@ public class MyPageBgObjeSetting : MonoBehaviour
 			sprite.gameObject.SetActive(data.isVisible);
 			// The scaler is switched on only for objects flagged scalable, so unscaled objects
 			// keep the exact x and y given.
-			UIPositionScaler component = sprite.GetComponent<UIPositionScaler>();
-			if (component != null)
+			UIPositionScaler scaler = sprite.GetComponent<UIPositionScaler>();
+			if (scaler != null)
 			{
-				component.enabled = data.isScaleble;
+				scaler.enabled = data.isScaleble;
 			}
 			sprite.transform.localPosition = new Vector2(data.x, data.y);
 		}
@@ -189,19 +189,16 @@ public class MyPageBgObjeSetting : MonoBehaviour
 			// they are in the scene.
 			if (data != null)
 			{
-				GameObject x = loader.LoadObject(data.atlasAssetBundleName, "atlas.prefab") as GameObject;
-				if (x != null)
+				GameObject atlasObject = loader.LoadObject(data.atlasAssetBundleName, "atlas.prefab") as GameObject;
+				if (atlasObject != null)
 				{
 					UIAtlas atlas;
-					if ((atlas = x.GetComponent<UIAtlas>()) != null)
+					if ((atlas = atlasObject.GetComponent<UIAtlas>()) != null)
 					{
 						frontLeftSprite.atlas = atlas;
-						UISprite uISprite = frontRightSprite;
-						UIAtlas atlas2 = atlas;
 						backLeftSprite.atlas = atlas;
-						atlas2 = atlas;
 						backRightSprite.atlas = atlas;
-						uISprite.atlas = atlas2;
+						frontRightSprite.atlas = atlas;
 						// The left sprites always use the "_L" names. With symmetry, the right
 						// side reuses the left image mirrored horizontally, so the atlas needs no
 						// "_R" sprite.
@@ -325,19 +322,19 @@ public class MyPageBgObjeSetting : MonoBehaviour
 	{
 		// If the background prefab is missing, the sprites keep their scene defaults, but the
 		// corners and effect still load.
-		GameObject x = loader.LoadObject("home_bg/home_bg_" + background, string.Format("HomeBg{0}.prefab", background)) as GameObject;
-		if (x != null)
+		GameObject bgObject = loader.LoadObject("home_bg/home_bg_" + background, string.Format("HomeBg{0}.prefab", background)) as GameObject;
+		if (bgObject != null)
 		{
-			UIAtlas atlas = x.GetComponent<UIAtlas>();
-			int num = bgSchedule.NowId(backgroundDebug);
+			UIAtlas atlas = bgObject.GetComponent<UIAtlas>();
+			int scheduleId = bgSchedule.NowId(backgroundDebug);
 			for (int i = 0; i < _bgSprites.Count; i++)
 			{
-				UISprite uISprite = _bgSprites[i];
-				uISprite.atlas = atlas;
+				UISprite bgSprite = _bgSprites[i];
+				bgSprite.atlas = atlas;
 				// Sprite names follow "<scheduleId>_<index>". For example, schedule id 4 with
 				// three sprites uses "4_0", "4_1" and "4_2", so the atlas needs one of each per
 				// schedule id.
-				uISprite.spriteName = string.Format("{0}_{1}", num, i);
+				bgSprite.spriteName = string.Format("{0}_{1}", scheduleId, i);
 			}
 		}
 		sprites.Show();
