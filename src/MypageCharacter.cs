@@ -56,8 +56,7 @@ public class MypageCharacter : MonoBehaviour
 		{
 			// Starting at a random point in the idle loop keeps several characters on screen from
 			// moving in step.
-			float time = UnityEngine.Random.Range(0f, trackEntry.EndTime);
-			trackEntry.Time = time;
+			trackEntry.Time = UnityEngine.Random.Range(0f, trackEntry.EndTime);
 		}
 		RandomAnimation(UnityEngine.Random.Range(0f, 2f));
 	}
@@ -200,13 +199,13 @@ public class MypageCharacter : MonoBehaviour
 		MypageData.CharAnimation result = null;
 		// Weighted pick from 1 to the total. For example, rates 3 and 1 give a total of 4; a roll
 		// of 1 to 3 selects the first animation and 4 selects the second.
-		int num = UnityEngine.Random.Range(1, data.randomTotalRate + 1);
-		int num2 = 0;
+		int roll = UnityEngine.Random.Range(1, data.randomTotalRate + 1);
+		int rateSum = 0;
 		for (int i = 0; i < data.randomAnims.Count; i++)
 		{
 			MypageData.CharAnimation charAnimation = data.randomAnims[i];
-			num2 += charAnimation.rate;
-			if (num <= num2)
+			rateSum += charAnimation.rate;
+			if (roll <= rateSum)
 			{
 				result = charAnimation;
 				break;
