@@ -144,20 +144,16 @@ namespace MypageData
 				}
 				if (data.TryGetValue("pskills", out value))
 				{
-					object[] array = value as object[];
-					foreach (object obj in array)
+					foreach (object skillId in value as object[])
 					{
-						MasterData.Skill skill = MonoSingleton<DataManager>.instance.GetSkill(int.Parse(obj.ToString()));
-						pskills.Add(skill);
+						pskills.Add(MonoSingleton<DataManager>.instance.GetSkill(int.Parse(skillId.ToString())));
 					}
 				}
 				if (data.TryGetValue("skills", out value))
 				{
-					object[] array = value as object[];
-					foreach (object obj2 in array)
+					foreach (object skillId in value as object[])
 					{
-						MasterData.Skill skill = MonoSingleton<DataManager>.instance.GetSkill(int.Parse(obj2.ToString()));
-						skills.Add(skill);
+						skills.Add(MonoSingleton<DataManager>.instance.GetSkill(int.Parse(skillId.ToString())));
 					}
 				}
 				master = MonoSingleton<DataManager>.instance.GetCharacter(mid);
@@ -177,10 +173,9 @@ namespace MypageData
 				});
 				if (data.TryGetValue("anims", out value))
 				{
-					object[] array = value as object[];
-					foreach (object obj3 in array)
+					foreach (object animData in value as object[])
 					{
-						CharAnimation charAnimation = new CharAnimation(obj3 as IDictionary<string, object>);
+						CharAnimation charAnimation = new CharAnimation(animData as IDictionary<string, object>);
 						// randomTotalRate must stay equal to the sum of the rates in randomAnims,
 						// because SelectRandomAnimation relies on it.
 						randomTotalRate += charAnimation.rate;
@@ -214,8 +209,7 @@ namespace MypageData
 		{
 			// Integer division picks the background by tens, so rarities 30 to 39 all use
 			// char_illust_bg_3.
-			int num = rare / 10;
-			return "char_illust_bg/char_illust_bg_" + num;
+			return "char_illust_bg/char_illust_bg_" + rare / 10;
 		}
 
 		public Texture2D LoadBackTexture(AssetBundleLoader loader)
@@ -261,15 +255,14 @@ namespace MypageData
 			}
 			if (data.TryGetValue("chars", out value))
 			{
-				object[] array = value as object[];
-				foreach (object obj in array)
+				foreach (object charData in value as object[])
 				{
-					Char @char = new Char(loader, obj as IDictionary<string, object>);
+					Char partyChar = new Char(loader, charData as IDictionary<string, object>);
 					// Characters with mid 0 are left out, so chars may hold fewer entries than the
 					// source.
-					if (@char.mid != 0)
+					if (partyChar.mid != 0)
 					{
-						chars.Add(@char);
+						chars.Add(partyChar);
 					}
 				}
 			}
@@ -289,12 +282,12 @@ namespace MypageData
 
 		/// <summary>
 		/// Pads the list with empty parties numbered after the existing ones. For example, 2
-		/// parties filled to 5 adds pid 3, 4 and 5. A smaller num adds nothing.
+		/// parties filled to 5 adds pid 3, 4 and 5. A smaller count adds nothing.
 		/// </summary>
-		public void Fill(int num)
+		public void Fill(int count)
 		{
-			int num2 = num - parties.Count;
-			for (int i = 0; i < num2; i++)
+			int missing = count - parties.Count;
+			for (int i = 0; i < missing; i++)
 			{
 				parties.Add(new Party(parties.Count + 1));
 			}
@@ -318,21 +311,21 @@ namespace MypageData
 
 		public Char GetChar(string cid)
 		{
-			Char @char = null;
+			Char found = null;
 			foreach (Party party in parties)
 			{
-				foreach (Char char2 in party.chars)
+				foreach (Char partyChar in party.chars)
 				{
 					// The break only leaves the inner loop, so if the same cid appears in several
 					// parties, the last match found is returned.
-					if (char2.cid == cid)
+					if (partyChar.cid == cid)
 					{
-						@char = char2;
+						found = partyChar;
 						break;
 					}
 				}
 			}
-			return @char;
+			return found;
 		}
 	}
 
