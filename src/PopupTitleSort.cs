@@ -40,23 +40,23 @@ public class PopupTitleSort : TitlePopup {
 
         gameObject.SetActive(true);
 
-        foreach (GameObject obj1 in containers) {
+        foreach (GameObject container in containers) {
             // Each container's name holds a type bit value, and a container is shown only if that
             // bit is in the mask.
-            obj1.gameObject.SetActive((int.Parse(obj1.name) & (int)filterMask) == 0 ? false : true);
+            container.gameObject.SetActive((int.Parse(container.name) & (int)filterMask) == 0 ? false : true);
         }
         table.Reposition();
 
         // Toggles jump straight to their state while being set up, with no animation, then go back
         // to tweening below.
-        foreach (UIToggle obj in dirToggles) {
-            obj.instantTween = true;
+        foreach (UIToggle toggle in dirToggles) {
+            toggle.instantTween = true;
         }
-        foreach (UIToggle obj in sortToggles) {
-            obj.instantTween = true;
+        foreach (UIToggle toggle in sortToggles) {
+            toggle.instantTween = true;
         }
-        foreach (UIToggle obj in filterToggles) {
-            obj.instantTween = true;
+        foreach (UIToggle toggle in filterToggles) {
+            toggle.instantTween = true;
         }
 
         int val = (int)sortDir;
@@ -81,14 +81,14 @@ public class PopupTitleSort : TitlePopup {
             filterToggles[i].value = ((val & (1 << i)) == 0 ? false : true);
         }
 
-        foreach (UIToggle obj in dirToggles) {
-            obj.instantTween = false;
+        foreach (UIToggle toggle in dirToggles) {
+            toggle.instantTween = false;
         }
-        foreach (UIToggle obj in sortToggles) {
-            obj.instantTween = false;
+        foreach (UIToggle toggle in sortToggles) {
+            toggle.instantTween = false;
         }
-        foreach (UIToggle obj in filterToggles) {
-            obj.instantTween = false;
+        foreach (UIToggle toggle in filterToggles) {
+            toggle.instantTween = false;
         }
 
         Show(callback);
