@@ -119,9 +119,9 @@ namespace ShopData
 			{
 				// saleicon 1 means sale, 2 means new, and any other value means neither.
 				this.isSale = (this.isNew = false);
-				int num = int.Parse(obj.ToString());
-				this.isSale = (num == 1);
-				this.isNew = (num == 2);
+				int saleIcon = int.Parse(obj.ToString());
+				this.isSale = (saleIcon == 1);
+				this.isNew = (saleIcon == 2);
 			}
 			if (data.TryGetValue("trade_count", out obj))
 			{
@@ -141,14 +141,14 @@ namespace ShopData
 			}
 			// Sold out only when a positive limit is reached. A limit of 0 means unlimited.
 			this.isSoldOut = (this.limit > 0 && this.limit <= this.tradeCount);
-			object obj2;
-			if (data.TryGetValue("itemlist", out obj2))
+			object itemListValue;
+			if (data.TryGetValue("itemlist", out itemListValue))
 			{
-				object[] array = obj2 as object[];
-				for (int i = 0; i < array.Length; i++)
+				object[] itemArray = itemListValue as object[];
+				for (int i = 0; i < itemArray.Length; i++)
 				{
-					IDictionary<string, object> data2 = (IDictionary<string, object>)array[i];
-					this.itemList.Add(new ShopData.LineupItem.ItemInfo(loaders, data2));
+					IDictionary<string, object> itemData = (IDictionary<string, object>)itemArray[i];
+					this.itemList.Add(new ShopData.LineupItem.ItemInfo(loaders, itemData));
 				}
 			}
 			// If the server gives no price name, a default is chosen from the shop type. Types not
@@ -188,16 +188,16 @@ namespace ShopData
 			{
 	            return;
 			}
-			string text = this.tradeId.ToString();
+			string iconName = this.tradeId.ToString();
 			if (this.tradeType == BonusData.ITEMCATEGORY.COIN)
 			{
-				text = "coin";
+				iconName = "coin";
 			}
 			else if (this.tradeType == BonusData.ITEMCATEGORY.GRAN)
 			{
-				text = "gran";
+				iconName = "gran";
 			}
-			this.priceIconUrl = string.Format(format, text);
+			this.priceIconUrl = string.Format(format, iconName);
 		}
 		/// <summary>
 		/// Maps cost mid to amount as text. Duplicate mids throw.
