@@ -67,16 +67,16 @@ public class ItemGiftDetailPopup : MonoBehaviour {
     /// Adds a signed fractional step to the running number, clamped to 0 and data.num, and shows
     /// the truncated whole value.
     /// </summary>
-    private void SetCount(float num)
+    private void SetCount(float delta)
     {
-        if (num > 0) {
-            number += num;
+        if (delta > 0) {
+            number += delta;
             if (number > data.num) {
                 number = data.num;
             }
         }
-        else if (num < 0) {
-            number += num;
+        else if (delta < 0) {
+            number += delta;
             if (number < 0) {
                 number = 0;
             }
@@ -87,9 +87,9 @@ public class ItemGiftDetailPopup : MonoBehaviour {
 
         countLabel.text = itemCount.ToString();
 
-        bool flag = itemCount > 0;
-        if(useButton.isEnabled != flag) {
-            useButton.isEnabled = flag;
+        bool canUse = itemCount > 0;
+        if(useButton.isEnabled != canUse) {
+            useButton.isEnabled = canUse;
         }
     }
 
@@ -151,16 +151,16 @@ public class ItemGiftDetailPopup : MonoBehaviour {
     }
 
     
-    private void OnItemSendDone(System.Object obj)
+    private void OnItemSendDone(System.Object result)
     {
         // Only an "ok" result closes the popup and notifies the list; other results leave it open.
-        if (obj.ToString() == "ok")
+        if (result.ToString() == "ok")
         {
             //完了
             OnClickCancel();
 
             if (onSendDone != null) {
-                onSendDone.Invoke(obj);
+                onSendDone.Invoke(result);
             }
         }
     }
