@@ -152,9 +152,9 @@ public class DataManager : MonoSingleton<DataManager>
 			// Prefs are parsed only on first access; later reads return the cached list.
 			if (this._readCopSmellEvent == null) {
 				_readCopSmellEvent = new List<int>();
-				JSONObject obj = JSONObject.Create(PlayerPrefs.GetString("readCopSmellEvent", string.Empty));
-				for (int i = 0; obj.Count > i; i++) {
-					_readCopSmellEvent.Add((int)obj[i].n);
+				JSONObject savedList = JSONObject.Create(PlayerPrefs.GetString("readCopSmellEvent", string.Empty));
+				for (int i = 0; savedList.Count > i; i++) {
+					_readCopSmellEvent.Add((int)savedList[i].n);
 				}
 			}
 			return this._readCopSmellEvent;
@@ -220,14 +220,14 @@ public class DataManager : MonoSingleton<DataManager>
 
 	public string GetRandomNaviComment(string id)
 	{
-		object obj = null;
+		object value = null;
 		string ret = null;
-		if (this.navitext.TryGetValue(id, out obj)){
-			object[] args = obj as object[];
+		if (this.navitext.TryGetValue(id, out value)){
+			object[] comments = value as object[];
 			// The upper bound is exclusive, so any element can be picked. A missing id or a
 			// non-string entry gives an empty string.
-			int index = UnityEngine.Random.Range(0, args.Length);
-			ret = args[index] as string;
+			int index = UnityEngine.Random.Range(0, comments.Length);
+			ret = comments[index] as string;
 		}
 		return ret ?? string.Empty;
 	}
@@ -646,8 +646,8 @@ public class DataManager : MonoSingleton<DataManager>
 	{
 		Dictionary<long, T> ret = new Dictionary<long, T>();
 		try {
-			TextAsset text = loader.LoadObject(assetname, "data.json") as TextAsset;
-			Dictionary<string, object> json = Spine.Json.Deserialize(new StringReader(text.text)) as Dictionary<string, object>;
+			TextAsset textAsset = loader.LoadObject(assetname, "data.json") as TextAsset;
+			Dictionary<string, object> json = Spine.Json.Deserialize(new StringReader(textAsset.text)) as Dictionary<string, object>;
 			foreach (KeyValuePair<string, object> pair in json) {
 				T value = new T();
 				value.Init(pair.Value as IDictionary<string, object>);
