@@ -151,12 +151,12 @@ namespace Tournament
 			if(Tournament.tournamentID != 0) {
 				title.text = Localization.Get("TNMT_EVENT_TOURNAMENT");
 				tipsButton.gameObject.SetActive(false);
-				foreach(var v in tounamentButtons) v.gameObject.SetActive(false);
+				foreach(var button in tounamentButtons) button.gameObject.SetActive(false);
 			}
 			else {
 				title.text = Localization.Get("TNMT_TOURNAMENT");
 				tipsButton.gameObject.SetActive(tdata.enableTips);
-				foreach(var v in tounamentButtons) v.gameObject.SetActive(true);
+				foreach(var button in tounamentButtons) button.gameObject.SetActive(true);
 			}
 			buttonGrid.Reposition();
 
