@@ -69,13 +69,13 @@ public class Title : MonoBehaviour
 	/// </summary>
 	private void OnRecieveLangCheck(ProtocolService.ProtocolServiceBase service) {
 		IDictionary<string, object> parameter = service.responseObject.param;
-		bool success = false;
+		bool isLangError = false;
 		object value;
 		if (parameter.TryGetValue ("error", out value)) {
-			success = int.Parse (value.ToString ()) == 1;
+			isLangError = int.Parse (value.ToString ()) == 1;
 		}
 		MonoSingleton<SceneManager>.instance.HideLoading ();
-		if (success) {
+		if (isLangError) {
 			this.main.gameObject.SetActive (true);
 			this.langError.SetActive (true);
 		} else {
