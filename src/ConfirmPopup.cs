@@ -30,12 +30,12 @@ public class ConfirmPopup : MonoBehaviour
 
 	public void OnClickYes()
 	{
-		bool flag = true;
+		bool shouldClose = true;
 		if (onClickYes != null)
 		{
-			flag = onClickYes();
+			shouldClose = onClickYes();
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			Hide();
 		}
@@ -43,12 +43,12 @@ public class ConfirmPopup : MonoBehaviour
 
 	public void OnClickNo()
 	{
-		bool flag = true;
+		bool shouldClose = true;
 		if (onClickNo != null)
 		{
-			flag = onClickNo();
+			shouldClose = onClickNo();
 		}
-		if (flag)
+		if (shouldClose)
 		{
 			Hide();
 		}
