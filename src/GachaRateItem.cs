@@ -36,20 +36,20 @@ public class GachaRateItem : MonoBehaviour
 		for (int i = 0; i < rates.Count; i++)
 		{
 			Rate rate = rates[i];
-			bool flag = false;
-			// Extra rows get empty text, and since flag stays false they also revert to the normal
+			bool isUp = false;
+			// Extra rows get empty text, and since isUp stays false they also revert to the normal
 			// colour with no up mark.
 			if (i < data.Count)
 			{
 				rate.label.text = data[i].rate;
-				flag = data[i].up;
+				isUp = data[i].up;
 			}
 			else
 			{
 				rate.label.text = string.Empty;
 			}
-			rate.label.color = ((!flag) ? normalColor : upColor);
-			rate.upMark.gameObject.SetActive(flag);
+			rate.label.color = ((!isUp) ? normalColor : upColor);
+			rate.upMark.gameObject.SetActive(isUp);
 		}
 	}
 }
