@@ -22,10 +22,10 @@ public class QuestStampMissionInfo : MonoBehaviour
 		{
 			// For a cleared mission the mark's animation is turned off so it appears as already
 			// set.
-			Animation component = clearMark.gameObject.GetComponent<Animation>();
-			if (component != null)
+			Animation markAnimation = clearMark.gameObject.GetComponent<Animation>();
+			if (markAnimation != null)
 			{
-				component.enabled = false;
+				markAnimation.enabled = false;
 			}
 			if (ColorUtility.TryParseHtmlString("#0091A6", out color))
 			{
@@ -52,43 +52,43 @@ public class QuestStampMissionInfo : MonoBehaviour
 
 	private string StampMissionTitle(QuestData.Stamp data, int clear_num)
 	{
-		string empty = string.Empty;
+		string title = string.Empty;
 		// Used when a rarity or attribute name is missing; an unknown rarity leaves the title
 		// empty.
-		string text = "????";
-		string text2 = Localization.Get("QSTAMP_TITLE_FMT_" + data.type);
+		string subject = "????";
+		string format = Localization.Get("QSTAMP_TITLE_FMT_" + data.type);
 		switch (data.type)
 		{
 		case QuestData.Stamp.TYPE.MONSTER:
-			text = data.name;
-			empty = string.Format(text2, text);
+			subject = data.name;
+			title = string.Format(format, subject);
 			break;
 		case QuestData.Stamp.TYPE.ALLRARITY:
 			if (MasterData.Character.RarityString.ContainsKey(data.cond))
 			{
-				text = MasterData.Character.RarityString[data.cond];
-				empty = string.Format(text2, text);
+				subject = MasterData.Character.RarityString[data.cond];
+				title = string.Format(format, subject);
 			}
 			break;
 		case QuestData.Stamp.TYPE.ALLATTR:
 		{
-			string text3 = Localization.Get("ATTR" + data.cond);
-			if (!string.IsNullOrEmpty(text3))
+			string attrName = Localization.Get("ATTR" + data.cond);
+			if (!string.IsNullOrEmpty(attrName))
 			{
-				text = text3;
+				subject = attrName;
 			}
-			empty = string.Format(text2, text);
+			title = string.Format(format, subject);
 			break;
 		}
 		case QuestData.Stamp.TYPE.NUMCLEAR:
 			// The progress count is capped at the target, e.g. 7 clears of a 5-clear mission reads
 			// as 5.
-			empty = string.Format(text2, data.cond, (clear_num > data.cond) ? data.cond : clear_num);
+			title = string.Format(format, data.cond, (clear_num > data.cond) ? data.cond : clear_num);
 			break;
 		default:
-			empty = string.Format(text2, data.cond);
+			title = string.Format(format, data.cond);
 			break;
 		}
-		return empty;
+		return title;
 	}
 }
