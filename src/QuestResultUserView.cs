@@ -258,7 +258,7 @@ public class QuestResultUserView : MonoBehaviour
 		rewardInfo.rankexp.gameObject.SetActive(true);
 		// Experience still needed for the next rank, clamped to 0..int.MaxValue; e.g. 500 max and
 		// 320 current shows 180.
-		rewardInfo.rankexp.text = ((long)Mathf.Clamp(rewardInfo.next_exp_max - rewardInfo.next_exp, 0L, 2147483647L)).ToString();
+		rewardInfo.rankexp.text = ((long)Mathf.Clamp(rewardInfo.next_exp_max - rewardInfo.next_exp, 0L, int.MaxValue)).ToString();
 		// Cleared before moving on so a second tap cannot run this skip again.
 		onSkip = null;
 		OnRankExpProgressEnd();
@@ -372,7 +372,7 @@ public class QuestResultUserView : MonoBehaviour
 		if (!StartRankExpProgress())
 		{
 			rewardInfo.rankexp.gameObject.SetActive(true);
-			rewardInfo.rankexp.text = ((long)Mathf.Clamp(rewardInfo.next_exp_max - rewardInfo.next_exp, 0L, 2147483647L)).ToString();
+			rewardInfo.rankexp.text = ((long)Mathf.Clamp(rewardInfo.next_exp_max - rewardInfo.next_exp, 0L, int.MaxValue)).ToString();
 			onSkip = null;
 			Invoke("OnRankExpProgressEnd", 0.5f);
 			return;
