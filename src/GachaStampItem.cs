@@ -93,8 +93,7 @@ public class GachaStampItem : MonoBehaviour
 			{
 				if (exec)
 				{
-					SkillBookDetail.Param obj = new SkillBookDetail.Param(item.skillid, null, false, false);
-					MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, obj);
+					MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, new SkillBookDetail.Param(item.skillid, null, false, false));
 				}
 				break;
 			}
@@ -109,17 +108,16 @@ public class GachaStampItem : MonoBehaviour
 		case BonusData.ITEMCATEGORY.EQUIPMENT:
 			if (exec)
 			{
-				AcceDetail.BootParam bootParam2 = new AcceDetail.BootParam();
-				bootParam2.mid = item.mid;
-				bootParam2.isMaster = true;
-				MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, bootParam2);
+				AcceDetail.BootParam acceBootParam = new AcceDetail.BootParam();
+				acceBootParam.mid = item.mid;
+				acceBootParam.isMaster = true;
+				MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, acceBootParam);
 			}
 			break;
 		case BonusData.ITEMCATEGORY.SKILL:
 			if (exec)
 			{
-				SkillBookDetail.Param obj2 = new SkillBookDetail.Param(item.skillid, null, false, false);
-				MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, obj2);
+				MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, new SkillBookDetail.Param(item.skillid, null, false, false));
 			}
 			break;
 		case BonusData.ITEMCATEGORY.CHATSTAMP:
