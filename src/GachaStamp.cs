@@ -120,10 +120,7 @@ public class GachaStamp : MonoBehaviour
 		}
 		if (param.TryGetValue("stamps", out value))
 		{
-			object[] array = value as object[];
-			object[] array2 = array;
-			object[] array3 = array2;
-			foreach (object item in array3)
+			foreach (object item in value as object[])
 			{
 				stampData.Add(new GachaStampItem.Data(loaders, item as IDictionary<string, object>));
 			}
@@ -214,7 +211,7 @@ public class GachaStamp : MonoBehaviour
 	private void OnReceiveResetResponse(ProtocolService.ProtocolServiceBase service)
 	{
 		IDictionary<string, object> param = service.responseObject.param;
-		bool flag = false;
+		bool hasNewStamps = false;
 		object value;
 		if (param.TryGetValue("imgurl", out value))
 		{
@@ -234,20 +231,17 @@ public class GachaStamp : MonoBehaviour
 			// Cleared only when new stamps arrive, so the old list stays valid on the no-stamps
 			// path.
 			stampData.Clear();
-			object[] array = value as object[];
-			object[] array2 = array;
-			object[] array3 = array2;
-			foreach (object item in array3)
+			foreach (object item in value as object[])
 			{
 				stampData.Add(new GachaStampItem.Data(loaders, item as IDictionary<string, object>));
 			}
-			flag = true;
+			hasNewStamps = true;
 		}
 		else
 		{
-			foreach (GachaStampItem item2 in items)
+			foreach (GachaStampItem stampItem in items)
 			{
-				item2.Mark(false);
+				stampItem.Mark(false);
 			}
 		}
 		if (param.TryGetValue("resultpop", out value))
@@ -268,7 +262,7 @@ public class GachaStamp : MonoBehaviour
 		}
 		// The reset button is shown only while the server still offers a reset popup.
 		resetBtn.gameObject.SetActive(resetPopData != null);
-		if (flag)
+		if (hasNewStamps)
 		{
 			EventDelegate.Set(loader.onLoad, OnLoadResetedAsset);
 			loader.Load(true);
