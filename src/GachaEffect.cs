@@ -280,10 +280,10 @@ public class GachaEffect : MonoBehaviour {
 		//モノリス演出がnullかどうか
 		if ( _moviePrefabList[1] != null)
 		{
-			GameObject obj = EmitEffectPrefab(_moviePrefabList[1], 0.0f, 0.0f);
-			obj.transform.parent = _backPanel;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = new Vector3 (0,0,1);
+			GameObject movieObj = EmitEffectPrefab(_moviePrefabList[1], 0.0f, 0.0f);
+			movieObj.transform.parent = _backPanel;
+			movieObj.transform.localScale = Vector3.one;
+			movieObj.transform.localPosition = new Vector3 (0,0,1);
 			// EmitEffectPrefab returns null for a null prefab, and that would throw here, so
 			// _movieMonolithPrefab must be set whenever slot 1 is.
 			GameObject monolithObj = EmitEffectPrefab(_movieMonolithPrefab, 0.0f, 0.0f);
@@ -307,17 +307,17 @@ public class GachaEffect : MonoBehaviour {
 				yield return new WaitForSeconds ( 1.5f );
 			}
 			// Only the stage effect is destroyed. The monolith object stays under _backPanel.
-			Destroy(obj, 0.1f);
+			Destroy(movieObj, 0.1f);
 			_movieNext = false;
 		}
 
 		//溜め演出
 		if ( _moviePrefabList[2] != null)
 		{
-			GameObject obj = EmitEffectPrefab(_moviePrefabList[2], 0.0f, 0.0f);
-			obj.transform.parent = _backPanel;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = new Vector3 (0,0,2);
+			GameObject movieObj = EmitEffectPrefab(_moviePrefabList[2], 0.0f, 0.0f);
+			movieObj.transform.parent = _backPanel;
+			movieObj.transform.localScale = Vector3.one;
+			movieObj.transform.localPosition = new Vector3 (0,0,2);
 
 			_movieNext = false;
 			while (!_movieNext) {
@@ -325,7 +325,7 @@ public class GachaEffect : MonoBehaviour {
 			}
 			yield return new WaitForSeconds(1.0f);
 
-			Destroy( obj, 0.05f );
+			Destroy( movieObj, 0.05f );
 			_movieNext = false;
 		}
 
@@ -333,10 +333,10 @@ public class GachaEffect : MonoBehaviour {
 		if ( _moviePrefabList[3] != null) 
 		{
 			//ゆらゆらエフェクト
-			GameObject obj = EmitEffectPrefab(_moviePrefabList[3], 0.0f, 0.0f);
-			obj.transform.parent = _backPanel;
-			obj.transform.localScale = Vector3.one;
-			EffectController controller = obj.GetComponent<EffectController>();
+			GameObject movieObj = EmitEffectPrefab(_moviePrefabList[3], 0.0f, 0.0f);
+			movieObj.transform.parent = _backPanel;
+			movieObj.transform.localScale = Vector3.one;
+			EffectController controller = movieObj.GetComponent<EffectController>();
 			controller._frontPanel    = _frontPanel;
 			if ( _isSeedVoice ) {
 				ReceiveEvent( GachaEffect.EventType.PlaySE, _miku2SEID );
@@ -344,7 +344,7 @@ public class GachaEffect : MonoBehaviour {
 			// The seed effect's position is set one frame after it is created, after its
 			// controller has had a frame.
 			yield return null;
-			obj.transform.localPosition = new Vector3(0,0,3);
+			movieObj.transform.localPosition = new Vector3(0,0,3);
 			// Seeds are placed one at a time, so this waits until all of them exist and _cardList
 			// is full.
 			yield return StartCoroutine (EmitSeeds(_count));
@@ -352,11 +352,11 @@ public class GachaEffect : MonoBehaviour {
 			//オージェの場合
 			if ( _isAuge && _moviePrefabList[4] != null ) {
 				yield return new WaitForSeconds ( 1.0f );
-				GameObject obj4 = EmitEffectPrefab(_moviePrefabList[4], 0.0f, 0.0f );
-				obj4.transform.parent = _backPanel;
-				obj4.transform.localScale = Vector3.one;
-				EffectController controller4 = obj4.GetComponent<EffectController>();
-				controller4._frontPanel = _frontPanel;
+				GameObject revivalObj = EmitEffectPrefab(_moviePrefabList[4], 0.0f, 0.0f );
+				revivalObj.transform.parent = _backPanel;
+				revivalObj.transform.localScale = Vector3.one;
+				EffectController revivalController = revivalObj.GetComponent<EffectController>();
+				revivalController._frontPanel = _frontPanel;
 
 				GameObject monolithObj = EmitEffectPrefab(_augeMonolithPrefab, 0.0f, 0.0f);
 				monolithObj.transform.parent = _backPanel;
@@ -405,10 +405,10 @@ public class GachaEffect : MonoBehaviour {
 		if ( _moviePrefabList[5] != null) {
 			yield return new WaitForSeconds(1.5f);
 			ReceiveEvent( GachaEffect.EventType.PlaySE, _appearSummonTextSEID );
-			GameObject obj = EmitEffectPrefab(_moviePrefabList[5], 0.0f, 0.0f);
-			obj.transform.parent = _backPanel;
-			obj.transform.localScale = Vector3.one;
-			EffectController controller = obj.GetComponent<EffectController>();
+			GameObject movieObj = EmitEffectPrefab(_moviePrefabList[5], 0.0f, 0.0f);
+			movieObj.transform.parent = _backPanel;
+			movieObj.transform.localScale = Vector3.one;
+			EffectController controller = movieObj.GetComponent<EffectController>();
 			controller._frontPanel    = _frontPanel;
 			_movieNext = false;
 			while(!_movieNext)
@@ -453,7 +453,7 @@ public class GachaEffect : MonoBehaviour {
 		}
 
 		//シードのカード生成
-		GameObject cardObj = GameObject.Instantiate(prefab) as GameObject;
+		GameObject cardObj = GameObject.Instantiate(prefab);
 		cardObj.transform.parent = _basePanel.transform;
 		cardObj.transform.localScale = Vector3.one;
 		// Waits a frame before reading the position, so the offset is applied from the position
@@ -510,7 +510,7 @@ public class GachaEffect : MonoBehaviour {
 		yield return new WaitForSeconds( time );
 
 		//演出用カード生成
-		GameObject charaObj = GameObject.Instantiate(_cardFramePrefabList[i]) as GameObject;
+		GameObject charaObj = GameObject.Instantiate(_cardFramePrefabList[i]);
 		charaObj.transform.parent = _frontPanel.transform;
 		charaObj.transform.localScale = Vector3.one;
 		// Illustrations and icons are optional per index. Past the end of either list, the
@@ -541,7 +541,7 @@ public class GachaEffect : MonoBehaviour {
 		yield return new WaitForSeconds( 1.6f );
 
 		//キャラアイコン表示
-		GameObject charaIconObj = GameObject.Instantiate(_charaIconPrefab) as GameObject;
+		GameObject charaIconObj = GameObject.Instantiate(_charaIconPrefab);
 		charaIconObj.transform.parent = _basePanel.transform;
 		charaIconObj.transform.localScale = Vector3.one;
 		charaIconObj.transform.localPosition = new Vector3(0,0,1);
@@ -550,7 +550,7 @@ public class GachaEffect : MonoBehaviour {
 		if (_frameTypeList [i] == FrameType.Rainbow) {
 			prefab = _frameRainbowPrefab;
 		}
-		GameObject frameObj = GameObject.Instantiate( prefab ) as GameObject;
+		GameObject frameObj = GameObject.Instantiate( prefab );
 		frameObj.transform.parent = charaIconObj.transform;
 		frameObj.transform.localScale = Vector3.one;
 
@@ -582,7 +582,7 @@ public class GachaEffect : MonoBehaviour {
 	private GameObject EmitEffectPrefab( GameObject prefab, float time = 1.0f, float offsety = 0.0f) {
 		GameObject instance = null;
 		if ( prefab != null ) {
-			instance = GameObject.Instantiate( prefab ) as GameObject;
+			instance = GameObject.Instantiate( prefab );
 			if ( 0.0f < time ) {
 				Destroy ( instance, time );
 			}
