@@ -139,8 +139,8 @@ public class CharacterSelect : PopupParentInterface
 		}
 		// Includes inactive containers, so pooled icons that are currently hidden also get the new
 		// lock mark.
-		CharacterIconContainer[] componentsInChildren = scrollIcon.scrollView.GetComponentsInChildren<CharacterIconContainer>(includeInactive: true);
-		foreach (CharacterIconContainer characterIconContainer in componentsInChildren)
+		CharacterIconContainer[] containers = scrollIcon.scrollView.GetComponentsInChildren<CharacterIconContainer>(includeInactive: true);
+		foreach (CharacterIconContainer characterIconContainer in containers)
 		{
 			foreach (CharacterIcon icon in characterIconContainer.icons)
 			{
@@ -174,27 +174,27 @@ public class CharacterSelect : PopupParentInterface
 
 	public void OnValueChange()
 	{
-		bool flag = false;
+		bool filtersChanged = false;
 		foreach (UIToggle toggle in toggles)
 		{
 			// Each toggle's GameObject name must be the integer attribute it filters on; any other
 			// name makes int.Parse throw.
-			int result = int.Parse(toggle.name);
+			int attr = int.Parse(toggle.name);
 			if (toggle.value)
 			{
-				if (!filters.Contains(result))
+				if (!filters.Contains(attr))
 				{
-					filters.Add(result);
-					flag = true;
+					filters.Add(attr);
+					filtersChanged = true;
 				}
 			}
-			else if (filters.Contains(result))
+			else if (filters.Contains(attr))
 			{
-				filters.Remove(result);
-				flag = true;
+				filters.Remove(attr);
+				filtersChanged = true;
 			}
 		}
-		if (flag)
+		if (filtersChanged)
 		{
 			OnSelectedSort(sortStatus);
 		}
@@ -213,19 +213,19 @@ public class CharacterSelect : PopupParentInterface
 			}
 			listData.SortCharacter(result);
 			scrollIcon.ClearAll();
-			List<int> list = new List<int>();
+			List<int> selectedAttrs = new List<int>();
 			foreach (UIToggle toggle in toggles)
 			{
 				if (toggle.value)
 				{
-					list.Add(int.Parse(toggle.name));
+					selectedAttrs.Add(int.Parse(toggle.name));
 				}
 			}
 			foreach (Char @char in listData.charList)
 			{
 				// No selected attributes means no filter. Characters with a nonzero skillid are
 				// always left out of the list.
-				if ((list.Count == 0 || list.Contains(@char.attr)) && @char.skillid == 0)
+				if ((selectedAttrs.Count == 0 || selectedAttrs.Contains(@char.attr)) && @char.skillid == 0)
 				{
 					@char.sortDispParam = @char.getSecondName(result.sortType);
 					scrollIcon.AddIconData(@char);
