@@ -23,17 +23,17 @@ namespace CompositionData
         /// </summary>
         public CharList(IDictionary<string, object> data, CharacterIconAsset iconAsset)
         {
-            object obj, price;
+            object value, price;
             // Stays "0" when "favcid" is absent, so a character is marked favourite only if its
             // cid equals "0".
             string favCid = "0";
-            if(data.TryGetValue("favcid", out obj))
+            if(data.TryGetValue("favcid", out value))
             {
-                favCid = obj.ToString();
+                favCid = value.ToString();
             }
-            if (data.TryGetValue("chars", out obj))
+            if (data.TryGetValue("chars", out value))
             {
-                foreach(object o in (object[])obj)
+                foreach(object o in (object[])value)
                 {
                     var c = o as IDictionary<string, object>;
                     CompositionData.Char cData = new CompositionData.Char(c);
@@ -52,22 +52,22 @@ namespace CompositionData
                     charList.Add(cData);
                 }
             }
-            if (data.TryGetValue("skillbooks", out obj))
+            if (data.TryGetValue("skillbooks", out value))
             {
-                foreach(object obj2 in ((object[])obj))
+                foreach(object bookData in ((object[])value))
                 {
-                    SkillBook item = new SkillBook(obj2 as IDictionary<string, object>);
-                    iconAsset.AddLoadMasterId(item.mid);
-                    books.Add(item);
+                    SkillBook book = new SkillBook(bookData as IDictionary<string, object>);
+                    iconAsset.AddLoadMasterId(book.mid);
+                    books.Add(book);
                 }
             }
-            if (data.TryGetValue("maxcards", out obj))
+            if (data.TryGetValue("maxcards", out value))
             {
-                maxChar = int.Parse(obj.ToString());
+                maxChar = int.Parse(value.ToString());
             }
-            if (data.TryGetValue("maxskills", out obj))
+            if (data.TryGetValue("maxskills", out value))
             {
-                maxBook = int.Parse(obj.ToString());
+                maxBook = int.Parse(value.ToString());
             }
         }
 
