@@ -157,8 +157,7 @@ public class CharacterProfile : MonoBehaviour
 		IDictionary<string, object> param = service.responseObject.param;
 		if (param.TryGetValue("parties", out object value))
 		{
-			object[] obj = value as object[];
-			foreach (object item in obj)
+			foreach (object item in value as object[])
 			{
 				CharacterProfileData.Party party = new CharacterProfileData.Party(item as IDictionary<string, object>);
 				foreach (Char @char in party.chars)
@@ -214,62 +213,62 @@ public class CharacterProfile : MonoBehaviour
 		{
 			userLevel.text = value.ToString();
 		}
-		int num = 0;
-		int num2 = 0;
+		int title1 = 0;
+		int title2 = 0;
 		if (param.TryGetValue("title1", out value))
 		{
-			num = int.Parse(value.ToString());
+			title1 = int.Parse(value.ToString());
 		}
 		if (param.TryGetValue("title2", out value))
 		{
-			num2 = int.Parse(value.ToString());
+			title2 = int.Parse(value.ToString());
 		}
-		TitleData title = TitleData.GetTitle(num, num2);
-		userTitle.Init(num, num2);
+		TitleData title = TitleData.GetTitle(title1, title2);
+		userTitle.Init(title1, title2);
 		if (param.TryGetValue("trophy", out value))
 		{
-			object[] array = value as object[];
-			if (array != null)
+			object[] trophies = value as object[];
+			if (trophies != null)
 			{
 				for (int j = 0; j < userTrophy.Count; j++)
 				{
-					int result = 0;
-					UILabel uILabel = userTrophy[j];
+					int trophyCount = 0;
+					UILabel trophyLabel = userTrophy[j];
 					// Slots past the end of the array show zero, and the value is clamped to
 					// 0..999; for example 1500 shows as the cross sign followed by 999.
-					if (j < array.Length)
+					if (j < trophies.Length)
 					{
-						int.TryParse(array[j].ToString(), out result);
+						int.TryParse(trophies[j].ToString(), out trophyCount);
 					}
-					if (result < 0)
+					if (trophyCount < 0)
 					{
-						result = 0;
+						trophyCount = 0;
 					}
-					if (result > 999)
+					if (trophyCount > 999)
 					{
-						uILabel.text = Localization.Get("CMN_CROSS") + 999;
+						trophyLabel.text = Localization.Get("CMN_CROSS") + 999;
 						continue;
 					}
-					uILabel.text = Localization.Get("CMN_CROSS") + result;
+					trophyLabel.text = Localization.Get("CMN_CROSS") + trophyCount;
 				}
 			}
 		}
-		long num3 = 0L;
-		long num4 = 0L;
+		long exp = 0L;
+		long expMax = 0L;
 		if (param.TryGetValue("exp", out value))
 		{
-			num3 = long.Parse(value.ToString());
+			exp = long.Parse(value.ToString());
 		}
 		if (param.TryGetValue("expmax", out value))
 		{
-			num4 = long.Parse(value.ToString());
+			expMax = long.Parse(value.ToString());
 		}
 		// When expmax is zero or exp already exceeds it, the bar is full and the max-rank text is
 		// shown. For example exp 300 of 1200 gives 0.25 and "900" to the next rank.
-		if (num4 > 0 && num3 <= num4)
+		if (expMax > 0 && exp <= expMax)
 		{
-			levelSlider.value = Mathf.Clamp01((float)num3 / (float)num4);
-			nextLevel.text = Localization.Format("CHR_PROFILE_NEXT_RANK_FORMAT", num4 - num3);
+			levelSlider.value = Mathf.Clamp01((float)exp / (float)expMax);
+			nextLevel.text = Localization.Format("CHR_PROFILE_NEXT_RANK_FORMAT", expMax - exp);
 		}
 		else
 		{
@@ -362,12 +361,12 @@ public class CharacterProfile : MonoBehaviour
 		{
 			// mainpid is one-based, so 1 selects parties[0] and 0 or less is clamped to the first
 			// party; a value above the party count throws.
-			int num = mainpid - 1;
-			if (num < 0)
+			int partyIndex = mainpid - 1;
+			if (partyIndex < 0)
 			{
-				num = 0;
+				partyIndex = 0;
 			}
-			CharacterProfileData.Party party = parties[num];
+			CharacterProfileData.Party party = parties[partyIndex];
 			for (int i = 0; i < characters.Count; i++)
 			{
 				CharacterIconBase characterIconBase = characters[i];
@@ -443,14 +442,14 @@ public class CharacterProfile : MonoBehaviour
 
 	public void OnCharacterSelected(object obj)
 	{
-		string text = obj as string;
+		string cid = obj as string;
 		// An empty string means the character picker was cancelled, and no request is sent.
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(cid))
 		{
 			ProtocolService.DefaultService defaultService = new ProtocolService.DefaultService();
 			defaultService.url = "home/profile/favorite/";
 			defaultService.onRecieveResponse += OnReceiveProfileFavorite;
-			defaultService.request.param.Add("cid", text);
+			defaultService.request.param.Add("cid", cid);
 			defaultService.isLoading = false;
 			ProtocolManager.Request(defaultService);
 			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
@@ -520,17 +519,17 @@ public class CharacterProfile : MonoBehaviour
 		defaultService.onRecieveResponse += delegate(ProtocolService.ProtocolServiceBase response)
 		{
 			IDictionary<string, object> param = response.responseObject.param;
-			int result = 0;
+			int status = 0;
 			if (param.TryGetValue("status", out object value))
 			{
-				result = int.Parse(value.ToString());
+				status = int.Parse(value.ToString());
 			}
 			// The switch uses the status from before the request, and only case 0 reads the server
 			// result code.
 			switch (friend_status)
 			{
 			case 0:
-				switch (result)
+				switch (status)
 				{
 				case 0:
 					Alert.cautionDesc = Localization.Format("FRND_APPLY_FORMAT", userInfo.userName, System.Environment.NewLine);
@@ -615,30 +614,30 @@ public class CharacterProfile : MonoBehaviour
 			favoriteChara.rare = detail.rare;
 			favIcon.Init(favoriteChara, iconAsset);
 		}
-		Char @char = null;
+		Char updatedChar = null;
 		foreach (CharacterProfileData.Party party in parties)
 		{
-			foreach (Char char2 in party.chars)
+			foreach (Char partyChar in party.chars)
 			{
-				if (char2.cid == detail.cid)
+				if (partyChar.cid == detail.cid)
 				{
-					char2.rare = detail.rare;
-					@char = char2;
+					partyChar.rare = detail.rare;
+					updatedChar = partyChar;
 					// Breaks out of the current party only; matching members of later parties are
-					// updated too, and @char ends up as the last match.
+					// updated too, and updatedChar ends up as the last match.
 					break;
 				}
 			}
 		}
-		if (@char == null)
+		if (updatedChar == null)
 		{
 			return;
 		}
 		foreach (CharacterIconBase character in characters)
 		{
-			if (character.data != null && @char.cid == character.data.cid)
+			if (character.data != null && updatedChar.cid == character.data.cid)
 			{
-				character.Init(@char, iconAsset);
+				character.Init(updatedChar, iconAsset);
 				break;
 			}
 		}
