@@ -68,12 +68,12 @@ public class Colosseum : MonoBehaviour
 			this.shinouData = null;
 			this.backgroundID = Colosseum.defaultBackgroundID;
 		}
-		object obj;
-		if (param.TryGetValue("bgid", out obj))
+		object value;
+		if (param.TryGetValue("bgid", out value))
 		{
 			// A "bgid" in the response overrides the mode's default background, so the asset path
 			// added below must be built after this point.
-			this.backgroundID = int.Parse(obj.ToString());
+			this.backgroundID = int.Parse(value.ToString());
 		}
 		this.battleList.Init(this.myData);
 		// OnLoadAsset rebuilds this same path from backgroundID, so backgroundID must not change
@@ -83,7 +83,7 @@ public class Colosseum : MonoBehaviour
 		{
 			// The x offset is fixed at -160; only the vertical position comes from the server, and
 			// int.Parse throws if navi_pos is not an integer.
-			this.naviChar.transform.localPosition = new Vector3(-160f, (float)int.Parse(this.myData.navi_pos), 0f);
+			this.naviChar.transform.localPosition = new Vector3(-160f, int.Parse(this.myData.navi_pos), 0f);
 		}
 		this.naviChar.AddAssets(this.loader, this.myData.navi_id, this.myData.naviActions);
 		this.buyConfirmPopup.AddAssets(this.loader);
@@ -207,11 +207,10 @@ public class Colosseum : MonoBehaviour
 		}
 		else
 		{
-			AnnounceWebView.BootParam param = new AnnounceWebView.BootParam
+			MonoSingleton<SceneManager>.instance.AddScene(SceneId.AnnounceWebView, new AnnounceWebView.BootParam
 			{
 				url = this.myData.bonusListInfo.url
-			};
-			MonoSingleton<SceneManager>.instance.AddScene(SceneId.AnnounceWebView, param);
+			});
 		}
 	}
 
@@ -350,12 +349,11 @@ public class Colosseum : MonoBehaviour
 
 	public void OnPressReward()
 	{
-		CommonWebView.BootParam param = new CommonWebView.BootParam(CommonWebView.TYPE.NONE, 0, 0, null, null)
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.CommonWebView, new CommonWebView.BootParam(CommonWebView.TYPE.NONE, 0, 0, null, null)
 		{
 			type = CommonWebView.TYPE.HELP,
 			urlid = 1
-		};
-		MonoSingleton<SceneManager>.instance.AddScene(SceneId.CommonWebView, param);
+		});
 	}
 
 	public void OnPressRule()
@@ -458,20 +456,20 @@ public class Colosseum : MonoBehaviour
 	public void OnReceiveColosseumBuyTicket(ProtocolService.ProtocolServiceBase service)
 	{
 		IDictionary<string, object> param = service.responseObject.param;
-		object obj;
+		object value;
 		// With no "status" key the result counts as a failure; only status 0 is treated as
 		// success.
-		int num = 1;
-		if (param.TryGetValue("status", out obj))
+		int status = 1;
+		if (param.TryGetValue("status", out value))
 		{
-			num = int.Parse(obj.ToString());
+			status = int.Parse(value.ToString());
 		}
-		if (num == 0)
+		if (status == 0)
 		{
-			if (param.TryGetValue("ticket_num", out obj))
+			if (param.TryGetValue("ticket_num", out value))
 			{
 				// Without "ticket_num" the old count stays but is still redrawn.
-				this.myData.ticket_num = int.Parse(obj.ToString());
+				this.myData.ticket_num = int.Parse(value.ToString());
 			}
 			this.ticketInfo.Init(this.myData.ticket_num);
 			this.ClosePopup();
@@ -570,19 +568,19 @@ public class Colosseum : MonoBehaviour
 	/// </summary>
 	public void ChangePopup(TweenPosition hide, TweenPosition show, bool next)
 	{
-		float num;
-		float num2;
+		float hideToX;
+		float showFromX;
 		if (next)
 		{
-			num = -640f;
-			num2 = 640f;
+			hideToX = -640f;
+			showFromX = 640f;
 		}
 		else
 		{
-			num = 640f;
-			num2 = -640f;
+			hideToX = 640f;
+			showFromX = -640f;
 		}
-		show.from = new Vector3(num2, 0f, 0f);
+		show.from = new Vector3(showFromX, 0f, 0f);
 		show.to = Vector3.zero;
 		show.duration = 0.3f;
 		// The shown popup is put at its start position before it is activated so it does not
@@ -590,7 +588,7 @@ public class Colosseum : MonoBehaviour
 		show.gameObject.transform.localPosition = show.from;
 		show.gameObject.SetActive(true);
 		hide.from = Vector3.zero;
-		hide.to = new Vector3(num, 0f, 0f);
+		hide.to = new Vector3(hideToX, 0f, 0f);
 		hide.duration = 0.3f;
 		EventDelegate eventDelegate = new EventDelegate();
 		eventDelegate.target = this;
@@ -886,9 +884,9 @@ public class Colosseum : MonoBehaviour
 		public TowerDebug(ColosseumData.MyData data)
 		{
 			// Maps group 101 and class 1 to step 0; e.g. group 103, class 8 gives 2*5 + 2 = 12.
-			int num = data.group_id - 101;
-			int num2 = (data.class_id - 1) % 5;
-			this.current = num * 5 + num2;
+			int groupIndex = data.group_id - 101;
+			int classIndex = (data.class_id - 1) % 5;
+			this.current = groupIndex * 5 + classIndex;
 			this.class_id = data.class_id;
 			this.group_name = data.group_name;
 			this.class_name = data.class_name;
@@ -913,13 +911,13 @@ public class Colosseum : MonoBehaviour
 		public void Next()
 		{
 			this.current = (this.current + 1) % 35;
-			int num = this.current / 5;
-			int num2 = this.current % 5;
+			int groupIndex = this.current / 5;
+			int classIndex = this.current % 5;
 			// Step 12 gives group index 2 ("D") and class 3, so class_id = 3 + 1030 = 1033 and
 			// class_name "D3".
-			this.class_id = num2 + 1 + (101 + num) * 10;
-			this.group_name = Colosseum.TowerDebug.groupNameTable[num];
-			this.class_name = this.group_name + (num2 + 1).ToString();
+			this.class_id = classIndex + 1 + (101 + groupIndex) * 10;
+			this.group_name = Colosseum.TowerDebug.groupNameTable[groupIndex];
+			this.class_name = this.group_name + (classIndex + 1).ToString();
 		}
 	}
 }
