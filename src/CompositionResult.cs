@@ -29,10 +29,10 @@ public class CompositionResult : CompositionContents
 		MasterData.Character character = MonoSingleton<DataManager>.instance.GetCharacter(base.exeData.baseChara.mid);
 		if (character != null && character.type == MasterData.Character.TYPE.NORMAL)
 		{
-			string arg = CommonAtlasSprite.AttrName(base.exeData.baseChara.attr);
+			string attrName = CommonAtlasSprite.AttrName(base.exeData.baseChara.attr);
 			// The second argument is true when the card's rarity differs from its master's.
-			string arg2 = CommonAtlasSprite.CharRarityName(base.exeData.baseChara.rare, base.exeData.baseChara.rare != character.rare);
-			return string.Format("detail_{0}_{1}", arg, arg2);
+			string rarityName = CommonAtlasSprite.CharRarityName(base.exeData.baseChara.rare, base.exeData.baseChara.rare != character.rare);
+			return string.Format("detail_{0}_{1}", attrName, rarityName);
 		}
 		return null;
 	}
@@ -53,13 +53,13 @@ public class CompositionResult : CompositionContents
 		}
 		// The background effect is only shown for NORMAL characters; other types hide the spine
 		// and mask.
-		string text = this.BackEffectAnimationName();
-		if (!string.IsNullOrEmpty(text))
+		string animationName = this.BackEffectAnimationName();
+		if (!string.IsNullOrEmpty(animationName))
 		{
 			this.spine.gameObject.SetActive(true);
 			this.spine.Create(SpineUtility.Load(new SpineUtility.SpineAssetDirect("common/char_bg_effect_1", "motion"), loader), string.Empty, SpineUtility.spineShaderame, 1);
 			this.spine.sortingOrder = 3;
-			this.spine.SetAnimation(text, true);
+			this.spine.SetAnimation(animationName, true);
 			this.maskSprite.gameObject.SetActive(true);
 			this.maskSprite.material = new Material(Shader.Find(SpineUtility.spriteMaskShaderame));
 			if (this.maskSprite.material.HasProperty("stencilNumber"))
@@ -73,8 +73,7 @@ public class CompositionResult : CompositionContents
 			this.maskSprite.gameObject.SetActive(false);
 		}
 		this.charTexture.mainTexture = (loader.LoadObject(this.charTextureAssetName, "N.png") as Texture2D);
-		CharacterIconBase.Data data = new CharacterIconBase.Data(base.exeData.baseChara);
-		this.charIcon.Init(data, base.charaAsset, null);
+		this.charIcon.Init(new CharacterIconBase.Data(base.exeData.baseChara), base.charaAsset, null);
 		// Medal panel is hidden when no medals were gained.
 		if (base.exeData.medal != 0)
 		{
@@ -255,26 +254,26 @@ public class CompositionResult : CompositionContents
 	{
 		if (ok)
 		{
-			List<CompositionData.CompositionExecute.Skill_and_New> list = new List<CompositionData.CompositionExecute.Skill_and_New>();
-			List<CompositionData.CompositionExecute.Skill_and_New> list2 = new List<CompositionData.CompositionExecute.Skill_and_New>();
-			foreach (CompositionData.CompositionExecute.Skill_and_New skill_and_New in base.exeData.abilities)
+			List<CompositionData.CompositionExecute.Skill_and_New> unselectedAbilities = new List<CompositionData.CompositionExecute.Skill_and_New>();
+			List<CompositionData.CompositionExecute.Skill_and_New> unselectedSkills = new List<CompositionData.CompositionExecute.Skill_and_New>();
+			foreach (CompositionData.CompositionExecute.Skill_and_New ability in base.exeData.abilities)
 			{
-				if (!base.exeData.selectedAbilities.Contains(skill_and_New) && skill_and_New.master != null)
+				if (!base.exeData.selectedAbilities.Contains(ability) && ability.master != null)
 				{
-					list.Add(skill_and_New);
+					unselectedAbilities.Add(ability);
 				}
 			}
-			foreach (CompositionData.CompositionExecute.Skill_and_New skill_and_New2 in base.exeData.skills)
+			foreach (CompositionData.CompositionExecute.Skill_and_New skill in base.exeData.skills)
 			{
-				if (!base.exeData.selectedSkills.Contains(skill_and_New2) && skill_and_New2.master != null)
+				if (!base.exeData.selectedSkills.Contains(skill) && skill.master != null)
 				{
-					list2.Add(skill_and_New2);
+					unselectedSkills.Add(skill);
 				}
 			}
-			if (list.Count > 0 || list2.Count > 0)
+			if (unselectedAbilities.Count > 0 || unselectedSkills.Count > 0)
 			{
 				this.skillSelectConfirmPopup.Hide();
-				this.skillWarningPopup.Show(base.exeData, list, list2, new Action<bool, int[]>(this.OnSetSkills));
+				this.skillWarningPopup.Show(base.exeData, unselectedAbilities, unselectedSkills, new Action<bool, int[]>(this.OnSetSkills));
 				return;
 			}
 		}
@@ -292,24 +291,24 @@ public class CompositionResult : CompositionContents
 			this.skillWarningPopup.Hide();
 			ProtocolService.DefaultService defaultService = new ProtocolService.DefaultService();
 			defaultService.request.param.Add("cid", base.exeData.baseChara.cid);
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			foreach (CompositionData.CompositionExecute.Skill_and_New skill_and_New in base.exeData.selectedAbilities)
+			List<string> abilityIds = new List<string>();
+			List<string> skillIds = new List<string>();
+			foreach (CompositionData.CompositionExecute.Skill_and_New ability in base.exeData.selectedAbilities)
 			{
-				if (skill_and_New.master != null)
+				if (ability.master != null)
 				{
-					list.Add(skill_and_New.master.id.ToString());
+					abilityIds.Add(ability.master.id.ToString());
 				}
 			}
-			foreach (CompositionData.CompositionExecute.Skill_and_New skill_and_New2 in base.exeData.selectedSkills)
+			foreach (CompositionData.CompositionExecute.Skill_and_New skill in base.exeData.selectedSkills)
 			{
-				if (skill_and_New2.master != null)
+				if (skill.master != null)
 				{
-					list2.Add(skill_and_New2.master.id.ToString());
+					skillIds.Add(skill.master.id.ToString());
 				}
 			}
-			defaultService.request.param.Add("abilities", list);
-			defaultService.request.param.Add("skills", list2);
+			defaultService.request.param.Add("abilities", abilityIds);
+			defaultService.request.param.Add("skills", skillIds);
 			if (salvageIds != null)
 			{
 				defaultService.request.param.Add("blanks", salvageIds);
@@ -350,28 +349,28 @@ public class CompositionResult : CompositionContents
 		// kept.
 		base.exeData.abilities.Clear();
 		base.exeData.skills.Clear();
-		object obj;
-		if (service.responseObject.param.TryGetValue("abilities", out obj))
+		object value;
+		if (service.responseObject.param.TryGetValue("abilities", out value))
 		{
-			foreach (object obj2 in (obj as object[]))
+			foreach (object abilityData in (value as object[]))
 			{
-				base.exeData.abilities.Add(new CompositionData.CompositionExecute.Skill_and_New(obj2 as IDictionary<string, object>));
+				base.exeData.abilities.Add(new CompositionData.CompositionExecute.Skill_and_New(abilityData as IDictionary<string, object>));
 			}
 		}
-		if (service.responseObject.param.TryGetValue("skills", out obj))
+		if (service.responseObject.param.TryGetValue("skills", out value))
 		{
-			foreach (object obj3 in (obj as object[]))
+			foreach (object skillData in (value as object[]))
 			{
-				base.exeData.skills.Add(new CompositionData.CompositionExecute.Skill_and_New(obj3 as IDictionary<string, object>));
+				base.exeData.skills.Add(new CompositionData.CompositionExecute.Skill_and_New(skillData as IDictionary<string, object>));
 			}
 		}
 		// Books are only reset when the response carries them; each id is sorted into skill or
 		// ability books by its master type.
-		if (service.responseObject.param.TryGetValue("books", out obj))
+		if (service.responseObject.param.TryGetValue("books", out value))
 		{
 			base.exeData.skill_books.Clear();
 			base.exeData.ability_books.Clear();
-			foreach (int id in from o in obj as object[]
+			foreach (int id in from o in value as object[]
 			select int.Parse(o.ToString()))
 			{
 				MasterData.Skill skill = MonoSingleton<DataManager>.instance.GetSkill(id);
