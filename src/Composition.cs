@@ -638,21 +638,21 @@ public class Composition : MonoBehaviour
 			List<BaseSkillInfo> checkSkills = new List<BaseSkillInfo>();
 			foreach (BaseSkillInfo data in confirmData.compInfo.base_skills)
 			{
-				bool flag = false;
+				bool canEvolve = false;
 				// A skill counts as able to evolve when any entry of its rate list is non-zero; an
 				// empty rate list leaves it out.
 				foreach (int rate in data.rate_list)
 				{
 					if (rate != 0)
 					{
-						flag = true;
+						canEvolve = true;
 						break;
 					}
 				}
 				// Every skill is marked for evolution by default, including ones that cannot
 				// evolve; the popup may clear marks before the price is recalculated.
 				data.evo_check = 1;
-				if (flag)
+				if (canEvolve)
 				{
 					checkSkills.Add(data);
 				}
