@@ -341,11 +341,11 @@ public class CompositionMaterialSelect : CompositionContents
     toggle.instantTween = false;
   }
 
-  public void OnChangeType(GameObject obj)
+  public void OnChangeType(GameObject button)
   {
     // The button's object name decides the type. Only "book" selects books; any other name means
     // characters.
-    Composition.MATTYPE matType = obj.name == "book" ? Composition.MATTYPE.BOOK : Composition.MATTYPE.CHARACTER;
+    Composition.MATTYPE matType = button.name == "book" ? Composition.MATTYPE.BOOK : Composition.MATTYPE.CHARACTER;
     // Pressing the current type again does nothing. Otherwise its sort is loaded, the list is
     // rebuilt and the selection is cleared.
     if (this.matType == matType)
@@ -399,7 +399,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   private void ClearSelectFilter()
   {
-    Dictionary<string, int> dictionary = this.cmpMode == Composition.MODE.ACCESSORY ? CompositionMaterialSelect.accsSelectRare : CompositionMaterialSelect.charaSelectRare;
+    Dictionary<string, int> rareTable = this.cmpMode == Composition.MODE.ACCESSORY ? CompositionMaterialSelect.accsSelectRare : CompositionMaterialSelect.charaSelectRare;
     using (List<UIToggle>.Enumerator enumerator = this.selectFilterButton.GetEnumerator())
     {
       while (enumerator.MoveNext())
@@ -408,7 +408,7 @@ public class CompositionMaterialSelect : CompositionContents
         current.instantTween = true;
         // Buttons are shown only for rarities in the current mode's table. Accessories offer only
         // "R".
-        current.gameObject.SetActive(dictionary.ContainsKey(current.name));
+        current.gameObject.SetActive(rareTable.ContainsKey(current.name));
         current.value = false;
         current.instantTween = false;
       }
@@ -469,32 +469,29 @@ public class CompositionMaterialSelect : CompositionContents
   {
     if (this.matType == Composition.MATTYPE.BOOK)
     {
-      List<CharacterIcon.Data> characterIconDataList = new List<CharacterIcon.Data>();
+      List<CharacterIcon.Data> bookCopies = new List<CharacterIcon.Data>();
       using (List<CompositionData.SkillBook>.Enumerator enumerator1 = this.compData.books.GetEnumerator())
       {
         while (enumerator1.MoveNext())
         {
-          CompositionData.SkillBook current1 = enumerator1.Current;
+          CompositionData.SkillBook book = enumerator1.Current;
           // A book's select is a count of copies rather than an order number, so one book can
           // yield several entries here.
-          for (int index = 0; index < current1.select; ++index)
+          for (int index = 0; index < book.select; ++index)
           {
             // A fresh SkillBook is built per copy so that setting cid on it leaves the shared
             // entry in compData.books untouched.
-            CompositionData.SkillBook skillBook = new CompositionData.SkillBook(current1);
-            CharacterIcon.Data data = (CharacterIcon.Data) skillBook;
+            CompositionData.SkillBook skillBook = new CompositionData.SkillBook(book);
             // Each selected copy of a book becomes its own icon entry, so it needs a distinct cid.
             // The skill id goes in the high 16 bits and the copy index in the low bits. For
             // example, skill 5 with copy index 2 gives (5 << 16) | 2 = 327682. This only stays
             // unique while a single book's select count is below 65536.
-            int num = (int) current1.skillid << 16 | index;
-            string str = num.ToString();
-            data.cid = str;
-            characterIconDataList.Add((CharacterIcon.Data) skillBook);
+            skillBook.cid = (book.skillid << 16 | index).ToString();
+            bookCopies.Add(skillBook);
           }
         }
       }
-      return characterIconDataList;
+      return bookCopies;
     }
     // For characters, select holds an order number, so any value above zero means the character is
     // selected.
@@ -511,8 +508,8 @@ public class CompositionMaterialSelect : CompositionContents
       while (enumerator.MoveNext())
       {
         CompositionData.Char current = enumerator.Current;
-        skillList.AddRange((IEnumerable<MasterData.Skill>) current.skills);
-        skillList.AddRange((IEnumerable<MasterData.Skill>) current.pskills);
+        skillList.AddRange(current.skills);
+        skillList.AddRange(current.pskills);
       }
     }
     return skillList.ToArray();
@@ -529,34 +526,34 @@ public class CompositionMaterialSelect : CompositionContents
     {
       List<CompositionData.Accessory> selectedAccessories = this.GetSelectedAccessories();
       this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", (object) selectedAccessories.Count, (object) this.maxSelect);
-      List<string> list1 = selectedAccessories.Select<CompositionData.Accessory, string>((Func<CompositionData.Accessory, string>) (c => c.eid)).ToList<string>();
-      List<string> stringList = new List<string>();
+      List<string> selectedEids = selectedAccessories.Select<CompositionData.Accessory, string>((Func<CompositionData.Accessory, string>) (c => c.eid)).ToList<string>();
+      List<string> shownEids = new List<string>();
       foreach (AccessoryIconBase current in this.iconGrid.GetComponentsInChildren<AccessoryIconBase>())
       {
         // Summary icons already shown are kept, icons no longer selected are destroyed, and only
         // new selections get icons. This avoids rebuilding the whole row on each tap.
-        if (list1.Contains(current.data.eid))
-          stringList.Add(current.data.eid);
+        if (selectedEids.Contains(current.data.eid))
+          shownEids.Add(current.data.eid);
         else
-          NGUITools.Destroy((UnityEngine.Object) current.gameObject);
+          NGUITools.Destroy(current.gameObject);
       }
       using (List<CompositionData.Accessory>.Enumerator enumerator = selectedAccessories.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
           CompositionData.Accessory current = enumerator.Current;
-          if (!stringList.Contains(current.eid))
+          if (!shownEids.Contains(current.eid))
           {
-            AccessoryIconBase component = NGUITools.AddChild(this.iconGrid.gameObject, this.accsBasePrefab).GetComponent<AccessoryIconBase>();
+            AccessoryIconBase summaryIcon = NGUITools.AddChild(this.iconGrid.gameObject, this.accsBasePrefab).GetComponent<AccessoryIconBase>();
             // Summary icons are scaled down and made non-clickable. Their copied data drops the
             // select, lock and disable state so they show plainly.
-            component.transform.localScale = new Vector3(0.52f, 0.52f, 0.52f);
-            component.enableCollider = false;
-            AccessoryIcon.Data data = new AccessoryIcon.Data((AccessoryIcon.Data) current);
+            summaryIcon.transform.localScale = new Vector3(0.52f, 0.52f, 0.52f);
+            summaryIcon.enableCollider = false;
+            AccessoryIcon.Data data = new AccessoryIcon.Data(current);
             data.flock = 0;
             data.select = 0;
             data.disable = false;
-            component.Init(data, this.accsAsset, null);
+            summaryIcon.Init(data, this.accsAsset, null);
           }
         }
       }
@@ -566,30 +563,30 @@ public class CompositionMaterialSelect : CompositionContents
       List<CharacterIcon.Data> selectedMaterials = this.GetSelectedMaterials();
       // The counter reads copies for books and characters for characters, out of maxSelect.
       this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", (object) selectedMaterials.Count, (object) this.maxSelect);
-      List<string> list1 = selectedMaterials.Select<CharacterIcon.Data, string>((Func<CharacterIcon.Data, string>) (c => c.cid)).ToList<string>();
-      List<string> stringList = new List<string>();
+      List<string> selectedCids = selectedMaterials.Select<CharacterIcon.Data, string>((Func<CharacterIcon.Data, string>) (c => c.cid)).ToList<string>();
+      List<string> shownCids = new List<string>();
       foreach (CharacterIconBase current in this.iconGrid.GetComponentsInChildren<CharacterIconBase>())
       {
-        if (list1.Contains(current.data.cid))
-          stringList.Add(current.data.cid);
+        if (selectedCids.Contains(current.data.cid))
+          shownCids.Add(current.data.cid);
         else
-          NGUITools.Destroy((UnityEngine.Object) current.gameObject);
+          NGUITools.Destroy(current.gameObject);
       }
       using (List<CharacterIcon.Data>.Enumerator enumerator = selectedMaterials.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
           CharacterIcon.Data current = enumerator.Current;
-          if (!stringList.Contains(current.cid))
+          if (!shownCids.Contains(current.cid))
           {
-            CharacterIconBase component = NGUITools.AddChild(this.iconGrid.gameObject, this.charaBasePrefab).GetComponent<CharacterIconBase>();
-            component.transform.localScale = new Vector3(0.52f, 0.52f, 0.52f);
-            component.enbableCollider = false;
+            CharacterIconBase summaryIcon = NGUITools.AddChild(this.iconGrid.gameObject, this.charaBasePrefab).GetComponent<CharacterIconBase>();
+            summaryIcon.transform.localScale = new Vector3(0.52f, 0.52f, 0.52f);
+            summaryIcon.enbableCollider = false;
             CharacterIcon.Data data = new CharacterIcon.Data(current);
             data.flock = 0;
             data.select = 0;
             data.disable = false;
-            component.Init(data, this.charaAsset, null);
+            summaryIcon.Init(data, this.charaAsset, null);
           }
         }
       }
@@ -600,7 +597,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   private void UpdateCompStatus()
   {
-    int num1 = 0;
+    int gainedExp = 0;
     if (this.cmpMode == Composition.MODE.ACCESSORY)
     {
       using (List<CompositionData.Accessory>.Enumerator enumerator = this.compData.accessories.GetEnumerator())
@@ -609,7 +606,7 @@ public class CompositionMaterialSelect : CompositionContents
         {
           CompositionData.Accessory current = enumerator.Current;
           if (current.select > 0)
-            num1 += current.matrexp;
+            gainedExp += current.matrexp;
         }
       }
       CompositionData.Accessory baseAccs = this.compData.baseAccs;
@@ -617,8 +614,8 @@ public class CompositionMaterialSelect : CompositionContents
       {
         // The preview level comes from the base's current exp plus all selected material exp,
         // capped by maxlevel.
-        int afterLevel = Composition.GetAfterLevel(baseAccs.exp + num1, baseAccs.maxlevel);
-        long afterNextExp = Composition.GetAfterNextExp(baseAccs.exp + num1, afterLevel, baseAccs.maxlevel);
+        int afterLevel = Composition.GetAfterLevel(baseAccs.exp + gainedExp, baseAccs.maxlevel);
+        long afterNextExp = Composition.GetAfterNextExp(baseAccs.exp + gainedExp, afterLevel, baseAccs.maxlevel);
         // A negative result, such as one at max level, is shown as 0.
         if (afterNextExp < 0L)
           afterNextExp = 0L;
@@ -635,10 +632,10 @@ public class CompositionMaterialSelect : CompositionContents
         }
         else
           this.nextExp.text = string.Format("{0} EXP", (object) afterNextExp);
-        this.getExp.text = num1.ToString();
+        this.getExp.text = gainedExp.ToString();
         this.currLv.text = Localization.Format("CMPS_LV_FROM_FORMAT", new object[1]
         {
-          (object) ((int) baseAccs.level).ToString()
+          (object) baseAccs.level.ToString()
         });
         this.nextLv.text = string.Format("Lv.{0}", (object) afterLevel);
       }
@@ -660,7 +657,7 @@ public class CompositionMaterialSelect : CompositionContents
           {
             CompositionData.SkillBook current = enumerator.Current;
             if (current.select > 0)
-              num1 += current.matrexp * current.select;
+              gainedExp += current.matrexp * current.select;
           }
         }
       }
@@ -672,15 +669,15 @@ public class CompositionMaterialSelect : CompositionContents
           {
             CompositionData.Char current = enumerator.Current;
             if (current.select > 0)
-              num1 += current.matrexp;
+              gainedExp += current.matrexp;
           }
         }
       }
       CompositionData.Char baseChar = this.compData.baseChar;
       if (baseChar != null)
       {
-        int afterLevel = Composition.GetAfterLevel(baseChar.exp + num1, baseChar.maxlevel);
-        long afterNextExp = Composition.GetAfterNextExp(baseChar.exp + num1, afterLevel, baseChar.maxlevel);
+        int afterLevel = Composition.GetAfterLevel(baseChar.exp + gainedExp, baseChar.maxlevel);
+        long afterNextExp = Composition.GetAfterNextExp(baseChar.exp + gainedExp, afterLevel, baseChar.maxlevel);
         if (afterNextExp < 0L)
           afterNextExp = 0L;
         int length = afterNextExp.ToString().Length;
@@ -693,10 +690,10 @@ public class CompositionMaterialSelect : CompositionContents
         }
         else
           this.nextExp.text = string.Format("{0} EXP", (object) afterNextExp);
-        this.getExp.text = num1.ToString();
+        this.getExp.text = gainedExp.ToString();
         this.currLv.text = Localization.Format("CMPS_LV_FROM_FORMAT", new object[1]
         {
-          (object) ((int) baseChar.level).ToString()
+          (object) baseChar.level.ToString()
         });
         this.nextLv.text = string.Format("Lv.{0}", (object) afterLevel);
       }
@@ -714,19 +711,19 @@ public class CompositionMaterialSelect : CompositionContents
   {
     // Only the live row containers are refreshed. Rows scrolled into view later pick up the new
     // state from the data when rebound.
-    List<ItemContainer> itemContainerList = this.variableContent.childrens.Select<Transform, ItemContainer>((Func<Transform, ItemContainer>) (t => t.GetComponent<ItemContainer>())).Where<ItemContainer>((Func<ItemContainer, bool>) (c => (bool) ((UnityEngine.Object) c))).ToList<ItemContainer>();
-    HashSet<int> hashSet = new HashSet<int>();
-    Dictionary<string, int> dictionary = this.cmpMode == Composition.MODE.ACCESSORY ? CompositionMaterialSelect.accsSelectRare : CompositionMaterialSelect.charaSelectRare;
+    List<ItemContainer> itemContainerList = this.variableContent.childrens.Select<Transform, ItemContainer>((Func<Transform, ItemContainer>) (t => t.GetComponent<ItemContainer>())).Where<ItemContainer>((Func<ItemContainer, bool>) (c => c != null)).ToList<ItemContainer>();
+    HashSet<int> selectedRares = new HashSet<int>();
+    Dictionary<string, int> rareTable = this.cmpMode == Composition.MODE.ACCESSORY ? CompositionMaterialSelect.accsSelectRare : CompositionMaterialSelect.charaSelectRare;
     using (List<UIToggle>.Enumerator enumerator = this.selectFilterButton.GetEnumerator())
     {
       while (enumerator.MoveNext())
       {
         UIToggle current = enumerator.Current;
-        int key;
+        int rare;
         // Only visible toggles count. ClearSelectFilter hides those with no entry in the active
         // rarity table.
-        if (current.gameObject.activeSelf && current.value && dictionary.TryGetValue(current.name, out key))
-          hashSet.Add(key);
+        if (current.gameObject.activeSelf && current.value && rareTable.TryGetValue(current.name, out rare))
+          selectedRares.Add(rare);
       }
     }
     if (this.cmpMode == Composition.MODE.ACCESSORY)
@@ -739,31 +736,31 @@ public class CompositionMaterialSelect : CompositionContents
       }
       // Only the currently listed, non-disabled items take part. Items filtered out of the view
       // are never auto-picked.
-      List<CompositionData.Accessory> list = Enumerable.Where<CompositionData.Accessory>(this.itemData.Cast<CompositionData.Accessory>().ToList<CompositionData.Accessory>(), (Func<CompositionData.Accessory, bool>) (c => !c.disable)).ToList<CompositionData.Accessory>();
+      List<CompositionData.Accessory> candidates = Enumerable.Where<CompositionData.Accessory>(this.itemData.Cast<CompositionData.Accessory>().ToList<CompositionData.Accessory>(), (Func<CompositionData.Accessory, bool>) (c => !c.disable)).ToList<CompositionData.Accessory>();
       // Auto-select prefers the cheapest items: lowest rarity first, then lowest level, then the
       // higher id on ties.
-      list.Sort((Comparison<CompositionData.Accessory>) ((a, b) =>
+      candidates.Sort((Comparison<CompositionData.Accessory>) ((a, b) =>
       {
-        if ((int) a.rare != (int) b.rare)
-          return (int) a.rare - (int) b.rare;
-        return (int) a.level != (int) b.level ? (int) a.level - (int) b.level : Math.Sign(b.id - a.id);
+        if (a.rare != b.rare)
+          return a.rare - b.rare;
+        return a.level != b.level ? a.level - b.level : Math.Sign(b.id - a.id);
       }));
-      int num = 0;
-      int awakeSum = (int) this.compData.baseAccsData.awake;
-      using (List<CompositionData.Accessory>.Enumerator enumerator = list.GetEnumerator())
+      int pickedCount = 0;
+      int awakeSum = this.compData.baseAccsData.awake;
+      using (List<CompositionData.Accessory>.Enumerator enumerator = candidates.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
           CompositionData.Accessory current = enumerator.Current;
-          if (hashSet.Contains((int) current.rare))
+          if (selectedRares.Contains(current.rare))
           {
-            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + (int) current.awake + num + 1 > this.maxAwakeSelect)
+            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + current.awake + pickedCount + 1 > this.maxAwakeSelect)
               continue;
-            awakeSum += (int) current.awake;
+            awakeSum += current.awake;
             // Matches are numbered from 1 in sorted order, and picking stops at maxSelect.
-            current.select = num + 1;
-            ++num;
-            if (num >= this.maxSelect)
+            current.select = pickedCount + 1;
+            ++pickedCount;
+            if (pickedCount >= this.maxSelect)
               break;
           }
         }
@@ -796,28 +793,28 @@ public class CompositionMaterialSelect : CompositionContents
         while (enumerator.MoveNext())
           enumerator.Current.select = 0;
       }
-      List<CompositionData.Char> list = Enumerable.Where<CompositionData.Char>(this.itemData.Cast<CompositionData.Char>().ToList<CompositionData.Char>(), (Func<CompositionData.Char, bool>) (c => !c.disable)).ToList<CompositionData.Char>();
-      list.Sort((Comparison<CompositionData.Char>) ((a, b) =>
+      List<CompositionData.Char> candidates = Enumerable.Where<CompositionData.Char>(this.itemData.Cast<CompositionData.Char>().ToList<CompositionData.Char>(), (Func<CompositionData.Char, bool>) (c => !c.disable)).ToList<CompositionData.Char>();
+      candidates.Sort((Comparison<CompositionData.Char>) ((a, b) =>
       {
-        if ((int) a.rare != (int) b.rare)
-          return (int) a.rare - (int) b.rare;
-        return (int) a.level != (int) b.level ? (int) a.level - (int) b.level : Math.Sign(b.id - a.id);
+        if (a.rare != b.rare)
+          return a.rare - b.rare;
+        return a.level != b.level ? a.level - b.level : Math.Sign(b.id - a.id);
       }));
-      int num = 0;
-      int awakeSum = (int) this.compData.baseCharaData.awake;
-      using (List<CompositionData.Char>.Enumerator enumerator = list.GetEnumerator())
+      int pickedCount = 0;
+      int awakeSum = this.compData.baseCharaData.awake;
+      using (List<CompositionData.Char>.Enumerator enumerator = candidates.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
           CompositionData.Char current = enumerator.Current;
-          if (hashSet.Contains((int) current.rare))
+          if (selectedRares.Contains(current.rare))
           {
-            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + (int) current.awake + num + 1 > this.maxAwakeSelect)
+            if (this.awakeMode == Composition.AWAKE.ON && awakeSum + current.awake + pickedCount + 1 > this.maxAwakeSelect)
               continue;
-            awakeSum += (int) current.awake;
-            current.select = num + 1;
-            ++num;
-            if (num >= this.maxSelect)
+            awakeSum += current.awake;
+            current.select = pickedCount + 1;
+            ++pickedCount;
+            if (pickedCount >= this.maxSelect)
               break;
           }
         }
@@ -826,30 +823,30 @@ public class CompositionMaterialSelect : CompositionContents
       {
         while (enumerator1.MoveNext())
         {
-          ItemContainer current = enumerator1.Current;
+          ItemContainer container = enumerator1.Current;
           // Book mode and the icon view both use CharacterIcon. CompositionBook is presumed to
           // derive from it, since it is refreshed through this type.
           if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON || this.matType == Composition.MATTYPE.BOOK)
           {
-            using (IEnumerator<CharacterIcon> enumerator2 = current.Items<CharacterIcon>().GetEnumerator())
+            using (IEnumerator<CharacterIcon> enumerator2 = container.Items<CharacterIcon>().GetEnumerator())
             {
               while (enumerator2.MoveNext())
               {
-                CharacterIcon current1 = enumerator2.Current;
-                if (current1.data != null)
-                  current1.ReSelect();
+                CharacterIcon icon = enumerator2.Current;
+                if (icon.data != null)
+                  icon.ReSelect();
               }
             }
           }
           else
           {
-            using (IEnumerator<CompositionCharItemFrame> enumerator2 = current.Items<CompositionCharItemFrame>().GetEnumerator())
+            using (IEnumerator<CompositionCharItemFrame> enumerator2 = container.Items<CompositionCharItemFrame>().GetEnumerator())
             {
               while (enumerator2.MoveNext())
               {
-                CompositionCharItemFrame current1 = enumerator2.Current;
-                if (current1.data != null)
-                  current1.ReSelect();
+                CompositionCharItemFrame frame = enumerator2.Current;
+                if (frame.data != null)
+                  frame.ReSelect();
               }
             }
           }
@@ -866,7 +863,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   public void OnValueChange()
   {
-    bool flag = false;
+    bool filtersChanged = false;
     using (List<UIToggle>.Enumerator enumerator = this.toggles.GetEnumerator())
     {
       while (enumerator.MoveNext())
@@ -874,24 +871,24 @@ public class CompositionMaterialSelect : CompositionContents
         UIToggle current = enumerator.Current;
         // Toggle object names must be integers because they are parsed as attribute ids. A
         // non-numeric name would throw here.
-        int result = int.Parse(current.name);
+        int attr = int.Parse(current.name);
         if (current.value)
         {
-          if (!this.filters.Contains(result))
+          if (!this.filters.Contains(attr))
           {
-            this.filters.Add(result);
-            flag = true;
+            this.filters.Add(attr);
+            filtersChanged = true;
           }
         }
-        else if (this.filters.Contains(result))
+        else if (this.filters.Contains(attr))
         {
-          this.filters.Remove(result);
-          flag = true;
+          this.filters.Remove(attr);
+          filtersChanged = true;
         }
       }
     }
     // The list is rebuilt only when the filter set actually changed.
-    if (!flag)
+    if (!filtersChanged)
       return;
     this.UpdateList();
     this.OnUpdateMultiSelected();
@@ -932,11 +929,11 @@ public class CompositionMaterialSelect : CompositionContents
     }
     else if (this.awakeMode == Composition.AWAKE.ON)
     {
-      int num1 = 0;
-      int num2 = 0;
+      int materialCount = 0;
+      int awakeSum = 0;
       if (this.cmpMode == Composition.MODE.ACCESSORY)
       {
-        num2 = this.compData.baseAccsData.awake;
+        awakeSum = this.compData.baseAccsData.awake;
         using (List<CompositionData.Accessory>.Enumerator enumerator = this.compData.accessories.GetEnumerator())
         {
           while (enumerator.MoveNext())
@@ -944,21 +941,21 @@ public class CompositionMaterialSelect : CompositionContents
             CompositionData.Accessory current = enumerator.Current;
             if (current.select > 0)
             {
-              ++num1;
-              num2 += current.awake;
+              ++materialCount;
+              awakeSum += current.awake;
             }
           }
         }
-        AccessoryIcon component = item.GetComponent<AccessoryIcon>();
-        if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+        AccessoryIcon accessoryIcon = item.GetComponent<AccessoryIcon>();
+        if (accessoryIcon == null)
           return;
         // The icon's own awake value is counted here because it is not selected yet and so is
         // absent from the loop above.
-        num2 += (int) component.data.awake;
+        awakeSum += accessoryIcon.data.awake;
       }
       else
       {
-        num2 = this.compData.baseCharaData.awake;
+        awakeSum = this.compData.baseCharaData.awake;
         using (List<CompositionData.Char>.Enumerator enumerator = this.compData.materials.GetEnumerator())
         {
           while (enumerator.MoveNext())
@@ -966,42 +963,42 @@ public class CompositionMaterialSelect : CompositionContents
             CompositionData.Char current = enumerator.Current;
             if (current.select > 0)
             {
-              ++num1;
-              num2 += current.awake;
+              ++materialCount;
+              awakeSum += current.awake;
             }
           }
         }
-        CharacterIcon component1;
-        if ((UnityEngine.Object) (component1 = item.GetComponent<CharacterIcon>()) != (UnityEngine.Object) null)
+        CharacterIcon characterIcon;
+        if ((characterIcon = item.GetComponent<CharacterIcon>()) != null)
         {
-          num2 += (int) component1.data.awake;
+          awakeSum += characterIcon.data.awake;
         }
         else
         {
-          CompositionCharItemFrame component2;
-          if ((UnityEngine.Object) (component2 = item.GetComponent<CompositionCharItemFrame>()) != (UnityEngine.Object) null)
-            num2 += (int) component2.data.awake;
+          CompositionCharItemFrame itemFrame;
+          if ((itemFrame = item.GetComponent<CompositionCharItemFrame>()) != null)
+            awakeSum += itemFrame.data.awake;
           else
             return;
         }
       }
-      ++num1;
+      ++materialCount;
       // Awakening has a shared cap: the base awake plus every chosen material's awake plus the
       // number of materials, including the new one, must not exceed maxAwakeSelect (4). For
       // example, a base at 1 with one chosen material at 0 and a new material at 0 gives 1 + 2 =
       // 3, which is allowed. If the new material has awake 2, the total is 5 and the notice popup
       // is shown.
-      if (num2 + num1 > this.maxAwakeSelect)
+      if (awakeSum + materialCount > this.maxAwakeSelect)
       {
         this.awakeNoticePopup.Show(null);
         return;
       }
-      item.SelectMark(num1, false, 1f);
+      item.SelectMark(materialCount, false, 1f);
     }
     else
     {
-      int num1 = 0;
-      bool flag = false;
+      int materialCount = 0;
+      bool showNoAwakeTip = false;
       if (this.cmpMode == Composition.MODE.ACCESSORY)
       {
         using (List<CompositionData.Accessory>.Enumerator enumerator = this.compData.accessories.GetEnumerator())
@@ -1009,14 +1006,14 @@ public class CompositionMaterialSelect : CompositionContents
           while (enumerator.MoveNext())
           {
             if (enumerator.Current.select > 0)
-              ++num1;
+              ++materialCount;
           }
         }
-        AccessoryIcon component = item.GetComponent<AccessoryIcon>();
+        AccessoryIcon accessoryIcon = item.GetComponent<AccessoryIcon>();
         // A material with the same master id as a base that is below awake 4 triggers a tip after
         // selection. The selection itself still goes ahead.
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null && (long) this.baseAccsItem.data.mid == (long) component.data.mid && this.baseAccsItem.data.awake < (byte) 4)
-          flag = true;
+        if (accessoryIcon != null && this.baseAccsItem.data.mid == accessoryIcon.data.mid && this.baseAccsItem.data.awake < 4)
+          showNoAwakeTip = true;
       }
       else
       {
@@ -1025,47 +1022,47 @@ public class CompositionMaterialSelect : CompositionContents
           while (enumerator.MoveNext())
           {
             if (enumerator.Current.select > 0)
-              ++num1;
+              ++materialCount;
           }
         }
-        CharacterIcon component = item.GetComponent<CharacterIcon>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null && (long) this.baseCharaItem.data.mid == (long) component.data.mid && this.baseCharaItem.data.awake < (byte) 4)
-          flag = true;
+        CharacterIcon characterIcon = item.GetComponent<CharacterIcon>();
+        if (characterIcon != null && this.baseCharaItem.data.mid == characterIcon.data.mid && this.baseCharaItem.data.awake < 4)
+          showNoAwakeTip = true;
       }
-      ++num1;
+      ++materialCount;
       // Order numbers start at 1. The next selection gets count + 1, and anything past maxSelect
       // (10) is silently refused.
-      if (num1 > this.maxSelect)
+      if (materialCount > this.maxSelect)
         return;
-      item.SelectMark(num1, false, 1f);
+      item.SelectMark(materialCount, false, 1f);
       if (this.onSelected != null)
         this.onSelected();
-      if (flag)
-        MonoSingleton<SceneManager>.instance.AddScene(SceneId.Tips, new Tips.BootParam(Tips.CONTENT.NOAWAKE_ALERT, (Tips.DescData) null, false));
+      if (showNoAwakeTip)
+        MonoSingleton<SceneManager>.instance.AddScene(SceneId.Tips, new Tips.BootParam(Tips.CONTENT.NOAWAKE_ALERT, null, false));
     }
     this.OnUpdateMultiSelected();
   }
 
-  private void OnSelectBook(CompositionBook book, int num)
+  private void OnSelectBook(CompositionBook book, int delta)
   {
     if (book.IsDisable())
       return;
-    int num1 = 0;
+    int selectedCopies = 0;
     using (List<CompositionData.SkillBook>.Enumerator enumerator = this.compData.books.GetEnumerator())
     {
       while (enumerator.MoveNext())
       {
         CompositionData.SkillBook current = enumerator.Current;
-        num1 += current.select;
+        selectedCopies += current.select;
       }
     }
     // The cap counts book copies, not distinct books. For example, 7 copies already chosen plus 4
     // more would exceed 10, so the press is refused as a whole.
-    if (num1 + num > this.maxSelect)
+    if (selectedCopies + delta > this.maxSelect)
       return;
-    // num may be negative. Presumably it comes from a minus button, and the cap check above only
+    // delta may be negative. Presumably it comes from a minus button, and the cap check above only
     // limits growth.
-    book.data.select += num;
+    book.data.select += delta;
     if (this.onSelected != null)
       this.onSelected();
     this.OnUpdateMultiSelected();
@@ -1073,38 +1070,38 @@ public class CompositionMaterialSelect : CompositionContents
 
   private void OnSelectLong(IconInterface item)
   {
-    CharacterIcon component1;
-    if ((UnityEngine.Object) (component1 = item.GetComponent<CharacterIcon>()) != (UnityEngine.Object) null)
+    CharacterIcon characterIcon;
+    if ((characterIcon = item.GetComponent<CharacterIcon>()) != null)
     {
       // Long-tapping an empty or placeholder entry, one with a zero mid or empty id, opens
       // nothing.
-      if ((long) component1.data.mid == 0L || string.IsNullOrEmpty(component1.data.cid))
+      if (characterIcon.data.mid == 0L || string.IsNullOrEmpty(characterIcon.data.cid))
         return;
       CharacterDetailData.BootParam bootParam = new CharacterDetailData.BootParam();
       bootParam.parent = this;
-      bootParam.mid = component1.data.mid;
-      bootParam.cid = component1.data.cid;
+      bootParam.mid = characterIcon.data.mid;
+      bootParam.cid = characterIcon.data.cid;
       MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
     }
     else
     {
-      CompositionCharItemFrame component2;
-      if ((UnityEngine.Object) (component2 = item.GetComponent<CompositionCharItemFrame>()) != (UnityEngine.Object) null)
+      CompositionCharItemFrame itemFrame;
+      if ((itemFrame = item.GetComponent<CompositionCharItemFrame>()) != null)
       {
-        if ((long) component2.data.mid == 0L || string.IsNullOrEmpty(component2.data.cid))
+        if (itemFrame.data.mid == 0L || string.IsNullOrEmpty(itemFrame.data.cid))
           return;
         CharacterDetailData.BootParam bootParam = new CharacterDetailData.BootParam();
         bootParam.parent = this;
-        bootParam.mid = component2.data.mid;
-        bootParam.cid = component2.data.cid;
+        bootParam.mid = itemFrame.data.mid;
+        bootParam.cid = itemFrame.data.cid;
         MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
       }
       else
       {
         AccessoryIcon accessoryIcon;
-        if ((UnityEngine.Object) (accessoryIcon = item.GetComponent<AccessoryIcon>()) != (UnityEngine.Object) null)
+        if ((accessoryIcon = item.GetComponent<AccessoryIcon>()) != null)
         {
-          if ((long) accessoryIcon.data.mid == 0L || string.IsNullOrEmpty(accessoryIcon.data.eid))
+          if (accessoryIcon.data.mid == 0L || string.IsNullOrEmpty(accessoryIcon.data.eid))
             return;
           AcceDetail.BootParam bootParam = new AcceDetail.BootParam();
           bootParam.parent = this;
@@ -1114,7 +1111,7 @@ public class CompositionMaterialSelect : CompositionContents
         else
         {
           CompositionBook compositionBook;
-          if (!((UnityEngine.Object) (compositionBook = item.GetComponent<CompositionBook>()) != (UnityEngine.Object) null))
+          if (!((compositionBook = item.GetComponent<CompositionBook>()) != null))
             return;
           MonoSingleton<SceneManager>.instance.AddScene(SceneId.SkillBookDetail, new SkillBookDetail.Param(compositionBook.data.skillid, this, false, false));
         }
@@ -1138,21 +1135,21 @@ public class CompositionMaterialSelect : CompositionContents
 
   private void OnLongTapBaseDetail(IconInterface item)
   {
-    CharacterIconBase component1;
+    CharacterIconBase characterIconBase;
     AccessoryIconBase accessoryIconBase;
-    if ((UnityEngine.Object) (component1 = item.GetComponent<CharacterIconBase>()) != (UnityEngine.Object) null)
+    if ((characterIconBase = item.GetComponent<CharacterIconBase>()) != null)
     {
-      if ((long) component1.data.mid == 0L || string.IsNullOrEmpty(component1.data.cid))
+      if (characterIconBase.data.mid == 0L || string.IsNullOrEmpty(characterIconBase.data.cid))
         return;
       CharacterDetailData.BootParam bootParam = new CharacterDetailData.BootParam();
       bootParam.parent = this;
-      bootParam.mid = component1.data.mid;
-      bootParam.cid = component1.data.cid;
+      bootParam.mid = characterIconBase.data.mid;
+      bootParam.cid = characterIconBase.data.cid;
       MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, bootParam);
     }
     else
     {
-      if (!((UnityEngine.Object) (accessoryIconBase = item.GetComponent<AccessoryIconBase>()) != (UnityEngine.Object) null) || (long) accessoryIconBase.data.mid == 0L || string.IsNullOrEmpty(accessoryIconBase.data.eid))
+      if (!((accessoryIconBase = item.GetComponent<AccessoryIconBase>()) != null) || accessoryIconBase.data.mid == 0L || string.IsNullOrEmpty(accessoryIconBase.data.eid))
         return;
       AcceDetail.BootParam bootParam = new AcceDetail.BootParam();
       bootParam.parent = this;
@@ -1168,7 +1165,7 @@ public class CompositionMaterialSelect : CompositionContents
       while (enumerator.MoveNext())
       {
         CompositionData.SkillBook current = enumerator.Current;
-        if ((int) current.skillid == skillid)
+        if (current.skillid == skillid)
         {
           // Locking or unlocking a book drops its selected copies, so locked books never stay
           // counted.
@@ -1183,15 +1180,15 @@ public class CompositionMaterialSelect : CompositionContents
     {
       while (enumerator1.MoveNext())
       {
-        ItemContainer component = enumerator1.Current.GetComponent<ItemContainer>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        ItemContainer container = enumerator1.Current.GetComponent<ItemContainer>();
+        if (container != null)
         {
-          using (IEnumerator<CompositionBook> enumerator2 = component.Items<CompositionBook>().GetEnumerator())
+          using (IEnumerator<CompositionBook> enumerator2 = container.Items<CompositionBook>().GetEnumerator())
           {
             while (enumerator2.MoveNext())
             {
               CompositionBook current = enumerator2.Current;
-              if (current.data != null && (int) current.data.skillid == skillid)
+              if (current.data != null && current.data.skillid == skillid)
               {
                 // Rebinding the visible icon reflects the new lock state without rebuilding the
                 // list.
@@ -1233,10 +1230,10 @@ public class CompositionMaterialSelect : CompositionContents
       {
         while (enumerator1.MoveNext())
         {
-          ItemContainer component = enumerator1.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator1.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
-            using (IEnumerator<AccessoryIcon> enumerator2 = component.Items<AccessoryIcon>().GetEnumerator())
+            using (IEnumerator<AccessoryIcon> enumerator2 = container.Items<AccessoryIcon>().GetEnumerator())
             {
               while (enumerator2.MoveNext())
               {
@@ -1278,12 +1275,12 @@ public class CompositionMaterialSelect : CompositionContents
       {
         while (enumerator.MoveNext())
         {
-          ItemContainer component = enumerator.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
             if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON || this.matType == Composition.MATTYPE.BOOK)
             {
-              using (IEnumerator<CharacterIcon> enumerator2 = component.Items<CharacterIcon>().GetEnumerator())
+              using (IEnumerator<CharacterIcon> enumerator2 = container.Items<CharacterIcon>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
@@ -1303,7 +1300,7 @@ public class CompositionMaterialSelect : CompositionContents
             }
             else
             {
-              using (IEnumerator<CompositionCharItemFrame> enumerator2 = component.Items<CompositionCharItemFrame>().GetEnumerator())
+              using (IEnumerator<CompositionCharItemFrame> enumerator2 = container.Items<CompositionCharItemFrame>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
@@ -1326,7 +1323,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   public void ResetNumber()
   {
-    int num = 1;
+    int nextOrder = 1;
     if (this.cmpMode == Composition.MODE.ACCESSORY)
     {
       using (List<CompositionData.Accessory>.Enumerator enumerator = this.compData.accessories.GetEnumerator())
@@ -1337,23 +1334,23 @@ public class CompositionMaterialSelect : CompositionContents
           // This compacts order numbers into 1..n in list order. For example, 1, 3, 4 become 1, 2,
           // 3.
           if (current.select > 0)
-            current.select = num++;
+            current.select = nextOrder++;
         }
       }
       using (List<Transform>.Enumerator enumerator1 = this.variableContent.childrens.GetEnumerator())
       {
         while (enumerator1.MoveNext())
         {
-          ItemContainer component = enumerator1.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator1.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
-            using (IEnumerator<AccessoryIcon> enumerator2 = component.Items<AccessoryIcon>().GetEnumerator())
+            using (IEnumerator<AccessoryIcon> enumerator2 = container.Items<AccessoryIcon>().GetEnumerator())
             {
               while (enumerator2.MoveNext())
               {
                 AccessoryIcon current = enumerator2.Current;
                 if (current.data != null && current.data.select > 0)
-                  current.Renumber((int) current.data.select);
+                  current.Renumber(current.data.select);
               }
             }
           }
@@ -1370,39 +1367,39 @@ public class CompositionMaterialSelect : CompositionContents
         {
           CompositionData.Char current = enumerator.Current;
           if (current.select > 0)
-            current.select = num++;
+            current.select = nextOrder++;
         }
       }
       using (List<Transform>.Enumerator enumerator = this.variableContent.childrens.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
-          ItemContainer component = enumerator.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
             // Unlike other handlers, this does not check for book mode. That is fine only because
             // books return earlier.
             if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON)
             {
-              using (IEnumerator<CharacterIcon> enumerator2 = component.Items<CharacterIcon>().GetEnumerator())
+              using (IEnumerator<CharacterIcon> enumerator2 = container.Items<CharacterIcon>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
                   CharacterIcon current = enumerator2.Current;
                   if (current.data != null && current.data.select > 0)
-                    current.Renumber((int) current.data.select);
+                    current.Renumber(current.data.select);
                 }
               }
             }
             else
             {
-              using (IEnumerator<CompositionCharItemFrame> enumerator2 = component.Items<CompositionCharItemFrame>().GetEnumerator())
+              using (IEnumerator<CompositionCharItemFrame> enumerator2 = container.Items<CompositionCharItemFrame>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
                   CompositionCharItemFrame current = enumerator2.Current;
                   if (current.data != null && current.data.select > 0)
-                    current.Renumber((int) current.data.select);
+                    current.Renumber(current.data.select);
                 }
               }
             }
@@ -1416,24 +1413,24 @@ public class CompositionMaterialSelect : CompositionContents
   /// Called when a row container is shown for row realIdx. The container's Count is the number of
   /// items per row.
   /// </summary>
-  public void OnInitializeItem(GameObject obj, int wrapIdx, int realIdx)
+  public void OnInitializeItem(GameObject row, int wrapIdx, int realIdx)
   {
-    ItemContainer component = obj.GetComponent<ItemContainer>();
-    int count = component.Count;
+    ItemContainer container = row.GetComponent<ItemContainer>();
+    int count = container.Count;
     if (this.cmpMode == Composition.MODE.ACCESSORY)
     {
       // Each slot of a reused row container is bound to its item or hidden.
-      for (int index = 0; index < count; ++index)
+      for (int slot = 0; slot < count; ++slot)
       {
         // The flat item index is the row times the items per row plus the slot. For example, row 3
         // with 5 slots gives indices 15 to 19. Slots past the end of itemData are hidden and their
         // data is nulled. The select and lock handlers skip null data, so these hidden slots are
         // ignored.
-        int index1 = count * realIdx + index;
-        AccessoryIcon accessoryIcon = component.Item<AccessoryIcon>(index);
-        if (index1 < this.itemData.Count)
+        int itemIndex = count * realIdx + slot;
+        AccessoryIcon accessoryIcon = container.Item<AccessoryIcon>(slot);
+        if (itemIndex < this.itemData.Count)
         {
-          CompositionData.Accessory data = this.itemData[index1] as CompositionData.Accessory;
+          CompositionData.Accessory data = this.itemData[itemIndex] as CompositionData.Accessory;
           accessoryIcon.gameObject.SetActive(true);
           accessoryIcon.Init(data, this.accsAsset);
           if (!string.IsNullOrEmpty(data.sortDispParam))
@@ -1442,22 +1439,22 @@ public class CompositionMaterialSelect : CompositionContents
         else
         {
           accessoryIcon.gameObject.SetActive(false);
-          accessoryIcon.data = (AccessoryIcon.Data) null;
+          accessoryIcon.data = null;
         }
       }
     }
     else
     {
-      for (int index = 0; index < count; ++index)
+      for (int slot = 0; slot < count; ++slot)
       {
-        int index1 = count * realIdx + index;
+        int itemIndex = count * realIdx + slot;
         if (this.matType == Composition.MATTYPE.BOOK)
         {
-          CompositionBook compositionBook = component.Item<CompositionBook>(index);
-          if (index1 < this.itemData.Count)
+          CompositionBook compositionBook = container.Item<CompositionBook>(slot);
+          if (itemIndex < this.itemData.Count)
           {
             compositionBook.gameObject.SetActive(true);
-            CompositionData.SkillBook data = this.itemData[index1] as CompositionData.SkillBook;
+            CompositionData.SkillBook data = this.itemData[itemIndex] as CompositionData.SkillBook;
             compositionBook.Init(data, this.charaAsset);
           }
           else
@@ -1468,11 +1465,11 @@ public class CompositionMaterialSelect : CompositionContents
         }
         else if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON)
         {
-          CharacterIcon characterIcon = component.Item<CharacterIcon>(index);
-          if (index1 < this.itemData.Count)
+          CharacterIcon characterIcon = container.Item<CharacterIcon>(slot);
+          if (itemIndex < this.itemData.Count)
           {
             characterIcon.gameObject.SetActive(true);
-            CompositionData.Char data = this.itemData[index1] as CompositionData.Char;
+            CompositionData.Char data = this.itemData[itemIndex] as CompositionData.Char;
             characterIcon.Init(data, this.charaAsset);
             if (!string.IsNullOrEmpty(data.sortDispParam))
               characterIcon.SetSecondName(data.sortDispParam);
@@ -1480,16 +1477,16 @@ public class CompositionMaterialSelect : CompositionContents
           else
           {
             characterIcon.gameObject.SetActive(false);
-            characterIcon.data = (CharacterIcon.Data) null;
+            characterIcon.data = null;
           }
         }
         else
         {
-          CompositionCharItemFrame itemFrame = component.Item<CompositionCharItemFrame>(index);
-          if (index1 < this.itemData.Count)
+          CompositionCharItemFrame itemFrame = container.Item<CompositionCharItemFrame>(slot);
+          if (itemIndex < this.itemData.Count)
           {
             itemFrame.gameObject.SetActive(true);
-            CompositionData.Char data = this.itemData[index1] as CompositionData.Char;
+            CompositionData.Char data = this.itemData[itemIndex] as CompositionData.Char;
             itemFrame.Init(data, this.charaAsset);
           }
           else
@@ -1580,12 +1577,12 @@ public class CompositionMaterialSelect : CompositionContents
     // DestroyImmediate is needed because the loop tests childCount. Unity's deferred Destroy would
     // leave the child in place, and the loop would never end.
     while (this.iconGrid.transform.childCount != 0)
-      UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.iconGrid.transform.GetChild(0).gameObject);
+      UnityEngine.Object.DestroyImmediate(this.iconGrid.transform.GetChild(0).gameObject);
     this.itemData.Clear();
     // Items per row. Accessories and character icons use 5 per row; books and the character list
     // view use 1.
-    int num1 = 5;
-    float num2 = 0.0f;
+    int itemsPerRow = 5;
+    float nextPos = 0.0f;
     if (this.cmpMode == Composition.MODE.ACCESSORY)
     {
       using (List<CompositionData.Accessory>.Enumerator enumerator = this.compData.accessories.GetEnumerator())
@@ -1597,7 +1594,7 @@ public class CompositionMaterialSelect : CompositionContents
           // never offered as material.
           if (current == this.baseAccsItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) (int) current.level, (object) (int) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
           }
           else
           {
@@ -1609,7 +1606,7 @@ public class CompositionMaterialSelect : CompositionContents
         }
       }
       this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.accessories.Count, (object) this.compData.userMaxAcces);
-      num1 = 5;
+      itemsPerRow = 5;
     }
     else if (this.matType == Composition.MATTYPE.BOOK)
     {
@@ -1622,7 +1619,7 @@ public class CompositionMaterialSelect : CompositionContents
           // the first match.
           if (current == this.baseCharaItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) (int) current.level, (object) (int) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
             break;
           }
         }
@@ -1662,7 +1659,7 @@ public class CompositionMaterialSelect : CompositionContents
         }
       }
       this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.books.Count, (object) this.compData.maxbooks);
-      num1 = 1;
+      itemsPerRow = 1;
     }
     else
     {
@@ -1673,14 +1670,14 @@ public class CompositionMaterialSelect : CompositionContents
           CompositionData.Char current = enumerator.Current;
           if (current == this.baseCharaItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) (int) current.level, (object) (int) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
           }
           else
           {
             // The list view leaves out favourites, party members, locked characters, and rarity 90
             // entries whose max level is above 1. The icon view still lists them, and the disable
             // flag governs them there.
-            if (this.viewType == CompositionMaterialSelect.VIEWTYPE.LIST && (current.fav || current.party > (byte) 0 || (current.flock > 0 || (int) current.rare == 90 && (int) current.maxlevel > 1)))
+            if (this.viewType == CompositionMaterialSelect.VIEWTYPE.LIST && (current.fav || current.party > 0 || (current.flock > 0 || current.rare == 90 && current.maxlevel > 1)))
               continue;
             // An empty attribute filter list shows every attribute.
             if (this.filters.Count != 0 && !this.filters.Contains(current.attr))
@@ -1707,15 +1704,15 @@ public class CompositionMaterialSelect : CompositionContents
               // Offsets accumulate downward. For example, heights 150 then 200 give pos -150 then
               // -350. OnRealIndex and OnRealItemPos depend on this running sum, so it must be
               // computed in the same order that items are added.
-              num2 -= current.size;
-              current.pos = num2;
+              nextPos -= current.size;
+              current.pos = nextPos;
             }
             this.itemData.Add((object) current);
           }
         }
       }
       this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.materials.Count, (object) this.compData.userMaxCards);
-      num1 = this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON ? 5 : 1;
+      itemsPerRow = this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON ? 5 : 1;
     }
     // Rate info from the data replaces the decoration sprite when present.
     if (!string.IsNullOrEmpty(this.compData.rate_info))
@@ -1731,18 +1728,18 @@ public class CompositionMaterialSelect : CompositionContents
     }
     // This is the number of rows, rounded up. For example, 12 items at 5 per row give 12 / 5 = 2
     // plus 1 for the remainder, so 3 rows. Zero items give 0 rows.
-    int num4 = this.itemData.Count / num1 + (this.itemData.Count % num1 > 0 ? 1 : 0);
-    this.variableContent.maxIndex = num4;
+    int rowCount = this.itemData.Count / itemsPerRow + (this.itemData.Count % itemsPerRow > 0 ? 1 : 0);
+    this.variableContent.maxIndex = rowCount;
     // At most 8 row containers are created. The variable content reuses them while scrolling and
     // rebinds each one through OnInitializeItem.
-    int a = Mathf.Min(num4, 8);
-    int num5 = LayerMask.NameToLayer("Popup");
-    for (int index1 = 0; index1 < a; ++index1)
+    int containerCount = Mathf.Min(rowCount, 8);
+    int popupLayer = LayerMask.NameToLayer("Popup");
+    for (int rowIndex = 0; rowIndex < containerCount; ++rowIndex)
     {
       ItemContainer container = ItemContainer.Create(this.variableContent.gameObject);
       if (this.cmpMode == Composition.MODE.ACCESSORY)
       {
-        for (int index2 = 0; index2 < num1; ++index2)
+        for (int slot = 0; slot < itemsPerRow; ++slot)
         {
           AccessoryIcon itemTemplate = container.AddItem<AccessoryIcon>(container.gameObject, this.accsPrefab);
           itemTemplate.onClickCallback = new AccessoryIcon.OnClickCallback(this.OnSelect);
@@ -1751,7 +1748,7 @@ public class CompositionMaterialSelect : CompositionContents
       }
       else if (this.matType == Composition.MATTYPE.BOOK)
       {
-        for (int index2 = 0; index2 < num1; ++index2)
+        for (int slot = 0; slot < itemsPerRow; ++slot)
         {
           CompositionBook itemTemplate = container.AddItem<CompositionBook>(container.gameObject, this.bookPrefab);
           itemTemplate.onClickCallback = new CompositionBook.OnClickButtonCallback(this.OnSelectBook);
@@ -1765,7 +1762,7 @@ public class CompositionMaterialSelect : CompositionContents
           container.pivot = UIWidget.Pivot.Top;
           container.itemHeight = 200f;
         }
-        for (int index2 = 0; index2 < num1; ++index2)
+        for (int slot = 0; slot < itemsPerRow; ++slot)
         {
           if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON)
           {
@@ -1783,10 +1780,10 @@ public class CompositionMaterialSelect : CompositionContents
         }
       }
       container.ResetPosition();
-      this.OnInitializeItem(container.gameObject, 0, index1);
+      this.OnInitializeItem(container.gameObject, 0, rowIndex);
       // During the tutorial, the first container created is kept so that GetSelectableCharIcon can
       // point at a real icon. Each rebuild replaces it with its own first container.
-      if (MonoSingleton<ProtocolManager>.instance.isTutorial && index1 == 0)
+      if (MonoSingleton<ProtocolManager>.instance.isTutorial && rowIndex == 0)
         this.firstContainer = container;
     }
     this.variableContent.SortBasedOnScrollMovement();
@@ -1835,7 +1832,7 @@ public class CompositionMaterialSelect : CompositionContents
       defaultService.url = !MonoSingleton<ProtocolManager>.instance.isTutorial ? "composition/check/" : "tutorial/composition/check/";
       defaultService.onRecieveResponse += new ProtocolService.ProtocolServiceBase.OnRecieveResponse(this.OnReceiveCheckMaterial);
       defaultService.request.param.Add("cid", (object) this.compData.baseCharaData.cid);
-      List<string> stringList = new List<string>();
+      List<string> materialIds = new List<string>();
       // Books are sent by skill id, so one id appears once per selected copy. Characters are sent
       // by cid.
       if (this.matType == Composition.MATTYPE.BOOK)
@@ -1843,21 +1840,21 @@ public class CompositionMaterialSelect : CompositionContents
         using (List<CharacterIcon.Data>.Enumerator enumerator = selectedMaterials.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            stringList.Add(enumerator.Current.skillid.ToString());
+            materialIds.Add(enumerator.Current.skillid.ToString());
         }
-        defaultService.request.param.Add("skillids", (object) stringList);
+        defaultService.request.param.Add("skillids", (object) materialIds);
       }
       else
       {
         using (List<CharacterIcon.Data>.Enumerator enumerator = selectedMaterials.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            stringList.Add(enumerator.Current.cid);
+            materialIds.Add(enumerator.Current.cid);
         }
-        defaultService.request.param.Add("materials", (object) stringList);
+        defaultService.request.param.Add("materials", (object) materialIds);
       }
       defaultService.isLoading = false;
-      ProtocolManager.Request((ProtocolService.ProtocolServiceBase) defaultService);
+      ProtocolManager.Request(defaultService);
       MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0.0f);
     }
   }
@@ -1870,17 +1867,17 @@ public class CompositionMaterialSelect : CompositionContents
     List<CharacterIcon.Data> selectedMaterials = this.GetSelectedMaterials();
     if (selectedMaterials.Count == 0)
       return;
-    int num = 0;
-    string str = string.Empty;
-    object obj;
-    if (service.responseObject.param.TryGetValue("status", out obj))
-      num = int.Parse(obj.ToString());
-    if (service.responseObject.param.TryGetValue("message", out obj))
-      str = obj.ToString();
+    int status = 0;
+    string message = string.Empty;
+    object value;
+    if (service.responseObject.param.TryGetValue("status", out value))
+      status = int.Parse(value.ToString());
+    if (service.responseObject.param.TryGetValue("message", out value))
+      message = value.ToString();
     // A status of 1 means the server wants the material warning shown first. Any other value,
     // including a missing one, goes straight to confirmation.
-    if (num == 1)
-      this.checkMaterialPopup.Show(selectedMaterials, this.charaAsset, str);
+    if (status == 1)
+      this.checkMaterialPopup.Show(selectedMaterials, this.charaAsset, message);
     else
       this.FinishMaterialCheck();
   }
@@ -1903,28 +1900,28 @@ public class CompositionMaterialSelect : CompositionContents
       List<CompositionData.Accessory> selectedAccessories = this.GetSelectedAccessories();
       if (0 >= selectedAccessories.Count)
         return;
-      List<string> stringList = new List<string>();
+      List<string> eids = new List<string>();
       using (List<CompositionData.Accessory>.Enumerator enumerator = selectedAccessories.GetEnumerator())
       {
         while (enumerator.MoveNext())
-          stringList.Add(enumerator.Current.eid);
+          eids.Add(enumerator.Current.eid);
       }
-      this.OnFinish((List<string>) stringList);
+      this.OnFinish(eids);
     }
     else
     {
       List<CharacterIcon.Data> selectedMaterials = this.GetSelectedMaterials();
       if (0 >= selectedMaterials.Count)
         return;
-      List<string> stringList = new List<string>();
+      List<string> ids = new List<string>();
       using (List<CharacterIcon.Data>.Enumerator enumerator = selectedMaterials.GetEnumerator())
       {
         // Characters are identified to OnFinish by ID, not by the synthetic cids given to book
         // copies.
         while (enumerator.MoveNext())
-          stringList.Add(enumerator.Current.ID);
+          ids.Add(enumerator.Current.ID);
       }
-      this.OnFinish((List<string>) stringList);
+      this.OnFinish(ids);
       if (this.onSelected == null)
         return;
       this.onSelected();
@@ -1944,10 +1941,10 @@ public class CompositionMaterialSelect : CompositionContents
       {
         while (enumerator1.MoveNext())
         {
-          ItemContainer component = enumerator1.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator1.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
-            using (IEnumerator<AccessoryIcon> enumerator2 = component.Items<AccessoryIcon>().GetEnumerator())
+            using (IEnumerator<AccessoryIcon> enumerator2 = container.Items<AccessoryIcon>().GetEnumerator())
             {
               while (enumerator2.MoveNext())
               {
@@ -1976,12 +1973,12 @@ public class CompositionMaterialSelect : CompositionContents
       {
         while (enumerator1.MoveNext())
         {
-          ItemContainer component = enumerator1.Current.GetComponent<ItemContainer>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          ItemContainer container = enumerator1.Current.GetComponent<ItemContainer>();
+          if (container != null)
           {
             if (this.matType == Composition.MATTYPE.BOOK)
             {
-              using (IEnumerator<CompositionBook> enumerator2 = component.Items<CompositionBook>().GetEnumerator())
+              using (IEnumerator<CompositionBook> enumerator2 = container.Items<CompositionBook>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
@@ -1993,7 +1990,7 @@ public class CompositionMaterialSelect : CompositionContents
             }
             else if (this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON)
             {
-              using (IEnumerator<CharacterIcon> enumerator2 = component.Items<CharacterIcon>().GetEnumerator())
+              using (IEnumerator<CharacterIcon> enumerator2 = container.Items<CharacterIcon>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
@@ -2005,7 +2002,7 @@ public class CompositionMaterialSelect : CompositionContents
             }
             else
             {
-              using (IEnumerator<CompositionCharItemFrame> enumerator2 = component.Items<CompositionCharItemFrame>().GetEnumerator())
+              using (IEnumerator<CompositionCharItemFrame> enumerator2 = container.Items<CompositionCharItemFrame>().GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
@@ -2080,7 +2077,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   public CharacterIcon GetSelectableCharIcon()
   {
-    CharacterIcon characterIcon1 = (CharacterIcon) null;
+    CharacterIcon selectableIcon = null;
     // This depends on firstContainer, which is set only during the tutorial.
     using (IEnumerator<CharacterIcon> enumerator = this.firstContainer.Items<CharacterIcon>().GetEnumerator())
     {
@@ -2089,18 +2086,18 @@ public class CompositionMaterialSelect : CompositionContents
         CharacterIcon current = enumerator.Current;
         if (!current.IsDisable() && !current.IsSelected())
         {
-          characterIcon1 = current;
+          selectableIcon = current;
           break;
         }
       }
     }
-    return characterIcon1;
+    return selectableIcon;
   }
 
   public GameObject GetSkillPlusButton(int index)
   {
-    ItemContainer component = this.variableContent.childrens[index].GetComponent<ItemContainer>();
-    CompositionBook compositionBook = component.Item<CompositionBook>(0);
+    ItemContainer container = this.variableContent.childrens[index].GetComponent<ItemContainer>();
+    CompositionBook compositionBook = container.Item<CompositionBook>(0);
     // This returns the first button of the book in the given row's first slot.
     return compositionBook.buttons[0].gameObject;
   }
