@@ -495,15 +495,15 @@ public class CompositionMaterialSelect : CompositionContents
     }
     // For characters, select holds an order number, so any value above zero means the character is
     // selected.
-    return this.compData.materials.Where<CompositionData.Char>((Func<CompositionData.Char, bool>) (c => c.select > 0)).Cast<CharacterIcon.Data>().ToList<CharacterIcon.Data>();
+    return this.compData.materials.Where<CompositionData.Char>(c => c.select > 0).Cast<CharacterIcon.Data>().ToList<CharacterIcon.Data>();
   }
 
   private MasterData.Skill[] GetSkillOfSelectedMaterial()
   {
     if (this.matType == Composition.MATTYPE.BOOK)
-      return this.compData.books.Where<CompositionData.SkillBook>((Func<CompositionData.SkillBook, bool>) (b => b.select > 0)).Select<CompositionData.SkillBook, MasterData.Skill>((Func<CompositionData.SkillBook, MasterData.Skill>) (b => b.skill)).ToArray<MasterData.Skill>();
+      return this.compData.books.Where<CompositionData.SkillBook>(b => b.select > 0).Select<CompositionData.SkillBook, MasterData.Skill>(b => b.skill).ToArray<MasterData.Skill>();
     List<MasterData.Skill> skillList = new List<MasterData.Skill>();
-    using (IEnumerator<CompositionData.Char> enumerator = this.compData.materials.Where<CompositionData.Char>((Func<CompositionData.Char, bool>) (ch => ch.select > 0)).GetEnumerator())
+    using (IEnumerator<CompositionData.Char> enumerator = this.compData.materials.Where<CompositionData.Char>(ch => ch.select > 0).GetEnumerator())
     {
       while (enumerator.MoveNext())
       {
@@ -517,7 +517,7 @@ public class CompositionMaterialSelect : CompositionContents
 
   private List<CompositionData.Accessory> GetSelectedAccessories()
   {
-    return this.compData.accessories.Select<CompositionData.Accessory, CompositionData.Accessory>((Func<CompositionData.Accessory, CompositionData.Accessory>) (c => c)).Where<CompositionData.Accessory>((Func<CompositionData.Accessory, bool>) (c => c.select > 0)).ToList<CompositionData.Accessory>();
+    return this.compData.accessories.Select<CompositionData.Accessory, CompositionData.Accessory>(c => c).Where<CompositionData.Accessory>(c => c.select > 0).ToList<CompositionData.Accessory>();
   }
 
   private void OnUpdateMultiSelected()
@@ -525,8 +525,8 @@ public class CompositionMaterialSelect : CompositionContents
     if (this.cmpMode == Composition.MODE.ACCESSORY)
     {
       List<CompositionData.Accessory> selectedAccessories = this.GetSelectedAccessories();
-      this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", (object) selectedAccessories.Count, (object) this.maxSelect);
-      List<string> selectedEids = selectedAccessories.Select<CompositionData.Accessory, string>((Func<CompositionData.Accessory, string>) (c => c.eid)).ToList<string>();
+      this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", selectedAccessories.Count, this.maxSelect);
+      List<string> selectedEids = selectedAccessories.Select<CompositionData.Accessory, string>(c => c.eid).ToList<string>();
       List<string> shownEids = new List<string>();
       foreach (AccessoryIconBase current in this.iconGrid.GetComponentsInChildren<AccessoryIconBase>())
       {
@@ -562,8 +562,8 @@ public class CompositionMaterialSelect : CompositionContents
     {
       List<CharacterIcon.Data> selectedMaterials = this.GetSelectedMaterials();
       // The counter reads copies for books and characters for characters, out of maxSelect.
-      this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", (object) selectedMaterials.Count, (object) this.maxSelect);
-      List<string> selectedCids = selectedMaterials.Select<CharacterIcon.Data, string>((Func<CharacterIcon.Data, string>) (c => c.cid)).ToList<string>();
+      this.selectedCount.text = Localization.Format("ACCE_DISPO_LUMP_RELEASE_FORMAT", selectedMaterials.Count, this.maxSelect);
+      List<string> selectedCids = selectedMaterials.Select<CharacterIcon.Data, string>(c => c.cid).ToList<string>();
       List<string> shownCids = new List<string>();
       foreach (CharacterIconBase current in this.iconGrid.GetComponentsInChildren<CharacterIconBase>())
       {
@@ -626,18 +626,18 @@ public class CompositionMaterialSelect : CompositionContents
         if (length < 9)
         {
           if (this.awakeMode == Composition.AWAKE.ON)
-            this.nextExp.text = string.Format("[D08080]{0}[-]{1} EXP", (object) new string('0', 9 - length), (object) afterNextExp);
+            this.nextExp.text = string.Format("[D08080]{0}[-]{1} EXP", new string('0', 9 - length), afterNextExp);
           else
-            this.nextExp.text = string.Format("[76D0DB]{0}[-]{1} EXP", (object) new string('0', 9 - length), (object) afterNextExp);
+            this.nextExp.text = string.Format("[76D0DB]{0}[-]{1} EXP", new string('0', 9 - length), afterNextExp);
         }
         else
-          this.nextExp.text = string.Format("{0} EXP", (object) afterNextExp);
+          this.nextExp.text = string.Format("{0} EXP", afterNextExp);
         this.getExp.text = gainedExp.ToString();
         this.currLv.text = Localization.Format("CMPS_LV_FROM_FORMAT", new object[1]
         {
-          (object) baseAccs.level.ToString()
+          baseAccs.level.ToString()
         });
-        this.nextLv.text = string.Format("Lv.{0}", (object) afterLevel);
+        this.nextLv.text = string.Format("Lv.{0}", afterLevel);
       }
       else
       {
@@ -684,18 +684,18 @@ public class CompositionMaterialSelect : CompositionContents
         if (length < 9)
         {
           if (this.awakeMode == Composition.AWAKE.ON)
-            this.nextExp.text = string.Format("[D08080]{0}[-]{1} EXP", (object) new string('0', 9 - length), (object) afterNextExp);
+            this.nextExp.text = string.Format("[D08080]{0}[-]{1} EXP", new string('0', 9 - length), afterNextExp);
           else
-            this.nextExp.text = string.Format("[76D0DB]{0}[-]{1} EXP", (object) new string('0', 9 - length), (object) afterNextExp);
+            this.nextExp.text = string.Format("[76D0DB]{0}[-]{1} EXP", new string('0', 9 - length), afterNextExp);
         }
         else
-          this.nextExp.text = string.Format("{0} EXP", (object) afterNextExp);
+          this.nextExp.text = string.Format("{0} EXP", afterNextExp);
         this.getExp.text = gainedExp.ToString();
         this.currLv.text = Localization.Format("CMPS_LV_FROM_FORMAT", new object[1]
         {
-          (object) baseChar.level.ToString()
+          baseChar.level.ToString()
         });
-        this.nextLv.text = string.Format("Lv.{0}", (object) afterLevel);
+        this.nextLv.text = string.Format("Lv.{0}", afterLevel);
       }
       else
       {
@@ -711,7 +711,7 @@ public class CompositionMaterialSelect : CompositionContents
   {
     // Only the live row containers are refreshed. Rows scrolled into view later pick up the new
     // state from the data when rebound.
-    List<ItemContainer> itemContainerList = this.variableContent.childrens.Select<Transform, ItemContainer>((Func<Transform, ItemContainer>) (t => t.GetComponent<ItemContainer>())).Where<ItemContainer>((Func<ItemContainer, bool>) (c => c != null)).ToList<ItemContainer>();
+    List<ItemContainer> itemContainerList = this.variableContent.childrens.Select<Transform, ItemContainer>(t => t.GetComponent<ItemContainer>()).Where<ItemContainer>(c => c != null).ToList<ItemContainer>();
     HashSet<int> selectedRares = new HashSet<int>();
     Dictionary<string, int> rareTable = this.cmpMode == Composition.MODE.ACCESSORY ? CompositionMaterialSelect.accsSelectRare : CompositionMaterialSelect.charaSelectRare;
     using (List<UIToggle>.Enumerator enumerator = this.selectFilterButton.GetEnumerator())
@@ -736,15 +736,15 @@ public class CompositionMaterialSelect : CompositionContents
       }
       // Only the currently listed, non-disabled items take part. Items filtered out of the view
       // are never auto-picked.
-      List<CompositionData.Accessory> candidates = Enumerable.Where<CompositionData.Accessory>(this.itemData.Cast<CompositionData.Accessory>().ToList<CompositionData.Accessory>(), (Func<CompositionData.Accessory, bool>) (c => !c.disable)).ToList<CompositionData.Accessory>();
+      List<CompositionData.Accessory> candidates = Enumerable.Where<CompositionData.Accessory>(this.itemData.Cast<CompositionData.Accessory>().ToList<CompositionData.Accessory>(), c => !c.disable).ToList<CompositionData.Accessory>();
       // Auto-select prefers the cheapest items: lowest rarity first, then lowest level, then the
       // higher id on ties.
-      candidates.Sort((Comparison<CompositionData.Accessory>) ((a, b) =>
+      candidates.Sort((a, b) =>
       {
         if (a.rare != b.rare)
           return a.rare - b.rare;
         return a.level != b.level ? a.level - b.level : Math.Sign(b.id - a.id);
-      }));
+      });
       int pickedCount = 0;
       int awakeSum = this.compData.baseAccsData.awake;
       using (List<CompositionData.Accessory>.Enumerator enumerator = candidates.GetEnumerator())
@@ -793,13 +793,13 @@ public class CompositionMaterialSelect : CompositionContents
         while (enumerator.MoveNext())
           enumerator.Current.select = 0;
       }
-      List<CompositionData.Char> candidates = Enumerable.Where<CompositionData.Char>(this.itemData.Cast<CompositionData.Char>().ToList<CompositionData.Char>(), (Func<CompositionData.Char, bool>) (c => !c.disable)).ToList<CompositionData.Char>();
-      candidates.Sort((Comparison<CompositionData.Char>) ((a, b) =>
+      List<CompositionData.Char> candidates = Enumerable.Where<CompositionData.Char>(this.itemData.Cast<CompositionData.Char>().ToList<CompositionData.Char>(), c => !c.disable).ToList<CompositionData.Char>();
+      candidates.Sort((a, b) =>
       {
         if (a.rare != b.rare)
           return a.rare - b.rare;
         return a.level != b.level ? a.level - b.level : Math.Sign(b.id - a.id);
-      }));
+      });
       int pickedCount = 0;
       int awakeSum = this.compData.baseCharaData.awake;
       using (List<CompositionData.Char>.Enumerator enumerator = candidates.GetEnumerator())
@@ -1594,18 +1594,18 @@ public class CompositionMaterialSelect : CompositionContents
           // never offered as material.
           if (current == this.baseAccsItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", current.level, current.maxlevel);
           }
           else
           {
             current.UpdateState();
             current.disable = current.status != AccessoryIconBase.STATUS.NONE || current.flock > 0;
             current.sortDispParam = current.getSecondName(this.sortStatus.sortType);
-            this.itemData.Add((object) current);
+            this.itemData.Add(current);
           }
         }
       }
-      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.accessories.Count, (object) this.compData.userMaxAcces);
+      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", this.compData.accessories.Count, this.compData.userMaxAcces);
       itemsPerRow = 5;
     }
     else if (this.matType == Composition.MATTYPE.BOOK)
@@ -1619,7 +1619,7 @@ public class CompositionMaterialSelect : CompositionContents
           // the first match.
           if (current == this.baseCharaItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", current.level, current.maxlevel);
             break;
           }
         }
@@ -1654,11 +1654,11 @@ public class CompositionMaterialSelect : CompositionContents
             }
             current.disable = current.status != CharacterIconBase.STATUS.NONE || current.flock > 0;
             current.sortDispParam = current.getSecondName(this.sortStatus.sortType);
-            this.itemData.Add((object) current);
+            this.itemData.Add(current);
           }
         }
       }
-      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.books.Count, (object) this.compData.maxbooks);
+      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", this.compData.books.Count, this.compData.maxbooks);
       itemsPerRow = 1;
     }
     else
@@ -1670,7 +1670,7 @@ public class CompositionMaterialSelect : CompositionContents
           CompositionData.Char current = enumerator.Current;
           if (current == this.baseCharaItem.data)
           {
-            this.baselevel.text = string.Format("LV.{0}/{1}", (object) current.level, (object) current.maxlevel);
+            this.baselevel.text = string.Format("LV.{0}/{1}", current.level, current.maxlevel);
           }
           else
           {
@@ -1707,11 +1707,11 @@ public class CompositionMaterialSelect : CompositionContents
               nextPos -= current.size;
               current.pos = nextPos;
             }
-            this.itemData.Add((object) current);
+            this.itemData.Add(current);
           }
         }
       }
-      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", (object) this.compData.materials.Count, (object) this.compData.userMaxCards);
+      this.charCount.text = Localization.Format("CMN_ITEM_HAVE_FRACTION_FORMAT", this.compData.materials.Count, this.compData.userMaxCards);
       itemsPerRow = this.viewType == CompositionMaterialSelect.VIEWTYPE.ICON ? 5 : 1;
     }
     // Rate info from the data replaces the decoration sprite when present.
@@ -1831,7 +1831,7 @@ public class CompositionMaterialSelect : CompositionContents
       // The tutorial uses its own check endpoint.
       defaultService.url = !MonoSingleton<ProtocolManager>.instance.isTutorial ? "composition/check/" : "tutorial/composition/check/";
       defaultService.onRecieveResponse += new ProtocolService.ProtocolServiceBase.OnRecieveResponse(this.OnReceiveCheckMaterial);
-      defaultService.request.param.Add("cid", (object) this.compData.baseCharaData.cid);
+      defaultService.request.param.Add("cid", this.compData.baseCharaData.cid);
       List<string> materialIds = new List<string>();
       // Books are sent by skill id, so one id appears once per selected copy. Characters are sent
       // by cid.
@@ -1842,7 +1842,7 @@ public class CompositionMaterialSelect : CompositionContents
           while (enumerator.MoveNext())
             materialIds.Add(enumerator.Current.skillid.ToString());
         }
-        defaultService.request.param.Add("skillids", (object) materialIds);
+        defaultService.request.param.Add("skillids", materialIds);
       }
       else
       {
@@ -1851,7 +1851,7 @@ public class CompositionMaterialSelect : CompositionContents
           while (enumerator.MoveNext())
             materialIds.Add(enumerator.Current.cid);
         }
-        defaultService.request.param.Add("materials", (object) materialIds);
+        defaultService.request.param.Add("materials", materialIds);
       }
       defaultService.isLoading = false;
       ProtocolManager.Request(defaultService);
