@@ -22,6 +22,6 @@ public class Announce : CommonWebView
 			this.unreadBadge.Init(0);
 		}
 		MonoSingleton<SceneManager>.instance.SendMessageAll("OnCloseAddedScene", GetComponent<SceneRoot>());
-		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.Announce);
+		base.OnClickCancel();
 	}
 }

@@ -1234,7 +1234,7 @@ public class BattleCharacter : MonoBehaviour
 
 		// If the motion cannot start, the completion callback fires at once so the caller still
 		// moves on.
-		var entry = SetMotion( CHRANIM.TRANS_IN, false, evt, cmp);
+		SetMotion( CHRANIM.TRANS_IN, false, evt, cmp);
 
 		return true;
 	}
