@@ -150,23 +150,13 @@ public class AccessoryIconBase : MonoBehaviour, IconInterface
 		_disableMask.gameObject.SetActive(false);
 		isselect  = false;
 		if (_data == null) {
-			_accessory.gameObject.SetActive(false);
-			_awake.gameObject.SetActive(false);
-			EnableFlashIcon(false);
-			isflashframe = false;
-			_lock.gameObject.SetActive(false);
-			_iconStatus.gameObject.SetActive(false);
+			HideParts();
 		}
 		else {
 			MasterData.Equipment master = MonoSingleton<DataManager>.instance.GetEquipment(data.mid);
 			// Returns early when no master is found, after hiding the parts shown for earlier data.
 			if (master == null) {
-				_accessory.gameObject.SetActive(false);
-				_awake.gameObject.SetActive(false);
-				EnableFlashIcon(false);
-				isflashframe = false;
-				_lock.gameObject.SetActive(false);
-				_iconStatus.gameObject.SetActive(false);
+				HideParts();
 				return;
 			}
 			if (_data.mid != 0 ) {
@@ -208,6 +198,17 @@ public class AccessoryIconBase : MonoBehaviour, IconInterface
 				SetDisable(_data.disable);
 			}
 		}
+	}
+
+	/// <summary>Hides the picture and the marks shown for earlier data.</summary>
+	void HideParts()
+	{
+		_accessory.gameObject.SetActive(false);
+		_awake.gameObject.SetActive(false);
+		EnableFlashIcon(false);
+		isflashframe = false;
+		_lock.gameObject.SetActive(false);
+		_iconStatus.gameObject.SetActive(false);
 	}
 
 	void EnableFlashIcon(bool enable, int rare = 60)

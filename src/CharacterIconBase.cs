@@ -253,17 +253,13 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 
 		if (_data == null) {
 			_charInfo.SetActive(false);
-			_lock.gameObject.SetActive(false);
-			_iconStatus.gameObject.SetActive(false);
-			_awake.gameObject.SetActive(false);
+			HideMarks();
 			_attrFrame.spriteName = "frame_book_non";
 			return;
 		}
 
 		if (data.system) {
-			_lock.gameObject.SetActive(false);
-			_iconStatus.gameObject.SetActive(false);
-			_awake.gameObject.SetActive(false);
+			HideMarks();
 			_attrFrame.spriteName = "chara_icon110_blank";
 			return;
 		}
@@ -272,9 +268,7 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
 		// An unknown mid leaves only the reset state, with the marks of earlier data hidden. The
 		// empty-book frame is set only when mid is 0.
 		if (mst == null) {
-			_lock.gameObject.SetActive(false);
-			_iconStatus.gameObject.SetActive(false);
-			_awake.gameObject.SetActive(false);
+			HideMarks();
 			// キャラ詳細では未所持キャラもここに入る（charaIDが付かないようになった）
             if (data.mid == 0) {
 				_attrFrame.spriteName = "frame_book_non";
@@ -403,6 +397,13 @@ public class CharacterIconBase : MonoBehaviour, IconInterface {
         _flashIcon.gameObject.SetActive(true);
         isflashframe = true;
     }
+
+	/// <summary>Hides the lock, status and awake marks shown for earlier data.</summary>
+	void HideMarks() {
+		_lock.gameObject.SetActive(false);
+		_iconStatus.gameObject.SetActive(false);
+		_awake.gameObject.SetActive(false);
+	}
 
 	/// <summary>
 	/// Out-of-range attr falls back to 0 ("normal") and an unknown rare falls back to 10 ("N"). For

@@ -27,11 +27,7 @@ public class ItemDetail : MonoBehaviour
 	[SerializeField]
 	private AssetBundleLoader loader;
 	[SerializeField]
-	private UITexture itemIllust;
-	[SerializeField]
-	private UILabel itemName;
-	[SerializeField]
-	private UILabel itemDesc;
+	private QuestResultItemPopup itemPopup;
 
 	private BootParam bootParam;
 
@@ -45,14 +41,8 @@ public class ItemDetail : MonoBehaviour
 
 	public void OnLoadAsset()
 	{
-		MasterData.Item item = MonoSingleton<DataManager>.instance.getItemData(this.bootParam.mid);
-		this.itemIllust.mainTexture = this.loader.LoadObject("item_illust/" + this.bootParam.mid, "N.png") as Texture2D;
 		// An announced reward set (the copsmelled event's set_id) has no item master: only its picture shows.
-		if (item != null)
-		{
-			this.itemName.text = item.name;
-			this.itemDesc.text = item.desc;
-		}
+		this.itemPopup.Show(this.loader, this.bootParam.mid);
 	}
 
 	public void OnClickClose()

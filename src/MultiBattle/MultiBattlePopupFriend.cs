@@ -22,14 +22,7 @@ namespace MultiBattle
 
 		protected override IEnumerable<MemberData> ReadContents(IDictionary<string, object> param)
 		{
-			var friends = new List<MemberData>();
-			object obj;
-			if (param.TryGetValue("friends", out obj)) {
-				foreach (var o in obj as object[]) {
-					friends.Add(new MemberData(o as IDictionary<string, object>));
-				}
-			}
-			return friends;
+			return ReadMembers(param, "friends");
 		}
 
 		protected override CharaData Favorite(MemberData data)

@@ -13,14 +13,7 @@ namespace MultiBattle
 
 		protected override IEnumerable<MemberData> ReadContents(IDictionary<string, object> param)
 		{
-			var members = new List<MemberData>();
-			object obj;
-			if (param.TryGetValue("histories", out obj)) {
-				foreach (var o in obj as object[]) {
-					members.Add(new MemberData(o as IDictionary<string, object>));
-				}
-			}
-			return members;
+			return ReadMembers(param, "histories");
 		}
 
 		protected override CharaData Favorite(MemberData data)

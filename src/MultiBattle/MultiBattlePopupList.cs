@@ -32,6 +32,19 @@ namespace MultiBattle
 
 		protected abstract void SetData(TItem item, TData data);
 
+		/// <summary>The players listed under key in a reply; none when the key is missing.</summary>
+		protected static List<MemberData> ReadMembers(IDictionary<string, object> param, string key)
+		{
+			var members = new List<MemberData>();
+			object obj;
+			if (param.TryGetValue(key, out obj)) {
+				foreach (var o in obj as object[]) {
+					members.Add(new MemberData(o as IDictionary<string, object>));
+				}
+			}
+			return members;
+		}
+
 		//-----------------------------------------------------------------
 		public override void Show(object param, UIPopup.Callback callback)
 		{

@@ -123,9 +123,9 @@ namespace Game.Tests
 			host.Game.Call("ShopLineupItem[2]", "OnClickDeskButton");
 			Assert.True(Opened(host, SceneId.ItemDetail));
 			host.Game.Wait(0.5f);
-			Assert.Equal("Gold Key", Text(host, "ItemDetail/itemName"));
-			Assert.Equal("Opens a treasure chest.", Text(host, "ItemDetail/itemDesc"));
-			Assert.NotNull(Field<UITexture>(Find<ItemDetail>(), "itemIllust").mainTexture);
+			Assert.Equal("Gold Key", Text(host, "ItemDetail/itemPopup/nameLabel"));
+			Assert.Equal("Opens a treasure chest.", Text(host, "ItemDetail/itemPopup/descLabel"));
+			Assert.NotNull(Field<UITexture>(Find<QuestResultItemPopup>(), "itemIllust").mainTexture);
 			host.Game.Call("ItemDetail", "OnClickClose");
 			Assert.True(Closed(host, SceneId.ItemDetail));
 		}
