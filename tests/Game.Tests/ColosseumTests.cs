@@ -81,21 +81,21 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/entry/select/") && !SceneManager.instance.isLoadingActive));
 			host.Game.Wait(0.5f);
 			var entry = Find<ColosseumEntrySelect>();
-			var kaito = Object.FindObjectsOfType<ColosseumEntryVSUser>().First(u => u.Data != null && u.Data.name == "Kaito");
-			entry.OnSelectUser(kaito);
+			var mira = Object.FindObjectsOfType<ColosseumEntryVSUser>().First(u => u.Data != null && u.Data.name == "Mira");
+			entry.OnSelectUser(mira);
 			entry.OnClickStart();
 			Assert.Equal("Uses 1 ticket", Label("BattleTeam/selectEntry/confirmPopup/messageLabel"));
 			Find<ColosseumBattleConfirm>().OnPressYes();
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/battle/")));
 			var battle = host.Request("colosseum/battle/");
-			Assert.Equal("100002", battle["uid"]);
+			Assert.Equal("100003", battle["uid"]);
 			Assert.Equal("2", battle["pid"]);
-			Assert.Equal("1", battle["mainpid"]);
+			Assert.Equal("3", battle["mainpid"]);
 			// The reply's battle plays against the opponent's characters (named from the master), then the colosseum top opens again.
 			BattleAnimation shown = null;
 			Assert.True(host.WaitFor(() => (shown = Object.FindObjectsOfType<BattleAnimation>().FirstOrDefault(b => b.enemies.Count > 0)) != null), "battle");
-			Assert.Equal(new[] { "Bram", "Aria" }, shown.enemies.Values.Select(c => c.Data.name));
-			Assert.Equal("Kaito", Label("Battle/battleAnimation/enemyName"));
+			Assert.Equal(new[] { "Cyra", "Bram" }, shown.enemies.Values.Select(c => c.Data.name));
+			Assert.Equal("Mira", Label("Battle/battleAnimation/enemyName"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && host.Urls.Count(u => u == "colosseum/top/") == 2, 30f));
 		}
 

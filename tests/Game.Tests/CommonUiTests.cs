@@ -240,8 +240,7 @@ namespace Game.Tests
 		[Fact]
 		public void DebugSpineListsTheServersSkeletonsAndLoadsOne()
 		{
-			using var host = new Host();
-			LogIn(host, Map(("debug", 1)));
+			using var host = LogIn();
 			UnityEngine.Object.FindObjectOfType<MypageSubMenu>().OnPressDebugMenu(new GameObject("SpineDebug"));
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.DebugSpine));
 			Assert.True(host.WaitFor(() => GameObject.Find("DebugSpine/main") != null));
