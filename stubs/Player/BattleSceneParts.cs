@@ -22,15 +22,17 @@ namespace Player
 			(typeof(FreeBattle.FreeBattleClosed), FreeBattle.BattlePanel.CONTENT.CLOSED),
 		};
 
-		/// <summary>The loaders and the handler each one's onLoad calls: (owner's path from a panel, loader field, handler).</summary>
-		static readonly (string owner, string loader, string handler)[] FreeBattleLoaders =
+		/// <summary>The loaders the panels use and the handler each one's onLoad calls: (panel, owner's field
+		/// on the panel or null for the panel itself, loader field, handler).</summary>
+		static readonly (Type panel, string owner, string loader, string handler)[] FreeBattleLoaders =
 		{
-			("", "loader", "OnLoadAsset"),
-			("", "guildLoader", "OnGuildLoadAsset"),
-			("", "battleLoader", "OnLoadAsset"),
-			("selectPopup", "loader", "OnLoadAsset"),
-			("selectPartyPopup", "loader", "OnLoadAsset"),
-			("selectMemberPopup", "loader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleRoom), null, "loader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleRoom), "selectPopup", "loader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleParty), null, "loader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleGuild), null, "guildLoader", "OnGuildLoadAsset"),
+			(typeof(FreeBattle.FreeBattleGuild), null, "battleLoader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleGuild), "selectPartyPopup", "loader", "OnLoadAsset"),
+			(typeof(FreeBattle.FreeBattleGuild), "selectMemberPopup", "loader", "OnLoadAsset"),
 		};
 
 		/// <summary>The digits of a room number (the room panel shows it as "00000"), and of a closed
@@ -47,25 +49,18 @@ namespace Player
 			{
 				var panel = (FreeBattle.BattlePanel)Part(c, type.Name, type, p => ((FreeBattle.BattlePanel)p).content = content);
 				panels.Add(panel);
-				if (TryGet(panel, "numbers", out var numbers))
-					for (int i = 0; i < Digits; i++) ((List<UILabel>)numbers).Add(Part<UILabel>(panel, "number" + i));
-				foreach (var (path, field, handler) in FreeBattleLoaders)
+				if (panel is FreeBattle.FreeBattleFind || panel is FreeBattle.FreeBattleClosed)
+					for (int i = 0; i < Digits; i++) ((List<UILabel>)Get(panel, "numbers")).Add(Part<UILabel>(panel, "number" + i));
+				foreach (var (panelType, path, field, handler) in FreeBattleLoaders)
 				{
-					object owner = panel;
-					if (path != "" && !TryGet(panel, path, out owner)) continue;
-					if (!TryGet(owner, field, out var loader) || !(loader is AssetBundleLoader l)) continue;
-					l.transform.SetParent(root.transform, false);
-					l.name = type.Name + "." + (path == "" ? field : path + "." + field);
-					l.onLoad.Add(new EventDelegate((MonoBehaviour)owner, handler));
+					if (panelType != type) continue;
+					var owner = path == null ? panel : (MonoBehaviour)Get(panel, path);
+					var loader = (AssetBundleLoader)Get(owner, field);
+					loader.transform.SetParent(root.transform, false);
+					loader.name = type.Name + "." + (path == null ? field : path + "." + field);
+					loader.onLoad.Add(new EventDelegate(owner, handler));
 				}
 			}
-		}
-
-		static bool TryGet(object obj, string field, out object value)
-		{
-			try { value = Get(obj, field); }
-			catch (MissingFieldException) { value = null; }
-			return value != null;
 		}
 	}
 }

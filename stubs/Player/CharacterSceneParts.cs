@@ -53,14 +53,9 @@ namespace Player
 				Share(detail.viewSkill, "skillDetailInfo", detail.skillInfo);
 				detail.skillInfo.gameObject.SetActive(false);
 				SkillPlates(detail.viewSkill);
-			}
-			foreach (var booklize in root.GetComponentsInChildren<CharacterDetailMultiBooklize>(true))
-			{
+				var booklize = (Component)Get(detail.viewSkill, "multiBooklizePopup");
 				SkillPlates(booklize);
-				// It loads while hidden: its loader is on the scene.
-				var loader = (Component)Get(booklize, "loader");
-				loader.name = "booklizeLoader";
-				loader.transform.SetParent(root.transform, false);
+				MoveLoaders(detail.viewSkill, root.transform, "multiBooklizePopup");
 				booklize.gameObject.SetActive(false);
 			}
 			foreach (var panel in root.GetComponentsInChildren<AcceDetailSkillPanel>(true))

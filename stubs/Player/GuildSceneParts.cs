@@ -1,6 +1,6 @@
 // The start (not the game): what the scene files of the guild home and the guild battle hold that
-// the scene builder cannot tell from the controllers' fields – the home's three latest-message rows,
-// its chat list rows and its chat button (wired to the home and to the chat room), the menu's
+// the scene builder cannot tell from the controllers' fields – the home's three latest-message rows
+// and its chat button (wired to the home and to the chat room), the menu's
 // applicant list (the home's member list), its popups hidden until opened (those that hide their
 // opener placed beside it); the battle's five guild emblems (named 0 to 4, the first this player's
 // own), the party's three icon slots, the member choice's icons, the item buttons, and the rows of
@@ -28,7 +28,6 @@ namespace Player
 		static void GuildHome(global::GuildHome home)
 		{
 			home.topMessages = Enumerable.Range(0, 3).Select(i => Part<GuildHomeTopMessage>(home, "TopMessage" + i)).ToList();
-			SocialSceneParts.ChatRows(Get(home.chatRoom, "chatPopup"));
 			var button = Part<UIButton>(home, "ChatButton");
 			button.onClick.Add(new EventDelegate(home, "OnClickGuildChat"));
 			button.onClick.Add(new EventDelegate(home.chatRoom, "Show"));

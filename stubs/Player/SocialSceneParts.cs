@@ -90,7 +90,7 @@ namespace Player
 
 		/// <summary>The row objects under a chat list (a chat popup's, Commons.ChatRoomPopupPrefab, or the link
 		/// field's chat view).</summary>
-		public static void ChatRows(object chatPopup)
+		static void ChatRows(object chatPopup)
 		{
 			var container = (Component)Get(chatPopup, "container");
 			for (int i = 0; i < ChatRowCount; i++) Part<MessageItem>(container, "Row" + i.ToString("00"));
