@@ -114,8 +114,8 @@ namespace GameServer
 			}
 			if (reply == null)
 			{
-				reply = ReadData(DataFile(url, param), param) ?? new Dictionary<string, object>();
-				if (once != null) Add(reply, ReadData(once, param));
+				reply = ReadData(DataFile(url, param), param, Url) ?? new Dictionary<string, object>();
+				if (once != null) Add(reply, ReadData(once, param, Url));
 			}
 			if (!(reply.TryGetValue("header", out var h) && h is Dictionary<string, object> header))
 				reply["header"] = header = new Dictionary<string, object>();
@@ -150,10 +150,13 @@ namespace GameServer
 
 		static string Text(object value) { return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
 
-		Dictionary<string, object> ReadData(string file, Dictionary<string, object> param)
+		/// <summary>A data file's reply to the params sent: "{server}" reads as the server's address (when
+		/// one is given), "{param.&lt;name&gt;}" as the param's value, and the {each}/{one} lists are filled.</summary>
+		public static Dictionary<string, object> ReadData(string file, Dictionary<string, object> param, string serverUrl)
 		{
 			if (!File.Exists(file)) return null;
-			var text = File.ReadAllText(file).Replace("{server}", Url);
+			var text = File.ReadAllText(file);
+			if (serverUrl != null) text = text.Replace("{server}", serverUrl);
 			foreach (var p in param) text = text.Replace("{param." + p.Key + "}", Text(p.Value));
 			return (Dictionary<string, object>)Each(FromJson(JsonDocument.Parse(text).RootElement), param);
 		}
@@ -161,7 +164,7 @@ namespace GameServer
 		/// <summary>The value with each ["{each.&lt;name&gt;}", map] in it replaced by the map's entries for
 		/// the items of the request's array param &lt;name&gt; (items the map lacks are left out), and each
 		/// ["{one.&lt;name&gt;}", map] by the map's entry for the value of param &lt;name&gt; (null if none).</summary>
-		public static object Each(object value, Dictionary<string, object> param)
+		static object Each(object value, Dictionary<string, object> param)
 		{
 			if (value is Dictionary<string, object> map)
 			{

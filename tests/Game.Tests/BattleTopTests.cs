@@ -19,25 +19,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EachButtonOpensItsScene()
-		{
-			using var host = Open();
-			var expected = new[] {
-				("OnPressColosseum", SceneId.Colosseum, "colosseum/top/"), ("OnPressMultiBattle", SceneId.MultiBattle, "multibattle/"),
-				("OnPressFreeBattle", SceneId.FreeBattle, "freebattle/"), ("OnPressGuildBattle", SceneId.GuildBattle, "guildbattle/entry/"),
-			};
-			foreach (var (method, scene, url) in expected)
-			{
-				host.Game.Call("BattleTop", method);
-				Util.Open(host, scene);
-				Assert.Contains(url, host.Urls);
-				host.Game.Call("Footer", "OnPressBattle");
-				Util.Open(host, SceneId.BattleTop);
-			}
-			Assert.True(host.Errors.Count == 0, string.Join("\n", host.Errors));
-		}
-
-		[Fact]
 		public void TheColosseumAndTheMultiBattleReturnHere()
 		{
 			using var host = Open();
@@ -49,6 +30,9 @@ namespace Game.Tests
 			Util.Open(host, SceneId.MultiBattle);
 			host.Game.Call("MultiBattle", "OnPressReturn");
 			Util.Open(host, SceneId.BattleTop);
+			host.Game.Call("BattleTop", "OnPressGuildBattle");
+			Util.Open(host, SceneId.GuildBattle);
+			Assert.Contains("guildbattle/entry/", host.Urls);
 		}
 	}
 }

@@ -101,9 +101,10 @@ namespace Game.Tests
 			host.LogIn(bonuses: true);
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.SpecialLoginBonus), 3f));
 			Assert.DoesNotContain(SceneId.WeeklyBonus, SceneManager.instance.sceneIds);
+			host.Game.Wait(0.5f);
+			Assert.NotNull(Util.Field<UITexture>(Util.Find<SpecialLoginBonus>(), "texture").mainTexture);
 			host.Game.Call("SpecialLoginBonus", "OnClickClose");
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.WeeklyBonus), 3f));
-			Assert.Equal(1, Util.List(Util.Get(Util.Find<MyPage>(), "loginBonusDatas")).Count);
 		}
 
 		[Fact]

@@ -10,7 +10,7 @@ namespace Game.Tests
 	public class ColosseumTests
 	{
 		/// <summary>Logs in and opens the colosseum from My Page's rookie ranking panel; top changes the colosseum/top/ reply.</summary>
-		static Host Open(System.Action<Dictionary<string, object>> top = null)
+		internal static Host Open(System.Action<Dictionary<string, object>> top = null)
 		{
 			return Start(host =>
 			{
@@ -187,7 +187,6 @@ namespace Game.Tests
 			{
 				Top(host, top);
 				LogIn(host, Map(("shinou_info", Map(("status", 1), ("evid", 7), ("evtype", 5), ("evsubtype", "12")))));
-				new GameObject("Shinou");
 				host.Game.Call("MyPage", "OnPressMenu", "Shinou");
 				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && !SceneManager.instance.isLoadingActive), "errors: " + string.Join("\n", host.Errors));
 			});
@@ -198,7 +197,6 @@ namespace Game.Tests
 		{
 			using var host = LogIn();
 			Assert.Equal("MYPG_SHINOU_ENTRY", Label("MyPage/shinouButtonLabel"));
-			new GameObject("Shinou");
 			host.Game.Call("MyPage", "OnPressMenu", "Shinou");
 			Assert.True(host.WaitFor(() => host.Urls.Contains("colosseum/event/entry/") && !SceneManager.instance.isLoadingActive));
 			Assert.Equal(12, host.Request("colosseum/event/entry/")["evid"]);

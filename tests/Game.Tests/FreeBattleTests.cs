@@ -14,15 +14,11 @@ namespace Game.Tests
 		/// <summary>Opens the free battle from the battle tab; before may set replies first.</summary>
 		static Host Open(System.Action<Host> before = null)
 		{
-			return Start(host =>
-			{
-				before?.Invoke(host);
-				host.LogIn();
-				host.Game.Call("Footer", "OnPressBattle");
-				Util.Open(host, SceneId.BattleTop);
-				host.Game.Call("BattleTop", "OnPressFreeBattle");
-				Util.Open(host, SceneId.FreeBattle);
-			});
+			var host = BattleTopTests.Open();
+			before?.Invoke(host);
+			host.Game.Call("BattleTop", "OnPressFreeBattle");
+			Util.Open(host, SceneId.FreeBattle);
+			return host;
 		}
 
 		static T Panel<T>() where T : BattlePanel { return Find<T>(); }

@@ -11,7 +11,7 @@ namespace Game.Tests
 	/// and received, the limit, and the invitation screen.</summary>
 	public class FriendTests
 	{
-		static Friend Open(Host host)
+		internal static Friend Open(Host host)
 		{
 			SubMenu(host, "Friend");
 			Wait<FriendListItem>(host);

@@ -19,9 +19,7 @@ namespace Game.Tests
 	{
 		static void Enter(Host host)
 		{
-			host.Game.Call("MyPage", "OnPressMenu", "Guild");
-			Assert.True(host.WaitFor(() => Find<GuildHome>() != null && ((GameObject)Get(Find<GuildHome>(), "main")).activeSelf), "guild home; errors: " + string.Join("\n", host.Errors));
-			Find<GuildHome>().OnClickEventButton();
+			GuildTests.Home(host).OnClickEventButton();
 			Assert.True(host.WaitFor(() => Find<GuildEventItem>() != null));
 			Find<GuildEventItem>().OnTapEvent();
 		}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Player;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Social;
@@ -20,7 +19,7 @@ namespace Game.Tests
 		static Dictionary<string, object> NoGuild() { return Map(("status", 0), ("scoutcnt", 2)); }
 
 		/// <summary>The guild home My Page's guild button leads a guild member to, once its chat log is shown.</summary>
-		static GuildHome Home(Host host)
+		internal static GuildHome Home(Host host)
 		{
 			host.Game.Call("MyPage", "OnPressMenu", "Guild");
 			Open(host, SceneId.GuildHome);

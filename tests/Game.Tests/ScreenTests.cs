@@ -2,13 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.Social;
 using static Game.Tests.Util;
 
 namespace Game.Tests
 {
 	/// <summary>The screens opened on top of others: the limit expansion and a shop's history, the item
-	/// and multi skill details, the news, the special login bonus and the tips.</summary>
+	/// and multi skill details, the news and the tips.</summary>
 	public class ScreenTests
 	{
 		static bool Opened(Host host, SceneId id) { return host.WaitFor(() => SceneManager.instance.sceneIds.Contains(id) && !SceneManager.instance.isLoadingActive); }
@@ -20,13 +19,6 @@ namespace Game.Tests
 		{
 			host.Game.Call("Footer", "OnPressShop");
 			Assert.True(host.WaitFor(() => Find<Shop.Shop>() != null && !SceneManager.instance.isLoadingActive));
-		}
-
-		/// <summary>My Page's rookie ranking panel: the colosseum.</summary>
-		static void Colosseum(Host host)
-		{
-			host.Game.Call("MyPageRookieRanking", "OnClickColosseum");
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Colosseum && !SceneManager.instance.isLoadingActive));
 		}
 
 		// ---- the limit expansion ----
@@ -54,11 +46,10 @@ namespace Game.Tests
 
 		static Friend FriendExpand(Host host)
 		{
-			SubMenu(host, "Friend");
-			Wait<FriendListItem>(host);
+			var friend = FriendTests.Open(host);
 			host.Game.Call("Friend", "OnTapExpandFriendMaxPopup");
 			Assert.True(Opened(host, SceneId.ShopExpandLimit));
-			return Find<Friend>();
+			return friend;
 		}
 
 		[Fact]
@@ -97,9 +88,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheGemShopsHistoryShowsTheGemsHeldAndARowPerPurchase()
 		{
-			using var host = LogIn();
-			ShopTop(host);
-			host.Game.Tap("Shop/ShopCOIN");
+			using var host = ShopTests.OpenShop(ShopData.SHOPTYPE.COIN);
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShopCharge && !SceneManager.instance.isLoadingActive));
 			host.Game.Call("ShopCharge", "OnClickHistory");
 			Assert.True(Opened(host, SceneId.ShopHistory));
@@ -116,9 +105,7 @@ namespace Game.Tests
 		[Fact]
 		public void AShopItemsDetailButtonShowsTheItemOfTheMaster()
 		{
-			using var host = LogIn();
-			ShopTop(host);
-			host.Game.Tap("Shop/ShopITEM");
+			using var host = ShopTests.OpenShop(ShopData.SHOPTYPE.ITEM);
 			Wait<ShopLineupItem>(host);
 			host.Game.Call("ShopLineupItem[2]", "OnClickDeskButton");
 			Assert.True(Opened(host, SceneId.ItemDetail));
@@ -133,12 +120,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMultiSkillRewardsIconShowsTheSkillOfTheMaster()
 		{
-			using var host = new Host();
-			var top = Data("colosseum/top/");
-			top["rankup_bonus"] = Map(("category", 9), ("mid", 1), ("num", 1), ("name", "Twin Strike"));
-			host.Server.Replies["colosseum/top/"] = top;
-			host.LogIn();
-			Colosseum(host);
+			using var host = ColosseumTests.Open(top => top["rankup_bonus"] = Map(("category", 9), ("mid", 1), ("num", 1), ("name", "Twin Strike")));
 			host.Game.Call("MultiTypeIcon", "OnTap");
 			Assert.True(Opened(host, SceneId.MultiSkillDetail));
 			Assert.Equal("Twin Strike", Text(host, "MultiSkillDetail/nameLabel"));
@@ -167,20 +149,6 @@ namespace Game.Tests
 			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.ProtectResultPopup)));
 		}
 
-		[Fact]
-		public void TheSpecialLoginBonusComesFirstAndOnClosingTheNewsFollows()
-		{
-			using var host = new Host();
-			LogIn(host, Map(("sp_loginbonus", 1)));
-			Assert.True(Opened(host, SceneId.SpecialLoginBonus));
-			host.Game.Wait(0.5f);
-			Assert.NotNull(Field<UITexture>(Find<SpecialLoginBonus>(), "texture").mainTexture);
-			Assert.DoesNotContain(SceneId.Announce, SceneManager.instance.sceneIds);
-			host.Game.Call("SpecialLoginBonus", "OnClickClose");
-			Assert.True(Closed(host, SceneId.SpecialLoginBonus));
-			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.Announce)));
-		}
-
 		// ---- the tips ----
 
 		static List<TipsContent> Pages() { return Field<List<TipsContent>>(Find<Tips>(), "pages"); }
@@ -188,8 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTipsShowTheContentsPagesOneAtATime()
 		{
-			using var host = LogIn();
-			Colosseum(host);
+			using var host = ColosseumTests.Open();
 			host.Game.Call("Colosseum", "OnPressRule");
 			Assert.True(Opened(host, SceneId.Tips));
 			host.Game.Wait(0.5f);

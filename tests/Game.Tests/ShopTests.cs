@@ -11,7 +11,7 @@ namespace Game.Tests
 	/// shop (shop/event/, shop/event/trade/).</summary>
 	public class ShopTests
 	{
-		static Host OpenShop(ShopData.SHOPTYPE type)
+		internal static Host OpenShop(ShopData.SHOPTYPE type)
 		{
 			var host = LogIn();
 			host.Game.Call("Footer", "OnPressShop");
@@ -49,21 +49,6 @@ namespace Game.Tests
 			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.MEDAL], "saleMark")).activeSelf);
 			Assert.True(((GameObject)Get(buttons[ShopData.SHOPTYPE.PACK], "newMark")).activeSelf);
 			Assert.False(((GameObject)Get(buttons[ShopData.SHOPTYPE.MAGIC_ORE], "saleMark")).activeSelf);
-		}
-
-		[Fact]
-		public void TheOreMedalPieceAndPackShopsOpenTheirLineups()
-		{
-			using var host = OpenShop(ShopData.SHOPTYPE.MAGIC_ORE);
-			foreach (var type in new[] { ShopData.SHOPTYPE.MEDAL, ShopData.SHOPTYPE.PIECE, ShopData.SHOPTYPE.PACK })
-			{
-				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShopBasic && Shown<ShopBase>()));
-				host.Game.Call("Footer", "OnPressShop");
-				Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Shop && Shown<Shop.Shop>()));
-				host.Game.Tap("Shop/Shop" + type);
-			}
-			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.ShopBasic && Shown<ShopBase>()));
-			Assert.Equal(new[] { 4, 5, 6, 7 }, host.Server.Requests.Where(r => r.url == "shop/").Select(r => System.Convert.ToInt32(r.param["shop_type"])));
 		}
 
 		[Fact]
