@@ -55,10 +55,10 @@ namespace LinkField
 			if ( data.TryGetValue("nexttime", out tmp) ) absoluteNextBattleTime = tmp.ToString();
 			if ( data.TryGetValue("nextsec", out tmp) ) SettingNextBattleTime( long.Parse(tmp.ToString()) );
 			if ( data.TryGetValue("prizeurl", out tmp) ) prizeAnnonceUrl = tmp.ToString();
+			else prizeAnnonceUrl = string.Empty;
 			if ( data.TryGetValue("evid", out tmp) ) eventId = int.Parse( tmp.ToString() );
 			if ( data.TryGetValue("collabo", out tmp) ) collaboId = int.Parse( tmp.ToString() );
 			if ( data.TryGetValue("bgid", out tmp) ) bgid = int.Parse( tmp.ToString() );
-			else prizeAnnonceUrl = string.Empty;
 		}
 
 		/// <summary>

@@ -205,6 +205,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATopWithoutABackgroundIdStillOpensThePrizeAnnouncement()
+		{
+			var top = Util.Data("linkfield/top/");
+			top.Remove("bgid");
+			using var host = Open(top);
+			host.Game.Call("LinkFieldFirstView", "OnTapPrizeButton");
+			Assert.True(host.WaitFor(() => SceneManager.instance.sceneIds.Contains(SceneId.AnnounceWebView)));
+		}
+
+		[Fact]
 		public void GuildEntryBeforeEnteringRegistersTheGuild()
 		{
 			var top = Util.Data("linkfield/top/");
