@@ -403,9 +403,10 @@ public class SceneManager : MonoSingleton<SceneManager> {
 		}
 
 
-		// Another queued transition may already have reached this scene. The key is still released
-		// before leaving.
+		// Another queued transition may already have reached this scene. The block is lifted and
+		// the key is still released before leaving.
 		if (_currentSceneId == sceneId) {
+			BlockControl(false);
 			keys.Dequeue();
 			yield break;
 		}

@@ -190,6 +190,19 @@ namespace Game.Tests
 			Assert.Equal("Unexpected error", Label("Alert/cancelTitle"));
 			host.Game.Call("Alert", "OnPressHome");
 			Assert.True(host.WaitFor(() => host.Game.CurrentScene == SceneId.Quest));
+
+			// Closing an alert whose next scene is the one under it: the removal reaches that scene
+			// first, and the screen takes taps again.
+			host.Server.Replies["announce/url/"] = Reply(new Dictionary<string, object> { { "status", "8" } },
+				("msg", "Help is being updated."), ("remv", (int)SceneId.Alert), ("next", (int)SceneId.CommonWebView));
+			OpenHelp();
+			Assert.True(AlertShown());
+			host.Game.Wait(1);
+			host.Game.Call("Alert", "OnPressClose");
+			Assert.True(host.WaitFor(() => !SceneManager.instance.sceneIds.Contains(SceneId.Alert)));
+			host.Game.Wait(1);
+			Assert.Equal(SceneId.CommonWebView, host.Game.CurrentScene);
+			Assert.False(At<GameObject>(SceneManager.instance, "block").activeSelf);
 		}
 
 		[Fact]
