@@ -8,8 +8,7 @@ namespace Tournament
 		private UILabel message;
 
 		/// <summary>
-		/// An empty message keeps the label's existing text. base.Show is passed tdata, not the
-		/// data argument.
+		/// An empty message keeps the label's existing text.
 		/// </summary>
 		public override void Show(TournamentData data, UIPopup.Callback callback)
 		{
@@ -18,7 +17,7 @@ namespace Tournament
 				message.text = data.confirmMessage;
 			}
 
-			base.Show(tdata, callback);
+			base.Show(data, callback);
 		}
 
 		public void OnPressYes()
